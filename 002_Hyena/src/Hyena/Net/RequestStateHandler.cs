@@ -1,0 +1,7 @@
+namespace Hyena.Net
+{
+	/// <summary>
+	/// Callback that receives the HttpRequestState of a request.
+	/// </summary>
+	public delegate void RequestStateHandler (HttpRequestState requestState);
+}

@@ -1,0 +1,14 @@
+namespace Hyena.Net
+{
+	/// <summary>
+	/// Ordered from lowest to highest. Values run 0 to 4, with Normal as 2.
+	/// </summary>
+	public enum ResponsePriority
+	{
+		VeryLow,
+		Low,
+		Normal,
+		High,
+		VeryHigh
+	}
+}

@@ -1,0 +1,9 @@
+namespace Syroza.Selbevio.Net {
+    /// <summary>
+    /// PlayCount is zero and so the default sort.
+    /// </summary>
+    public enum GetArtistsInCollection_Sort {
+        PlayCount,
+        Name,
+    }
+}

@@ -1,0 +1,6 @@
+namespace Syroza.Selbevio.Net {
+    public enum UserFollowers_Sort {
+        DateAdded,
+        Name
+    }
+}

@@ -1,0 +1,7 @@
+namespace Syroza.Selbevio.Net {
+    public enum UserFollowing_ActivityFilter {
+        Active,
+        All,
+        Inactive
+    }
+}

@@ -1,0 +1,7 @@
+namespace Syroza.Selbevio.Net {
+    public enum UserFollowing_Sort {
+        DateAdded,
+        Name,
+        Recent
+    }
+}

@@ -1,0 +1,12 @@
+namespace Sqlite
+{
+    /// <summary>
+    /// How BEGIN takes its locks.
+    /// </summary>
+    public enum TransactionType
+    {
+        Deferred = 0,
+        Immediate,
+        Exclusive
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using Syroza.Selbevio.Data;
+using Syroza.Selbevio.Data.Models;
+using Syroza.Json;
+
+namespace Syroza.Selbevio.UI
+{
+	/// <summary>
+	/// Plain public fields with no checks; CommentListItem builds on it.
+	/// </summary>
+	public class ListItem
+	{
+		public string PrimaryText;
+		public string SecondaryText;
+		public string TertiaryText;
+		public Uri IconUri;
+		public BadgeType BadgeType;
+	}
+}

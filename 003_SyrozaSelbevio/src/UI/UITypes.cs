@@ -1,0 +1,236 @@
+using System;
+
+namespace Syroza.Selbevio.UI {
+
+	/// <summary>
+	/// AddToCollection and RemoveCollection are aliases that share the numbers of AddToFavorites
+	/// and RemoveFromFavorites. A switch cannot list both names of a pair as case labels, and
+	/// ToString may give either name.
+	/// </summary>
+	public enum ContextMenuItemAction {
+		None,
+		PlayTrackInSource,
+		PlaySource,
+		PlayFavorites,
+		AddToFavorites,
+		RemoveFromFavorites,
+		SyncToMobile,
+		RemoveFromMobile,
+		PlayShuffle,
+		AddToQueue,
+		RemoveFromQueue,
+		AddToPlaylist,
+		RemoveFromPlaylist,
+		GoToAlbum,
+		PlayStationSource,
+		Share,
+		PlayStation,
+		MoreBy,
+		DeletePlaylist,
+		/// <summary>
+		/// Must stay declared after the member it aliases. It takes that member's value, not a new
+		/// one.
+		/// </summary>
+		AddToCollection = AddToFavorites,
+		RemoveFromCollection = RemoveFromFavorites
+	}
+
+	public enum DialogButtonType {
+		Positive,
+		Neutral,
+		Negative
+	}
+
+	public enum DialogType {
+		Normal,
+		Progress,
+		WebView
+	}
+
+	public enum ExplicitState {
+		Explicit,
+		Clean,
+		Unknown
+	}
+
+	public enum FollowScope {
+		Everyone,
+		PeopleYouFollow
+	}
+
+	public enum ListLoadType {
+		Load,
+		DragLoad,
+		ScrollLoad
+	}
+
+	public enum ListViewState {
+		Loading,
+		Error,
+		Empty,
+		Loaded
+	}
+
+	/// <summary>
+	/// As a struct, a default instance has Type AboutThisLiveStation and a null Title.
+	/// </summary>
+	public struct LiveRadioSection {
+		public LiveRadioSectionType Type;
+		public string Title;
+	}
+
+	public enum LiveRadioSectionType {
+		AboutThisLiveStation,
+		MoreBy,
+		RecentlyPlayed,
+		WhoToFollow,
+		RelatedStations,
+		RecentListeners,
+		ViewProfileView
+	}
+
+	public enum NotificationCustomAvatarType {
+		None,
+		SelbevioProfile
+	}
+
+	public enum NotificationTemplate {
+		AvatarOnly,
+		AvatarAndSource
+	}
+
+	/// <summary>
+	/// Const strings are copied into every assembly that uses them. Changing a value needs those
+	/// assemblies rebuilt.
+	/// </summary>
+	public static class PushActions {
+		public const string PLAY_ACTION = "PLAY_ACTION";
+		public const string VIEW_ACTION = "VIEW_ACTION";
+		public const string FOLLOW_ACTION = "FOLLOW_ACTION";
+	}
+
+	public enum ScopeAction {
+		None,
+		AllSongs,
+		AllPlaylists,
+		SyncedOnly,
+		You,
+		YourNetwork,
+		Everyone,
+		Overview,
+		ThisWeek,
+		LastWeek,
+		TwoWeeksAgo,
+		Artists,
+		Albums,
+		Tracks,
+		Playlists,
+		SortByArtist,
+		SortByAlbum,
+		SortByDateAdded,
+		SortByPlayCount,
+		ArtistOverview,
+		ArtistBio,
+		RelatedArtists,
+		StationsYourStations,
+		StationsPeople,
+		StationsAlternative,
+		StationsBlues,
+		StationsChristianGospel,
+		StationsClassical,
+		StationsCountry,
+		StationsDance,
+		StationsElectronic,
+		StationsHipHop,
+		StationsIndie,
+		StationsJazz,
+		StationsLatin,
+		StationsPop,
+		StationsRandB,
+		StationsReggae,
+		StationsRock,
+		StationsSongwritersFolk,
+		StationsWorld,
+		StationsMore,
+		StationsHoliday,
+		Labels,
+		People,
+		All,
+		Subscribed,
+		Collab,
+		Owned,
+		Favorites,
+		ReleaseDate,
+		PlayCount,
+		Name,
+		Stations,
+		AlbumsAndSongs
+	}
+
+	public enum SelectDownloadListItemType {
+		Placeholder,
+		Track
+	}
+
+	/// <summary>
+	/// Has the same members in the same order as SourceCollectionState, so their integer values
+	/// coincide.
+	/// </summary>
+	public enum SourceBadgeState {
+		None,
+		InFavorites,
+		WillSync,
+		Syncing,
+		Synced,
+		Following
+	}
+
+	public enum SourceCollectionState {
+		None,
+		InFavorites,
+		WillSync,
+		Syncing,
+		Synced,
+		Following
+	}
+
+	/// <summary>
+	/// Flags enum. Each state is its own power of two, so several can be combined in one value.
+	/// </summary>
+	[Flags]
+	public enum SourceContextMenuState {
+		None = 0,
+		InFavorites = 1,
+		AvailableOffline = 2,
+		CantTether = 4,
+		CanRemoveFromPlaylist = 8,
+		InCurrentTrackList = 16,
+		InQueue = 32,
+		InStation = 64,
+		PartiallyAvailableOffline = 128,
+		PartiallyInFavorites = 256
+	}
+
+	/// <summary>
+	/// A default instance has Type TuneStation and a null Title.
+	/// </summary>
+	public struct StationSection {
+		public StationSectionType Type;
+		public string Title;
+	}
+
+	public enum StationSectionType {
+		TuneStation,
+		AboutThisStation,
+		InThisStation,
+		ViewProfile,
+		RecentListeners,
+		RelatedStations,
+		StationAttribution
+	}
+
+	public enum ToastType {
+		Success,
+		Error
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Syroza.Selbevio.UI.Views
+{
+	/// <summary>
+	/// Notification list; the int arguments give the index of the tapped row.
+	/// </summary>
+	public interface INotificationsView : IListItemView<NotificationListItem>, IHeaderedView
+	{
+		event EventHandler<global::Util.EventArgs<int>> AvatarActivated;
+		event EventHandler<global::Util.EventArgs<int>> SourceActivated;
+	}
+}

@@ -1,0 +1,14 @@
+namespace Syroza.Selbevio.UI.Views
+{
+    using System;
+
+    /// <summary>
+    /// Tutorial walkthrough; TutorialCompleted ends it.
+    /// </summary>
+    public interface ITutorialView : IView
+    {
+        event EventHandler TutorialCompleted;
+
+        void ShowSourceCard();
+    }
+}

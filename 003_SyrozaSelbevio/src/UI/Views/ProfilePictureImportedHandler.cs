@@ -1,0 +1,9 @@
+using System;
+
+namespace Syroza.Selbevio.UI.Views
+{
+    /// <summary>
+    /// Names the service the picture came from.
+    /// </summary>
+    public delegate void ProfilePictureImportedHandler(String service);
+}

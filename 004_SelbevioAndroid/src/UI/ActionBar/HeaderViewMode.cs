@@ -1,0 +1,11 @@
+namespace Selbevio.Android.UI.ActionBar
+{
+	/// <summary>
+	/// Header appearance depending on connectivity.
+	/// </summary>
+	internal enum HeaderViewMode
+	{
+		Offline,
+		Online,
+	}
+}

@@ -1,0 +1,21 @@
+#pragma warning disable 1591
+
+namespace MireDex.Player {
+
+	// Metadata.xml XPath class reference: path="/api/package[@name='com.miredex.player']/class[@name='TrackingUtil']"
+	[global::Android.Runtime.Register ("com/miredex/player/TrackingUtil", DoNotGenerateAcw=true)]
+	internal class TrackingUtilInvoker : global::MireDex.Player.TrackingUtil {
+		public TrackingUtilInvoker (global::System.IntPtr handle, global::Android.Runtime.JniHandleOwnership transfer) : base (handle, transfer)
+		{
+		}
+
+		/// <summary>
+		/// Returning the invoker type makes member lookups resolve against this wrapper rather than
+		/// the abstract base class.
+		/// </summary>
+		protected override global::System.Type ThresholdType {
+			get { return typeof (TrackingUtilInvoker); }
+		}
+
+	}
+}
