@@ -1,0 +1,10 @@
+// Stand-in of the Android platform: android.view.animation.Interpolator.
+using Android.Runtime;
+
+namespace Android.Views.Animations {
+
+	[Register ("android/view/animation/Interpolator", "", "")]
+	public interface IInterpolator : IJavaObject {
+		float GetInterpolation (float input);
+	}
+}
