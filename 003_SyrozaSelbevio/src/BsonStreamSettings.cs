@@ -11,7 +11,7 @@ using Syroza.Settings;
 
 namespace Syroza.Selbevio
 {
-	public abstract class BsonStreamSettings : Settings
+	public abstract class BsonStreamSettings : Syroza.Settings.Settings
 	{
 		const string TAG = "BsonStreamSettings";
 

@@ -12,6 +12,15 @@ namespace Syroza.Selbevio
         ExpiredCredentials,
         UnauthorizedRequest,
         ForbiddenRequest,
-        NewUserLogin
+        NewUserLogin,
+        // Reasons the Android app gives or maps to a message
+        UserMadePending,
+        UserDeauthorized,
+        RenewalFailure,
+        CouldntRenew,
+        MissingUser,
+        SessionExpired,
+        PlaybackDenied,
+        TestDeauth
     }
 }

@@ -17,8 +17,7 @@ public static class GenderExtensions
 			case Gender.Male:
 				result = "m";
 				break;
-			case Gender.Undefined:
-			case Gender.Unknown:
+			case Gender.Unspecified:
 				result = string.Empty;
 				break;
 			default:

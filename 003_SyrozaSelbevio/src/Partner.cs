@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Vernacular = Syroza.Selbevio.Local.Vernacular.GetText;
 
 namespace Syroza.Selbevio
 {

@@ -2,7 +2,6 @@ using Hyena;
 using Hyena.Net.OAuth;
 
 using Syroza.Settings;
-using Syroza.Selbevio.Common.Data;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Local.Sqlite;
 using Syroza.Selbevio.Net;

@@ -11,7 +11,6 @@ using Hyena.Net.OAuth;
 using Syroza.Selbevio.Local.Sync;
 using Syroza.Selbevio.Ipc;
 using Syroza.Selbevio.Ipc.Messages;
-using Syroza.Selbevio.Android;
 using Syroza.Selbevio.UI;
 using Syroza.Selbevio.Player.AudioFx;
 using Util;
@@ -383,6 +382,11 @@ namespace Syroza.Selbevio
     public static void UpdateShowInitialArtistSelection(Boolean show)
     {
       implementation.UpdateShowInitialArtistSelection(show);
+    }
+
+    public static void UpdateHaveShownUserMigration(bool shown)
+    {
+      implementation.UpdateHaveShownUserMigration(shown);
     }
 
     public static Boolean ShouldShowTrialExpiredModal {

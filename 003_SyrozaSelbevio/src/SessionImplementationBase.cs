@@ -1158,6 +1158,14 @@ namespace Syroza.Selbevio
             this.Settings[UserPrefs.ShowInitialArtistSelectionKey] = newValue;
         }
 
+        /// <summary>
+        /// Kept on this device: the one-time user migration screen has been shown.
+        /// </summary>
+        public void UpdateHaveShownUserMigration(bool newValue)
+        {
+            this.Settings["HaveShownUserMigration"] = newValue;
+        }
+
         public void UpdateShowExpiredTrialModal(bool newValue)
         {
             UpdateUserPref (UserPrefs.ShowExpiredTrialMessageKey, newValue);
@@ -2057,7 +2065,7 @@ namespace Syroza.Selbevio
             Hyena.Log.Info(TAG, "Will refresh user in {0}", refresh_time);
             // Each run reloads the user while ignoring maintenance mode, then grows refresh_time
             // (captured by this closure) by one backoff step and returns it as the next wait.
-            maintenance_mode_refresh_future = Future.Schedule(refresh_time, delegate(Future<object> future)
+            maintenance_mode_refresh_future = Future.Schedule<object>(refresh_time, delegate(Future<object> future)
 			{
                 Hyena.Log.Info(TAG, "Trying to reload current user to check for maintenance mode");
 

@@ -3,7 +3,6 @@ using Hyena.Json;
 using Syroza.Data;
 using Syroza.Selbevio;
 using Syroza.Selbevio.Localization;
-using Syroza.Selbevio.Track;
 
 /// <summary>
 /// Gives the raw numeric value of a section.

@@ -14,6 +14,7 @@ namespace Hyena
 		Warning = 3,
 		Error = 4,
 		Assert = 5,
-		Wtf = 6
+		Wtf = 6,
+		Critical = Wtf
 	}
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 
-using Android.Media;
-
 using Syroza.Data;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;

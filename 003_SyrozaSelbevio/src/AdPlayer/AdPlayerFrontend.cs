@@ -1,7 +1,5 @@
 using System;
 
-using Android.Media;
-
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.Ipc;

@@ -1,11 +1,7 @@
 using System;
-using Google.Cast;
 using Android.Content;
 using Android.OS;
-using Android.Support.V7.Media;
 using Hyena;
-using Syroza.Selbevio.Utils;
-using Syroza.Selbevio.Mvvm;
 using Syroza.Selbevio.Player;
 
 namespace Syroza.Selbevio.Chromecast

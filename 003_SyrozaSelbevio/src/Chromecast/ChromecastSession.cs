@@ -1,9 +1,6 @@
-using Google.Cast;
 using Android.Content;
 using Android.OS;
-using Android.Support.V7.Media;
 using Hyena;
-using Syroza.Selbevio.Utils;
 using Syroza.Selbevio.Chromecast;
 
 namespace Syroza.Selbevio.Chromecast

@@ -4,7 +4,6 @@ using Syroza.Data;
 using Syroza.Selbevio.Data.Models;
 using Hyena.Json;
 using Hyena;
-using Syroza.Selbevio.Data.Service;
 
 namespace Syroza.Selbevio.Data
 {

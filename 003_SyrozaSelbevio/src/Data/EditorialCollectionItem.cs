@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Syroza.Data;
 using Hyena.Json;
 using Hyena;
-using Syroza.Selbevio.Data.Service;
+using Syroza.Selbevio.Data.Models;
 using System.ComponentModel;
 
 namespace Syroza.Selbevio.Data

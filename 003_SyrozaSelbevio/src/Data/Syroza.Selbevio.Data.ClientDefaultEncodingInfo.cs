@@ -3,7 +3,6 @@ using Hyena.Json;
 using Syroza.Data;
 using Syroza.Selbevio;
 using Syroza.Selbevio.Localization;
-using Syroza.Selbevio.Track;
 
 namespace Syroza.Selbevio.Data
 {

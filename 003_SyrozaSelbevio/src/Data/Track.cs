@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Syroza.Data;
 using Syroza.Selbevio;
 using Syroza.Selbevio.Data.Models;
-using Syroza.Selbevio.Data.Network;
 using Syroza.Selbevio.Localization;
 
 namespace Syroza.Selbevio.Data

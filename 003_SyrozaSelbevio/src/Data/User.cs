@@ -4,11 +4,9 @@ using System.Linq;
 
 using Hyena.Json;
 
-using Syroza.Ipc;
 using Syroza.Data;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.Ipc.Messages;
-using Syroza.Selbevio.Ipc.WebServices;
 using Syroza.Selbevio.Localization;
 using Syroza.Selbevio.Util;
 
@@ -107,14 +105,14 @@ namespace Syroza.Selbevio.Data
 		{
 			// Timestamp is listed here rather than in the table initializer. It maps to the
 			// "timestamp" JSON name used by its SelbevioSerializable attribute.
-			ObjectModelProperties.Add ("Timestamp", new ObjectModelReflectionProperty ("Timestamp", typeof (User), typeof (DateTime), (o, v) => (((User)o).Timestamp = (DateTime)v), o => (((User)o).Timestamp), "timestamp"));
-			ObjectModelProperties.Add ("Features", new ObjectModelReflectionProperty ("Features", typeof (User), typeof (string), (o, v) => (((User)o).Features = (string)v), o => (((User)o).Features), "features"));
+			ObjectModelProperties.Add ("Timestamp", new ObjectModelReflectionProperty ("Timestamp", typeof (User), typeof (DateTime), (o, v) => ((User)o).Timestamp = (DateTime)v, o => (((User)o).Timestamp), "timestamp"));
+			ObjectModelProperties.Add ("Features", new ObjectModelReflectionProperty ("Features", typeof (User), typeof (string), (o, v) => ((User)o).Features = (string)v, o => (((User)o).Features), "features"));
 			// The JSON path is nested, so this property is read from the name inside the
 			// "tasteProfileRadioUnlock" object, not from a top-level field.
-			ObjectModelProperties.Add ("LockedStationName", new ObjectModelReflectionProperty ("LockedStationName", typeof (User), typeof (string), (o, v) => (((User)o).LockedStationName = (string)v), o => (((User)o).LockedStationName), "tasteProfileRadioUnlock.name"));
+			ObjectModelProperties.Add ("LockedStationName", new ObjectModelReflectionProperty ("LockedStationName", typeof (User), typeof (string), (o, v) => ((User)o).LockedStationName = (string)v, o => (((User)o).LockedStationName), "tasteProfileRadioUnlock.name"));
 			// Registered so the key set during CopyData for capped plans can be read and written
 			// through the reflection table like the other fields.
-			ObjectModelProperties.Add ("LimitedDownloadsKey", new ObjectModelReflectionProperty ("LimitedDownloadsKey", typeof (User), typeof (ObjectKey), (o, v) => (((User)o).LimitedDownloadsKey = (ObjectKey)v), o => (((User)o).LimitedDownloadsKey), "limitedDownloadsKey"));
+			ObjectModelProperties.Add ("LimitedDownloadsKey", new ObjectModelReflectionProperty ("LimitedDownloadsKey", typeof (User), typeof (ObjectKey), (o, v) => ((User)o).LimitedDownloadsKey = (ObjectKey)v, o => (((User)o).LimitedDownloadsKey), "limitedDownloadsKey"));
 		}
 
 		[SelbevioField ("username")]
@@ -589,48 +587,48 @@ namespace Syroza.Selbevio.Data
 				// The base table is copied rather than shared, so adding User entries never
 				// changes ObjectModel.ObjectModelProperties.
 				return object_model_properties ?? (object_model_properties = new Dictionary <string, ObjectModelReflectionProperty> (ObjectModel.ObjectModelProperties) {
-					{ "Username", new ObjectModelReflectionProperty ("Username", typeof (User), typeof (string), (o, v) => (((User)o).Username = (string)v), o => (((User)o).Username), "username") },
-					{ "Email", new ObjectModelReflectionProperty ("Email", typeof (User), typeof (string), (o, v) => (((User)o).Email = (string)v), o => (((User)o).Email), "email") },
-					{ "DisplayName", new ObjectModelReflectionProperty ("DisplayName", typeof (User), typeof (string), (o, v) => (((User)o).DisplayName = (string)v), o => (((User)o).DisplayName), "displayName") },
-					{ "FirstName", new ObjectModelReflectionProperty ("FirstName", typeof (User), typeof (string), (o, v) => (((User)o).FirstName = (string)v), o => (((User)o).FirstName), "firstName") },
-					{ "LastName", new ObjectModelReflectionProperty ("LastName", typeof (User), typeof (string), (o, v) => (((User)o).LastName = (string)v), o => (((User)o).LastName), "lastName") },
-					{ "Gender", new ObjectModelReflectionProperty ("Gender", typeof (User), typeof (Gender), (o, v) => (((User)o).Gender = (Gender)v), o => (((User)o).Gender), "gender") },
-					{ "LibraryVersion", new ObjectModelReflectionProperty ("LibraryVersion", typeof (User), typeof (long), (o, v) => (((User)o).LibraryVersion = (long)v), o => (((User)o).LibraryVersion), "libraryVersion") },
-					{ "FollowingCount", new ObjectModelReflectionProperty ("FollowingCount", typeof (User), typeof (long), (o, v) => (((User)o).FollowingCount = (long)v), o => (((User)o).FollowingCount), "followingCount") },
-					{ "FollowerCount", new ObjectModelReflectionProperty ("FollowerCount", typeof (User), typeof (long), (o, v) => (((User)o).FollowerCount = (long)v), o => (((User)o).FollowerCount), "followerCount") },
-					{ "HeavyRotationRadioKey", new ObjectModelReflectionProperty ("HeavyRotationRadioKey", typeof (User), typeof (ObjectKey), (o, v) => (((User)o).HeavyRotationRadioKey = (ObjectKey)v), o => (((User)o).HeavyRotationRadioKey), "heavyRotationKey") },
-					{ "NetworkHeavyRotationRadioKey", new ObjectModelReflectionProperty ("NetworkHeavyRotationRadioKey", typeof (User), typeof (ObjectKey), (o, v) => (((User)o).NetworkHeavyRotationRadioKey = (ObjectKey)v), o => (((User)o).NetworkHeavyRotationRadioKey), "networkHeavyRotationKey") },
-					{ "CollectionRadioKey", new ObjectModelReflectionProperty ("CollectionRadioKey", typeof (User), typeof (ObjectKey), (o, v) => (((User)o).CollectionRadioKey = (ObjectKey)v), o => (((User)o).CollectionRadioKey), "collectionKey") },
-					{ "TasteProfileRadioKey", new ObjectModelReflectionProperty ("TasteProfileRadioKey", typeof (User), typeof (ObjectKey), (o, v) => (((User)o).TasteProfileRadioKey = (ObjectKey)v), o => (((User)o).TasteProfileRadioKey), "tasteProfileKey") },
-					{ "AutoplayKey", new ObjectModelReflectionProperty ("AutoplayKey", typeof (User), typeof (ObjectKey), (o, v) => (((User)o).AutoplayKey = (ObjectKey)v), o => (((User)o).AutoplayKey), "autoplayKey") },
-					{ "CanGetMobileTrial", new ObjectModelReflectionProperty ("CanGetMobileTrial", typeof (User), typeof (bool), (o, v) => (((User)o).CanGetMobileTrial = (bool)v), o => (((User)o).CanGetMobileTrial), "canGetMobileTrial") },
-					{ "StartTrialMessage", new ObjectModelReflectionProperty ("StartTrialMessage", typeof (User), typeof (string), (o, v) => (((User)o).StartTrialMessage = (string)v), o => (((User)o).StartTrialMessage), "startTrialMessage") },
-					{ "TrialDoneMessage", new ObjectModelReflectionProperty ("TrialDoneMessage", typeof (User), typeof (string), (o, v) => (((User)o).TrialDoneMessage = (string)v), o => (((User)o).TrialDoneMessage), "trialDoneMessage") },
-					{ "Location", new ObjectModelReflectionProperty ("Location", typeof (User), typeof (string), (o, v) => (((User)o).Location = (string)v), o => (((User)o).Location), "location") },
-					{ "FollowsYou", new ObjectModelReflectionProperty ("FollowsYou", typeof (User), typeof (bool), (o, v) => (((User)o).FollowsYou = (bool)v), o => (((User)o).FollowsYou), "followsYou") },
-					{ "CanUnfollow", new ObjectModelReflectionProperty ("CanUnfollow", typeof (User), typeof (bool), (o, v) => (((User)o).CanUnfollow = (bool)v), o => (((User)o).CanUnfollow), "canUnfollow") },
-					{ "HasFacebook", new ObjectModelReflectionProperty ("HasFacebook", typeof (User), typeof (bool), (o, v) => (((User)o).HasFacebook = (bool)v), o => (((User)o).HasFacebook), "hasFacebook") },
-					{ "HasTwitter", new ObjectModelReflectionProperty ("HasTwitter", typeof (User), typeof (bool), (o, v) => (((User)o).HasTwitter = (bool)v), o => (((User)o).HasTwitter), "hasTwitter") },
-					{ "TrackCount", new ObjectModelReflectionProperty ("TrackCount", typeof (User), typeof (long), (o, v) => (((User)o).TrackCount = (long)v), o => (((User)o).TrackCount), "trackCount") },
-					{ "PlaylistCount", new ObjectModelReflectionProperty ("PlaylistCount", typeof (User), typeof (long), (o, v) => (((User)o).PlaylistCount = (long)v), o => (((User)o).PlaylistCount), "playlistCount") },
-					{ "IapProductId", new ObjectModelReflectionProperty ("IapProductId", typeof (User), typeof (string), (o, v) => (((User)o).IapProductId = (string)v), o => (((User)o).IapProductId), "iapProductId") },
-					{ "AcceptedTos", new ObjectModelReflectionProperty ("AcceptedTos", typeof (User), typeof (int), (o, v) => (((User)o).AcceptedTos = (int)v), o => (((User)o).AcceptedTos), "acceptedTOS") },
-					{ "Description", new ObjectModelReflectionProperty ("Description", typeof (User), typeof (string), (o, v) => (((User)o).Description = (string)v), o => (((User)o).Description), "description") },
-					{ "StreamRegion", new ObjectModelReflectionProperty ("StreamRegion", typeof (User), typeof (string), (o, v) => (((User)o).StreamRegion = (string)v), o => (((User)o).StreamRegion), "streamRegion") },
-					{ "LastSongPlayTime", new ObjectModelReflectionProperty ("LastSongPlayTime", typeof (User), typeof (DateTime), (o, v) => (((User)o).LastSongPlayTime = (DateTime)v), o => (((User)o).LastSongPlayTime), "lastSongPlayTime") },
-					{ "HasIcon", new ObjectModelReflectionProperty ("HasIcon", typeof (User), typeof (bool), (o, v) => (((User)o).HasIcon = (bool)v), o => (((User)o).HasIcon), "hasIcon") },
-					{ "MobileTrialLength", new ObjectModelReflectionProperty ("MobileTrialLength", typeof (User), typeof (int), (o, v) => (((User)o).MobileTrialLength = (int)v), o => (((User)o).MobileTrialLength), "mobileTrialLength") },
-					{ "IsProtected", new ObjectModelReflectionProperty ("IsProtected", typeof (User), typeof (bool), (o, v) => (((User)o).IsProtected = (bool)v), o => (((User)o).IsProtected), "isProtected") },
-					{ "FollowingState", new ObjectModelReflectionProperty ("FollowingState", typeof (User), typeof (string), (o, v) => (((User)o).FollowingState = (string)v), o => (((User)o).FollowingState), "followingState") },
-					{ "CanGetNegativeOptionTrial", new ObjectModelReflectionProperty ("CanGetNegativeOptionTrial", typeof (User), typeof (bool), (o, v) => (((User)o).CanGetNegativeOptionTrial = (bool)v), o => (((User)o).CanGetNegativeOptionTrial), "canGetNegativeOptionTrial") },
-					{ "ReviewCount", new ObjectModelReflectionProperty ("ReviewCount", typeof (User), typeof (int), (o, v) => (((User)o).ReviewCount = (int)v), o => (((User)o).ReviewCount), "reviewCount") },
-					{ "ProductAccessName", new ObjectModelReflectionProperty ("ProductAccessName", typeof (User), typeof (string), (o, v) => (((User)o).ProductAccessName = (string)v), o => (((User)o).ProductAccessName), "productAccessName") },
-					{ "PaymentProcessorName", new ObjectModelReflectionProperty ("PaymentProcessorName", typeof (User), typeof (string), (o, v) => (((User)o).PaymentProcessorName = (string)v), o => (((User)o).PaymentProcessorName), "paymentProcessorName") },
-					{ "SubscriptionAccessType", new ObjectModelReflectionProperty ("SubscriptionAccessType", typeof (User), typeof (SubscriptionAccessType), (o, v) => (((User)o).SubscriptionAccessType = (SubscriptionAccessType)v), o => (((User)o).SubscriptionAccessType), "subscriptionAccessType") },
-					{ "SubscriptionType", new ObjectModelReflectionProperty ("SubscriptionType", typeof (User), typeof (SubscriptionType), (o, v) => (((User)o).SubscriptionType = (SubscriptionType)v), o => (((User)o).SubscriptionType), "subscriptionType") },
-					{ "EndDate", new ObjectModelReflectionProperty ("EndDate", typeof (User), typeof (DateTime), (o, v) => (((User)o).EndDate = (DateTime)v), o => (((User)o).EndDate), "endDate") },
-					{ "UpcomingSubscriptionAccessType", new ObjectModelReflectionProperty ("UpcomingSubscriptionAccessType", typeof (User), typeof (SubscriptionAccessType), (o, v) => (((User)o).UpcomingSubscriptionAccessType = (SubscriptionAccessType)v), o => (((User)o).UpcomingSubscriptionAccessType), "upcomingSubscriptionAccessType") },
-					{ "UpcomingSubscriptionType", new ObjectModelReflectionProperty ("UpcomingSubscriptionType", typeof (User), typeof (SubscriptionType), (o, v) => (((User)o).UpcomingSubscriptionType = (SubscriptionType)v), o => (((User)o).UpcomingSubscriptionType), "upcomingSubscriptionType") }
+					{ "Username", new ObjectModelReflectionProperty ("Username", typeof (User), typeof (string), (o, v) => ((User)o).Username = (string)v, o => (((User)o).Username), "username") },
+					{ "Email", new ObjectModelReflectionProperty ("Email", typeof (User), typeof (string), (o, v) => ((User)o).Email = (string)v, o => (((User)o).Email), "email") },
+					{ "DisplayName", new ObjectModelReflectionProperty ("DisplayName", typeof (User), typeof (string), (o, v) => ((User)o).DisplayName = (string)v, o => (((User)o).DisplayName), "displayName") },
+					{ "FirstName", new ObjectModelReflectionProperty ("FirstName", typeof (User), typeof (string), (o, v) => ((User)o).FirstName = (string)v, o => (((User)o).FirstName), "firstName") },
+					{ "LastName", new ObjectModelReflectionProperty ("LastName", typeof (User), typeof (string), (o, v) => ((User)o).LastName = (string)v, o => (((User)o).LastName), "lastName") },
+					{ "Gender", new ObjectModelReflectionProperty ("Gender", typeof (User), typeof (Gender), (o, v) => ((User)o).Gender = (Gender)v, o => (((User)o).Gender), "gender") },
+					{ "LibraryVersion", new ObjectModelReflectionProperty ("LibraryVersion", typeof (User), typeof (long), (o, v) => ((User)o).LibraryVersion = (long)v, o => (((User)o).LibraryVersion), "libraryVersion") },
+					{ "FollowingCount", new ObjectModelReflectionProperty ("FollowingCount", typeof (User), typeof (long), (o, v) => ((User)o).FollowingCount = (long)v, o => (((User)o).FollowingCount), "followingCount") },
+					{ "FollowerCount", new ObjectModelReflectionProperty ("FollowerCount", typeof (User), typeof (long), (o, v) => ((User)o).FollowerCount = (long)v, o => (((User)o).FollowerCount), "followerCount") },
+					{ "HeavyRotationRadioKey", new ObjectModelReflectionProperty ("HeavyRotationRadioKey", typeof (User), typeof (ObjectKey), (o, v) => ((User)o).HeavyRotationRadioKey = (ObjectKey)v, o => (((User)o).HeavyRotationRadioKey), "heavyRotationKey") },
+					{ "NetworkHeavyRotationRadioKey", new ObjectModelReflectionProperty ("NetworkHeavyRotationRadioKey", typeof (User), typeof (ObjectKey), (o, v) => ((User)o).NetworkHeavyRotationRadioKey = (ObjectKey)v, o => (((User)o).NetworkHeavyRotationRadioKey), "networkHeavyRotationKey") },
+					{ "CollectionRadioKey", new ObjectModelReflectionProperty ("CollectionRadioKey", typeof (User), typeof (ObjectKey), (o, v) => ((User)o).CollectionRadioKey = (ObjectKey)v, o => (((User)o).CollectionRadioKey), "collectionKey") },
+					{ "TasteProfileRadioKey", new ObjectModelReflectionProperty ("TasteProfileRadioKey", typeof (User), typeof (ObjectKey), (o, v) => ((User)o).TasteProfileRadioKey = (ObjectKey)v, o => (((User)o).TasteProfileRadioKey), "tasteProfileKey") },
+					{ "AutoplayKey", new ObjectModelReflectionProperty ("AutoplayKey", typeof (User), typeof (ObjectKey), (o, v) => ((User)o).AutoplayKey = (ObjectKey)v, o => (((User)o).AutoplayKey), "autoplayKey") },
+					{ "CanGetMobileTrial", new ObjectModelReflectionProperty ("CanGetMobileTrial", typeof (User), typeof (bool), (o, v) => ((User)o).CanGetMobileTrial = (bool)v, o => (((User)o).CanGetMobileTrial), "canGetMobileTrial") },
+					{ "StartTrialMessage", new ObjectModelReflectionProperty ("StartTrialMessage", typeof (User), typeof (string), (o, v) => ((User)o).StartTrialMessage = (string)v, o => (((User)o).StartTrialMessage), "startTrialMessage") },
+					{ "TrialDoneMessage", new ObjectModelReflectionProperty ("TrialDoneMessage", typeof (User), typeof (string), (o, v) => ((User)o).TrialDoneMessage = (string)v, o => (((User)o).TrialDoneMessage), "trialDoneMessage") },
+					{ "Location", new ObjectModelReflectionProperty ("Location", typeof (User), typeof (string), (o, v) => ((User)o).Location = (string)v, o => (((User)o).Location), "location") },
+					{ "FollowsYou", new ObjectModelReflectionProperty ("FollowsYou", typeof (User), typeof (bool), (o, v) => ((User)o).FollowsYou = (bool)v, o => (((User)o).FollowsYou), "followsYou") },
+					{ "CanUnfollow", new ObjectModelReflectionProperty ("CanUnfollow", typeof (User), typeof (bool), (o, v) => ((User)o).CanUnfollow = (bool)v, o => (((User)o).CanUnfollow), "canUnfollow") },
+					{ "HasFacebook", new ObjectModelReflectionProperty ("HasFacebook", typeof (User), typeof (bool), (o, v) => ((User)o).HasFacebook = (bool)v, o => (((User)o).HasFacebook), "hasFacebook") },
+					{ "HasTwitter", new ObjectModelReflectionProperty ("HasTwitter", typeof (User), typeof (bool), (o, v) => ((User)o).HasTwitter = (bool)v, o => (((User)o).HasTwitter), "hasTwitter") },
+					{ "TrackCount", new ObjectModelReflectionProperty ("TrackCount", typeof (User), typeof (long), (o, v) => ((User)o).TrackCount = (long)v, o => (((User)o).TrackCount), "trackCount") },
+					{ "PlaylistCount", new ObjectModelReflectionProperty ("PlaylistCount", typeof (User), typeof (long), (o, v) => ((User)o).PlaylistCount = (long)v, o => (((User)o).PlaylistCount), "playlistCount") },
+					{ "IapProductId", new ObjectModelReflectionProperty ("IapProductId", typeof (User), typeof (string), (o, v) => ((User)o).IapProductId = (string)v, o => (((User)o).IapProductId), "iapProductId") },
+					{ "AcceptedTos", new ObjectModelReflectionProperty ("AcceptedTos", typeof (User), typeof (int), (o, v) => ((User)o).AcceptedTos = (int)v, o => (((User)o).AcceptedTos), "acceptedTOS") },
+					{ "Description", new ObjectModelReflectionProperty ("Description", typeof (User), typeof (string), (o, v) => ((User)o).Description = (string)v, o => (((User)o).Description), "description") },
+					{ "StreamRegion", new ObjectModelReflectionProperty ("StreamRegion", typeof (User), typeof (string), (o, v) => ((User)o).StreamRegion = (string)v, o => (((User)o).StreamRegion), "streamRegion") },
+					{ "LastSongPlayTime", new ObjectModelReflectionProperty ("LastSongPlayTime", typeof (User), typeof (DateTime), (o, v) => ((User)o).LastSongPlayTime = (DateTime)v, o => (((User)o).LastSongPlayTime), "lastSongPlayTime") },
+					{ "HasIcon", new ObjectModelReflectionProperty ("HasIcon", typeof (User), typeof (bool), (o, v) => ((User)o).HasIcon = (bool)v, o => (((User)o).HasIcon), "hasIcon") },
+					{ "MobileTrialLength", new ObjectModelReflectionProperty ("MobileTrialLength", typeof (User), typeof (int), (o, v) => ((User)o).MobileTrialLength = (int)v, o => (((User)o).MobileTrialLength), "mobileTrialLength") },
+					{ "IsProtected", new ObjectModelReflectionProperty ("IsProtected", typeof (User), typeof (bool), (o, v) => ((User)o).IsProtected = (bool)v, o => (((User)o).IsProtected), "isProtected") },
+					{ "FollowingState", new ObjectModelReflectionProperty ("FollowingState", typeof (User), typeof (string), (o, v) => ((User)o).FollowingState = (string)v, o => (((User)o).FollowingState), "followingState") },
+					{ "CanGetNegativeOptionTrial", new ObjectModelReflectionProperty ("CanGetNegativeOptionTrial", typeof (User), typeof (bool), (o, v) => ((User)o).CanGetNegativeOptionTrial = (bool)v, o => (((User)o).CanGetNegativeOptionTrial), "canGetNegativeOptionTrial") },
+					{ "ReviewCount", new ObjectModelReflectionProperty ("ReviewCount", typeof (User), typeof (int), (o, v) => ((User)o).ReviewCount = (int)v, o => (((User)o).ReviewCount), "reviewCount") },
+					{ "ProductAccessName", new ObjectModelReflectionProperty ("ProductAccessName", typeof (User), typeof (string), (o, v) => ((User)o).ProductAccessName = (string)v, o => (((User)o).ProductAccessName), "productAccessName") },
+					{ "PaymentProcessorName", new ObjectModelReflectionProperty ("PaymentProcessorName", typeof (User), typeof (string), (o, v) => ((User)o).PaymentProcessorName = (string)v, o => (((User)o).PaymentProcessorName), "paymentProcessorName") },
+					{ "SubscriptionAccessType", new ObjectModelReflectionProperty ("SubscriptionAccessType", typeof (User), typeof (SubscriptionAccessType), (o, v) => ((User)o).SubscriptionAccessType = (SubscriptionAccessType)v, o => (((User)o).SubscriptionAccessType), "subscriptionAccessType") },
+					{ "SubscriptionType", new ObjectModelReflectionProperty ("SubscriptionType", typeof (User), typeof (SubscriptionType), (o, v) => ((User)o).SubscriptionType = (SubscriptionType)v, o => (((User)o).SubscriptionType), "subscriptionType") },
+					{ "EndDate", new ObjectModelReflectionProperty ("EndDate", typeof (User), typeof (DateTime), (o, v) => ((User)o).EndDate = (DateTime)v, o => (((User)o).EndDate), "endDate") },
+					{ "UpcomingSubscriptionAccessType", new ObjectModelReflectionProperty ("UpcomingSubscriptionAccessType", typeof (User), typeof (SubscriptionAccessType), (o, v) => ((User)o).UpcomingSubscriptionAccessType = (SubscriptionAccessType)v, o => (((User)o).UpcomingSubscriptionAccessType), "upcomingSubscriptionAccessType") },
+					{ "UpcomingSubscriptionType", new ObjectModelReflectionProperty ("UpcomingSubscriptionType", typeof (User), typeof (SubscriptionType), (o, v) => ((User)o).UpcomingSubscriptionType = (SubscriptionType)v, o => (((User)o).UpcomingSubscriptionType), "upcomingSubscriptionType") }
 				});
 			}
 		}
@@ -751,10 +749,10 @@ namespace Syroza.Selbevio.Data
 		}
 
 		public bool IsUpcomingFreeRadio {
-		       // Both the upcoming access and the upcoming type must be None. The field
+		       // The upcoming access must be free radio and the upcoming type None. The field
 		       // initializer sets upcoming access to Trial, so this stays false until the payload
 		       // supplies an "upcoming" block.
-		       get { return UpcomingSubscriptionAccessType == SubscriptionAccessType.None && UpcomingSubscriptionType == SubscriptionType.None; }
+		       get { return UpcomingSubscriptionAccessType == SubscriptionAccessType.FreeRadio && UpcomingSubscriptionType == SubscriptionType.None; }
 		}
 
 		/// <summary>

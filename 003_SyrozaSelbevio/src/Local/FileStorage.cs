@@ -10,7 +10,6 @@ using Hyena;
 using Syroza.Data;
 using Syroza.Crypto;
 using Syroza.Selbevio.Net.Selbevio;
-using Syroza.Selbevio.Net.Selbevio.Requests;
 using Syroza.Selbevio.Net.Secret;
 
 namespace Syroza.Selbevio.Local

@@ -8,14 +8,18 @@ namespace Syroza.Selbevio.Local
 {
     /// <summary>
     /// CacheOnly and OfflineOnly read only local stores, OnlineOnly only the network, PreferCache
-    /// tries the cache first.
+    /// tries the cache first. Force and PreferNetwork load from the network whenever it is
+    /// reachable; ForceIfCachedExpired does so only for a model marked invalid.
     /// </summary>
     public enum ObjectModelLoadBehavior
     {
         CacheOnly,
         OfflineOnly,
         PreferCache,
-        OnlineOnly
+        OnlineOnly,
+        Force,
+        ForceIfCachedExpired,
+        PreferNetwork
     }
     
     /// <summary>

@@ -297,7 +297,8 @@ namespace Syroza.Selbevio.Local
 
             // Regardless of user's ModelLoadBehaviour, is we know we've been invalidated,
             // we don't have a choice but to attempt (or queue it up)
-            if (modelInvalidated && Session.IsSelbevioServiceAccessible) {
+            if ((modelInvalidated || behavior == ObjectModelLoadBehavior.Force || behavior == ObjectModelLoadBehavior.PreferNetwork)
+                && Session.IsSelbevioServiceAccessible) {
                 TryLoadFromOnline (key, callback);
             }
 

@@ -13,7 +13,6 @@ using Syroza.Selbevio.Local;
 using Syroza.Selbevio.Local.Sync;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Net.Secret;
-using Syroza.Selbevio.Net.WebService;
 
 namespace Syroza.Selbevio.Local
 {

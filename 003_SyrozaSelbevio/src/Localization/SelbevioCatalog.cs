@@ -498,6 +498,11 @@ namespace Syroza.Selbevio.Localization {
 			return number.ToString ("N0", CultureInfo.CurrentCulture.NumberFormat);
 		}
 
+		public static string GetFormattedNumber (this int number)
+		{
+			return GetFormattedNumber ((long)number);
+		}
+
 		public static string GetFavoriteCountString (int count)
 		{
 			// The raw count picks the plural form. The grouped text only fills {0}, so 1000 uses

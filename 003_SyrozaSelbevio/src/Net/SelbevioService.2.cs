@@ -28,7 +28,7 @@ namespace Syroza.Selbevio.Net {
 			// the completion step hands it to the callback.
 			var result = new SelbevioResult<ListModel<T>> ();
 			extras = GetExtras (extras);
-			InvokeCore ("get", QP ("keys", keys, "extras", extras), result,
+			InvokeCore ("get", QP ("keys", StringExtensions.Join (keys, ","), "extras", extras), result,
 				false, false,
 				delegate (object o) {
 					var json = (JsonObject)o;

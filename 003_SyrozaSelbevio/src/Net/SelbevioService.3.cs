@@ -354,7 +354,7 @@ InvokeGetActivityStream("getActivityStream", QP(true, "user", user, "scope", sco
 /// Limit, start and count are all forwarded as given. This method does not check how they relate to
 /// each other.
 /// </summary>
-public virtual ListModel<ObjectModel> GetHeavyRotation(SelbevioResultCallback<ListModel<ObjectModel>> callback, ObjectKey? user = null, GetHeavyRotation_Type? type = null, bool? friends = null, int? limit = null, int? start = null, int? count = null, string extras = null, bool useCache = false)
+public virtual ListModel<ObjectModel> GetHeavyRotation(SelbevioResultCallback<ListModel<ObjectModel>> callback, ObjectKey? user = null, GetHeavyRotation_Type? type = null, bool? friends = null, int? limit = null, int? index = null, int? count = null, string extras = null, bool useCache = false)
 {string type_value = null;
 if (type != null) {
 switch (type.Value) {
@@ -369,7 +369,7 @@ throw new ArgumentException("type", "invalid value: " + type.ToString());
 }
 extras = GetExtras(extras);
 // Caching applies only when useCache is true, and it defaults to false.
-return InvokeCached<ObjectModel>("getHeavyRotation", QP(true, "user", user, "type", type_value, "friends", friends, "limit", limit, "start", start, "count", count, "extras", extras), callback, useCache);
+return InvokeCached<ObjectModel>("getHeavyRotation", QP(true, "user", user, "type", type_value, "friends", friends, "limit", limit, "start", index, "count", count, "extras", extras), callback, useCache);
 }
 /// <summary>
 /// This takes only count and extras, with no user, start or sort parameter.

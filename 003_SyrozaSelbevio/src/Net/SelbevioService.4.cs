@@ -13,47 +13,9 @@ using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.MobileCarrier.Subscription;
 using Syroza.Selbevio.Player;
-using Analytics.Xamarin;
 
 namespace Syroza.Selbevio.Net
 {
-	public enum GetFavorites_Sort
-	{
-		DateAdded,
-		Name
-	}
-
-	public enum GetFavorites_Types
-	{
-		TracksAndAlbums,
-		Stations,
-		Playlists,
-		Artists,
-		Labels
-	}
-
-	public enum UserFollowers_Sort
-	{
-		DateAdded,
-		Name,
-		Newest,
-		Oldest
-	}
-
-	public enum UserFollowing_ActivityFilter
-	{
-		Active,
-		All,
-		Inactive
-	}
-
-	public enum UserFollowing_Sort
-	{
-		DateAdded,
-		Name,
-		Recent
-	}
-
 	public abstract partial class SelbevioService : OAuthWebService
 	{
 		public virtual ListModel<User> GetUserFollowers(
@@ -373,7 +335,7 @@ namespace Syroza.Selbevio.Net
 			InvokeCore(
 				"registerDevice",
 				QP(
-					"deviceId", Session.DeviceId,
+					"deviceId", Syroza.Selbevio.Session.DeviceId,
 					"base64Data", base64Data
 				),
 				response,
@@ -400,19 +362,19 @@ namespace Syroza.Selbevio.Net
 	    public void UpdateDevice(SelbevioResultCallback<bool> callback)
 		{
 			string system_extended = null;
-			if (Session.SystemExtendedInfo != null)
-				system_extended = Session.SystemExtendedInfo.ToString();
+			if (Syroza.Selbevio.Session.SystemExtendedInfo != null)
+				system_extended = Syroza.Selbevio.Session.SystemExtendedInfo.ToString();
 
 			var response = new SelbevioResult<bool>();
 			InvokeCore(
 				"updateDevice",
 				QP(true,
-					"device_id", Session.DeviceId,
-					"app_id", Session.AppId,
-					"app_version", Session.AppVersion,
-					"brand", Session.AppBrand,
-					"system_model", Session.SystemModel,
-					"system_version", Session.SystemVersion,
+					"device_id", Syroza.Selbevio.Session.DeviceId,
+					"app_id", Syroza.Selbevio.Session.AppId,
+					"app_version", Syroza.Selbevio.Session.AppVersion,
+					"brand", Syroza.Selbevio.Session.AppBrand,
+					"system_model", Syroza.Selbevio.Session.SystemModel,
+					"system_version", Syroza.Selbevio.Session.SystemVersion,
 					"system_extended", system_extended
 				),
 				response,
@@ -452,7 +414,7 @@ namespace Syroza.Selbevio.Net
 				"manualPlay", manualPlay ? "true" : "false",
 				"encrypted", encrypted ? "true" : "false",
 				"playerName", PubSubConnection.Instance.PlayerName,
-				"deviceId", Session.DeviceId,
+				"deviceId", Syroza.Selbevio.Session.DeviceId,
 				"extras", GetExtras(string.Empty)
 			);
 
@@ -530,7 +492,7 @@ namespace Syroza.Selbevio.Net
 						// The stream URL arrives as base64 ciphertext under Session.UserKey and
 						// decrypts to UTF-8 URI text. Bad base64 throws FormatException, which
 						// falls into the catch below with Error still Unknown.
-						var uri = CryptoHelper.Decrypt(Session.UserKey, System.Convert.FromBase64String(stream_url));
+						var uri = CryptoHelper.Decrypt(Syroza.Selbevio.Session.UserKey, System.Convert.FromBase64String(stream_url));
 						response.Result.TrackUri = new System.Uri(Encoding.UTF8.GetString(uri));
 						// A missing "keyVersion" becomes -1 rather than 0.
 						response.Result.PlaybackKeyVersion = obj.GetValueOrFallback<long>(-1L, "keyVersion");
@@ -637,7 +599,7 @@ namespace Syroza.Selbevio.Net
 			InvokeCore(
 				"generateMobileSubscribeLink",
 				QP(
-					"deviceid", Session.DeviceId,
+					"deviceid", Syroza.Selbevio.Session.DeviceId,
 					"subscriptionType", subscriptionType
 				),
 				response,
@@ -766,7 +728,7 @@ namespace Syroza.Selbevio.Net
 			InvokeCore(
 				"uploadEvents",
 				QP(
-					"deviceid", Session.DeviceId,
+					"deviceid", Syroza.Selbevio.Session.DeviceId,
 					"event_data", data
 				),
 				response,

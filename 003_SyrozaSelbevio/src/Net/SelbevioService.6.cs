@@ -4,8 +4,6 @@ using System.Linq;
 using Syroza.Data;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
-using Syroza.Selbevio.Data.Music.Browsing;
-using Syroza.Selbevio.Data.Music.Search;
 using Syroza.Selbevio.Data.Updates;
 using Hyena;
 using Hyena.Json;
@@ -65,7 +63,7 @@ namespace Syroza.Selbevio.Net
                 // model is marked done here so anything bound to it stops waiting for data that
                 // will not arrive.
                 if (!populateInvoked) {
-                    model.DoneLoading ();
+                    model.DoneLoading (false);
                 }
 
                 if (callback != null) {
@@ -110,7 +108,7 @@ namespace Syroza.Selbevio.Net
                 // If population did not run, DoneLoading ends the model's loading state so it does
                 // not stay empty and pending forever.
                 if (!populateInvoked) {
-                    model.DoneLoading ();
+                    model.DoneLoading (false);
                 }
 
                 if (callback != null) {
@@ -189,6 +187,27 @@ namespace Syroza.Selbevio.Net
             }, invokedCallback: populateInvoked => {
                 callback (result);
             });
+        }
+
+        /// <summary>
+        /// Like or unlike an object by its key, the reply loaded as a model of type T.
+        /// </summary>
+        public void Like<T> (SelbevioResultCallback<T> callback, ObjectKey key, JsonArray extras = null) where T : ObjectModel
+        {
+            InvokeLike ("like", callback, key, extras);
+        }
+
+        public void Unlike<T> (SelbevioResultCallback<T> callback, ObjectKey key, JsonArray extras = null) where T : ObjectModel
+        {
+            InvokeLike ("unlike", callback, key, extras);
+        }
+
+        void InvokeLike<T> (string method, SelbevioResultCallback<T> callback, ObjectKey key, JsonArray extras) where T : ObjectModel
+        {
+            var result = new SelbevioResult<T> ();
+            InvokeCore (method, QP ("key", key, "extras", GetExtras (extras).ToString ()), result,
+                callback: o => result.Result = ModelFactory.Load<T> ((JsonObject)o),
+                invokedCallback: populateInvoked => callback (result));
         }
 
         #endregion
@@ -299,7 +318,7 @@ namespace Syroza.Selbevio.Net
             var result = new SelbevioResult<bool> ();
 
             var qp = QP (false, "registrationId", pushNotificationToken,
-                                "deviceId", Session.DeviceId);
+                                "deviceId", Syroza.Selbevio.Session.DeviceId);
 
             // The reset parameter is sent only when it is false, so the default of true is never
             // placed in the query.
@@ -334,7 +353,7 @@ namespace Syroza.Selbevio.Net
                 enabledTypes = String.Join (",", typesToEnable.Select (type => type.ToString ("D")));
             }
 
-            var qp = QP (false, "deviceId", Session.DeviceId, "notificationTypes", enabledTypes);
+            var qp = QP (false, "deviceId", Syroza.Selbevio.Session.DeviceId, "notificationTypes", enabledTypes);
 
             InvokeCore ("updateDeviceNotificationSettings", qp, result, callback : o => {
                 result.Result = Convert.ToBoolean (o);
@@ -351,7 +370,7 @@ namespace Syroza.Selbevio.Net
         {
             var result = new SelbevioResult<List<NotificationType>> ();
 
-            var qp = QP ("deviceId", Session.DeviceId);
+            var qp = QP ("deviceId", Syroza.Selbevio.Session.DeviceId);
 
             InvokeCore ("getDeviceNotificationSettings", qp, result, callback : o => {
                 // This assumes the response is an object holding an "enabled" array. Any other
@@ -435,10 +454,10 @@ namespace Syroza.Selbevio.Net
         public virtual void GetAdInfo (SelbevioResultCallback<ListModel<Ad>> callback)
         {
             // The advertising id is preferred, and the device id is used when it is null or empty.
-            string id = !String.IsNullOrEmpty (Session.AdvertisingId) ? Session.AdvertisingId : Session.DeviceId;
+            string id = !String.IsNullOrEmpty (Syroza.Selbevio.Session.AdvertisingId) ? Syroza.Selbevio.Session.AdvertisingId : Syroza.Selbevio.Session.DeviceId;
             // Every device type other than Android is labelled "idfa". The value sent is
             // "prefix:id", for example "gaid:" followed by the id.
-            string deviceType = (Session.DeviceType == SelbevioDeviceType.Android) ? "gaid" : "idfa";
+            string deviceType = (Syroza.Selbevio.Session.DeviceType == SelbevioDeviceType.Android) ? "gaid" : "idfa";
             Invoke ("getAdInfo", QP (true,"advertisingId", $"{deviceType}:{id}", "iframeSupport", true), callback);
         }
 
@@ -742,6 +761,37 @@ namespace Syroza.Selbevio.Net
         {
             Invoke("resetSetType", QP(true, "setType", setType), callback: callback);
         }
+
+        #region Reporting
+
+        /// <summary>
+        /// Sends reporting events (JSON objects named by their "_meta" name) in one call; the
+        /// callback, when given, hears whether the call succeeded.
+        /// </summary>
+        public void SendReportingEventsToPublishEvents (JsonArray events, Action<bool> callback)
+        {
+            var result = new SelbevioResult<object> ();
+            InvokeCore ("publishEvents", QP ("events", events.ToString ()), result,
+                callback: o => result.Result = o,
+                invokedCallback: populateInvoked => {
+                    if (callback != null) {
+                        callback (populateInvoked);
+                    }
+                });
+        }
+
+        /// <summary>
+        /// Opens a listening session on a live radio stream; the reply carries its "sessionId".
+        /// </summary>
+        public void SendStartLiveSession (SelbevioResultCallback<JsonObject> callback, LiveRadioStream source)
+        {
+            var result = new SelbevioResult<JsonObject> ();
+            InvokeCore ("startLiveSession", QP ("key", source.ObjectKey), result,
+                callback: o => result.Result = (JsonObject)o,
+                invokedCallback: populateInvoked => callback (result));
+        }
+
+        #endregion
 
         #region Notifications
 

@@ -36,6 +36,22 @@ namespace Syroza.Selbevio.Net
 
         private MaintenanceMode maintenance_mode = MaintenanceMode.Reset ();
 
+        // The service's addresses. Models' relative urls resolve against the web base, and their
+        // relative image urls against the media base.
+        private static readonly Uri web_base_uri = new Uri ("https://www.service.example/");
+        private static readonly Uri media_base_uri = new Uri ("http://images.example/");
+        private static readonly Uri versioned_web_uri = web_base_uri;
+        private static readonly Uri api_base_uri = new Uri ("https://www.service.example/api/1/");
+        private static readonly Uri api_invoke_uri = api_base_uri;
+        private static readonly Uri submit_app_log_uri = new Uri (api_base_uri, "submitAppLog");
+        private static readonly Uri oauth_request_token_uri = new Uri ("https://www.service.example/oauth/request_token");
+        private static readonly Uri oauth_access_token_uri = new Uri ("https://www.service.example/oauth/access_token");
+        private static readonly Uri oauth_refresh_token_uri = oauth_access_token_uri;
+        // Carrier (Syrafen) subscription calls go to the carrier's own address through its proxy.
+        private static readonly Uri syrafen_base_uri = new Uri ("https://syrafen.service.example/api/1/");
+        private const string syrafen_proxy_address = "proxy.syrafen.example";
+        private const int syrafen_proxy_port = 8080;
+
         protected SelbevioService (): base()
         {
         }
@@ -45,7 +61,7 @@ namespace Syroza.Selbevio.Net
         }
 
         public static Uri MediaBaseUri {
-            get { return media_base_uri; }
+            get { return Secret.SelbevioOAuth2Service.ServerUri (media_base_uri); }
         }
 
         public static Uri VersionedWebUri {
@@ -53,7 +69,7 @@ namespace Syroza.Selbevio.Net
         }
 
         public static Uri SubmitAppLogUri {
-            get { return submit_app_log_uri; }
+            get { return Secret.SelbevioOAuth2Service.ServerUri (submit_app_log_uri); }
         }
 
         protected override Uri ApiBaseUri {
@@ -130,7 +146,7 @@ namespace Syroza.Selbevio.Net
                     // Once out of Production, only "currentUser" replies may update the mode.
                     // InvokeCore blocks all other calls in that state, so this reply is the path
                     // by which the client can return to Production.
-                    if (MaintenanceMode.Type == MaintenanceModeType.Production || apiMethod == "currentUser") {
+                    if (MaintenanceMode.Type == MaintenanceModeType.None || apiMethod == "currentUser") {
                         MaintenanceMode = MaintenanceMode.FromResponse (requestState.Response);
                     }
                 }
@@ -178,7 +194,8 @@ namespace Syroza.Selbevio.Net
             return result_model;
         }
 
-        protected internal ListModel<T> InvokeCached<T>(string method, QueryParameters args, SelbevioResultCallback<ListModel<T>> callback, bool useCache = false, bool ignoreMaintenanceMode = false)
+        // sendToSideBar: its callers pass false, and no result of this client goes to a side bar.
+        protected internal ListModel<T> InvokeCached<T>(string method, QueryParameters args, SelbevioResultCallback<ListModel<T>> callback, bool useCache = false, bool ignoreMaintenanceMode = false, bool sendToSideBar = false)
             where T : ObjectModel
             {
                 var result_model = new ListModel<T> ();
@@ -301,6 +318,24 @@ namespace Syroza.Selbevio.Net
             InvokeCore(uri, method, args, result, asArray, asDictionary, populateResultCallback, invokeCallback, ignoreMaintenanceMode, file);
         }
 
+        // The same call under other parameter names: populate and coerce_boolean stand where asArray and
+        // asDictionary do; is_test sends nothing different.
+        protected void InvokeCore(string method, QueryParameters args, SelbevioResultBase result, Action<object> on_response, Action<bool> query_completed_delegate, bool populate, bool coerce_boolean, bool is_test, FileData file_data)
+        {
+            InvokeCore(method, args, result, populate, coerce_boolean, on_response, query_completed_delegate, false, file_data);
+        }
+
+        protected void InvokeCore(Uri baseUri, string method, QueryParameters args, SelbevioResultBase result, Action<object> on_response, Action<bool> query_completed_delegate, bool populate, bool coerce_boolean, bool is_test, FileData file_data)
+        {
+            InvokeCore(baseUri, method, args, result, populate, coerce_boolean, on_response, query_completed_delegate, false, file_data);
+        }
+
+        // A call whose reply is handed to callback as it is.
+        protected void InvokeCore(string method, QueryParameters args, SelbevioResultBase result, Action<object> callback, Action<bool> invokedCallback)
+        {
+            InvokeCore(method, args, result, false, false, callback, invokedCallback);
+        }
+
         protected override HttpRequestState AllocateRequestState ()
         {
             // CreateRequestState and OnAfterPerformHttp rely on this subtype. Any other state type
@@ -328,8 +363,8 @@ namespace Syroza.Selbevio.Net
             // non-Production mode or manual offline fails the call locally, with no HTTP request
             // made.
             if (!ignoreMaintenanceMode) {
-                if (MaintenanceMode.Type != MaintenanceModeType.Production || Session.IsManuallyOffline) {
-                    if (MaintenanceMode.Type != MaintenanceModeType.Production) {
+                if (MaintenanceMode.Type != MaintenanceModeType.None || Syroza.Selbevio.Session.IsManuallyOffline) {
+                    if (MaintenanceMode.Type != MaintenanceModeType.None) {
                         result.Exception = new SelbevioServiceException (method, String.Format ("Request not made due to {0} MaintenanceMode", MaintenanceMode.Type), null, null);
                     } else {
                         result.Exception = new SelbevioServiceException (method, String.Format ("Request not made because we are manually offline"), null, null);

@@ -1,5 +1,3 @@
-using Hyena.Data;
-
 namespace Syroza.Selbevio.Player
 {
     /// <summary>

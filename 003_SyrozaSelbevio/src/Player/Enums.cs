@@ -25,7 +25,11 @@ namespace Syroza.Selbevio.Player {
 	public enum MasterStatus {
 		Unknown,
 		Me,
-		Elsewhere
+		Elsewhere,
+		/// <summary>
+		/// Not yet settled; the same value as Unknown.
+		/// </summary>
+		NotReady = Unknown
 	}
 
 	public enum MediaType {

@@ -50,7 +50,7 @@ namespace Syroza.Selbevio.Player {
 					return ad_player;
 				}
 				
-				return SelbevioPlayerFrontend.Implementation;
+				return (IPlaybackControl)SelbevioPlayerFrontend.Implementation;
 			}
 		}
     }

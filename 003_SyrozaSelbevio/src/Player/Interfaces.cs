@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using Syroza.Data;
 
-using Url = Schemas.Url;
-
 namespace Syroza.Selbevio.Player {
 	/// <summary>
 	/// Pulls compressed samples out of an IMediaSource one at a time. A track is selected, then

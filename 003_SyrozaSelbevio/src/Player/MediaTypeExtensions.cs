@@ -22,7 +22,7 @@ namespace Syroza.Selbevio.Player
             return (mediaType == MediaType.AAC) ? MEDIA_TYPE_AAC : MEDIA_TYPE_MP3;
         }
 
-        public static MediaType FromServerString(string serverString)
+        public static MediaType FromServerString(this string serverString)
         {
             // Any string that is not exactly the AAC value, including null, maps to MP3.
             return (MediaType)((serverString == MEDIA_TYPE_AAC) ? MediaType.AAC : MediaType.MP3);

@@ -7,7 +7,6 @@ using Hyena.Json;
 using Vernacular;
 
 using Syroza.Data;
-using Syroza.Selbevio.SegmentIO;
 using Syroza.Selbevio.UI;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Net;
@@ -15,8 +14,6 @@ using Syroza.Selbevio.Net.Secret;
 using Syroza.Selbevio.Ipc;
 using Syroza.Selbevio.Ipc.Messages;
 using Syroza.Selbevio.Player.StateManagement;
-using Syroza.Selbevio.Player.Playlist;
-using Syroza.Selbevio.Player.ContextEngines;
 
 namespace Syroza.Selbevio.Player
 {

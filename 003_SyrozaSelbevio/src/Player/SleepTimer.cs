@@ -1,6 +1,5 @@
 using System;
 using Hyena;
-using Syroza.Selbevio.Ipc.Messages.Services;
 
 namespace Syroza.Selbevio.Player
 {

@@ -51,7 +51,7 @@ namespace Syroza.Selbevio.Player
 			return stream_type;
 		}
 
-		public static StreamQuality FromStreamFormat (string streamFormat)
+		public static StreamQuality FromStreamFormat (this string streamFormat)
 		{
 			if (streamFormat == VeryHighQualityAac)
 			{

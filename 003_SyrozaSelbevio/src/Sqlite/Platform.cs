@@ -5,7 +5,7 @@ namespace Sqlite
 {
 	static class Platform
 	{
-		public const string SqliteLib = "./librdiosqlite3.so";
+		public const string SqliteLib = "libsqlite3.so.0";
 
 		public const CallingConvention CallConvention = CallingConvention.StdCall;
 

@@ -28,7 +28,7 @@ namespace Sqlite {
 
 		internal
 		SqliteException (System.IntPtr sqliteHandle, Result result)
-		: base (string.Format ("SQLite error: {0} ({1}): {2} {3}", result, (int)result, global::Platform.Native.Connection.ErrorMessage (sqliteHandle), LastSql))
+		: base (string.Format ("SQLite error: {0} ({1}): {2} {3}", result, (int)result, Sqlite.Platform.Native.Connection.ErrorMessage (sqliteHandle), LastSql))
 		{
 			Result = result;
 		}

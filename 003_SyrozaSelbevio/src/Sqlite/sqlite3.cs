@@ -959,10 +959,9 @@ namespace Sqlite
         #region mono api
 
         /// <summary>
-        /// The string length helper comes from the bundled native library rather than the platform
-        /// C library.
+        /// The string length helper comes from the platform C library.
         /// </summary>
-        [DllImport("./librdiosqlite3.so", EntryPoint = "Selbevio_strlen", SetLastError = true, CallingConvention=CallingConvention.Cdecl)]
+        [DllImport("libc", EntryPoint = "strlen", SetLastError = true, CallingConvention=CallingConvention.Cdecl)]
         static extern IntPtr strlen(IntPtr s);
 
         #endregion
@@ -1306,6 +1305,26 @@ namespace System.Collections.Generic
 				first = true;
 			}
 			return text.Append("]").ToString();
+		}
+
+		/// <summary>
+		/// Returns a shuffled copy of the list (Fisher-Yates); the list itself keeps its order.
+		/// </summary>
+		public static List<T> KnuthShuffle<T>(this List<T> list)
+		{
+			var shuffled = new List<T>(list);
+			var random = new Random();
+			for (int i = shuffled.Count - 1; i > 0; i--) {
+				shuffled.Swap(i, random.Next(i + 1));
+			}
+			return shuffled;
+		}
+
+		public static void Swap<T>(this List<T> list, int index1, int index2)
+		{
+			T item = list[index1];
+			list[index1] = list[index2];
+			list[index2] = item;
 		}
 	}
 }

@@ -3,7 +3,6 @@ using Syroza.Selbevio.Localization;
 using Hyena;
 using Syroza;
 using System.Collections.Generic;
-using Syroza.Selbevio.Messaging;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.Net;

@@ -1,7 +1,6 @@
 using System;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
-using Syroza.Json;
 
 namespace Syroza.Selbevio.UI
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Syroza.Selbevio.Data;
-using Syroza.Selbevio.Services;
 using Syroza.Selbevio.UI.Views;
 using Hyena;
 using Syroza.Selbevio.Player;
@@ -288,6 +287,16 @@ namespace Syroza.Selbevio.UI
         public static void Navigate(Type destination, IDictionary<string, string> extras)
         {
             Navigate(destination, null, extras);
+        }
+
+        public static void Navigate<TView>(ObjectModel model = null, IDictionary<string, string> extras = null)
+        {
+            Navigate(typeof(TView), model, extras);
+        }
+
+        public static void Navigate<TView>(IDictionary<string, string> extras)
+        {
+            Navigate(typeof(TView), null, extras);
         }
 
         public static void NavigateToOrPlaySource(ObjectModel model, bool canNavigate)

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Syroza.Data;
 using Syroza.Selbevio;
-using Syroza.Selbevio.Core;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Localization;
 using Syroza.Selbevio.Player;
@@ -404,7 +403,7 @@ namespace Syroza.Selbevio.UI
             return hasAllTrackNumbers;
         }
 
-        public static SourceBadgeState GetBadgeState (this Source source, Source contextSource, bool syncedOnly)
+        public static SourceBadgeState GetBadgeState (this Source source, Source contextSource = null, bool syncedOnly = false)
         {
             // No badges are shown when the service is unreachable or when only synced items are
             // listed.

@@ -7,7 +7,6 @@ using Hyena.Json;
 
 using Syroza;
 using Syroza.Selbevio;
-using Syroza.Selbevio.Core;
 using Syroza.Selbevio.Data;
 
 using Vernacular;

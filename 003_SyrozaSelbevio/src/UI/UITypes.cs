@@ -35,10 +35,16 @@ namespace Syroza.Selbevio.UI {
 		RemoveFromCollection = RemoveFromFavorites
 	}
 
+	/// <summary>
+	/// Default, Secondary and Close name the Positive and Negative buttons by their role.
+	/// </summary>
 	public enum DialogButtonType {
 		Positive,
 		Neutral,
-		Negative
+		Negative,
+		Default = Positive,
+		Secondary = Negative,
+		Close = Negative
 	}
 
 	public enum DialogType {
@@ -50,25 +56,35 @@ namespace Syroza.Selbevio.UI {
 	public enum ExplicitState {
 		Explicit,
 		Clean,
-		Unknown
+		Unknown,
+		None = Unknown
 	}
 
+	/// <summary>
+	/// Followees are the people the user follows; Followers, the wider audience, is Everyone.
+	/// </summary>
 	public enum FollowScope {
 		Everyone,
-		PeopleYouFollow
+		PeopleYouFollow,
+		Followees = PeopleYouFollow,
+		Followers = Everyone
 	}
 
 	public enum ListLoadType {
 		Load,
 		DragLoad,
-		ScrollLoad
+		ScrollLoad,
+		Initial = Load,
+		Refresh = DragLoad
 	}
 
 	public enum ListViewState {
 		Loading,
 		Error,
 		Empty,
-		Loaded
+		Loaded,
+		LoadStarted = Loading,
+		ErrorEmptyList = Empty
 	}
 
 	/// <summary>
@@ -96,7 +112,9 @@ namespace Syroza.Selbevio.UI {
 
 	public enum NotificationTemplate {
 		AvatarOnly,
-		AvatarAndSource
+		AvatarAndSource,
+		Type1 = AvatarOnly,
+		Type2 = AvatarAndSource
 	}
 
 	/// <summary>
@@ -164,12 +182,9 @@ namespace Syroza.Selbevio.UI {
 		PlayCount,
 		Name,
 		Stations,
-		AlbumsAndSongs
-	}
-
-	public enum SelectDownloadListItemType {
-		Placeholder,
-		Track
+		AlbumsAndSongs,
+		StationsTopRadio,
+		AllNew
 	}
 
 	/// <summary>
@@ -231,6 +246,9 @@ namespace Syroza.Selbevio.UI {
 
 	public enum ToastType {
 		Success,
-		Error
+		Error,
+		Good = Success,
+		Complete = Success,
+		Bad = Error
 	}
 }

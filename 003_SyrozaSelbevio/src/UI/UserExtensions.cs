@@ -32,7 +32,7 @@ namespace Syroza.Selbevio.UI
 		/// Opens or plays the user's taste profile station; otherwise offers an unlock or shows a
 		/// toast explaining why there is no station.
 		/// </summary>
-		public static void NavigateToTasteProfileStation(this User user, bool canNavigateToStationCatalog, bool canUnlockTasteProfile)
+		public static void NavigateToTasteProfileStation(this User user, bool canNavigateToStationCatalog = false, bool canUnlockTasteProfile = false)
 		{
 			if (user != null && user.TasteProfileRadioKey != ObjectKey.Empty)
 			{

@@ -13,7 +13,6 @@ using Android.Widget;
 using System.IO;
 using Hyena.Json;
 using Hyena.Json.Bson;
-using Hyena.Data.Sqlite;
 
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Data;

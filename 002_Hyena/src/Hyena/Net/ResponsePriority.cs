@@ -1,7 +1,8 @@
 namespace Hyena.Net
 {
 	/// <summary>
-	/// Ordered from lowest to highest. Values run 0 to 4, with Normal as 2.
+	/// Ordered from lowest to highest. Values run 0 to 4, with Normal as 2; Auto (5) leaves the
+	/// choice to the request.
 	/// </summary>
 	public enum ResponsePriority
 	{
@@ -9,6 +10,7 @@ namespace Hyena.Net
 		Low,
 		Normal,
 		High,
-		VeryHigh
+		VeryHigh,
+		Auto
 	}
 }

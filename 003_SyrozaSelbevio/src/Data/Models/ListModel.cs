@@ -474,6 +474,11 @@ namespace Syroza.Selbevio.Data.Models
             }
         }
 
+        public bool IndexExists (int index)
+        {
+            return index >= 0 && index < Count;
+        }
+
         /// <summary>
         /// Number of slots that already hold a model, e.g. 10 slots with 3 unbound gives 7.
         /// </summary>

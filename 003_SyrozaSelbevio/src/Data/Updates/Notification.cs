@@ -7,22 +7,6 @@ using Syroza.Selbevio.Data.Models;
 
 namespace Syroza.Selbevio.Data.Updates
 {
-	/// <summary>
-	/// The type of notification that is being received.
-	/// </summary>
-    public enum NotificationType
-    {
-		FOLLOW = 1,
-        REVIEW = 2,
-        LIKE = 3,
-        COMMENT =4,
-        ADD_TO_PLAYLIST = 5,
-        ADD_TO_COLLECTION = 6,
-        ADD_TO_PLAYLIST_GROUP = 7,
-        LIKE_ON_COMMENT = 8,
-        REVIEW_ON_COMMENT = 9,
-    }
-
     /// <summary>
     /// A specific notification of the logged in user's feed
     /// </summary>

@@ -1,5 +1,4 @@
 using System;
-using Syroza.Selbevio.ServiceAgent;
 using Syroza.Selbevio;
 
 namespace Syroza.Selbevio.Ipc.Messages

@@ -40,6 +40,7 @@ namespace Syroza.Selbevio.Ipc.Messages
             Register (messageFactory, MessageType.SettingChanged, typeof (SettingChangedMessage));
             Register (messageFactory, MessageType.PlayerWidgetRefresh, typeof (PlayerWidgetRefreshMessage));
             Register (messageFactory, MessageType.SyncedTracksChanged, typeof (SyncedTracksChangedMessage));
+            Register (messageFactory, MessageType.LibraryChanged, typeof (LibraryChangedMessage));
             Register (messageFactory, MessageType.PlaybackMode, typeof (PlayerPlaybackModeMessage));
             Register (messageFactory, MessageType.MasterPlayerChanged, typeof (MasterPlayerChangedMessage));
             Register (messageFactory, MessageType.PlayerStateDataChanged, typeof (PlayerStateDataChangedMessage));

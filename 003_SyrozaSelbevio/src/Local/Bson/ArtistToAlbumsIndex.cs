@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Hyena;
-using Hyena.Query;
-using Syroza.SQLite;
 using Syroza.Data;
-using Syroza.Data.Query;
 using Syroza.Selbevio.Data;
 
 namespace Syroza.Selbevio.Local.Bson

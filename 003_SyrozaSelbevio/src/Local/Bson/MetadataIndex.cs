@@ -14,7 +14,10 @@ namespace Syroza.Selbevio.Local.Bson {
 		/// <summary>
 		/// A model that is not T yields Empty, which Update treats as removal.
 		/// </summary>
-		public MetadataIndex (string name, Func<T, IndexEntry> filter) : base (name, null, model => {
+		public MetadataIndex (string name, Func<T, IndexEntry> filter) : this (name, null, filter) {
+		}
+
+		public MetadataIndex (string name, IEnumerable<MetadataIndex> dependencies, Func<T, IndexEntry> filter) : base (name, dependencies, model => {
 			var item = model as T;
 			return item == null ? IndexEntry.Empty : filter (item);
 		}) {

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
-using Syroza.Apps;
 using Syroza.Data;
-using Syroza.Selbevio.Cache;
-using Syroza.Selbevio.Cache.Sqlite;
 using Syroza.Selbevio.Data;
 
 using Hyena;

@@ -2,9 +2,6 @@ using System;
 
 using Hyena;
 
-using Syroza.Selbevio.Cache;
-using Syroza.Selbevio.Cache.Sqlite;
-
 namespace Syroza.Selbevio.Local.Sqlite
 {
 	//

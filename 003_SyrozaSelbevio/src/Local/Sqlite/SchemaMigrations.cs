@@ -32,7 +32,7 @@ namespace Syroza.Selbevio.Local.Sqlite
 		/// This must equal the Fnv hash of the normalized output of GenerateCurrentSchema. Any
 		/// change to the generated SQL needs this constant updated, or VerifySchema returns false.
 		/// </summary>
-		internal const string ExpectedSchemaChecksum = "B6F9A8BBDF9020C6";
+		internal const string ExpectedSchemaChecksum = "cb00fcddfd603715";
 
 		/// <summary>
 		/// Found by reflection on this class's non-public static methods only. Its Version is the

@@ -5,7 +5,6 @@ using Hyena;
 using Syroza.Data;
 using Syroza.Selbevio.Data;
 using Sqlite;
-using Platform;
 
 namespace Syroza.Selbevio.Local.Sqlite
 {

@@ -80,7 +80,7 @@ namespace Syroza.Selbevio.Local.Sqlite
                 string message = String.Format ("{0}: schema has changed without a migration defined! Current Version: {1}, Expected Checksum: {2}, Got Checksum: {3}",
                     TAG,
                     SchemaMigrations.CurrentSchemaVersion,
-                    "B6F9A8BBDF9020C6",
+                    SchemaMigrations.ExpectedSchemaChecksum,
                     SchemaMigrations.CurrentSchemaDefinitionsChecksum
                 );
 

@@ -7,6 +7,7 @@ namespace Syroza.Selbevio.Local.Sync
     {
         Disabled = 0,
         WifiOnly,
-        Always
+        Always,
+        None = Disabled
     }
 }

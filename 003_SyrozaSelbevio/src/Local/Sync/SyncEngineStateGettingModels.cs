@@ -7,7 +7,6 @@ using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.Net;
 using Hyena;
-using Hyena.Data.Sqlite;
 using Hyena.Json;
 
 namespace Syroza.Selbevio.Local.Sync

@@ -9,6 +9,7 @@ namespace Syroza.Selbevio.Local.Sync
         Idle,
         Waiting,
         GettingModels,
-        Syncing
+        Syncing,
+        Disabled = Unavailable
     }
 }

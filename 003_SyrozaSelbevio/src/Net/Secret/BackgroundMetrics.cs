@@ -8,7 +8,6 @@ using Syroza.Data;
 
 using Hyena.Json;
 
-using Analytics.Xamarin;
 
 namespace Syroza.Selbevio.Net.Secret
 {

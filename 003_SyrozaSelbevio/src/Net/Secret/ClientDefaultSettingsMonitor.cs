@@ -129,7 +129,7 @@ namespace Syroza.Selbevio.Net.Secret
         void HandleSubscriptionStatusChanged (object sender, SubscriptionChangedEventArgs e)
         {
             // Becoming subscribed forces a fetch past the daily time check.
-            if (e.NewSubscription != SubscriptionStatus.Unsubscribed) {
+            if (e.NewSubscription != SubscriptionType.None) {
                 Hyena.ThreadAssist.ProxyToMainAlways(() => {
                     CheckForUpdatedDefaultSettings(true);
                 });

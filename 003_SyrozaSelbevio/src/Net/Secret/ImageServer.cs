@@ -55,7 +55,8 @@ namespace Syroza.Selbevio.Net.Secret
                 builder.Path = IMAGE_SERVER_PATH;
             }
             
-            return builder.Uri;
+            // An address moved to the image server follows the developer server when one is chosen.
+            return hasExistingQuery ? builder.Uri : SelbevioOAuth2Service.ServerUri (builder.Uri);
         }
     }
 }

@@ -6,7 +6,6 @@ using Hyena.Net.OAuth;
 using Hyena.Json;
 using Syroza.Data;
 using Syroza.Selbevio.Data;
-using Syroza.Serialization;
 
 namespace Syroza.Selbevio.Net.Secret
 {
@@ -42,7 +41,7 @@ namespace Syroza.Selbevio.Net.Secret
             // The callback runs once, in OnOAuthAuthenticationComplete, and is then cleared.
             this.oauth_complete_callback = oauthCallback;
 
-            Authenticate(AuthenticationMethod.OAuth1a_Interactive);
+            Authenticate(AuthenticationMethod.OAuth1a_OutOfBand);
         }
 
         public void Deauthenticate()
@@ -71,7 +70,7 @@ namespace Syroza.Selbevio.Net.Secret
                 return;
             }
 
-            OnAuthenticationStatusChanged(AuthenticationStatus.NotAuthenticated, AuthenticationStatus.AuthenticationInProgress);
+            OnAuthenticationStatusChanged(AuthenticationStatus.NotAuthenticated, AuthenticationStatus.Authenticating);
 
             // Step 1 - Acquire request token
             PerformHttp(OAuthRequestTokenUri, QP("oauth_callback", "oob"), token_response =>
@@ -82,7 +81,7 @@ namespace Syroza.Selbevio.Net.Secret
                 if (String.IsNullOrEmpty(email) || String.IsNullOrEmpty(password) || String.IsNullOrEmpty(Credentials.Token))
                 {
                     Credentials.ResetAuthorization();
-                    OnAuthenticationStatusChanged(AuthenticationStatus.AuthenticationInProgress, AuthenticationStatus.NotAuthenticated);
+                    OnAuthenticationStatusChanged(AuthenticationStatus.Authenticating, AuthenticationStatus.NotAuthenticated);
                 }
                 else
                 {
@@ -112,7 +111,7 @@ namespace Syroza.Selbevio.Net.Secret
                                 {
                                     Credentials.ResetAuthorization();
 
-                                    OnAuthenticationStatusChanged(AuthenticationStatus.AuthenticationInProgress,
+                                    OnAuthenticationStatusChanged(AuthenticationStatus.Authenticating,
                                                                   AuthenticationStatus.NotAuthenticated);
                                 }
                                 else

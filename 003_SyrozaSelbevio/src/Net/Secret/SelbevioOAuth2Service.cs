@@ -6,7 +6,6 @@ using Hyena.Json;
 using Syroza.Data;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Net.Secret;
-using Syroza.Serialization;
 using Syroza.Selbevio.Reporting;
 
 namespace Syroza.Selbevio.Net.Secret
@@ -47,11 +46,25 @@ namespace Syroza.Selbevio.Net.Secret
         {
         }
 
-        protected override Uri ApiBaseUri { get { return api_base_uri; } }
-        protected override Uri ApiInvokeUri { get { return api_base_uri; } }
+        protected override Uri ApiBaseUri { get { return ServerUri (api_base_uri); } }
+        protected override Uri ApiInvokeUri { get { return ServerUri (api_base_uri); } }
 
-        protected override Uri OAuthAccessTokenUri { get { return oauth_token_uri; } }
-        protected override Uri OAuthRefreshTokenUri { get { return oauth_token_uri; } }
+        protected override Uri OAuthAccessTokenUri { get { return ServerUri (oauth_token_uri); } }
+        protected override Uri OAuthRefreshTokenUri { get { return ServerUri (oauth_token_uri); } }
+
+        /// <summary>
+        /// With the developer server chosen (Session.UseDevServer), the same path on that server
+        /// over http: LocalDevServerBaseUri ("host:port"), or the default dev server when blank.
+        /// </summary>
+        public static Uri ServerUri (Uri uri)
+        {
+            if (!Syroza.Selbevio.Session.UseDevServer) {
+                return uri;
+            }
+            var server = Syroza.Selbevio.Session.LocalDevServerBaseUri;
+            return new Uri (new Uri ("http://" + (String.IsNullOrEmpty (server) ? default_dev_server : server)), uri.PathAndQuery);
+        }
+
         protected override Uri OAuthRequestTokenUri { get { return null; } }
 
         public event EventHandler<ConnectionAvailablityChangedEventArgs>  ConnectionAvailabilityChanged;
@@ -104,7 +117,7 @@ namespace Syroza.Selbevio.Net.Secret
                 reason = DeauthenticationReason.ForbiddenRequest;
             }
 
-            Session.Deauthenticate (reason, false);
+            Syroza.Selbevio.Session.Deauthenticate (reason, false);
 
             // The request's callback still runs after the session is deauthenticated, so callers
             // don't hang.
@@ -133,7 +146,7 @@ namespace Syroza.Selbevio.Net.Secret
 
         public virtual void Authenticate(string email, string password)
         {
-            Authenticate(AuthenticationMethod.OAuth2_ResourceOwnerPasswordCredentials, email, password);
+            Authenticate(AuthenticationMethod.OAuth2_Password, email, password);
         }
 
         public void Deauthenticate()

@@ -6,6 +6,10 @@ namespace Syroza.Selbevio.Net.Secret
     public enum SessionStatus {
         Uninitialized,
         Connecting,
-        Ready
+        Ready,
+        Login,
+        // The session's names for the same states: signing in, and signed out needing a login.
+        Authenticating = Connecting,
+        NotAuthenticated = Login
     }
 }

@@ -7,7 +7,6 @@ using Hyena.Json;
 
 using Vernacular;
 
-using Syroza.Android;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Local.Sync;
 using Syroza.Selbevio.Localization;

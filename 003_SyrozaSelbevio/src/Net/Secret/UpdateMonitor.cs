@@ -8,7 +8,6 @@ using Hyena.Json;
 
 using Syroza.Selbevio.UI;
 using Syroza.Selbevio.Player;
-using Syroza.Selbevio.Linq;
 
 namespace Syroza.Selbevio.Net.Secret
 {

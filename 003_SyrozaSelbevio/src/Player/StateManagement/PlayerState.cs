@@ -46,7 +46,7 @@ namespace Syroza.Selbevio.Player.StateManagement {
 	/// Yields tracks only when they are fully inflated and, if the source lists track keys, exactly
 	/// one track per key; otherwise null, so partial track lists are never persisted.
 	/// </summary>
-	Models.ListModel<Track> Tracks {
+	Data.Models.ListModel<Track> Tracks {
 	    get {
 		var source = CurrentSource;
 		if (source != null && source.HasLoadedTracks && source.Tracks.IsFullyInflated) {

@@ -538,7 +538,7 @@ namespace Syroza.Selbevio.Player.StateManagement
 		/// <param name='indices'>
 		/// Indices of items to remove from the queue
 		/// </param>
-		public void RemoveItemsFromQueue (int[] indices)
+		public void RemoveItemsFromQueue (params int[] indices)
 		{
 			if(indices == null) {
 				Log.Warning (TAG, "RemoveItemsFromQueue: indices are null");
@@ -1400,6 +1400,9 @@ namespace Syroza.Selbevio.Player.StateManagement
 										            this.Version, CanSave, is_foreground);
 										this.Version = -1;
 									}
+									// The store opens the existing file; a shorter state must not
+									// leave the tail of the last one behind.
+									stream.SetLength (0);
 									using (var writer = new StreamWriter (stream)) {
 										writer.Write (((JsonObject) current_player_state).ToString ());
 										writer.Flush ();

@@ -4,9 +4,6 @@ using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Reporting;
 using JsonObject = Hyena.Json.JsonObject;
 using JsonArray = Hyena.Json.JsonArray;
-using PlaybackInfoEventArgs = Syroza.Selbevio.Rest.PlaybackInfoEventArgs;
-using PlaylistQueue = Syroza.Selbevio.Data.TypedQueue<Syroza.Data.ObjectKey>;
-using Url = Schemas.Url;
 
 namespace Syroza.Selbevio.Player.StateManagement {
 	/// <summary>

@@ -9,7 +9,6 @@ namespace Syroza.Selbevio.UI.Presenters
     using Syroza.Selbevio.Data.Updates;
     using Syroza.Selbevio.Data.Models;
     using Syroza.Selbevio.Localization;
-    using Syroza.Selbevio.Net.Services;
     using Syroza.Selbevio.UI.Views;
 
     /// <summary>

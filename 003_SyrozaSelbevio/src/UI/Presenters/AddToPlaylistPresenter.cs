@@ -11,7 +11,6 @@ namespace Syroza.Selbevio.UI.Presenters
     using Syroza.Selbevio.Data.Models;
     using Syroza.Selbevio.Localization;
     using Syroza.Selbevio.Ipc.Messages;
-    using Syroza.Selbevio.Net.Services;
 
     /// <summary>
     /// Lets the user pick one of their playlists, or create a new one, for the tracks of a source.
@@ -131,7 +130,7 @@ namespace Syroza.Selbevio.UI.Presenters
                 DialogManager.ShowConfirmDialog (String.Empty, "The song you are adding is already in this playlist. Are you sure you want to add it again?", () => {
                     if (!Disposed)
                         AddTrackToPlaylist (item, trackKeys, Selbevio.Net.AddToPlaylist_DuplicateHandling.Allow);
-                }, confirmText: Catalog.GetString("Add"), useToast:true);
+                }, confirmTitle: Catalog.GetString("Add"));
             }
         }
 

@@ -6,7 +6,6 @@ namespace Syroza.Selbevio.UI.Presenters
     using Syroza.Selbevio.Data;
     using Syroza.Selbevio.UI.Views;
     using Syroza.Selbevio.Data.Models;
-    using Syroza.Selbevio.Net.Services;
 
     /// <summary>
     /// Paged list of playlists that contain one album.

@@ -14,7 +14,6 @@ using Syroza.Selbevio.Player;
 using Syroza.Selbevio.UI.Views;
 using Syroza.Selbevio.Util;
 
-using AdPlayerStatus = Syroza.Android.Companion.Services.Shims.IPlayer.AdPlayerStatus;
 
 
 namespace Syroza.Selbevio.UI.Presenters

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Syroza.Selbevio.UI.Views;
 using Syroza.Selbevio.Net.Secret;
 using Syroza.Selbevio.Data.Models;
-using Syroza.Selbevio.Data.Offline;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Util;
 using Syroza.Selbevio.Net;

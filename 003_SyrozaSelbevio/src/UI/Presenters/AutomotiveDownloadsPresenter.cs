@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
-using Syroza.Selbevio.Data.Offline;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Net.Secret;
 using Syroza.Selbevio.UI.Views;
@@ -50,7 +49,7 @@ namespace Syroza.Selbevio.UI.Presenters {
 				return list;
 			}
 
-			View.SetEmptyText(Vernacular.Catalog.GetString("Download music via the [product_name] mobile app to listen when you don’t have a signal."));
+			View.SetEmptyText(Vernacular.Catalog.GetString("Download music via the [product_name] mobile app to listen when you don’t have a signal."), null);
 
 			if (collection == null) {
 				// A missing collection is shown as an error, unlike a missing user, which gives an

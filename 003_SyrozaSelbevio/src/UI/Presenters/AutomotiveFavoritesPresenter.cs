@@ -30,7 +30,7 @@ namespace Syroza.Selbevio.UI.Presenters {
 				return list;
 			}
 
-			View.SetEmptyText(Vernacular.Catalog.GetString("Start adding favorites via the [product_name] mobile app."));
+			View.SetEmptyText(Vernacular.Catalog.GetString("Start adding favorites via the [product_name] mobile app."), null);
 			// An index of zero is sent as a null offset, so the first page is requested without
 			// one.
 			var offset = index > 0 ? index : (int?)null;

@@ -16,7 +16,7 @@ namespace Syroza.Selbevio.UI.Presenters {
 				string.Empty;
 
 			view.SetPersonalRadioName(stationName);
-			view.SetEmptyText(Vernacular.Catalog.GetString("As you keep playing music, your recent listens will show up right here."));
+			view.SetEmptyText(Vernacular.Catalog.GetString("As you keep playing music, your recent listens will show up right here."), null);
 			Load ();
 		}
 

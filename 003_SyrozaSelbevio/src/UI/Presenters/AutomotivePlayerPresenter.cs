@@ -3,8 +3,6 @@ using System;
 using Syroza.Selbevio.Player;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.UI.Views;
-using Syroza.Android.Companion.Services.Shims.IPlayer;
-using AdPlayerStatus = Syroza.Android.Companion.Services.Shims.IPlayer.AdPlayerStatus;
 
 namespace Syroza.Selbevio.UI.Presenters {
 	

@@ -7,7 +7,7 @@ namespace Syroza.Selbevio.UI.Presenters {
 	public class AutomotivePlaylistsPresenter : ListModelPresenter<Playlist, IPlaylistsView> {
 
 		public AutomotivePlaylistsPresenter (IPlaylistsView view) : base (view, false) {
-			View.SetEmptyText(Vernacular.Catalog.GetString("Create or favorite a playlist on the [product_name] mobile app."));
+			View.SetEmptyText(Vernacular.Catalog.GetString("Create or favorite a playlist on the [product_name] mobile app."), null);
 			Load ();
 		}
 

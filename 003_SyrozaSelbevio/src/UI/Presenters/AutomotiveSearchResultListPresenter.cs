@@ -28,7 +28,7 @@ namespace Syroza.Selbevio.UI.Presenters {
 			NavigateToStations = navigateToStations;
 			Session.ConnectionStatusChanged += HandleConnectionStatusChanged;
 			UpdateViewHeader ();
-			View.SetEmptyText(Vernacular.Catalog.GetString("There are no results that match your search."));
+			View.SetEmptyText(Vernacular.Catalog.GetString("There are no results that match your search."), null);
 			Load ();
 		}
 		

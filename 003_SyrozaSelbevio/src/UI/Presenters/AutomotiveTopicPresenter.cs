@@ -8,7 +8,6 @@ using Syroza.Selbevio.UI.Views;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.Net;
-using Syroza.Selbevio.Media;
 using Syroza.Selbevio.UI;
 
 namespace Syroza.Selbevio.UI.Presenters

@@ -7,7 +7,6 @@ using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Net.Secret;
 using Syroza.Selbevio.UI.Views;
-using Syroza.Selbevio.Ads;
 
 namespace Syroza.Selbevio.UI.Presenters
 {

@@ -9,14 +9,11 @@ using Vernacular;
 using Syroza.Data;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
-using Syroza.Selbevio.Data.Collections;
 using Syroza.Selbevio.Local;
 using Syroza.Selbevio.Localization;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Net.Secret;
 using Syroza.Selbevio.Player;
-using Syroza.Selbevio.Grid.UI.Common;
-using Syroza.Selbevio.Grid.UI.Views;
 
 using Syroza.Selbevio.UI.Views;
 
@@ -608,7 +605,7 @@ namespace Syroza.Selbevio.UI.Presenters
           SetList (list, indexPath, Catalog.GetString ("No songs"), completionHandler);
         });
       } else {
-        Session.ObjectModels.Get<Source> (key, source => {
+        Session.ObjectModels.Get<Source> (key.Key, source => {
 
           if (Disposed) {
             return;
@@ -828,7 +825,7 @@ namespace Syroza.Selbevio.UI.Presenters
     public void view_SourceSelected (PlayableContentItem content)
     {
       TypedObjectKey key = new TypedObjectKey { Type = content.PlayableSourceType, Key = content.PlayableSource };
-      Session.ObjectModels.Get<Source> (key, source => {
+      Session.ObjectModels.Get<Source> (key.Key, source => {
         SelbevioPlayerFrontend.Load (source, content.Index, content.IsStation, false, content.IsLiveStation);
       }, ObjectModelLoadBehavior.PreferCache);
     }

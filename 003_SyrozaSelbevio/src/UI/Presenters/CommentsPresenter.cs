@@ -45,7 +45,7 @@ namespace Syroza.Selbevio.UI.Presenters
         /// Mirrors the base list in the same order; SetList, AddRangeToList and UpdateList keep it
         /// in step so an index from a row event points at the right comment.
         /// </summary>
-        private IList<Data.Comment> CommentList { get; set; }
+        private List<Data.Comment> CommentList { get; set; }
         private bool HasCommentThreads
         {
             get { return Session.CurrentUser != null && Session.CurrentUser.HasCommentThreads; }

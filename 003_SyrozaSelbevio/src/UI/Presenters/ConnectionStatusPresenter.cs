@@ -1,7 +1,6 @@
 using System;
 
 using Syroza.Data;
-using Syroza.Selbevio.Playback;
 using Syroza.Selbevio.Ipc.Messages;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Net.Secret;
@@ -86,7 +85,7 @@ namespace Syroza.Selbevio.UI.Presenters
                         Type = (ObjectType) "ld"
                     };
 
-                    Session.ObjectModels.InvalidateModel (key);
+                    Session.ObjectModels.InvalidateModel (key.Key);
                     Session.ObjectModels.GetWithExtras<LimitedDownloads> (key, extras, source => {
                         Session.ObjectModels.StoreOffline (source, null);
                         // The flag is set and navigation happens only inside the callback, after

@@ -8,6 +8,11 @@ namespace Syroza.Selbevio.UI.Presenters
 {    
     public class DownloadAlbumAndTracksListPresenter : AlbumsAndTracksListPresenter
     {
+        public DownloadAlbumAndTracksListPresenter (string artistKeyString, string userKeyString, IAlbumsAndTracksInCollectionListView view)
+            : base (artistKeyString, userKeyString, view)
+        {
+        }
+
         /// <summary>
         /// When only synced items are shown, anything that is not offline-playable is filtered out.
         /// Every item is treated as a Source; a non-Source item would throw inside the filter.

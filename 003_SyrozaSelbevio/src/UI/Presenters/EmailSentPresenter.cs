@@ -1,6 +1,5 @@
 using System;
 
-using Syroza.Selbevio.Player.StateMachine;
 using Syroza.Selbevio.Localization;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Net.Secret;

@@ -31,7 +31,7 @@ namespace Syroza.Selbevio.UI.Presenters
         {
             JsonObject json = null;
 
-            if (Session.AvailableAudioFx.TryGetValue (AudioFx.AudioFxType.Equalizer, out json)) {
+            if (Session.AvailableAudioFx.TryGetValue (Player.AudioFx.AudioFxType.Equalizer, out json)) {
                 // initialize
                 view.EqualizerVisible = true;
 
@@ -101,7 +101,7 @@ namespace Syroza.Selbevio.UI.Presenters
             json.Add ("Enable", View.Enabled);
             json.Add ("BandLevels", View.BandLevels);
 
-            Session.SendFxChangedMessage (TAG, AudioFx.AudioFxType.Equalizer, json);
+            Session.SendFxChangedMessage (TAG, Player.AudioFx.AudioFxType.Equalizer, json);
         }
 
         void OnPresetSelected (object sender, PresetSelectedArgs args)
@@ -117,7 +117,7 @@ namespace Syroza.Selbevio.UI.Presenters
             // After a preset change the player reports new band levels. This handler is subscribed
             // once per selection and removes itself on the first AvailableAudioFx change.
             SelbevioPlayerFrontend.SettingChanged += SelbevioPlayerFrontend_SettingChanged;
-            Session.SendFxChangedMessage (TAG, AudioFx.AudioFxType.Equalizer, json);
+            Session.SendFxChangedMessage (TAG, Player.AudioFx.AudioFxType.Equalizer, json);
         }
 
         void OnEnabledActivated (object sender, EqualizerEnabledArgs args)
@@ -145,7 +145,7 @@ namespace Syroza.Selbevio.UI.Presenters
             SelbevioPlayerFrontend.SettingChanged -= SelbevioPlayerFrontend_SettingChanged;
 
             JsonObject json = null;
-            if (Session.AvailableAudioFx.TryGetValue (AudioFx.AudioFxType.Equalizer, out json)) {
+            if (Session.AvailableAudioFx.TryGetValue (Player.AudioFx.AudioFxType.Equalizer, out json)) {
                 JsonArray band_levels = null;
                 if (json.TryGetValue<JsonArray> ("BandLevels", out band_levels)) {
                     for (int i = 0; i < band_levels.Count; i++) {

@@ -1,7 +1,6 @@
 using System;
 using Syroza.Data;
 using Syroza.Selbevio.Data;
-using Syroza.Selbevio.Data.Service;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Net.Secret;
@@ -9,11 +8,9 @@ using Syroza.Selbevio.UI.Views;
 using Hyena;
 using Hyena.Net;
 using Vernacular;
-using Syroza.Selbevio.UI.Support;
 using Hyena.Net.OAuth;
 using Syroza.Selbevio.Util;
 using System.Collections.Generic;
-using PublisherSub.Util;
 
 namespace Syroza.Selbevio.UI.Presenters
 {
@@ -128,8 +125,8 @@ namespace Syroza.Selbevio.UI.Presenters
 			
 			// This asks for more read permissions than REQUIRED_PERMISSIONS, but only email and
 			// birthday are reported as missing.
-			View.StartFacebookRegistration(required_read_permissions: new string[] { "email", "user_birthday", "user_likes", "user_friends" }, 
-            	required_write_permissions: new string[] { "publish_actions" });
+			View.StartFacebookRegistration(readPermissions: new string[] { "email", "user_birthday", "user_likes", "user_friends" }, 
+            	writePermissions: new string[] { "publish_actions" });
 		}
 
 		void view_IntroFacebookAuthActivated(object sender, FacebookAuthClickedEventArgs args)
@@ -145,7 +142,7 @@ namespace Syroza.Selbevio.UI.Presenters
 			SelbevioServices.WebService.AuthenticationStatusChanged += AuthenticationStatusChanged;
 			Session.SessionStatusChanged += SessionStatusChanged;
 			
-			Session.Authenticate (AuthenticationMethod.Facebook, args.AccessToken);
+			Session.Authenticate (AuthenticationMethod.OAuth2_Facebook, args.AccessToken);
 		}
 
 		void view_FacebookFailed (object sender, EventArgs e)

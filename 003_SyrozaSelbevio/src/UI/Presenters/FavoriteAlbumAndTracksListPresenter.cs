@@ -8,7 +8,6 @@ using Syroza.Selbevio.Data;
 using Vernacular;
 using Syroza.Selbevio.Localization;
 using Syroza.Selbevio.Util;
-using PublisherSub.Util;
 using Syroza.Selbevio.Data.Models;
 
 namespace Syroza.Selbevio.UI.Presenters
@@ -20,6 +19,13 @@ namespace Syroza.Selbevio.UI.Presenters
 	public class FavoriteAlbumAndTracksListPresenter : AlbumsAndTracksListPresenter
 	{
 		const string TAG = "FavoriteAlbumAndTracksListPresenter";
+
+		// Favorites list everything, not only what is downloaded.
+		public FavoriteAlbumAndTracksListPresenter (string artistKeyString, string userKeyString, IAlbumsAndTracksInCollectionListView view)
+			: base (artistKeyString, userKeyString, view, false)
+		{
+		}
+
 		protected override bool SupportsScrollLoad {
 			get { return true; }
 		}

@@ -4,8 +4,6 @@ using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Net.Secret;
 using Hyena;
-using Syroza.Selbevio.UI.VisualData;
-using PublisherSub.Util;
 
 namespace Syroza.Selbevio.UI.Presenters
 {

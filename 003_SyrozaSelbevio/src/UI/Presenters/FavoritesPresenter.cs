@@ -1,4 +1,5 @@
 using System;
+using Syroza.Data;
 using Syroza.Selbevio.UI.Views;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
@@ -6,8 +7,6 @@ using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Net.Secret;
 using System.Collections.Generic;
 using Hyena;
-using Syroza.Selbevio.UI.VisualData;
-using PublisherSub.Util;
 using Vernacular;
 using Syroza.Selbevio.Localization;
 

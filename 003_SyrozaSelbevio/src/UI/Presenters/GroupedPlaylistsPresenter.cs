@@ -8,7 +8,7 @@ using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.Localization;
 using Syroza.Selbevio.Net.Secret;
 using Syroza.Selbevio.UI.Views;
-using Syroza.Selbevio.Local.FileStorage;
+using static Syroza.Selbevio.Local.FileStorage;
 
 namespace Syroza.Selbevio.UI.Presenters
 {

@@ -61,7 +61,7 @@ namespace Syroza.Selbevio.UI.Presenters
 
 			// The monitor gets the old type before the user's type is overwritten; swapping these
 			// lines would pass the new type as the old one.
-			SubscriptionType new_subscription_type = override_to_free_radio ? SubscriptionType.NotSubscribed : SubscriptionType.Subscribed;
+			SubscriptionType new_subscription_type = override_to_free_radio ? SubscriptionType.None : SubscriptionType.Unlimited;
 			Session.SubscriptionMonitor.OnSubscriptionChanged (Session.CurrentUser.SubscriptionType, new_subscription_type, Session.CurrentUser);
 			Session.CurrentUser.SubscriptionType = new_subscription_type;
 		}

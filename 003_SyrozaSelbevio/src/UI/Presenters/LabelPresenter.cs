@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Hyena;
-using Hyena.Data.Sqlite;
 
 using Vernacular;
 
@@ -78,8 +77,8 @@ namespace Syroza.Selbevio.UI.Presenters
 
 			// The callbacks are left empty on purpose, because completion is observed through the
 			// Loaded events wired below.
-			albums = SelbevioServices.WebService.GetAlbumsForLabel (response => { }, label_key, null, null, null, null, null);
-			artists = SelbevioServices.WebService.GetArtistsForLabel (response => { }, label_key, null, null, "Artist.albumCount");
+			albums = SelbevioServices.WebService.GetAlbumsForLabel ((SelbevioResult<ListModel<Album>> response) => { }, label_key, null, null, null, null, null);
+			artists = SelbevioServices.WebService.GetArtistsForLabel ((SelbevioResult<ListModel<Artist>> response) => { }, label_key, null, null, "Artist.albumCount");
 			albums.Loaded += model_Loaded;
 			artists.Loaded += model_Loaded;
 			SetResults (albums, artists);

@@ -3,7 +3,6 @@ using System;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.Net;
-using Syroza.Selbevio.Services;
 using Syroza.Selbevio.UI.Views;
 
 using Vernacular;

@@ -3,10 +3,8 @@ using System;
 using Syroza.Selbevio.Localization;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Net.Secret;
-using Syroza.Selbevio.Secret;
 using Syroza.Selbevio.UI.Views;
 
-using Syroza.Collections;
 using Syroza.Data;
 using Syroza.Selbevio.Data;
 

@@ -7,7 +7,6 @@ using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Local;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Net.Secret;
-using Syroza.Selbevio.UI.Activities;
 using Syroza.Selbevio.UI.Views;
 using Syroza.Selbevio.Util;
 using Syroza.Selbevio.Player;
@@ -343,7 +342,7 @@ namespace Syroza.Selbevio.UI.Presenters
                         error_message = Vernacular.Catalog.GetString("There was an error removing the station from your favorites");
                     }
 
-                    DialogManager.ShowToast(Activities.ToastType.Error,
+                    DialogManager.ShowToast(ToastType.Error,
                         error_message,
                         true);
                 }

@@ -8,7 +8,6 @@ using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Net.Secret;
 using Syroza.Selbevio.UI.Views;
 using Syroza.Selbevio.Util;
-using Syroza.Selbevio.MobileCarrier.Purchase;
 using Syroza.Selbevio.MobileCarrier.Subscription;
 
 namespace Syroza.Selbevio.UI.Presenters

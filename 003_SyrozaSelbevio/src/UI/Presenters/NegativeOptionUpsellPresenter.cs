@@ -122,7 +122,7 @@ namespace Syroza.Selbevio.UI.Presenters
                         {
                             View.UpgradeButtonActivated += view_UpgradeButtonActivated;
                         }
-                        DialogManager.ShowToast(Activities.ToastType.Error,
+                        DialogManager.ShowToast(ToastType.Error,
                             Vernacular.Catalog.GetString("Unable to process subscription"),
                             true);
                     }

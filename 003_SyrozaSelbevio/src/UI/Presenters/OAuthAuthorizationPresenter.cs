@@ -3,7 +3,6 @@ using Hyena.Json;
 using Hyena.Net.OAuth;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Net.Secret;
-using Syroza.Selbevio.Session;
 using Syroza.Selbevio.UI.Views;
 
 namespace Syroza.Selbevio.UI.Presenters
@@ -51,7 +50,7 @@ namespace Syroza.Selbevio.UI.Presenters
             };
             
             View.OnOAuthStarted();
-            service.Authenticate(Syroza.Selbevio.Session.Session.Email, Syroza.Selbevio.Session.Session.Password, success => {
+            service.Authenticate(Syroza.Selbevio.Session.Email, Syroza.Selbevio.Session.Password, success => {
                 // The result is dropped if the presenter was disposed while authentication was
                 // running.
                 if (!Disposed) {

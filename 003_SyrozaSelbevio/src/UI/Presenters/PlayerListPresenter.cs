@@ -8,7 +8,6 @@ using Syroza.Selbevio.Localization;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.Local;
-using Syroza.Selbevio.Net.Apps;
 using Syroza.Selbevio.Net.Secret;
 using Syroza.Selbevio.Player;
 using Syroza.Selbevio.UI.Views;

@@ -22,7 +22,9 @@ namespace Syroza.Selbevio.UI.Presenters
         public enum ValueType {
             NowPlaying,
             Queue,
-            Station
+            Station,
+            // the now playing tracks
+            Normal = NowPlaying
         }
     }
 }

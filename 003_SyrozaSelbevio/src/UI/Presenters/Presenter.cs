@@ -39,7 +39,7 @@ namespace Syroza.Selbevio.UI.Presenters
             // Nothing is sent without a metrics sink or a source.
             if (Session.Metrics != null && source != null)
             {
-                IDictionary<string, object> properties = new Dictionary<string, object> {
+                Dictionary<string, object> properties = new Dictionary<string, object> {
                     { "objectKey", source.ObjectKey.ToString () },
                     { "objectName", source.Name },
                     { "objectTypeName", source.GetType ().Name },

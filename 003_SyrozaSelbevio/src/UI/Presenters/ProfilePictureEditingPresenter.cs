@@ -4,7 +4,6 @@ using Syroza.Selbevio.UI.Views;
 using Hyena;
 using Hyena.Json;
 using Hyena.Net;
-using Syroza.Data.Events;
 using Syroza.Selbevio.Data;
 using Util;
 

@@ -1,13 +1,10 @@
 using Syroza.Selbevio.Data.Updates;
 using Syroza.Selbevio.MobileCarrier;
-using Syroza.Selbevio.MobileCarrier.Android;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.UI.Views;
 using Vernacular;
 using Hyena;
-using Syroza.Selbevio.Errors;
 using Syroza.Selbevio.Data;
-using Analytics.Xamarin;
 using System.Collections.Generic;
 using System;
 using System.Linq;

@@ -5,7 +5,6 @@ using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.Local;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.UI.Views;
-using Differentiated;
 using System.Linq;
 using Util;
 

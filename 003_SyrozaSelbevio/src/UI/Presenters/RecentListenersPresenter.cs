@@ -1,13 +1,11 @@
 using Vernacular;
 
-using Differentiated;
 using Syroza.Selbevio.Localization;
 using Util;
 using Syroza.Selbevio.Local;
 
 using Hyena;
 
-using Analytics.Xamarin;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.UI.Views;

@@ -192,7 +192,7 @@ namespace Syroza.Selbevio.UI.Presenters
                 PrimaryText = station.Name,
                 SecondaryText = station.GetSecondaryText(),
                 TertiaryText = station.GetTertiaryText(true),
-                BadgeType = (station is LiveRadioStream) ? BadgeType.Live : BadgeType.Station
+                BadgeType = (station is LiveRadioStream) ? BadgeType.Live : BadgeType.None
             };
         }
 

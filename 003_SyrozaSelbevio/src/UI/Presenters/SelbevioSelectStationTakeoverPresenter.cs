@@ -1,7 +1,6 @@
 using System;
 using Syroza.Selbevio.UI.Views;
 using Vernacular;
-using Differentiated;
 using Syroza.Data;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Data;

@@ -1,7 +1,6 @@
 using System;
 using Syroza.Selbevio.UI.Views;
 using Vernacular;
-using Differentiated;
 using Syroza.Data;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Data;
@@ -10,7 +9,6 @@ using Hyena;
 using Util;
 
 using Syroza.Selbevio.MobileCarrier.Subscription;
-using Syroza.Selbevio.MobileCarrier.Android;
 using Syroza.Selbevio.Localization;
 
 namespace Syroza.Selbevio.UI.Presenters

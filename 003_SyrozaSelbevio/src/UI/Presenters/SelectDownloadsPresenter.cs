@@ -245,7 +245,7 @@ namespace Syroza.Selbevio.UI.Presenters
             if(track != null) {
                 // Plays the whole downloads source starting at the tapped position rather than the
                 // single track.
-                SelbevioPlayerFrontend.Load (Session.CurrentUser.LimitedDownloadsKey, index);
+                SelbevioPlayerFrontend.Load (Session.CurrentUser.LimitedDownloadsKey, index, false, false);
                 NavigationManager.NavigateToNowPlaying (true);
             }
         }
@@ -288,7 +288,7 @@ namespace Syroza.Selbevio.UI.Presenters
 
         protected void view_PersonalizedRadioActivated (object sender, EventArgs args)
         {
-            SelbevioPlayerFrontend.Load (Session.CurrentUser.LimitedDownloadsKey);
+            SelbevioPlayerFrontend.Load (Session.CurrentUser.LimitedDownloadsKey, -1, false, false);
             NavigationManager.NavigateToNowPlaying (true);
         }
 

@@ -174,7 +174,7 @@ namespace Syroza.Selbevio.UI.Presenters
             View.SetStationLoadingText (text);
 
             // Index -1 leaves the starting position to the player.
-            SelbevioPlayerFrontend.Load (source_loading_key, -1, true);
+            SelbevioPlayerFrontend.Load (source_loading_key, -1, true, false);
         }
 
         private void LoadLiveStation (ObjectKey liveStreamKey, KeyedListItem item)

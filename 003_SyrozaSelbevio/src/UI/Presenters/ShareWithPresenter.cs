@@ -22,7 +22,7 @@ namespace Syroza.Selbevio.UI.Presenters {
         public ShareWithPresenter(ISharingWithView view) : base(view, false) {
             first_page_users = new ListModel<User> ();
             view.UserFilterEdited += view_UserFilterEdited;
-            View.SetEmptyText(EMPTY_STATE_TEXT);
+            View.SetEmptyText(EMPTY_STATE_TEXT, null);
             Load();
         }
         private bool IsSearchMode {
@@ -39,13 +39,12 @@ namespace Syroza.Selbevio.UI.Presenters {
             if (IsSearchMode) {
                 // With a search term in place the server search runs and the cached first page is
                 // left unchanged.
-                return SelbevioServices.WebService.SearchFollowers(search_term, callback, order: "s", index: index, count: BATCH_SIZE);
+                return SelbevioServices.WebService.SearchFollowers(search_term, callback, types: "s", start: index, count: BATCH_SIZE);
             } else {
                 var result = SelbevioServices.WebService.GetUserFollowers (callback, (ObjectKey)Session.CurrentUser,
-                    index: index,
+                    start: index,
                     count: BATCH_SIZE,
-                    user: (ObjectKey)Session.CurrentUser,
-                    order: UserFollowers_Sort.Name);
+                    sort: UserFollowers_Sort.Name);
 
                 // cache the first page results for in-memory filtering
                 if (index == 0) {
@@ -71,7 +70,7 @@ namespace Syroza.Selbevio.UI.Presenters {
             if (args != null && args.SearchQuery != null) {
                 bool empty_search_query = String.IsNullOrEmpty(args.SearchQuery);
                 string empty_state_text = empty_search_query ? EMPTY_STATE_TEXT : EMPTY_FILTER_TEXT;
-                View.SetEmptyText(empty_state_text);
+                View.SetEmptyText(empty_state_text, null);
                 // The term is trimmed, so a query of only spaces ends up empty; in search mode
                 // this leaves the full follower list showing.
                 search_term = empty_search_query ? String.Empty : args.SearchQuery.Trim();
@@ -103,7 +102,7 @@ namespace Syroza.Selbevio.UI.Presenters {
                 }
                 // The new list is marked as loaded so the view shows it, or shows the empty text,
                 // instead of a loading state.
-                filtered_list.DoneLoading (initialized: true);
+                filtered_list.DoneLoading (success: true);
                 SetList (filtered_list);
             } else {
                 SetList (first_page_users);

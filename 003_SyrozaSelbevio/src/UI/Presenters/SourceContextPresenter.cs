@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Hyena;
-using Syroza.Android.Dialog;
 using Syroza.Data;
 using Syroza.Selbevio.Commands;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Ipc.Messages;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Player;
-using Syroza.Selbevio.Resolver;
-using Syroza.Selbevio.UI.Dialogs;
 using Syroza.Selbevio.UI.Views;
 using Syroza.Selbevio.Util;
 
@@ -83,7 +80,7 @@ namespace Syroza.Selbevio.UI.Presenters {
                 SendActionMetrics(SegmentIOEventType.ViewAlbumClicked, source_obj);
                 break;
             case ContextMenuItemAction.PlayStation:
-                NavigationManager.Play (track.RadioKey, autoplay: true);
+                NavigationManager.Play (track.RadioKey, isStation: true);
                 SendActionMetrics(SegmentIOEventType.PlayStationClicked, source_obj);
                 break;
             }
@@ -98,7 +95,7 @@ namespace Syroza.Selbevio.UI.Presenters {
             var source = model as Source;
             switch (action) {
             case ContextMenuItemAction.PlayShuffle:
-                NavigationManager.PlaySource (source, shuffle: true);
+                NavigationManager.PlaySource (source, shuffled: true);
                 SendActionMetrics(SegmentIOEventType.PlayShuffledClicked, source);
                 break;
             case ContextMenuItemAction.PlaySource:
@@ -110,7 +107,7 @@ namespace Syroza.Selbevio.UI.Presenters {
                 SendActionMetrics(SegmentIOEventType.PlayStationClicked, source);
                 break;
             case ContextMenuItemAction.PlayStation:
-                NavigationManager.Play (source.RadioKey, autoplay: true);
+                NavigationManager.Play (source.RadioKey, isStation: true);
                 SendActionMetrics(SegmentIOEventType.PlayStationClicked, source);
                 // Plays the radio station keyed by source.RadioKey, unlike PlayStationSource
                 // above, which plays the source itself.
@@ -230,7 +227,7 @@ namespace Syroza.Selbevio.UI.Presenters {
                             }
                         },
                         { DialogButtonType.Neutral, new DialogButtonAttributes { Title = Vernacular.Catalog.GetString("Cancel") }}
-                    }, cancellable: true
+                    }, canCancel: true
                 );
                 // Logged when the dialog is shown, not when the user confirms, so cancelled
                 // deletes are counted too.

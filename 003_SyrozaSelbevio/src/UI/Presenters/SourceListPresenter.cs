@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Syroza.Data;
-using Syroza.UI.Views;
 
 
 using Syroza.Selbevio.Commands;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
-using Syroza.Selbevio.Data.Stream;
 using Syroza.Selbevio.Localization;
 using Syroza.Selbevio.Local;
 using Syroza.Selbevio.Net;
@@ -76,18 +74,18 @@ namespace Syroza.Selbevio.UI.Presenters {
 				Session.CurrentUser.PropertyChanged += OnCurrentUserPropertyChanged;
 			}
 
-			view.add_SourceActionActivated(view_SourceActionActivated);
-			view.add_PlayActivated(view_PlayActivated);
-			view.add_ShareActivated(view_ShareActivated);
-			view.add_FavoriteActivated(view_FavoriteActivated);
-			view.add_DownloadActivated(view_DownloadActivated);
-			view.add_ShuffleSourceActivated(view_ShuffleSourceActivated);
-			view.add_MoreFromArtistActivated(view_MoreFromArtistActivated);
-			view.add_AlbumPlaylistsActivated(view_AlbumPlaylistsActivated);
-			view.add_RecentListenersActivated(view_RecentListenersActivated);
-			view.add_LabelActivated(view_LabelActivated);
-			view.add_CommentButtonActivated(view_CommentButtonActivated);
-			view.add_RecentListenerActivated(view_RecentListenerActivated);
+			view.SourceActionActivated += view_SourceActionActivated;
+			view.PlayActivated += view_PlayActivated;
+			view.ShareActivated += view_ShareActivated;
+			view.FavoriteActivated += view_FavoriteActivated;
+			view.DownloadActivated += view_DownloadActivated;
+			view.ShuffleSourceActivated += view_ShuffleSourceActivated;
+			view.MoreFromArtistActivated += view_MoreFromArtistActivated;
+			view.AlbumPlaylistsActivated += view_AlbumPlaylistsActivated;
+			view.RecentListenersActivated += view_RecentListenersActivated;
+			view.LabelActivated += view_LabelActivated;
+			view.CommentButtonActivated += view_CommentButtonActivated;
+			view.RecentListenerActivated += view_RecentListenerActivated;
 
 			SetSource(type, key, synced_only);
 		}
@@ -133,18 +131,18 @@ namespace Syroza.Selbevio.UI.Presenters {
 				list_source.PropertyChanged -= source_PropertyChanged;
 			}
 			
-			View.remove_PlayActivated(view_PlayActivated);
-			View.remove_ShareActivated(view_ShareActivated);
-			View.remove_FavoriteActivated(view_FavoriteActivated);
-			View.remove_DownloadActivated(view_DownloadActivated);
-			View.remove_ShuffleSourceActivated(view_ShuffleSourceActivated);
-			View.remove_SourceActionActivated(view_SourceActionActivated);
-			View.remove_MoreFromArtistActivated(view_MoreFromArtistActivated);
-			View.remove_AlbumPlaylistsActivated(view_AlbumPlaylistsActivated);
-			View.remove_RecentListenersActivated(view_RecentListenersActivated);
-			View.remove_LabelActivated(view_LabelActivated);
-			View.remove_CommentButtonActivated(view_CommentButtonActivated);
-			View.remove_RecentListenerActivated(view_RecentListenerActivated);
+			View.PlayActivated -= view_PlayActivated;
+			View.ShareActivated -= view_ShareActivated;
+			View.FavoriteActivated -= view_FavoriteActivated;
+			View.DownloadActivated -= view_DownloadActivated;
+			View.ShuffleSourceActivated -= view_ShuffleSourceActivated;
+			View.SourceActionActivated -= view_SourceActionActivated;
+			View.MoreFromArtistActivated -= view_MoreFromArtistActivated;
+			View.AlbumPlaylistsActivated -= view_AlbumPlaylistsActivated;
+			View.RecentListenersActivated -= view_RecentListenersActivated;
+			View.LabelActivated -= view_LabelActivated;
+			View.CommentButtonActivated -= view_CommentButtonActivated;
+			View.RecentListenerActivated -= view_RecentListenerActivated;
 			
 			Session.ConnectionStatusChanged -= Session_ConnectionStatusChanged;
 			
@@ -255,7 +253,7 @@ namespace Syroza.Selbevio.UI.Presenters {
 						SetList(null, null);
 						return;
 					}
-					Session.ObjectModels.GetWithExtras(tk, extras,
+					Session.ObjectModels.GetWithExtras<Source>(tk, extras,
 						(sourceWithExtras) => {
 							if(Disposed) {
 								return;
@@ -294,7 +292,7 @@ namespace Syroza.Selbevio.UI.Presenters {
 							// An offline album tracks can still be updated when connected to the internet.
 							// More details about the album is hidden behind the actionsheet and backstage
 							requested_all_extras = true;
-							Session.ObjectModels.GetWithExtras(tk, offlineOnlyExtras,
+							Session.ObjectModels.GetWithExtras<T>(tk, offlineOnlyExtras,
 								(sourceWithExtras) => {
 									if(Disposed || sourceWithExtras == null) {
 										return;
@@ -323,7 +321,7 @@ namespace Syroza.Selbevio.UI.Presenters {
 						ListSource = offlineOnlySource;
 						
 						if(postExtrasTask != null) {
-							Session.ObjectModels.GetWithExtras(tk, postExtrasTask,
+							Session.ObjectModels.GetWithExtras<T>(tk, postExtrasTask,
 								(sourceWithExtras) => {
 									if(Disposed)
 										return;
@@ -767,7 +765,7 @@ namespace Syroza.Selbevio.UI.Presenters {
 				}
 			}
 
-			NavigationManager.PlaySource(ListSource, index: index, preferOfflinePlayback: synced_only);
+			NavigationManager.PlaySource(ListSource, trackIndex: index, isSyncedOnlyScope: synced_only);
 		}
 
 		private void CheckShuffle(ListModel<Track> list) {

@@ -7,7 +7,6 @@ using Syroza.Selbevio.Commands;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Reporting;
-using Syroza.Selbevio.UI.ViewModels;
 using Syroza.Selbevio.UI.Views;
 using Syroza.Selbevio.Util;
 
@@ -429,7 +428,7 @@ namespace Syroza.Selbevio.UI.Presenters
 
             var source = ContentToSource[eventArgs.ContentItem];
             // A source that is not a Source is passed as null.
-            View.ShowSourceMenu(source as Source);
+            View.ShowSourceMenu(source as Source, 0, null);
         }
 
         protected void view_FollowActivated(object sender, SpotlightContentEventArgs args)
@@ -471,7 +470,7 @@ namespace Syroza.Selbevio.UI.Presenters
 
             if( source != null && source.Seed != null && source.Seed != Session.CurrentUser )
             {
-                NavigationManager.Navigate(source.Seed as SelectableObjectModel, null);
+                NavigationManager.Navigate(source.Seed as ObjectModel, null);
             }
         }
 

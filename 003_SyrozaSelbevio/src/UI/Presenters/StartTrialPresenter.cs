@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Net.Secret;
-using Syroza.Selbevio.Net.Secret.Models;
-using Syroza.Selbevio.Placeholders.UI;
 using Syroza.Selbevio.UI.Views;
 using Syroza.Selbevio.Util;
 

@@ -6,7 +6,6 @@ using Syroza.Selbevio.Data;
 using Syroza.Selbevio.MobileCarrier.Subscription;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Net.Secret;
-using Syroza.Selbevio.Placeholders.UI;
 using Syroza.Selbevio.Player;
 using Syroza.Selbevio.UI.Views;
 using Syroza.Selbevio.Util;

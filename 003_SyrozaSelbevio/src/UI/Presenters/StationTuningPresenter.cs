@@ -9,7 +9,6 @@ using Syroza.Selbevio.Local;
 using Syroza.Selbevio.Player;
 using Syroza.Selbevio.UI.Views;
 
-using SelbevioServices = Syroza.Selbevio.Net.SelbevioService;
 
 namespace Syroza.Selbevio.UI.Presenters
 {
@@ -261,7 +260,7 @@ namespace Syroza.Selbevio.UI.Presenters
 					if (track != null && station != null) {
 						// We can't rely on the PlayerController's CurrentPlaybackKey due to
 						// the ability to launch a vote from Recent Tracks.
-						PlaybackKey playback_key = new PlaybackKey(track_key, station.ObjectKey);
+						PlaybackKey playback_key = new PlaybackKey(track_key, station.ObjectKey, 0);
 
 						StationVote vote = StationVote.Skip;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.Net;
-using Syroza.Selbevio.Placeholders.UI;
 using Syroza.Selbevio.UI.Views;
 
 namespace Syroza.Selbevio.UI.Presenters

@@ -13,7 +13,6 @@ using Syroza.Selbevio.UI.Views;
 
 using Vernacular;
 
-using SelbevioServices = Syroza.Selbevio.Net.SelbevioService;
 
 namespace Syroza.Selbevio.UI.Presenters
 {
@@ -181,7 +180,7 @@ namespace Syroza.Selbevio.UI.Presenters
 		{
 			// The loading spinner is shown after the connect request, unlike Twitter, which shows
 			// it first.
-			View.ConnectFacebook("publish_actions");
+			View.ConnectFacebook(new [] { "publish_actions" });
 			View.SetFacebookLoading(true);
 		}
 

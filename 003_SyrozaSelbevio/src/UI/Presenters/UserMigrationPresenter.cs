@@ -1,6 +1,5 @@
 using System;
 
-using Syroza.Selbevio.Linq;
 
 using Syroza.Selbevio.UI.Views;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using Hyena;
 using Hyena.Json;
 using Hyena.Net;
-using Syroza.Utilities;
 using Syroza.Data;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
@@ -16,7 +15,6 @@ using Syroza.Selbevio.Net.Secret;
 using Syroza.Selbevio.Util;
 using Syroza.Selbevio.UI.Views;
 using ObjectType = Syroza.Selbevio.Data.ObjectType;
-using Syroza.Selbevio.UI.Views.Primitives;
 
 namespace Syroza.Selbevio.UI.Presenters
 {
@@ -229,7 +227,7 @@ namespace Syroza.Selbevio.UI.Presenters
 
             // CacheOnly means this callback comes straight from the cache and never waits for the
             // network.
-            Session.ObjectModels.Get<User> (tk, cachedUser => {
+            Session.ObjectModels.Get<User> (tk.Key, cachedUser => {
                 if (Disposed) {
                     return;
                 }

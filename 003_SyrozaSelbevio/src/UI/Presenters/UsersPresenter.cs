@@ -62,12 +62,12 @@ namespace Syroza.Selbevio.UI.Presenters
 				case FOLLOWERS_FLAG_VALUE:
 					// The "location" extra is requested for each user on both lists.
 					return SelbevioServices.WebService.GetUserFollowers (callback, (ObjectKey)user,
-						index, count, secondKey: null, followersKey: null, sort: null, includeExtras: "location");
+						index, count, inCommon: null, inNetwork: null, sort: null, extras: "location");
 				
 				case FOLLOWING_FLAG_VALUE:
 				default:
 					return SelbevioServices.WebService.GetUserFollowing (callback, (ObjectKey)user,
-						index, count, allResults: null, user2Key: null, filter: null, sort: null, includeExtras: "location");
+						index, count, interleave: null, inCommon: null, activityFilter: null, sort: null, extras: "location");
 				}
 		}
 

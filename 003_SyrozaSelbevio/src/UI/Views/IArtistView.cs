@@ -4,7 +4,6 @@ using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Data;
-using Syroza.Selbevio.Subscriptions;
 using Syroza.Selbevio.Localization;
 
 namespace Syroza.Selbevio.UI.Views

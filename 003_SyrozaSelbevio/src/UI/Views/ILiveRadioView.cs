@@ -1,5 +1,4 @@
 using System;
-using Syroza.Selbevio.UI.Activities;
 
 namespace Syroza.Selbevio.UI.Views
 {

@@ -5,7 +5,7 @@ namespace Syroza.Selbevio.UI.Views
 	/// <summary>
 	/// Download selection screen with search, a download limit and a sync state.
 	/// </summary>
-	public interface ISelectDownloadsView : IListItemView<SelectDownloadListItem>, IHeaderedView, IContextMenuView
+	public interface ISelectDownloadsView : IListItemView<SelectDownloadListItem>, IListView<SelectDownloadListItem>, IHeaderedView, IContextMenuView
 	{
 		event EventHandler PersonalizedRadioActivated;
 		event EventHandler ManageDownloadsActivated;

@@ -11,7 +11,7 @@ namespace Syroza.Selbevio.UI.Views
     /// <summary>
     /// Shared contract for catalog pages with art, text, counts and social info.
     /// </summary>
-    public interface ISourceView : IFavoriteableCatalog, IPlayableCatalog, IShareableCatalog
+    public interface ISourceView : IFavoriteableCatalog, IPlayableCatalog, IShareableCatalog, IActionableCatalog, IDownloadableCatalog
     {
         event EventHandler ShuffleSourceActivated;
         event EventHandler AlbumPlaylistsActivated;

@@ -19,7 +19,7 @@ namespace Syroza.Selbevio.UI.Views
         /// <summary>
         /// progress is ignored when isIndeterminate is true.
         /// </summary>
-        void SetProgress(bool visible, bool isIndeterminate, int progress);
+        void SetProgress(bool visible, bool isIndeterminate, int progress = 0);
 
         event EventHandler SyncButtonActivated;
         void SetSyncButtonEnabled(bool enabled);

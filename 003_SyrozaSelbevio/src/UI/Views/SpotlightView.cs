@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using Syroza.Data;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
-using Syroza.Selbevio.Messaging;
 using Syroza.Selbevio.UI.Presenters;
-using Syroza.Json;
 using Syroza.Selbevio.Reporting;
 
 namespace Syroza.Selbevio.UI.Views

@@ -209,7 +209,7 @@ namespace Syroza.Selbevio.UI.Views {
 		/// Returns bool, unlike the other Show methods, so callers can tell whether a menu was
 		/// shown.
 		/// </summary>
-		bool ShowSourceMenu (Source source, int index, object userData);
+		bool ShowSourceMenu (Source source, int index = -1, object userData = null);
 		void ShowTrackMenu (Track track, int index, object userData);
 		void ShowStationMenu (IDictionary<Player.StationOptions, string> options, object userData);
 		/// <summary>
@@ -245,5 +245,109 @@ namespace Syroza.Selbevio.UI.Views {
 	{
 		string Email { get; set; }
 		event EventHandler EmailTextFieldChanged;
+	}
+
+	public interface IAlbumPlaylistsView : IListModelView<Playlist>, IContextMenuView, IHeaderedView
+	{
+	}
+
+	public interface IAlbumsAndTracksListView : IListModelView<ObjectModel>, IContextMenuView, IHeaderedView
+	{
+	}
+
+	public interface IArtistMoreLiveEventsView : IListModelScopeView<LiveEvent>, IHeaderedView
+	{
+	}
+
+	public interface IArtistMoreSourcesView : IListModelScopeView<Source>, IHeaderedView, IContextMenuView
+	{
+	}
+
+	public interface IAutomotiveRoadblockView : IView
+	{
+	}
+
+	public interface IAutomotiveSearchView : ISearchView
+	{
+	}
+
+	public interface IBaseCollectionView : IListModelScopeView<ObjectModel>, IHeaderedView, IPersonalizedRadioView, IMegaphoneView
+	{
+	}
+
+	public interface ICommentLikeListView : IListModelView<User>, IHeaderedView
+	{
+	}
+
+	public interface IDownloadAlbumAndTracksListView : IAlbumsAndTracksInCollectionListView
+	{
+	}
+
+	public interface IFavoriteAlbumAndTracksListView : IAlbumsAndTracksInCollectionListView
+	{
+	}
+
+	public interface IFavoritesView : IBaseCollectionView, IContextMenuView
+	{
+	}
+
+	public interface IHistoryView : IListModelView<ObjectModel>, IHeaderedView, IContextMenuView
+	{
+	}
+
+	public interface IInvalidRegionEmailSubmittedView : IView
+	{
+	}
+
+	public interface ILabelMoreSourcesView : IListModelView<Source>, IHeaderedView, IContextMenuView
+	{
+	}
+
+	public interface IModalSearchResultsView : ISearchResultsView
+	{
+	}
+
+	public interface INotificationNewReleasesView : IListModelView<Source>, IHeaderedView, IContextMenuView
+	{
+	}
+
+	public interface IRecentListenersView : IListModelView<User>, IHeaderedView
+	{
+	}
+
+	public interface ISearchView : IView
+	{
+	}
+
+	public interface IStationSearchResultsView : ISearchResultsView
+	{
+	}
+
+	public interface IStationsView : IListModelScopeView<ObjectModel>, IHeaderedView, IContextMenuView
+	{
+	}
+
+	public interface ISubscriptionLastStepView : IStartTrialView
+	{
+	}
+
+	public interface ITopAlbumsView : IListModelView<ObjectModel>, IContextMenuView, IHeaderedView
+	{
+	}
+
+	public interface ITopChartsView : IListModelScopeView<ObjectModel>, IHeaderedView, IContextMenuView
+	{
+	}
+
+	public interface ITopicView : IListModelView<EditorialCollectionItem>, IHeaderedView, IContextMenuView
+	{
+	}
+
+	public interface IUnlimitedUpsellView : IStartTrialView
+	{
+	}
+
+	public interface IUpgradeMultipleProductsView : ITrialEndedMultipleProductsView
+	{
 	}
 }

@@ -6,7 +6,6 @@ using Syroza.Selbevio.Net.Selbevio.Local;
 using Syroza.Data;
 using Hyena;
 using Hyena.Downloader;
-using Syroza.Utilities;
 
 namespace Syroza.Selbevio.Net.Selbevio.Local
 {
