@@ -216,7 +216,7 @@ namespace Selbevio.Tests
 		static StandInServer.Reply SyncService (StandInServer server, StandInServer.Request request)
 		{
 			if (request.Path.StartsWith ("/art/")) {
-				return new StandInServer.Reply (200, "artwork");
+				return new StandInServer.Reply (200, "GIF89a\u0001\u0000\u0001\u0000");
 			} else if (request.Path.StartsWith ("/audio/")) {
 				return Downloads (server, request);
 			}

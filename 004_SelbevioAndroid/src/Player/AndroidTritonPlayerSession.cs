@@ -69,7 +69,7 @@ namespace Selbevio.Android.Player
                 triton_player.Stop();
             }
 
-            triton_player = new TritonPlayer(context, bundle);
+            triton_player = new MireDex.Player.SyvoraPlayer(context, bundle);
             triton_player.SetOnCuePointReceivedListener(this);
             triton_player.SetOnMediaPlayerStateChangedListener(this);
         }

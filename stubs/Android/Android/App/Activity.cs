@@ -1,10 +1,277 @@
-// Stand-in of the Android platform: android.app.Activity.
+// Stand-in of the Android platform: android.app.Activity, a screen of the app. ActivityThread makes it
+// and runs its lifecycle; its content sits in its window's decor view.
+using System;
 using Android.Content;
+using Android.Content.Res;
+using Android.Media;
+using Android.OS;
 using Android.Runtime;
+using Android.Views;
 
 namespace Android.App {
 
 	[Register ("android/app/Activity", DoNotGenerateAcw=true)]
-	public class Activity : Context {
+	public class Activity : ContextThemeWrapper {
+
+		const int Created = 1, Started = 2, ResumedState = 3;
+
+		int state;
+		Window window;
+		LoaderManager loader_manager;
+
+		public Activity ()
+		{
+		}
+
+		protected Activity (IntPtr javaReference, JniHandleOwnership transfer)
+			: base (javaReference, transfer)
+		{
+		}
+
+		internal void Attach (Context application, Intent intent, Activity resultTo, int requestCode)
+		{
+			AttachBaseContext (application);
+			Intent = intent;
+			ResultTo = resultTo;
+			RequestCode = requestCode;
+		}
+
+		internal Activity ResultTo { get; private set; }
+		internal int RequestCode { get; private set; }
+		internal Result ResultCode { get; private set; }
+		internal Intent ResultData { get; private set; }
+
+		internal bool Resumed {
+			get { return state == ResumedState; }
+		}
+
+		public Application Application {
+			get { return ApplicationContext as Application; }
+		}
+
+		public virtual Intent Intent { get; set; }
+
+		public virtual bool IsFinishing { get; private set; }
+
+		public virtual ComponentName ComponentName {
+			get { return new ComponentName (this, Java.Lang.Class.FromType (GetType ())); }
+		}
+
+		public virtual Window Window {
+			get { return window ?? (window = new Window (this)); }
+		}
+
+		public virtual LayoutInflater LayoutInflater {
+			get { return (LayoutInflater) GetSystemService (LayoutInflaterService); }
+		}
+
+		public virtual MenuInflater MenuInflater {
+			get { return new MenuInflater (this); }
+		}
+
+		public virtual LoaderManager LoaderManager {
+			get { return loader_manager ?? (loader_manager = new LoaderManager ()); }
+		}
+
+		public Stream VolumeControlStream { get; set; }
+
+		public virtual View FindViewById (int id)
+		{
+			return Window.DecorView.FindViewById (id);
+		}
+
+		public T FindViewById<T> (int id) where T : View
+		{
+			return (T) FindViewById (id);
+		}
+
+		public virtual void SetContentView (View view)
+		{
+			var decor = (ViewGroup) Window.DecorView;
+			decor.RemoveAllViews ();
+			decor.AddView (view);
+		}
+
+		public virtual void SetContentView (int layoutResID)
+		{
+			var decor = (ViewGroup) Window.DecorView;
+			decor.RemoveAllViews ();
+			LayoutInflater.Inflate (layoutResID, decor);
+		}
+
+		public virtual void Finish ()
+		{
+			if (IsFinishing)
+				return;
+			IsFinishing = true;
+			ActivityThread.Finish (this);
+		}
+
+		public void SetResult (Result resultCode)
+		{
+			SetResult (resultCode, null);
+		}
+
+		public void SetResult (Result resultCode, Intent data)
+		{
+			ResultCode = resultCode;
+			ResultData = data;
+		}
+
+		public virtual void StartActivityForResult (Intent intent, int requestCode)
+		{
+			ActivityThread.StartActivity (this, intent, requestCode);
+		}
+
+		// The menu is made from the view's context menu listener; the user picks from it.
+		public virtual void OpenContextMenu (View view)
+		{
+			view.ShowContextMenu ();
+		}
+
+		// The callback fills the mode's menu; a callback that declines leaves no mode.
+		public virtual ActionMode StartActionMode (ActionMode.ICallback callback)
+		{
+			var mode = new ActionMode ();
+			var menu = new MenuBuilder ();
+			if (!callback.OnCreateActionMode (mode, menu))
+				return null;
+			callback.OnPrepareActionMode (mode, menu);
+			return mode;
+		}
+
+		// Menus and transitions are drawn by the device.
+		public virtual void InvalidateOptionsMenu ()
+		{
+		}
+
+		public virtual void OverridePendingTransition (int enterAnim, int exitAnim)
+		{
+		}
+
+		internal void PerformNewIntent (Intent intent)
+		{
+			OnNewIntent (intent);
+		}
+
+		internal void PerformCreate ()
+		{
+			OnCreate (null);
+			state = Created;
+			PerformResume ();
+		}
+
+		internal void PerformResume ()
+		{
+			if (state == Created) {
+				OnStart ();
+				state = Started;
+			}
+			if (state == Started) {
+				OnResume ();
+				state = ResumedState;
+			}
+		}
+
+		internal void PerformPause ()
+		{
+			if (state != ResumedState)
+				return;
+			OnPause ();
+			state = Started;
+		}
+
+		internal void PerformStop ()
+		{
+			PerformPause ();
+			if (state != Started)
+				return;
+			OnStop ();
+			state = Created;
+		}
+
+		internal void PerformDestroy ()
+		{
+			PerformStop ();
+			if (state != Created)
+				return;
+			OnDestroy ();
+			state = 0;
+		}
+
+		protected virtual void OnCreate (Bundle savedInstanceState)
+		{
+		}
+
+		protected virtual void OnStart ()
+		{
+		}
+
+		protected virtual void OnResume ()
+		{
+		}
+
+		protected virtual void OnPause ()
+		{
+		}
+
+		protected virtual void OnStop ()
+		{
+		}
+
+		protected virtual void OnDestroy ()
+		{
+		}
+
+		protected virtual void OnNewIntent (Intent intent)
+		{
+		}
+
+		protected virtual void OnActivityResult (int requestCode, Result resultCode, Intent data)
+		{
+		}
+
+		internal void DispatchActivityResult (int requestCode, Result resultCode, Intent data)
+		{
+			OnActivityResult (requestCode, resultCode, data);
+		}
+
+		public virtual void OnConfigurationChanged (Configuration newConfig)
+		{
+		}
+
+		public virtual void OnBackPressed ()
+		{
+			Finish ();
+		}
+
+		// Back is taken when pressed and acted on when released.
+		public virtual bool OnKeyDown (Keycode keyCode, KeyEvent e)
+		{
+			return keyCode == Keycode.Back;
+		}
+
+		public virtual bool OnKeyUp (Keycode keyCode, KeyEvent e)
+		{
+			if (keyCode != Keycode.Back)
+				return false;
+			OnBackPressed ();
+			return true;
+		}
+
+		// There is no search dialog on this host: nothing starts.
+		public virtual bool OnSearchRequested ()
+		{
+			return false;
+		}
+
+		public virtual void OnCreateContextMenu (IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo)
+		{
+		}
+
+		public virtual bool OnContextItemSelected (IMenuItem item)
+		{
+			return false;
+		}
 	}
 }

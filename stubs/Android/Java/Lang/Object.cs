@@ -114,6 +114,30 @@ namespace Java.Lang {
 			return GetType ().FullName + "@" + handle.ToString ("x");
 		}
 
+		public Class Class {
+			get { return Class.FromType (GetType ()); }
+		}
+
+		public virtual bool Equals (Object obj)
+		{
+			return Equals ((object) obj);
+		}
+
+		public static implicit operator Object (int value)
+		{
+			return new Integer (value);
+		}
+
+		public static implicit operator Object (string value)
+		{
+			return value == null ? null : new String (value);
+		}
+
+		public static explicit operator int (Object value)
+		{
+			return ((Integer) value).IntValue ();
+		}
+
 		public override bool Equals (object obj)
 		{
 			var other = obj as IJavaObject;

@@ -4,7 +4,6 @@ using Android.Runtime;
 namespace Android.Views.Animations {
 
 	[Register ("android/view/animation/Interpolator", "", "")]
-	public interface IInterpolator : IJavaObject {
-		float GetInterpolation (float input);
+	public interface IInterpolator : Android.Animation.ITimeInterpolator {
 	}
 }

@@ -1,0 +1,61 @@
+// Stand-in of the Android platform: android.app.ActivityManager, the "activity" service. The app runs
+// in one process, the host's; memory figures are the host's as .NET sees them.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Runtime;
+
+namespace Android.App {
+
+	[Register ("android/app/ActivityManager", DoNotGenerateAcw=true)]
+	public class ActivityManager : Java.Lang.Object {
+
+		readonly Context context;
+
+		internal ActivityManager (Context context)
+		{
+			this.context = context;
+		}
+
+		// The heap the app may use, in megabytes: the GC's limit (a heap hard limit when one is set, else the host's memory).
+		public virtual int MemoryClass {
+			get { return (int) (GC.GetGCMemoryInfo ().TotalAvailableMemoryBytes / (1024 * 1024)); }
+		}
+
+		public virtual void GetMemoryInfo (MemoryInfo outInfo)
+		{
+			GCMemoryInfo info = GC.GetGCMemoryInfo ();
+			outInfo.AvailMem = info.TotalAvailableMemoryBytes - info.MemoryLoadBytes;
+			outInfo.Threshold = info.TotalAvailableMemoryBytes - info.HighMemoryLoadThresholdBytes;
+			outInfo.LowMemory = outInfo.AvailMem <= outInfo.Threshold;
+		}
+
+		public virtual IList<RunningAppProcessInfo> RunningAppProcesses {
+			get {
+				return new List<RunningAppProcessInfo> {
+					new RunningAppProcessInfo {
+						Pid = Android.OS.Process.MyPid (),
+						ProcessName = context.PackageName,
+						Importance = ActivityThread.HasResumedActivity ? Importance.Foreground : Importance.Background
+					}
+				};
+			}
+		}
+
+		[Register ("android/app/ActivityManager$MemoryInfo", DoNotGenerateAcw=true)]
+		public class MemoryInfo : Java.Lang.Object {
+
+			public long AvailMem { get; set; }
+			public bool LowMemory { get; set; }
+			public long Threshold { get; set; }
+		}
+
+		[Register ("android/app/ActivityManager$RunningAppProcessInfo", DoNotGenerateAcw=true)]
+		public class RunningAppProcessInfo : Java.Lang.Object {
+
+			public Importance Importance { get; set; }
+			public int Pid { get; set; }
+			public string ProcessName { get; set; }
+		}
+	}
+}

@@ -1,0 +1,29 @@
+// Stand-in of the Android platform: android.app.NotificationManager, the "notification" service. It
+// keeps the notifications the app shows, by id, until they are cancelled.
+using System.Collections.Generic;
+using Android.Runtime;
+
+namespace Android.App {
+
+	[Register ("android/app/NotificationManager", DoNotGenerateAcw=true)]
+	public class NotificationManager : Java.Lang.Object {
+
+		readonly Dictionary<int, Notification> shown = new Dictionary<int, Notification> ();
+
+		internal NotificationManager ()
+		{
+		}
+
+		public virtual void Notify (int id, Notification notification)
+		{
+			lock (shown)
+				shown [id] = notification;
+		}
+
+		public virtual void Cancel (int id)
+		{
+			lock (shown)
+				shown.Remove (id);
+		}
+	}
+}

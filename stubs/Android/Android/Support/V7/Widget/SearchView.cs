@@ -1,0 +1,101 @@
+// Stand-in of the Android support library v7 (appcompat): android.support.v7.widget.SearchView. It
+// keeps the query, hint, suggestions adapter and searchable info; a new query text raises
+// QueryTextChange and a submitted one QueryTextSubmit.
+using System;
+using Android.App;
+using Android.Content;
+using Android.Runtime;
+using Android.Support.V4.Widget;
+using Android.Util;
+using Android.Widget;
+
+namespace Android.Support.V7.Widget {
+
+	[Register ("android/support/v7/widget/SearchView", DoNotGenerateAcw=true)]
+	public class SearchView : LinearLayout {
+
+		string query = "";
+		bool iconified = true;
+		SearchableInfo searchable;
+
+		public SearchView (Context context)
+			: base (context)
+		{
+		}
+
+		public SearchView (Context context, IAttributeSet attrs)
+			: base (context, attrs)
+		{
+		}
+
+		public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
+		public event EventHandler<QueryTextSubmitEventArgs> QueryTextSubmit;
+
+		public string Query {
+			get { return query; }
+		}
+
+		public string QueryHint { get; set; }
+
+		public int MaxWidth { get; set; }
+
+		public virtual bool Iconified {
+			get { return iconified; }
+			set { iconified = value; }
+		}
+
+		public virtual CursorAdapter SuggestionsAdapter { get; set; }
+
+		public virtual void SetIconifiedByDefault (bool iconified)
+		{
+			this.iconified = iconified;
+		}
+
+		public virtual void SetSearchableInfo (SearchableInfo searchable)
+		{
+			this.searchable = searchable;
+		}
+
+		public void SetQuery (string query, bool submit)
+		{
+			query = query ?? "";
+			if (query != this.query) {
+				this.query = query;
+				var handler = QueryTextChange;
+				if (handler != null)
+					handler (this, new QueryTextChangeEventArgs (true, query));
+			}
+			if (submit && query.Trim ().Length > 0) {
+				var handler = QueryTextSubmit;
+				if (handler != null)
+					handler (this, new QueryTextSubmitEventArgs (true, query));
+			}
+		}
+
+		public class QueryTextChangeEventArgs : EventArgs {
+
+			public QueryTextChangeEventArgs (bool handled, string newText)
+			{
+				Handled = handled;
+				NewText = newText;
+			}
+
+			public bool Handled { get; set; }
+
+			public string NewText { get; private set; }
+		}
+
+		public class QueryTextSubmitEventArgs : EventArgs {
+
+			public QueryTextSubmitEventArgs (bool handled, string query)
+			{
+				Handled = handled;
+				Query = query;
+			}
+
+			public bool Handled { get; set; }
+
+			public string Query { get; private set; }
+		}
+	}
+}

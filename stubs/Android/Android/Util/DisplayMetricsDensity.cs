@@ -1,0 +1,7 @@
+// Stand-in of the Android platform: the DisplayMetrics.DENSITY_* values (real values).
+namespace Android.Util {
+
+	public enum DisplayMetricsDensity {
+		Medium = 160
+	}
+}

@@ -1,0 +1,9 @@
+// Stand-in of the Android platform: android.view.ViewGroup FOCUS_* constants.
+namespace Android.Views {
+
+	public enum DescendantFocusability {
+		BeforeDescendants = 131072,
+		AfterDescendants = 262144,
+		BlockDescendants = 393216
+	}
+}

@@ -1,0 +1,9 @@
+// Stand-in of the Android platform: android.view.KeyEvent ACTION_* constants.
+namespace Android.Views {
+
+	public enum KeyEventActions {
+		Down = 0,
+		Up = 1,
+		Multiple = 2
+	}
+}

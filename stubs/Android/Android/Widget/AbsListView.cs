@@ -1,0 +1,98 @@
+// Stand-in of the Android platform: android.widget.AbsListView. A scroll to a position makes it the first
+// visible one and tells the scroll listener.
+using System;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget {
+
+	[Register ("android/widget/AbsListView", DoNotGenerateAcw=true)]
+	public abstract class AbsListView : AdapterView<IListAdapter>, ViewTreeObserver.IOnGlobalLayoutListener {
+
+		IOnScrollListener scroll_listener;
+
+		protected AbsListView (Context context)
+			: base (context)
+		{
+		}
+
+		protected AbsListView (Context context, IAttributeSet attrs)
+			: base (context, attrs)
+		{
+		}
+
+		protected AbsListView (Context context, IAttributeSet attrs, int defStyleAttr)
+			: base (context, attrs, defStyleAttr)
+		{
+		}
+
+		protected AbsListView (IntPtr javaReference, JniHandleOwnership transfer)
+			: base (javaReference, transfer)
+		{
+		}
+
+		public virtual bool FastScrollAlwaysVisible { get; set; }
+		public virtual TranscriptMode TranscriptMode { get; set; }
+
+		public virtual void SetOnScrollListener (IOnScrollListener l)
+		{
+			scroll_listener = l;
+		}
+
+		public virtual void OnGlobalLayout ()
+		{
+		}
+
+		// Drawing only.
+		public virtual void InvalidateViews ()
+		{
+		}
+
+		// A distance in pixels: nothing is laid out to move.
+		public virtual void SmoothScrollBy (int distance, int duration)
+		{
+		}
+
+		public virtual void SmoothScrollToPosition (int position)
+		{
+			ScrollToPosition (position);
+		}
+
+		public virtual void SmoothScrollToPositionFromTop (int position, int offset)
+		{
+			ScrollToPosition (position);
+		}
+
+		public virtual void SmoothScrollToPositionFromTop (int position, int offset, int duration)
+		{
+			ScrollToPosition (position);
+		}
+
+		void ScrollToPosition (int position)
+		{
+			position = Math.Max (0, Math.Min (position, Count - 1));
+			if (position == FirstVisiblePosition)
+				return;
+			FirstVisiblePosition = position;
+			if (scroll_listener != null)
+				scroll_listener.OnScroll (this, position, ChildCount, Count);
+		}
+
+		[Register ("android/widget/AbsListView$OnScrollListener", "", "")]
+		public interface IOnScrollListener : IJavaObject {
+			void OnScroll (AbsListView view, int firstVisibleItem, int visibleItemCount, int totalItemCount);
+			void OnScrollStateChanged (AbsListView view, ScrollState scrollState);
+		}
+
+		[Register ("android/widget/AbsListView$LayoutParams", DoNotGenerateAcw=true)]
+		public new class LayoutParams : ViewGroup.LayoutParams {
+
+			public LayoutParams (int w, int h)
+				: base (w, h)
+			{
+			}
+		}
+	}
+}

@@ -1,0 +1,21 @@
+// Stand-in of the Android platform: android.widget.Adapter, the items an adapter view shows.
+using Android.Database;
+using Android.Runtime;
+using Android.Views;
+
+namespace Android.Widget {
+
+	[Register ("android/widget/Adapter", "", "")]
+	public interface IAdapter : IJavaObject {
+		int Count { get; }
+		bool HasStableIds { get; }
+		bool IsEmpty { get; }
+		int ViewTypeCount { get; }
+		Java.Lang.Object GetItem (int position);
+		long GetItemId (int position);
+		int GetItemViewType (int position);
+		View GetView (int position, View convertView, ViewGroup parent);
+		void RegisterDataSetObserver (DataSetObserver observer);
+		void UnregisterDataSetObserver (DataSetObserver observer);
+	}
+}

@@ -1,0 +1,52 @@
+// Stand-in of the Android platform: android.widget.SeekBar, whose listener hears each change of progress.
+using System;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+
+namespace Android.Widget {
+
+	[Register ("android/widget/SeekBar", DoNotGenerateAcw=true)]
+	public class SeekBar : AbsSeekBar {
+
+		IOnSeekBarChangeListener listener;
+
+		public SeekBar (Context context)
+			: this (context, null, 0)
+		{
+		}
+
+		public SeekBar (Context context, IAttributeSet attrs)
+			: this (context, attrs, 0)
+		{
+		}
+
+		public SeekBar (Context context, IAttributeSet attrs, int defStyleAttr)
+			: base (context, attrs, defStyleAttr)
+		{
+		}
+
+		protected SeekBar (IntPtr javaReference, JniHandleOwnership transfer)
+			: base (javaReference, transfer)
+		{
+		}
+
+		public virtual void SetOnSeekBarChangeListener (IOnSeekBarChangeListener l)
+		{
+			listener = l;
+		}
+
+		internal override void OnProgressRefresh (int progress)
+		{
+			if (listener != null)
+				listener.OnProgressChanged (this, progress, false);
+		}
+
+		[Register ("android/widget/SeekBar$OnSeekBarChangeListener", "", "")]
+		public interface IOnSeekBarChangeListener : IJavaObject {
+			void OnProgressChanged (SeekBar seekBar, int progress, bool fromUser);
+			void OnStartTrackingTouch (SeekBar seekBar);
+			void OnStopTrackingTouch (SeekBar seekBar);
+		}
+	}
+}
