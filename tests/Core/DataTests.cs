@@ -143,6 +143,7 @@ namespace Selbevio.Tests
 			SpinWait.SpinUntil (() => results.Count == 2, 5000);
 			Assert.Equal (3, pages.Count);
 			pages.LoadMore ();
+			SpinWait.SpinUntil (() => results.Count == 3, 5000);
 			Assert.Equal (new[] { true, true, false }, results);
 		}
 
