@@ -62,11 +62,11 @@ namespace Selbevio.Tests
 			int hits = 0;
 			using (var server = new TestHttpServer ((request, body) => {
 				if (Interlocked.Increment (ref hits) == 1) {
-					Thread.Sleep (2000);
+					Thread.Sleep (4000);
 				}
 				return (200, "text/plain", "late");
 			})) {
-				var client = new HttpClient { DefaultResponseTimeout = TimeSpan.FromMilliseconds (300) };
+				var client = new HttpClient { DefaultResponseTimeout = TimeSpan.FromMilliseconds (1500) };
 
 				var state = Get (client, new Uri (server.BaseUri, "/slow"));
 
