@@ -13,23 +13,15 @@ using Hyena;
 using Hyena.Data;
 
 using Syroza.Selbevio;
-using Syroza.Selbevio.Cache;
 using Syroza.Selbevio.Data;
-using Syroza.Selbevio.Data.Types;
 using Syroza.Selbevio.Local;
 using Syroza.Selbevio.Local.Sync;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Player;
-using Syroza.Selbevio.Playlist;
-using Syroza.Selbevio.Rating;
-using Syroza.Selbevio.Settings;
-using Syroza.Selbevio.Tuner;
 using Syroza.Selbevio.UI;
-using Syroza.Selbevio.UI.Controllers;
 using Syroza.Selbevio.UI.Views;
 
 using Selbevio.Android.UI;
-using Selbevio.Android.UI.Activities;
 
 using Vernacular;
 

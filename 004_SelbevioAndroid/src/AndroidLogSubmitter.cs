@@ -15,7 +15,6 @@ using Hyena;
 using Syroza;
 using Syroza.Selbevio;
 using Syroza.Selbevio.Data;
-using Syroza.Services;
 using Selbevio.Android;
 using Selbevio.Android.Util;
 using Selbevio.Android.Player;
@@ -104,7 +103,7 @@ namespace Selbevio.Android
 			sb.AppendLine ("Kernel Version    : " +
 				SafeProperty (() => DeviceHelper.KernelVersion));
 			sb.AppendLine ("User Agent        : " +
-				SafeProperty (() => Settings.Get<string> ("background.useragent", null)));
+				SafeProperty (() => Syroza.Services.Settings.Get<string> ("background.useragent", null)));
 			sb.AppendLine ("Runtime           : " +
 				SafeProperty (() => DeviceHelper.CurrentRuntime));
 			sb.AppendLine ();

@@ -404,13 +404,13 @@ namespace Selbevio.Android
         public override AudioPlaybackMode PlaybackMode {
             get {
                 if (CurrentUser != null && CurrentUser.IsFreeRadio) {
-                    return AudioPlaybackMode.Stream;
+                    return AudioPlaybackMode.Normal;
                 }
                 return Syroza.Services.Settings.Get<AudioPlaybackMode> ("PlaybackModeKey");
             }
             set {
                 Syroza.Services.Settings.Set<AudioPlaybackMode> ("PlaybackModeKey",
-                                value == AudioPlaybackMode.Download && DeviceHelper.UseNativePlayback ? value : AudioPlaybackMode.Stream);
+                                value == AudioPlaybackMode.Gapless && DeviceHelper.UseNativePlayback ? value : AudioPlaybackMode.Normal);
             }
         }
 
@@ -433,7 +433,7 @@ namespace Selbevio.Android
         }
 
         private void BindToBackendPlayer () {
-            if (!MessageBus.IsConnected && CurrentSessionStatus == SessionStatus.OK) {
+            if (!MessageBus.IsConnected && CurrentSessionStatus == SessionStatus.Ready) {
                 context.BindService (new Intent (context, typeof (PlayerService)),
                                      message_bus.ConnectionManager, Bind.AutoCreate);
             }
@@ -744,7 +744,7 @@ namespace Selbevio.Android
         }
         
         private void NavigateToWebAccountSubscription () {
-            Metrics.SendSegmentEvent (SegmentIOEventType.AndroidNavigateToWebAccountSubscription);
+            Metrics.SendSegmentEvent (SegmentIOEventType.BillingNotificationUpdateClicked);
             AndroidSubscriptionHelper.OnSubscriptionButtonActivated ();
         }
     }

@@ -3,17 +3,14 @@ using System.Collections.Generic;
 using System.IO;
 using Android.Content;
 using Android.Database;
-using Android.Database.Sqlite;
 using Android.Telephony;
 using Android.Widget;
 using Hyena;
-using Syroza.Data.Databases;
 using Syroza.Selbevio;
 using Syroza.Selbevio.Local.Sqlite;
 using Syroza.Selbevio.Local.Sync;
 using Syroza.Selbevio.Player;
 using Syroza.Selbevio.UI;
-using Syroza.Selbevio.UI.Dialog;
 using Syroza.Settings;
 
 namespace Selbevio.Android
@@ -282,17 +279,17 @@ namespace Selbevio.Android
 
             if(autoSyncNewPlaylists >= 0 && autoSyncNewPlaylists <= 2)
             {
-                AutoSyncSetting autoSyncMigratedValue = AutoSyncSetting.Automatic;
+                AutoSyncSetting autoSyncMigratedValue = AutoSyncSetting.Always;
                 switch(autoSyncNewPlaylists)
                 {
                     case 0:
-                        autoSyncMigratedValue = AutoSyncSetting.Off;
+                        autoSyncMigratedValue = AutoSyncSetting.Disabled;
                         break;
                     case 1:
-                        autoSyncMigratedValue = AutoSyncSetting.Automatic;
+                        autoSyncMigratedValue = AutoSyncSetting.Always;
                         break;
                     case 2:
-                        autoSyncMigratedValue = AutoSyncSetting.Manual;
+                        autoSyncMigratedValue = AutoSyncSetting.Disabled;
                         break;
                 }
                 Set("EnableAutoSyncing", (int)autoSyncMigratedValue);
@@ -301,17 +298,17 @@ namespace Selbevio.Android
 
             if(enableHighQualityStreams >= 0 && enableHighQualityStreams <= 2)
             {
-                HighQualityStreamSetting highQualityValue = HighQualityStreamSetting.Automatic;
+                HighQualityStreamSetting highQualityValue = HighQualityStreamSetting.WifiOnly;
                 switch(enableHighQualityStreams)
                 {
                     case 0:
-                        highQualityValue = HighQualityStreamSetting.Off;
+                        highQualityValue = HighQualityStreamSetting.Disabled;
                         break;
                     case 1:
-                        highQualityValue = HighQualityStreamSetting.Automatic;
+                        highQualityValue = HighQualityStreamSetting.WifiOnly;
                         break;
                     case 2:
-                        highQualityValue = HighQualityStreamSetting.On;
+                        highQualityValue = HighQualityStreamSetting.Always;
                         break;
                 }
                 Set("EnableHighQualityStreams", (int)highQualityValue);

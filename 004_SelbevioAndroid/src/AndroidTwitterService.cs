@@ -7,7 +7,6 @@ using Android.Webkit;
 using Android.Widget;
 using Debug = System.Diagnostics.Debug;
 using Hyena;
-using Hyena.Auth;
 using Hyena.Json;
 using Selbevio.Android.Activities;
 using Android.Graphics.Drawables;

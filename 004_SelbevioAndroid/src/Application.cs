@@ -8,7 +8,6 @@ using System.Security.Cryptography.X509Certificates;
 
 using Android.App;
 using Android.Content;
-using Android.Locations;
 using Android.Net;
 using Android.OS;
 using Android.Runtime;
@@ -28,7 +27,6 @@ using Syroza.Selbevio.MobileCarrier.Subscription;
 using Syroza.Selbevio.Net.Secret;
 using Syroza.Selbevio.Player;
 using Syroza.Selbevio.Player.StateManagement;
-using Syroza.Selbevio.SelbevioServices;
 using Syroza.Selbevio.UI;
 using Syroza.Selbevio.UI.Views;
 using Syroza.Selbevio.Util;
@@ -238,7 +236,7 @@ class Application : global::Android.App.Application
 			// The local and media-service frontends share one state manager.
 			var state_manager = new PlayerStateManager (true);
 			SelbevioPlayerFrontend.SetPlayerImplementation (new AndroidPlayerFrontendLocal (this, state_manager), PlayerImplementationType.Local);
-			SelbevioPlayerFrontend.SetPlayerImplementation (new SelbevioPlayerFrontendRemote (state_manager), PlayerImplementationType.MediaService);
+			SelbevioPlayerFrontend.SetPlayerImplementation (new SelbevioPlayerFrontendRemote (state_manager), PlayerImplementationType.Remote);
 
 			ImplementationContainer<ISubscriptionHelper>.Implementation = new AndroidSubscriptionHelper (this);
 
@@ -331,7 +329,7 @@ class Application : global::Android.App.Application
 		Log.Info (TAG, "Memory Warning: OnLowMemory");
 
 		// kick main cache
-		WebService.ClearCacheItems ();
+		SelbevioServices.WebService.ClearCacheItems ();
 	}
 
 	public override void OnTerminate ()

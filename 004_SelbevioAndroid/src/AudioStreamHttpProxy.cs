@@ -359,7 +359,7 @@ namespace Selbevio.Android
 				response = new ProxyResponse () {
 					Uri = uri,
 					ContentType = resource.AudioStream != null
-						&& resource.AudioStream.ResponseType == MediaType.Mp4 ? "audio/mp4" : "audio/mpeg",
+						&& resource.AudioStream.ResponseType == MediaType.AAC ? "audio/mp4" : "audio/mpeg",
 					SendChunked = SendChunked,
 					StatusCode = range == null ? HttpStatusCode.OK : HttpStatusCode.PartialContent,
 					DirtyStream = range != null || resource.DirtyStream,
@@ -547,7 +547,7 @@ namespace Selbevio.Android
 				// players that check extensions pick the right decoder.
 				string uri = string.Format ("{0}.{1}.{2}",
 					objectKey, Guid.NewGuid().ToString(),
-					type == MediaType.Mp4 ? "mp4" : "mp3");
+					type == MediaType.AAC ? "mp4" : "mp3");
 
 				Uri = new Uri (uri, UriKind.Relative);
 			}

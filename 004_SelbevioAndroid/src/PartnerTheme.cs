@@ -6,11 +6,7 @@ using Syroza.Selbevio;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Player;
-using Syroza.Selbevio.SelbevioServices;
 using Syroza.Selbevio.UI;
-using Syroza.Selbevio.UI.Dialog;
-using Syroza.UI;
-using Syroza.UI.Dialog;
 
 namespace Selbevio.Android
 {

@@ -626,6 +626,200 @@ namespace Selbevio.Android {
 			
 			private Dimension() {
 			}
+			
+			public const int EighteenPixels = 2131427634;
+			
+			public const int FifteenPixels = 2131427635;
+			
+			public const int FullPaddingLarge = 2131427636;
+			
+			public const int GridTrackMarginBottom = 2131427637;
+			
+			public const int OfflineStoreGridImageDimension = 2131427638;
+			
+			public const int Padding = 2131427639;
+			
+			public const int PreferencesImageSize = 2131427640;
+			
+			public const int TenPixels = 2131427641;
+			
+			public const int ThreePixles = 2131427642;
+			
+			public const int TwentyPixels = 2131427643;
+			
+			public const int activity_feed_corner_radius = 2131427644;
+			
+			public const int activity_feed_icon = 2131427645;
+			
+			public const int activity_vertical_margin = 2131427646;
+			
+			public const int additional_element_padding = 2131427647;
+			
+			public const int artwork_badge_size = 2131427648;
+			
+			public const int artwork_metadata_padding = 2131427649;
+			
+			public const int artwork_player_padding = 2131427650;
+			
+			public const int artwork_player_station_padding = 2131427651;
+			
+			public const int badge_circle_padding = 2131427652;
+			
+			public const int badge_side_padding = 2131427653;
+			
+			public const int bottom_layout_height = 2131427654;
+			
+			public const int comment_reply_fade = 2131427655;
+			
+			public const int comment_reply_size = 2131427656;
+			
+			public const int connect_with_selbevio_right_margin = 2131427657;
+			
+			public const int cover_art_list_size = 2131427658;
+			
+			public const int default_padding = 2131427659;
+			
+			public const int dimen_activity_list_item_padding = 2131427660;
+			
+			public const int dimen_player_list_queued_source_image_size = 2131427661;
+			
+			public const int empty_list_downloads_margin = 2131427662;
+			
+			public const int fill_image_size = 2131427663;
+			
+			public const int grid_element_spacing = 2131427664;
+			
+			public const int grid_item_spacing = 2131427665;
+			
+			public const int headline_top_margin = 2131427666;
+			
+			public const int i_listitem_height = 2131427667;
+			
+			public const int i_listitem_spacing = 2131427668;
+			
+			public const int icon = 2131427669;
+			
+			public const int icon_cell_size = 2131427670;
+			
+			public const int list_item_header_image_size = 2131427671;
+			
+			public const int list_side_spacing = 2131427672;
+			
+			public const int medium_icon = 2131427673;
+			
+			public const int mini_player_text_size = 2131427674;
+			
+			public const int navigation_group_header_offset = 2131427675;
+			
+			public const int navigation_group_vertical_offset = 2131427676;
+			
+			public const int navigation_item_icon = 2131427677;
+			
+			public const int navigation_item_icon_fragment_icon_height = 2131427678;
+			
+			public const int navigation_item_icon_fragment_icon_width = 2131427679;
+			
+			public const int navigation_item_icon_radius = 2131427680;
+			
+			public const int new_content_identity_padding = 2131427681;
+			
+			public const int notification_image_height = 2131427682;
+			
+			public const int notification_image_width = 2131427683;
+			
+			public const int notification_large_image_height = 2131427684;
+			
+			public const int notification_large_image_width = 2131427685;
+			
+			public const int now_playing_large_artwork_max_size = 2131427686;
+			
+			public const int padding_medium = 2131427687;
+			
+			public const int player_footer_artwork_height = 2131427688;
+			
+			public const int player_footer_artwork_width = 2131427689;
+			
+			public const int position_marker_size = 2131427690;
+			
+			public const int rounded_corner_radius_small = 2131427691;
+			
+			public const int scope_action_height = 2131427692;
+			
+			public const int select_playlist_checkmark_btn_size = 2131427693;
+			
+			public const int shared_audio_icon_height = 2131427694;
+			
+			public const int shared_audio_icon_width = 2131427695;
+			
+			public const int slide_menu_offset = 2131427696;
+			
+			public const int slide_menu_shadow = 2131427697;
+			
+			public const int sliding_menu_padding_left = 2131427698;
+			
+			public const int small_padding = 2131427699;
+			
+			public const int social_connect_button_height = 2131427700;
+			
+			public const int source_photo_size = 2131427701;
+			
+			public const int spacer_xsmall = 2131427702;
+			
+			public const int spotlight_embedded_side_padding = 2131427703;
+			
+			public const int spotlight_gallery_tease_amount = 2131427704;
+			
+			public const int spotlight_grid_item_side_padding = 2131427705;
+			
+			public const int spotlight_singlet_art_padding = 2131427706;
+			
+			public const int spotlight_singlet_comment_text_size = 2131427707;
+			
+			public const int spotlight_singlet_font_size = 2131427708;
+			
+			public const int standard_inset = 2131427709;
+			
+			public const int standard_inset_half = 2131427710;
+			
+			public const int standard_inset_quad = 2131427711;
+			
+			public const int state_icon_size = 2131427712;
+			
+			public const int suggested_user_primary_text_size = 2131427713;
+			
+			public const int suggested_user_secondary_text_size = 2131427714;
+			
+			public const int synced_playlists_widget_image_size = 2131427715;
+			
+			public const int tasteday_spotlight_grid_item_tease_amount = 2131427716;
+			
+			public const int textsize_extra_large = 2131427717;
+			
+			public const int topic_headline_offset = 2131427718;
+			
+			public const int unlock_horizontal_spacing = 2131427719;
+			
+			public const int unlock_vertical_spacing = 2131427720;
+			
+			public const int update_scroll_offset = 2131427721;
+			
+			public const int user_icon_item_height = 2131427722;
+			
+			public const int user_icon_item_width = 2131427723;
+			
+			public const int user_icon_width_height = 2131427724;
+			
+			public const int vertical_spacing = 2131427725;
+			
+			public const int widget_album_art_large_size = 2131427726;
+			
+			public const int widget_album_art_medium_size = 2131427727;
+			
+			public const int widget_album_art_small_size = 2131427728;
+			
+			public const int widget_medium_min_height = 2131427729;
+			
+			public const int widget_min_height = 2131427730;
 		}
 	}
 }

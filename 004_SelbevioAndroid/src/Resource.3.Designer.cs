@@ -8,7 +8,6 @@ namespace Selbevio.Android {
 	///  Xamarin.Android resource designer.  It
 	///  should not be modified by hand.
 	/// </summary>
-	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "1.0.0.0")]
 	public partial class Resource {
 		
 		public partial class Drawable {
@@ -18,6 +17,12 @@ namespace Selbevio.Android {
 			
 			private Drawable() {
 			}
+			
+			public const int ic_action_remove_file = 2130838137;
+			
+			public const int ic_action_search = 2130838138;
+			
+			public const int search_plate_bg = 2130838139;
 		}
 		
 		public class Id {
@@ -1390,6 +1395,720 @@ namespace Selbevio.Android {
 			
 			private Id() {
 			}
+			
+			public const int PrimaryText = 2131559081;
+			
+			public const int SecondaryText = 2131559082;
+			
+			public const int WebAlertFlipper = 2131559083;
+			
+			public const int WebAlertFlipperWebView = 2131559084;
+			
+			public const int action = 2131559085;
+			
+			public const int action_dismiss = 2131559086;
+			
+			public const int action_text = 2131559087;
+			
+			public const int actionbar_child_overlay = 2131559088;
+			
+			public const int actionbar_swipe_indicator = 2131559089;
+			
+			public const int activity_stream_subsources = 2131559090;
+			
+			public const int ad_image = 2131559091;
+			
+			public const int ad_interruption_text = 2131559092;
+			
+			public const int add_track_suggestions_list = 2131559093;
+			
+			public const int album_lock = 2131559094;
+			
+			public const int album_review_id = 2131559095;
+			
+			public const int albums_and_tracks_list_more_button = 2131559096;
+			
+			public const int alert_content = 2131559097;
+			
+			public const int alert_secondary_link = 2131559098;
+			
+			public const int alert_title = 2131559099;
+			
+			public const int artist_cell = 2131559100;
+			
+			public const int artist_info_flipper = 2131559101;
+			
+			public const int artist_name_songinfo_text = 2131559102;
+			
+			public const int artist_station_loading_text = 2131559103;
+			
+			public const int artwork_container_stub = 2131559104;
+			
+			public const int artwork_image = 2131559105;
+			
+			public const int artwork_shield_view = 2131559106;
+			
+			public const int artwork_source_badge = 2131559107;
+			
+			public const int audio_effects = 2131559108;
+			
+			public const int auto_sync_full = 2131559109;
+			
+			public const int auto_sync_off = 2131559110;
+			
+			public const int auto_sync_wifi_only = 2131559111;
+			
+			public const int automotive_header_stub = 2131559112;
+			
+			public const int automotive_header_text_view = 2131559113;
+			
+			public const int badge_view = 2131559114;
+			
+			public const int birthdate = 2131559115;
+			
+			public const int birthdate_label = 2131559116;
+			
+			public const int body = 2131559117;
+			
+			public const int bodyText = 2131559118;
+			
+			public const int button_search = 2131559119;
+			
+			public const int button_youfm = 2131559120;
+			
+			public const int cancel_button = 2131559121;
+			
+			public const int cellular_quality_apollo_192 = 2131559122;
+			
+			public const int cellular_quality_group = 2131559123;
+			
+			public const int cellular_quality_plus_160 = 2131559124;
+			
+			public const int cellular_quality_premium_lossless_48 = 2131559125;
+			
+			public const int cellular_quality_stream14_320 = 2131559126;
+			
+			public const int cellular_quality_web_app_96 = 2131559127;
+			
+			public const int clear_button = 2131559128;
+			
+			public const int close_image_button = 2131559129;
+			
+			public const int contextmenu_more_buttons = 2131559130;
+			
+			public const int copyright_textview = 2131559131;
+			
+			public const int corner_image_frame = 2131559132;
+			
+			public const int critics_review_web_view = 2131559133;
+			
+			public const int current_time_text = 2131559134;
+			
+			public const int date_text_view = 2131559135;
+			
+			public const int dialogTitle = 2131559136;
+			
+			public const int discovery_container = 2131559137;
+			
+			public const int drawer_view_frame = 2131559138;
+			
+			public const int duration_time_text = 2131559139;
+			
+			public const int email_view = 2131559140;
+			
+			public const int empty_layout = 2131559141;
+			
+			public const int empty_list_image = 2131559142;
+			
+			public const int empty_list_text_container = 2131559143;
+			
+			public const int empty_list_text_primary = 2131559144;
+			
+			public const int empty_list_text_secondary = 2131559145;
+			
+			public const int error_list_go_online_button = 2131559146;
+			
+			public const int error_list_retry_button = 2131559147;
+			
+			public const int error_list_text_primary = 2131559148;
+			
+			public const int facebook_connect_switcher = 2131559149;
+			
+			public const int fine_print = 2131559150;
+			
+			public const int first_name = 2131559151;
+			
+			public const int flipper = 2131559152;
+			
+			public const int footer = 2131559153;
+			
+			public const int footer_button = 2131559154;
+			
+			public const int footer_button_next = 2131559155;
+			
+			public const int footer_button_play = 2131559156;
+			
+			public const int footer_button_prev = 2131559157;
+			
+			public const int footer_current_time_text = 2131559158;
+			
+			public const int footer_duration_time_text = 2131559159;
+			
+			public const int footer_player_seekbar = 2131559160;
+			
+			public const int footer_remote_mode_flipper = 2131559161;
+			
+			public const int footer_reviews_view = 2131559162;
+			
+			public const int footer_source_name = 2131559163;
+			
+			public const int footer_source_type = 2131559164;
+			
+			public const int footer_track_buffering_switcher = 2131559165;
+			
+			public const int footer_view = 2131559166;
+			
+			public const int fragment_oauth_authorization_button_allow = 2131559167;
+			
+			public const int fragment_oauth_authorization_button_deny = 2131559168;
+			
+			public const int fragment_oauth_authorization_revoke_footnote = 2131559169;
+			
+			public const int fragment_oauth_authorization_signed_in_label = 2131559170;
+			
+			public const int fragment_oauth_authorization_title = 2131559171;
+			
+			public const int fragment_oauth_authorization_username = 2131559172;
+			
+			public const int fragment_oauth_authorization_view_flipper = 2131559173;
+			
+			public const int fragment_oauth_authorization_warning = 2131559174;
+			
+			public const int free_stations = 2131559175;
+			
+			public const int gender = 2131559176;
+			
+			public const int grid = 2131559177;
+			
+			public const int header = 2131559178;
+			
+			public const int header_mask_container = 2131559179;
+			
+			public const int header_primary = 2131559180;
+			
+			public const int header_secondary = 2131559181;
+			
+			public const int headline_label = 2131559182;
+			
+			public const int home_button = 2131559183;
+			
+			public const int image_view = 2131559184;
+			
+			public const int last_name = 2131559185;
+			
+			public const int left_player_control_flipper = 2131559186;
+			
+			public const int left_player_control_flipper_more_button = 2131559187;
+			
+			public const int left_view = 2131559188;
+			
+			public const int list_flipper = 2131559189;
+			
+			public const int list_item_action_button = 2131559190;
+			
+			public const int list_item_badge_type_text_view = 2131559191;
+			
+			public const int list_item_badge_view = 2131559192;
+			
+			public const int list_item_explicit_textview = 2131559193;
+			
+			public const int list_item_icon_layout = 2131559194;
+			
+			public const int list_item_image_view = 2131559195;
+			
+			public const int list_item_index_view = 2131559196;
+			
+			public const int list_item_placeholder_text = 2131559197;
+			
+			public const int list_item_play_button = 2131559198;
+			
+			public const int list_item_primary_textview = 2131559199;
+			
+			public const int list_item_secondary_textview = 2131559200;
+			
+			public const int list_item_station_icon_view = 2131559201;
+			
+			public const int list_item_tertiary_textview = 2131559202;
+			
+			public const int list_item_unavailable_textview = 2131559203;
+			
+			public const int list_item_view = 2131559204;
+			
+			public const int list_item_view_flipper = 2131559205;
+			
+			public const int list_layout = 2131559206;
+			
+			public const int list_upsell_description = 2131559207;
+			
+			public const int list_upsell_image = 2131559208;
+			
+			public const int live_event_icon_primary_textview = 2131559209;
+			
+			public const int live_event_icon_secondary_textview = 2131559210;
+			
+			public const int loading_interstitial_icon = 2131559211;
+			
+			public const int loading_interstitial_icon_outline = 2131559212;
+			
+			public const int loading_interstitial_primary_button = 2131559213;
+			
+			public const int loading_interstitial_primary_text = 2131559214;
+			
+			public const int loading_interstitial_secondary_action = 2131559215;
+			
+			public const int loading_interstitial_secondary_text = 2131559216;
+			
+			public const int megaphone_layout = 2131559217;
+			
+			public const int message_text = 2131559218;
+			
+			public const int modal_fragment_holder = 2131559219;
+			
+			public const int navigation_drawer_container = 2131559220;
+			
+			public const int navigation_group_title = 2131559221;
+			
+			public const int navigation_item_indicator = 2131559222;
+			
+			public const int navigation_item_text = 2131559223;
+			
+			public const int navigation_list_adapter = 2131559224;
+			
+			public const int navigation_search_view = 2131559225;
+			
+			public const int negative_upsell_layout_all_plans_overflow = 2131559226;
+			
+			public const int negative_upsell_layout_headline = 2131559227;
+			
+			public const int negative_upsell_layout_message = 2131559228;
+			
+			public const int negative_upsell_layout_upgrade_button = 2131559229;
+			
+			public const int nevermind_button = 2131559230;
+			
+			public const int next_button = 2131559231;
+			
+			public const int notification_large_close_btn = 2131559232;
+			
+			public const int notification_large_fav = 2131559233;
+			
+			public const int notification_large_icon = 2131559234;
+			
+			public const int notification_large_play = 2131559235;
+			
+			public const int notification_large_skip = 2131559236;
+			
+			public const int notification_large_subtitle = 2131559237;
+			
+			public const int notification_large_text_top = 2131559238;
+			
+			public const int notification_large_title = 2131559239;
+			
+			public const int notification_small_close_btn = 2131559240;
+			
+			public const int notification_small_icon = 2131559241;
+			
+			public const int notification_small_play = 2131559242;
+			
+			public const int notification_small_skip = 2131559243;
+			
+			public const int notification_small_text_top = 2131559244;
+			
+			public const int notification_small_title = 2131559245;
+			
+			public const int notification_small_top_right = 2131559246;
+			
+			public const int offline_quality_apollo_192 = 2131559247;
+			
+			public const int offline_quality_group = 2131559248;
+			
+			public const int offline_quality_plus_160 = 2131559249;
+			
+			public const int offline_quality_premium_lossless_48 = 2131559250;
+			
+			public const int offline_quality_stream14_320 = 2131559251;
+			
+			public const int offline_quality_web_app_96 = 2131559252;
+			
+			public const int onboarding_view_container = 2131559253;
+			
+			public const int password = 2131559254;
+			
+			public const int player_artist_name = 2131559255;
+			
+			public const int player_button_next = 2131559256;
+			
+			public const int player_button_play = 2131559257;
+			
+			public const int player_button_prev = 2131559258;
+			
+			public const int player_button_repeat = 2131559259;
+			
+			public const int player_button_shuffle = 2131559260;
+			
+			public const int player_button_vote_down = 2131559261;
+			
+			public const int player_button_vote_up = 2131559262;
+			
+			public const int player_chromecast_button = 2131559263;
+			
+			public const int player_drag_drawer = 2131559264;
+			
+			public const int player_handle_chromecast_button = 2131559265;
+			
+			public const int player_handle_switcher = 2131559266;
+			
+			public const int player_header_close_button = 2131559267;
+			
+			public const int player_header_container = 2131559268;
+			
+			public const int player_header_current_time_text = 2131559269;
+			
+			public const int player_header_duration_time_text = 2131559270;
+			
+			public const int player_header_menu_button = 2131559271;
+			
+			public const int player_parent_frame = 2131559272;
+			
+			public const int player_playing_elsewhere_icon_footer = 2131559273;
+			
+			public const int player_remote_become_master_button = 2131559274;
+			
+			public const int player_seekbar = 2131559275;
+			
+			public const int player_stream_quality_text = 2131559276;
+			
+			public const int player_track_buffering_switcher = 2131559277;
+			
+			public const int player_track_name = 2131559278;
+			
+			public const int playerlist_item_subtitle = 2131559279;
+			
+			public const int playerlist_item_title = 2131559280;
+			
+			public const int playerlist_scroll_view = 2131559281;
+			
+			public const int playlists_container = 2131559282;
+			
+			public const int playlists_number = 2131559283;
+			
+			public const int plays_container = 2131559284;
+			
+			public const int plays_number = 2131559285;
+			
+			public const int popular_header_segmented_control = 2131559286;
+			
+			public const int popular_screen_container = 2131559287;
+			
+			public const int prev_button = 2131559288;
+			
+			public const int primary_content_view = 2131559289;
+			
+			public const int primary_label = 2131559290;
+			
+			public const int privacy_policy_view = 2131559291;
+			
+			public const int register_onboarding_grid_view = 2131559292;
+			
+			public const int register_onboarding_search_suggestions_search_container_view = 2131559293;
+			
+			public const int register_onboarding_suggestions_textview = 2131559294;
+			
+			public const int release_date = 2131559295;
+			
+			public const int remote_info_overlay_layout = 2131559296;
+			
+			public const int repeat_mode_button = 2131559297;
+			
+			public const int repeat_voting_switcher = 2131559298;
+			
+			public const int right_player_control_flipper = 2131559299;
+			
+			public const int right_player_control_flipper_favorite_button = 2131559300;
+			
+			public const int root_fragment_replaceable = 2131559301;
+			
+			public const int root_view = 2131559302;
+			
+			public const int save = 2131559303;
+			
+			public const int scroll_view = 2131559304;
+			
+			public const int searchView1 = 2131559305;
+			
+			public const int search_border = 2131559306;
+			
+			public const int search_results_listview = 2131559307;
+			
+			public const int search_suggestions_switcher = 2131559308;
+			
+			public const int secondary_label = 2131559309;
+			
+			public const int selbevio_address = 2131559310;
+			
+			public const int settings_version_number = 2131559311;
+			
+			public const int share_facebook_connect = 2131559312;
+			
+			public const int share_facebook_connect_progress = 2131559313;
+			
+			public const int share_facebook_image = 2131559314;
+			
+			public const int share_facebook_layout = 2131559315;
+			
+			public const int share_facebook_post = 2131559316;
+			
+			public const int share_facebook_subtitle = 2131559317;
+			
+			public const int share_facebook_text = 2131559318;
+			
+			public const int share_facebook_title = 2131559319;
+			
+			public const int share_link_copy = 2131559320;
+			
+			public const int share_link_layout = 2131559321;
+			
+			public const int share_selbevio_cancel = 2131559322;
+			
+			public const int share_selbevio_layout = 2131559323;
+			
+			public const int share_selbevio_post = 2131559324;
+			
+			public const int share_selbevio_user_image = 2131559325;
+			
+			public const int share_twitter_connect = 2131559326;
+			
+			public const int share_twitter_connect_progress = 2131559327;
+			
+			public const int share_twitter_layout = 2131559328;
+			
+			public const int share_twitter_post = 2131559329;
+			
+			public const int share_twitter_text = 2131559330;
+			
+			public const int sharing_thing_text_view = 2131559331;
+			
+			public const int sharing_to_text_view = 2131559332;
+			
+			public const int shuffle_button = 2131559333;
+			
+			public const int shuffle_voting_switcher = 2131559334;
+			
+			public const int side_padding = 2131559335;
+			
+			public const int sign_out = 2131559336;
+			
+			public const int sleep_timer_group = 2131559337;
+			
+			public const int sliding_menu_nav_list_container = 2131559338;
+			
+			public const int song_count_container = 2131559339;
+			
+			public const int spinner = 2131559340;
+			
+			public const int stations_search_item = 2131559341;
+			
+			public const int store_header_spacer = 2131559342;
+			
+			public const int stream_quality_text = 2131559343;
+			
+			public const int stub_header = 2131559344;
+			
+			public const int submit_region_button = 2131559345;
+			
+			public const int submit_region_email_field = 2131559346;
+			
+			public const int subtitle = 2131559347;
+			
+			public const int subtitle_label = 2131559348;
+			
+			public const int subtitle_textview = 2131559349;
+			
+			public const int suggestions_and_search_results_view_switcher = 2131559350;
+			
+			public const int suggestions_results_grid_switcher_child = 2131559351;
+			
+			public const int synced_playlist_empty_view = 2131559352;
+			
+			public const int synced_playlist_image = 2131559353;
+			
+			public const int synced_playlist_list = 2131559354;
+			
+			public const int synced_playlist_refresh = 2131559355;
+			
+			public const int synced_playlist_shuffle_btn = 2131559356;
+			
+			public const int synced_playlist_text = 2131559357;
+			
+			public const int synced_playlist_widget_root = 2131559358;
+			
+			public const int tablet_reason = 2131559359;
+			
+			public const int tablet_recommendations_row = 2131559360;
+			
+			public const int tablet_row_nonseed_title = 2131559361;
+			
+			public const int tablet_seed_source = 2131559362;
+			
+			public const int terms_of_service_view = 2131559363;
+			
+			public const int textEntry = 2131559364;
+			
+			public const int title_textview = 2131559365;
+			
+			public const int toast_msg_image = 2131559366;
+			
+			public const int toast_msg_text = 2131559367;
+			
+			public const int toolbar_title = 2131559368;
+			
+			public const int track_buffering_switcher = 2131559369;
+			
+			public const int track_info_presets = 2131559370;
+			
+			public const int track_name_songinfo_text = 2131559371;
+			
+			public const int trial_button = 2131559372;
+			
+			public const int trial_ended_fragment_layout_free_stations_button = 2131559373;
+			
+			public const int trial_ended_fragment_layout_graphic = 2131559374;
+			
+			public const int trial_ended_fragment_layout_headline = 2131559375;
+			
+			public const int trial_ended_fragment_layout_message = 2131559376;
+			
+			public const int trial_ended_fragment_layout_subscribe_button = 2131559377;
+			
+			public const int trial_headline = 2131559378;
+			
+			public const int trial_message = 2131559379;
+			
+			public const int twitter_connect_switcher = 2131559380;
+			
+			public const int update_textview = 2131559381;
+			
+			public const int upgrade_now_text = 2131559382;
+			
+			public const int upgrade_product_button = 2131559383;
+			
+			public const int upsell_feature_list = 2131559384;
+			
+			public const int upsell_options = 2131559385;
+			
+			public const int user_header_follow_button = 2131559386;
+			
+			public const int user_header_followers_layout = 2131559387;
+			
+			public const int user_header_followers_text = 2131559388;
+			
+			public const int user_header_following_layout = 2131559389;
+			
+			public const int user_header_following_text = 2131559390;
+			
+			public const int user_header_follows_text = 2131559391;
+			
+			public const int user_header_info_layout = 2131559392;
+			
+			public const int user_header_playlists_layout = 2131559393;
+			
+			public const int user_header_playlists_text = 2131559394;
+			
+			public const int user_header_songs_layout = 2131559395;
+			
+			public const int user_header_songs_text = 2131559396;
+			
+			public const int user_header_station_text = 2131559397;
+			
+			public const int user_icon_view = 2131559398;
+			
+			public const int user_migration_browse_content = 2131559399;
+			
+			public const int user_migration_browse_title = 2131559400;
+			
+			public const int user_migration_dismiss_button = 2131559401;
+			
+			public const int user_migration_favorites_content = 2131559402;
+			
+			public const int user_migration_favorites_title = 2131559403;
+			
+			public const int user_migration_home_coming_soon = 2131559404;
+			
+			public const int user_migration_home_content = 2131559405;
+			
+			public const int user_migration_home_title = 2131559406;
+			
+			public const int user_migration_introduction_title = 2131559407;
+			
+			public const int user_migration_learn_more_button = 2131559408;
+			
+			public const int user_migration_trending_content = 2131559409;
+			
+			public const int user_migration_trending_title = 2131559410;
+			
+			public const int user_name_view = 2131559411;
+			
+			public const int user_view = 2131559412;
+			
+			public const int view_flipper = 2131559413;
+			
+			public const int view_switcher = 2131559414;
+			
+			public const int vote_down_button = 2131559415;
+			
+			public const int vote_up_button = 2131559416;
+			
+			public const int voting_buttons_thums_down = 2131559417;
+			
+			public const int voting_buttons_thums_up = 2131559418;
+			
+			public const int web_view = 2131559419;
+			
+			public const int webview = 2131559420;
+			
+			public const int webview_flipper = 2131559421;
+			
+			public const int when_textview = 2131559422;
+			
+			public const int widget_artwork_image = 2131559423;
+			
+			public const int widget_info_layout = 2131559424;
+			
+			public const int widget_next = 2131559425;
+			
+			public const int widget_placeholder_image = 2131559426;
+			
+			public const int widget_placeholder_overlay = 2131559427;
+			
+			public const int widget_playpause = 2131559428;
+			
+			public const int widget_repeat = 2131559429;
+			
+			public const int widget_shuffle = 2131559430;
+			
+			public const int widget_skip = 2131559431;
+			
+			public const int wifi_quality_apollo_192 = 2131559432;
+			
+			public const int wifi_quality_group = 2131559433;
+			
+			public const int wifi_quality_plus_160 = 2131559434;
+			
+			public const int wifi_quality_premium_lossless_48 = 2131559435;
+			
+			public const int wifi_quality_stream14_320 = 2131559436;
+			
+			public const int wifi_quality_web_app_96 = 2131559437;
 		}
 	}
 }

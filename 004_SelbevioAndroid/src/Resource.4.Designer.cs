@@ -4,7 +4,6 @@ namespace Selbevio.Android {
 	
 	
 	/// <summary>Auto-generated resource definitions</summary>
-	[System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "1.0.0.0")]
 	public partial class Resource {
 		
 		public class Integer {
@@ -60,6 +59,40 @@ namespace Selbevio.Android {
 			
 			private Integer() {
 			}
+			
+			public const int cols_landscape = 2131492879;
+			
+			public const int cols_portrait = 2131492880;
+			
+			public const int column_count = 2131492881;
+			
+			public const int downloads_album_grid_columns = 2131492882;
+			
+			public const int grid_columns = 2131492883;
+			
+			public const int grid_view_span_size = 2131492884;
+			
+			public const int num_tasteday_spotlight_station_columns = 2131492885;
+			
+			public const int old_gamepad_feedback_transition_slide_in_seconds = 2131492886;
+			
+			public const int page_size = 2131492887;
+			
+			public const int playback_label_minimum_required_tracks = 2131492888;
+			
+			public const int popular_top_level_enabled = 2131492889;
+			
+			public const int recommendations_phone_per_page = 2131492890;
+			
+			public const int spotlight_carousel_max_display_items = 2131492891;
+			
+			public const int spotlight_grid_columns = 2131492892;
+			
+			public const int tablet_cols_landscape = 2131492893;
+			
+			public const int tablet_cols_portrait = 2131492894;
+			
+			public const int top_charts_folders_grid_columns = 2131492895;
 		}
 		
 		public class Layout {
@@ -748,6 +781,224 @@ namespace Selbevio.Android {
 			
 			private Layout() {
 			}
+			
+			public const int AndroidDropDownItem = 2130903266;
+			
+			public const int AndroidSpinnerDialog = 2130903267;
+			
+			public const int ExploreBanner = 2130903268;
+			
+			public const int FavoriteArtistHeader = 2130903269;
+			
+			public const int FavoriteLabelHeader = 2130903270;
+			
+			public const int FooterButtonRequiredByRadioPolicy = 2130903271;
+			
+			public const int GridView = 2130903272;
+			
+			public const int InfiniteCollectionItem = 2130903273;
+			
+			public const int ListGridItemView = 2130903274;
+			
+			public const int ListViewFragment = 2130903275;
+			
+			public const int Model = 2130903276;
+			
+			public const int ObjectListView = 2130903277;
+			
+			public const int ObjectListViewNoHeaderFooter = 2130903278;
+			
+			public const int PlaylistEditDialog = 2130903279;
+			
+			public const int SettingsFragment = 2130903280;
+			
+			public const int SourceFooter = 2130903281;
+			
+			public const int TextHeader = 2130903282;
+			
+			public const int TwitterAuthenticationDialog = 2130903283;
+			
+			public const int UserHeaderView = 2130903284;
+			
+			public const int UserMigrationFragment = 2130903285;
+			
+			public const int WebAlert = 2130903286;
+			
+			public const int activity_album_grid_item_full_width = 2130903287;
+			
+			public const int activity_list_item = 2130903288;
+			
+			public const int activity_review_item = 2130903289;
+			
+			public const int albums_and_tracks_list_more_button = 2130903290;
+			
+			public const int automotive_header = 2130903291;
+			
+			public const int automotive_roadblock = 2130903292;
+			
+			public const int automotive_search = 2130903293;
+			
+			public const int automotive_view = 2130903294;
+			
+			public const int autoplay_footer = 2130903295;
+			
+			public const int base_fragment_activity_canvas = 2130903296;
+			
+			public const int base_list_no_header = 2130903297;
+			
+			public const int catalog_header = 2130903298;
+			
+			public const int collection_header = 2130903299;
+			
+			public const int color_accent_spinner_with_empty_strings = 2130903300;
+			
+			public const int dj_recent_listener_item = 2130903301;
+			
+			public const int downloads_manage = 2130903302;
+			
+			public const int footer = 2130903303;
+			
+			public const int fragment_automotive_navigation = 2130903304;
+			
+			public const int fragment_automotive_player = 2130903305;
+			
+			public const int fragment_blurred_background_base = 2130903306;
+			
+			public const int fragment_modal_nobar = 2130903307;
+			
+			public const int fragment_modal_transparent = 2130903308;
+			
+			public const int fragment_oauth_authorization = 2130903309;
+			
+			public const int fragment_player_list = 2130903310;
+			
+			public const int fragment_stations = 2130903311;
+			
+			public const int fragment_suggested_users_buttons = 2130903312;
+			
+			public const int fragment_suggested_users_modal = 2130903313;
+			
+			public const int fragment_trial_products = 2130903314;
+			
+			public const int fragment_upgrade_products = 2130903315;
+			
+			public const int generic_catalog_page_list = 2130903316;
+			
+			public const int grid_item_view_seed = 2130903317;
+			
+			public const int grid_item_view_topic = 2130903318;
+			
+			public const int grid_search_cell = 2130903319;
+			
+			public const int header_text = 2130903320;
+			
+			public const int in_alert_megaphone = 2130903321;
+			
+			public const int layout_swipe_to_refresh = 2130903322;
+			
+			public const int layout_webview = 2130903323;
+			
+			public const int list_container = 2130903324;
+			
+			public const int list_header_item = 2130903325;
+			
+			public const int list_header_player = 2130903326;
+			
+			public const int list_item__automotive_header = 2130903327;
+			
+			public const int list_item_artwork_header = 2130903328;
+			
+			public const int list_item_button_single_line = 2130903329;
+			
+			public const int list_item_header = 2130903330;
+			
+			public const int list_item_loading = 2130903331;
+			
+			public const int list_item_track_artwork = 2130903332;
+			
+			public const int list_item_view_popular_linear = 2130903333;
+			
+			public const int list_no_header = 2130903334;
+			
+			public const int list_suggested_user = 2130903335;
+			
+			public const int list_synced_playlist_widget = 2130903336;
+			
+			public const int modal_fragment = 2130903337;
+			
+			public const int modal_fragment_wrapper_container_view = 2130903338;
+			
+			public const int modal_full_header_bar = 2130903339;
+			
+			public const int navigation_fragment = 2130903340;
+			
+			public const int navigation_group = 2130903341;
+			
+			public const int negative_upsell_layout_fragment = 2130903342;
+			
+			public const int notification_playing_large = 2130903343;
+			
+			public const int notification_playing_small = 2130903344;
+			
+			public const int player_only_footer = 2130903345;
+			
+			public const int player_source_list_item_view = 2130903346;
+			
+			public const int segmented_control_segment_automotive = 2130903347;
+			
+			public const int shelf_slider = 2130903348;
+			
+			public const int sign_up_registration_fragment = 2130903349;
+			
+			public const int sliding_menu_nav_list = 2130903350;
+			
+			public const int source_footer_reviews_view = 2130903351;
+			
+			public const int spotlight_follow_education_list_item = 2130903352;
+			
+			public const int spotlight_follow_education_list_item_header = 2130903353;
+			
+			public const int submit_region_fragment = 2130903354;
+			
+			public const int sync_manager_fragment = 2130903355;
+			
+			public const int tablet_recommendation_row = 2130903356;
+			
+			public const int takeover_modal = 2130903357;
+			
+			public const int takeover_select_promotion = 2130903358;
+			
+			public const int takeover_select_station_promotion = 2130903359;
+			
+			public const int toast_message_dialog_myspin = 2130903360;
+			
+			public const int top_charts_fragment = 2130903361;
+			
+			public const int trial_ended_fragment_layout = 2130903362;
+			
+			public const int trial_layout = 2130903363;
+			
+			public const int view_list_item_placeholder = 2130903364;
+			
+			public const int view_navigation_item = 2130903365;
+			
+			public const int view_register_onboarding_search_suggestions = 2130903366;
+			
+			public const int view_simple_messaging = 2130903367;
+			
+			public const int view_suggested_user_list_header = 2130903368;
+			
+			public const int view_upsell_button = 2130903369;
+			
+			public const int view_upsell_information = 2130903370;
+			
+			public const int view_viewprofileview = 2130903371;
+			
+			public const int widget_player_2x0 = 2130903372;
+			
+			public const int widget_player_4x0 = 2130903373;
+			
+			public const int write_comment = 2130903374;
 		}
 		
 		public class Menu {
@@ -779,6 +1030,12 @@ namespace Selbevio.Android {
 			
 			private Menu() {
 			}
+			
+			public const int SettingsAutoSyncOptions = 2131689479;
+			
+			public const int Share = 2131689480;
+			
+			public const int playlist_edit_menu = 2131689481;
 		}
 		
 		public class Raw {

@@ -2860,6 +2860,20 @@ namespace Selbevio.Android {
 			public const int write_review = 2131165407;
 			
 			public const int your_top_albums = 2131165437;
+			
+			public const int attrib_user_following = 2131166611;
+			
+			public const int attrib_user_to_follow = 2131166612;
+			
+			public const int editorial_artist_final_promo = 2131166613;
+			
+			public const int editorial_artist_final_promo_detail = 2131166614;
+			
+			public const int swipe_refresh_refreshing_text = 2131166615;
+			
+			public const int swipe_refresh_text = 2131166616;
+			
+			public const int upsell_button_title = 2131166617;
 		}
 	}
 }

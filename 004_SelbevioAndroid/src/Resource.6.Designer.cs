@@ -697,6 +697,30 @@ namespace Selbevio.Android {
 			
 			private Style() {
 			}
+			
+			public const int DialogFadeAnimation = 2131231057;
+			
+			public const int ListItemLiveEventPrimaryTextView = 2131231058;
+			
+			public const int ListItemLiveEventSecondaryTextView = 2131231059;
+			
+			public const int LiveEventPrimaryTextView = 2131231060;
+			
+			public const int LiveEventSecondaryTextView = 2131231061;
+			
+			public const int ModalFragmentWrapper_AnimationStyle = 2131231062;
+			
+			public const int SelbevioTheme = 2131231063;
+			
+			public const int Theme_DialogWhenLarge = 2131231064;
+			
+			public const int Theme_Selbevio = 2131231065;
+			
+			public const int TitleItemPrimaryTextView = 2131231066;
+			
+			public const int TitleItemSecondaryTextView = 2131231067;
+			
+			public const int user_link_text = 2131231068;
 		}
 		
 		public class Xml {

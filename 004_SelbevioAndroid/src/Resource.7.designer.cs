@@ -470,6 +470,18 @@ namespace Selbevio.Android {
 
 			private Styleable() {
 			}
+			
+			public const int ListItemView_header_view = 0;
+			
+			public const int ListItemView_isHeaderView = 0;
+			
+			public const int RoundedCornersAsyncImageView_border_color = 3;
+			
+			public const int RoundedCornersAsyncImageView_border_width = 0;
+			
+			public const int RoundedCornersAsyncImageView_corner_radius = 2;
+			
+			public const int RoundedCornersAsyncImageView_image_margin = 1;
 		}
 	}
 }

@@ -1906,6 +1906,340 @@ namespace Selbevio.Android
 			
 			// aapt resource value: 0x7f020273
 			public const int y_search = 2130838131;
+			
+			public const int HeartEmptyIcon = 2130838140;
+			
+			public const int HeartIcon = 2130838141;
+			
+			public const int abc_text_select_handle_left_mtrl = 2130838142;
+			
+			public const int abc_text_select_handle_right_mtrl = 2130838143;
+			
+			public const int action_bar_logo = 2130838144;
+			
+			public const int action_button_background = 2130838145;
+			
+			public const int album_placeholder_background = 2130838146;
+			
+			public const int album_placeholder_track = 2130838147;
+			
+			public const int albumart_notification = 2130838148;
+			
+			public const int arrow_otherarea_normal = 2130838149;
+			
+			public const int arrow_otherarea_with_text_normal = 2130838150;
+			
+			public const int arrow_otherarea_with_text_white = 2130838151;
+			
+			public const int arrow_toparea_normal = 2130838152;
+			
+			public const int arrow_toparea_with_text_normal = 2130838153;
+			
+			public const int arrow_toparea_with_text_white = 2130838154;
+			
+			public const int background_discovery = 2130838155;
+			
+			public const int background_sourceitem_selector = 2130838156;
+			
+			public const int background_sourceitemheader_selector = 2130838157;
+			
+			public const int badge_station = 2130838158;
+			
+			public const int ban_player_widget_button_background_dark_focused_state = 2130838159;
+			
+			public const int blank_icon = 2130838160;
+			
+			public const int chart_placeholder = 2130838161;
+			
+			public const int checkmark_white = 2130838162;
+			
+			public const int circle_check = 2130838163;
+			
+			public const int clickable_display_area_suggested_user = 2130838164;
+			
+			public const int connection_status_background_highlight = 2130838165;
+			
+			public const int connection_status_work_access = 2130838166;
+			
+			public const int default_background = 2130838167;
+			
+			public const int default_square_album_48dp_color = 2130838168;
+			
+			public const int default_user_icon = 2130838169;
+			
+			public const int empty_list_purchased_icon_2x = 2130838170;
+			
+			public const int empty_state_downloads = 2130838171;
+			
+			public const int favorite_player_widget_button_background_dark = 2130838172;
+			
+			public const int favorite_player_widget_button_background_dark_focused_state = 2130838173;
+			
+			public const int footer_controls_pause_to_play = 2130838174;
+			
+			public const int footer_controls_play_to_pause = 2130838175;
+			
+			public const int footer_controls_stop_to_play = 2130838176;
+			
+			public const int gridview_background = 2130838177;
+			
+			public const int highlight_blue_gradient = 2130838178;
+			
+			public const int ic_action_add_person = 2130838179;
+			
+			public const int ic_action_check = 2130838180;
+			
+			public const int ic_action_off = 2130838181;
+			
+			public const int ic_action_on = 2130838182;
+			
+			public const int ic_action_privacy_off = 2130838183;
+			
+			public const int ic_action_privacy_on = 2130838184;
+			
+			public const int ic_action_return_with_arrows_disabled = 2130838185;
+			
+			public const int ic_action_return_with_arrows_enabled = 2130838186;
+			
+			public const int ic_album_disc_outline = 2130838187;
+			
+			public const int ic_clear = 2130838188;
+			
+			public const int ic_clear_onpress = 2130838189;
+			
+			public const int ic_download = 2130838190;
+			
+			public const int ic_downloaded = 2130838191;
+			
+			public const int ic_favorite = 2130838192;
+			
+			public const int ic_favorited = 2130838193;
+			
+			public const int ic_image_placeholder = 2130838194;
+			
+			public const int ic_notif = 2130838195;
+			
+			public const int ic_play_arrow_small = 2130838196;
+			
+			public const int ic_selbevio_album_placeholder = 2130838197;
+			
+			public const int icon_check = 2130838198;
+			
+			public const int icon_cross = 2130838199;
+			
+			public const int icon_external = 2130838200;
+			
+			public const int icon_generalerror_hero = 2130838201;
+			
+			public const int icon_plus = 2130838202;
+			
+			public const int icon_sourceitemsocialrdio = 2130838203;
+			
+			public const int icon_sourceitemsocialtwitter = 2130838204;
+			
+			public const int icon_synced = 2130838205;
+			
+			public const int instant_mix = 2130838206;
+			
+			public const int launch_icon = 2130838207;
+			
+			public const int list_header_bkg = 2130838208;
+			
+			public const int list_item__selected = 2130838209;
+			
+			public const int list_item_background = 2130838210;
+			
+			public const int list_item_bkg = 2130838211;
+			
+			public const int live_dark = 2130838212;
+			
+			public const int loader_blur_wide = 2130838213;
+			
+			public const int miniplayer_station_icon_dark = 2130838214;
+			
+			public const int navigation_background = 2130838215;
+			
+			public const int navigation_background_highlight = 2130838216;
+			
+			public const int no_artwork_large = 2130838217;
+			
+			public const int nohearted_icon = 2130838218;
+			
+			public const int now_playing_indicator = 2130838219;
+			
+			public const int onboarding_search_text_cursor = 2130838220;
+			
+			public const int overflow_white = 2130838221;
+			
+			public const int placeholder_image_small = 2130838222;
+			
+			public const int placeholder_nowsource_sourceitem = 2130838223;
+			
+			public const int play_green = 2130838224;
+			
+			public const int player_buttons_loop_1 = 2130838225;
+			
+			public const int player_buttons_loop_all = 2130838226;
+			
+			public const int player_buttons_loop_off = 2130838227;
+			
+			public const int player_buttons_shuffle = 2130838228;
+			
+			public const int player_buttons_shuffle_black = 2130838229;
+			
+			public const int player_buttons_shuffle_off = 2130838230;
+			
+			public const int player_buttons_shuffle_on = 2130838231;
+			
+			public const int player_collapse_nostripe = 2130838232;
+			
+			public const int player_controls_shield_orange = 2130838233;
+			
+			public const int player_ellipsis = 2130838234;
+			
+			public const int player_ellipsis_disabled = 2130838235;
+			
+			public const int player_fav_off = 2130838236;
+			
+			public const int player_fav_off_disabled = 2130838237;
+			
+			public const int player_fav_on = 2130838238;
+			
+			public const int player_fav_on_disabled = 2130838239;
+			
+			public const int player_like_btn = 2130838240;
+			
+			public const int player_menu_collapse_nostripe = 2130838241;
+			
+			public const int player_not_liked_btn = 2130838242;
+			
+			public const int player_not_playing_live = 2130838243;
+			
+			public const int player_not_playing_live_small = 2130838244;
+			
+			public const int player_not_skip_icon = 2130838245;
+			
+			public const int player_notplaying_btn = 2130838246;
+			
+			public const int player_pause_to_play = 2130838247;
+			
+			public const int player_play_stop_black = 2130838248;
+			
+			public const int player_playing_btn = 2130838249;
+			
+			public const int player_queue_jump_indicator = 2130838250;
+			
+			public const int player_reflection = 2130838251;
+			
+			public const int player_repeat_all = 2130838252;
+			
+			public const int player_repeat_none_black = 2130838253;
+			
+			public const int player_repeat_one = 2130838254;
+			
+			public const int player_skip_btn_small = 2130838255;
+			
+			public const int player_slipthumb = 2130838256;
+			
+			public const int player_stop_to_play_stop_black = 2130838257;
+			
+			public const int player_thumb_down_liked = 2130838258;
+			
+			public const int player_thumb_up = 2130838259;
+			
+			public const int player_thumb_up_liked = 2130838260;
+			
+			public const int player_widget_placeholder = 2130838261;
+			
+			public const int playerart_default = 2130838262;
+			
+			public const int playlist_icon_temp = 2130838263;
+			
+			public const int search_clear_normal = 2130838264;
+			
+			public const int search_cursor = 2130838265;
+			
+			public const int search_edittext_background = 2130838266;
+			
+			public const int segmented_control_tab = 2130838267;
+			
+			public const int segmented_control_tab_highlighted = 2130838268;
+			
+			public const int segmentedcontrols_background_selected_automotive = 2130838269;
+			
+			public const int selbevio_background = 2130838270;
+			
+			public const int selector_list_item_background = 2130838271;
+			
+			public const int shadow = 2130838272;
+			
+			public const int shadow_discovery_header = 2130838273;
+			
+			public const int station_attribution_echonest = 2130838274;
+			
+			public const int status_icon_51 = 2130838275;
+			
+			public const int stream_live_icon_green = 2130838276;
+			
+			public const int style_largeavatar_brand = 2130838277;
+			
+			public const int sync = 2130838278;
+			
+			public const int sync_complete = 2130838279;
+			
+			public const int tasteday_more_artists_menu_button = 2130838280;
+			
+			public const int text_cursor_drawable = 2130838281;
+			
+			public const int thumb_down_filled = 2130838282;
+			
+			public const int thumb_down_item = 2130838283;
+			
+			public const int thumb_up_filled = 2130838284;
+			
+			public const int thumb_up_item = 2130838285;
+			
+			public const int tile_live_radio_favorite = 2130838286;
+			
+			public const int tile_live_radio_favorite_enabled = 2130838287;
+			
+			public const int toast_msg_error = 2130838288;
+			
+			public const int toast_msg_success = 2130838289;
+			
+			public const int track_list_item_radio_add = 2130838290;
+			
+			public const int trial_ended_circle = 2130838291;
+			
+			public const int unknown_artist_body = 2130838292;
+			
+			public const int unlock_avatar_progress = 2130838293;
+			
+			public const int user_picture = 2130838294;
+			
+			public const int video_pause = 2130838295;
+			
+			public const int video_play = 2130838296;
+			
+			public const int video_stop = 2130838297;
+			
+			public const int wide_header_icon_mask = 2130838298;
+			
+			public const int wide_header_icon_mask_wide = 2130838299;
+			
+			public const int widget_player_repeat_all_selector = 2130838300;
+			
+			public const int widget_player_repeat_off_selector = 2130838301;
+			
+			public const int widget_player_repeat_track_selector = 2130838302;
+			
+			public const int widget_player_shuffle_off_selector = 2130838303;
+			
+			public const int widget_player_shuffle_on_selector = 2130838304;
+			
+			public const int widget_playpause_button_pause_selector = 2130838305;
+			
+			public const int widget_playpause_button_play_selector = 2130838306;
 		}
 	}
 }

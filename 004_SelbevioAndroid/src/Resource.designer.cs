@@ -97,6 +97,30 @@ namespace Selbevio.Android {
 			
 			private Animation() {
 			}
+			
+			public const int Down_from_active = 2130968601;
+			
+			public const int Up_from_middle = 2130968602;
+			
+			public const int badge_update_loading = 2130968603;
+			
+			public const int clockwise_rotation_2s = 2130968604;
+			
+			public const int enter_from_left = 2130968605;
+			
+			public const int enter_from_right = 2130968606;
+			
+			public const int exit_to_left = 2130968607;
+			
+			public const int exit_to_right = 2130968608;
+			
+			public const int hold = 2130968609;
+			
+			public const int navigation_hide = 2130968610;
+			
+			public const int navigation_show = 2130968611;
+			
+			public const int rotate_sync = 2130968612;
 		}
 		
 		public partial class Array {
@@ -730,6 +754,20 @@ namespace Selbevio.Android {
 			
 			private Boolean() {
 			}
+			
+			public const int blur_background_horizontal = 2131296265;
+			
+			public const int enable_image_fading = 2131296266;
+			
+			public const int fade_images = 2131296267;
+			
+			public const int image_fade_enabled = 2131296268;
+			
+			public const int isTablet = 2131296269;
+			
+			public const int option_cross_fade_artwork = 2131296270;
+			
+			public const int supports_heavy_animation = 2131296271;
 		}
 		
 		public partial class Color {
@@ -1154,6 +1192,84 @@ namespace Selbevio.Android {
 			
 			private Color() {
 			}
+			
+			public const int AAAAAA = 2131361930;
+			
+			public const int D0D0D0 = 2131361931;
+			
+			public const int album_placeholder_grid = 2131361932;
+			
+			public const int background_unavailableitem = 2131361933;
+			
+			public const int badge_following = 2131361934;
+			
+			public const int badge_following_text = 2131361935;
+			
+			public const int badge_type_text_live_color = 2131361936;
+			
+			public const int black_42pct = 2131361937;
+			
+			public const int black_grey_selector = 2131361938;
+			
+			public const int completed_white = 2131361939;
+			
+			public const int content_default_primary_text_color = 2131361940;
+			
+			public const int dark_wide_header_icon_background = 2131361941;
+			
+			public const int effective_white = 2131361942;
+			
+			public const int gray_darkest = 2131361943;
+			
+			public const int gray_medium = 2131361944;
+			
+			public const int header = 2131361945;
+			
+			public const int header_icon_background = 2131361946;
+			
+			public const int header_icon_text_color = 2131361947;
+			
+			public const int image_overlay = 2131361948;
+			
+			public const int image_placeholder_color = 2131361949;
+			
+			public const int light_grey_selector = 2131361950;
+			
+			public const int list_item_unavailable = 2131361951;
+			
+			public const int miniplayer_drawer_indicator_text = 2131361952;
+			
+			public const int opaque_black = 2131361953;
+			
+			public const int player_artwork_color_filter = 2131361954;
+			
+			public const int purple_blue_selector = 2131361955;
+			
+			public const int red = 2131361956;
+			
+			public const int selbevio_blue_selector = 2131361957;
+			
+			public const int selbevio_dark_blue = 2131361958;
+			
+			public const int selbevio_light_blue = 2131361959;
+			
+			public const int selbevio_loading_interstitial_background = 2131361960;
+			
+			public const int selbevio_white = 2131361961;
+			
+			public const int spotlight_list_background_color = 2131361962;
+			
+			public const int subtitle = 2131361963;
+			
+			public const int teal = 2131361964;
+			
+			public const int textColorPrimary = 2131361965;
+			
+			public const int unavailable_list_item = 2131361966;
+			
+			public const int white = 2131361967;
+			
+			public const int wide_header_icon_background = 2131361968;
 		}
 	}
 }

@@ -6,7 +6,6 @@ using Syroza.Selbevio;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Player;
-using Syroza.Selbevio.SelbevioServices;
 using Syroza.Selbevio.Util;
 using Selbevio.Android.UI;
 using Selbevio.Android.Util;
@@ -38,7 +37,7 @@ namespace Selbevio.Android {
                 case 2131559069:
                     // The load and navigation run inside the callback; result.Result is passed on
                     // without a null check.
-                    WebService.GetSource(
+                    SelbevioServices.WebService.GetSource(
                         "a320309",
                         new SelbevioResultCallback<Source>(result => {
                             Source source = result.Result;
@@ -47,7 +46,7 @@ namespace Selbevio.Android {
                         }));
                     break;
                 case 2131559070:
-                    WebService.GetSource(
+                    SelbevioServices.WebService.GetSource(
                         "p54900",
                         new SelbevioResultCallback<Source>(result => {
                             Source source = result.Result;

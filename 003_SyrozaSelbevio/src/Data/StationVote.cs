@@ -10,7 +10,8 @@ namespace Syroza.Selbevio.Data {
 
     public enum StationAttributionSourceType {
         None,
-        BandPage
+        BandPage,
+        WebServices
     }
 
     public enum StationAttributionSourceSize {

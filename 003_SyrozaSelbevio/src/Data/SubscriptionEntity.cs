@@ -16,7 +16,11 @@ namespace Syroza.Selbevio.Data
         Web,
         Unlimited,
         FamilyPlan,
-        Select
+        Select,
+        Trial,
+        UltimatePromotion,
+        PlusYearly,
+        UltimateHardware
     }
 
     /// <summary>

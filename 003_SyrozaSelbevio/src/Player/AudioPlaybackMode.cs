@@ -6,6 +6,7 @@ namespace Syroza.Selbevio.Player
     public enum AudioPlaybackMode
     {
         Normal,
-        Gapless
+        Gapless,
+        RemoteStreaming
     }
 }

@@ -59,7 +59,9 @@ namespace Syroza.Selbevio.Player {
 		Playing,
 		Stopped,
 		TrackEnded,
-		TrackReady
+		TrackReady,
+		PausedBuffering,
+		PausedInBackground
 	}
 
 	public enum RepeatMode {
@@ -135,7 +137,9 @@ namespace Syroza.Selbevio.Player {
 		HTTPResponseNotFound,
 		HTTPResponseServerError,
 		LiveStreamFailed,
-		LiveStreamGeoblocked
+		LiveStreamGeoblocked,
+		FileNotFoundBadConnection,
+		NoInternetConnectivity
 	}
 
 	/// <summary>

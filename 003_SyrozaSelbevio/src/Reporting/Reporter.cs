@@ -68,6 +68,8 @@ namespace Syroza.Selbevio.Reporting {
 		[StringValue("Carousel")]
 		Carousel,
 		[StringValue("Search")]
-		Search
+		Search,
+		[StringValue("Grid")]
+		Grid
 	}
 }

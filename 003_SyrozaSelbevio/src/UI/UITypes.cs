@@ -83,6 +83,8 @@ namespace Syroza.Selbevio.UI {
 		Error,
 		Empty,
 		Loaded,
+		SelectInitialArtist,
+		Unknown,
 		LoadStarted = Loading,
 		ErrorEmptyList = Empty
 	}
@@ -184,12 +186,16 @@ namespace Syroza.Selbevio.UI {
 		Stations,
 		AlbumsAndSongs,
 		StationsTopRadio,
-		AllNew
+		AllNew,
+		Radio,
+		PopularNews,
+		PopularStationsGenre,
+		PopularSearchRecentSearches
 	}
 
 	/// <summary>
-	/// Has the same members in the same order as SourceCollectionState, so their integer values
-	/// coincide.
+	/// Starts with the members of SourceCollectionState in the same order, so their integer
+	/// values coincide; the badges the views draw besides those follow.
 	/// </summary>
 	public enum SourceBadgeState {
 		None,
@@ -197,7 +203,14 @@ namespace Syroza.Selbevio.UI {
 		WillSync,
 		Syncing,
 		Synced,
-		Following
+		Following,
+		RadioSeedAdd,
+		SourceUnavailable,
+		Loading,
+		AnonymousPlaylist,
+		Like,
+		Actionable,
+		PendingPlaybackDownload
 	}
 
 	public enum SourceCollectionState {
@@ -247,6 +260,8 @@ namespace Syroza.Selbevio.UI {
 	public enum ToastType {
 		Success,
 		Error,
+		Notice,
+		Info = Notice,
 		Good = Success,
 		Complete = Success,
 		Bad = Error

@@ -160,5 +160,17 @@ namespace Syroza.Selbevio.Util
 
 		[StringValueAttribute("UTM Attributed")]
 		UTMAttributed,
+
+		[StringValueAttribute("Nav Search Source Card")]
+		NavSearchSourceCard,
+
+		[StringValueAttribute("Search Card Interact")]
+		SearchCardInteract,
+
+		[StringValueAttribute("Search Suggestion Closed")]
+		SearchSuggestionClose,
+
+		[StringValueAttribute("Search Suggestion Show More")]
+		SearchSuggestionShowMore,
 	}
 }

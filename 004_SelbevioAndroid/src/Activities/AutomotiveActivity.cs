@@ -4,7 +4,6 @@ using Android.OS;
 using Syroza.Selbevio;
 using Syroza.Selbevio.UI;
 using Syroza.Selbevio.UI.Presenters;
-using Syroza.Selbevio.UI.Models;
 using System;
 using Syroza.Selbevio.UI.Views;
 using Selbevio.Android.Fragments;

@@ -197,7 +197,7 @@ namespace Selbevio.Android.Activities
 			this.Window.DecorView.SetBackgroundDrawable (null);
 			lazy_rc_helper = new Lazy<RemoteControlHelper> (() => new RemoteControlHelper (this, new ComponentName (this, Java.Lang.Class.FromType (typeof(RemoteControlReceiver)))));
 			VolumeControlStream = Stream.Music;
-			Application.Instance.ForegroundActivity = this;
+			Selbevio.Android.Application.Instance.ForegroundActivity = this;
 			var inflater = LayoutInflater.From(this);
 
 			var layout_group = inflater.Inflate (Resource.Layout.base_fragment_activity_canvas, null, false);
@@ -331,7 +331,7 @@ namespace Selbevio.Android.Activities
 			else
 			{
 				fragmentContainer.SetPadding(0,0,0,0);
-				PlayerSlider.HidePlayerAsFooter (animated);
+				PlayerSlider.HidePlayerAsFooter (animated, null);
 			}
 		}
 
@@ -610,8 +610,8 @@ namespace Selbevio.Android.Activities
 				RemoteControlHelper.RegisterMediaButtons (false, false);
 			}
 
-			Application.Instance.SetForeground (true);
-			Application.Instance.ForegroundActivity = this;
+			Selbevio.Android.Application.Instance.SetForeground (true);
+			Selbevio.Android.Application.Instance.ForegroundActivity = this;
 
 			// trigger local music manual scan if needed
 			var provider = FileStorage.ExternalStorageProvider;
@@ -642,8 +642,8 @@ namespace Selbevio.Android.Activities
 			// Dialogs are hidden on pause and shown again by Redisplay on resume.
 			DialogManager.Hide ();
 			// Cleared so no code treats a paused activity as the foreground one.
-			Application.Instance.ForegroundActivity = null;
-			Application.Instance.SetForeground (false);
+			Selbevio.Android.Application.Instance.ForegroundActivity = null;
+			Selbevio.Android.Application.Instance.SetForeground (false);
 			NavigationManager.PersistCurrentNavigationData();
 			ImplementationContainer<IConnectSession>.Implementation.OnSuspended ();
 		}

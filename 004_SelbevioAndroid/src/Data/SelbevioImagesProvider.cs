@@ -16,7 +16,6 @@ using Java.IO;
 using Hyena;
 
 using Syroza.Android;
-using Syroza.Android.Data;
 using Syroza.Android.UI;
 using Syroza.Android.UI.Drawables;
 using Syroza.Data;
@@ -143,7 +142,7 @@ namespace Selbevio.Android.Data {
                     Log.Error(TAG, "OpenFile: Failed to fetch object for {0}:({1}x{2})", objKeyStr, width, height);
                     wait.Set();
                 }
-            }, ObjectModelLoadBehavior.LoadIfNeeded);
+            }, ObjectModelLoadBehavior.PreferCache);
 
             // Blocks the calling binder thread until a callback signals. Every callback path must
             // call Set, or this call never returns.

@@ -1,7 +1,5 @@
 using System;
-using Syroza.Android.UI.Fragments;
 using Syroza.Selbevio.Data;
-using Selbevio.Android.Filters;
 using Selbevio.Android.UI;
 using Selbevio.Android.UI.Adapters;
 using Syroza.Selbevio.UI.Presenters;

@@ -12,7 +12,7 @@ using Android.Views;
 using Vernacular;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Net;
-using Syroza.Selbevio.SelbevioServices;
+using static Syroza.Selbevio.SelbevioServices;
 using Syroza.Selbevio.UI;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.UI.Views;

@@ -1,14 +1,12 @@
 using Selbevio.Android.UI;
 using Selbevio.Android.UI.Adapters;
 using Syroza.Data;
-using Syroza.Data.Loader;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.UI;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.UI.Views;
 using Android.OS;
-using Syroza.Selbevio.Data.Adapters;
 
 namespace Selbevio.Android.Fragments
 {

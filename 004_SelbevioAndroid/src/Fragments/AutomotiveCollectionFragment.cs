@@ -53,7 +53,7 @@ namespace Selbevio.Android.Fragments
             }
             
             // The state is set to HasData even for an empty list.
-            State = ListViewState.HasData;
+            State = ListViewState.Loaded;
         }
         
         public event System.EventHandler<CollectionNavigationEventArgs> NavItemActivated;

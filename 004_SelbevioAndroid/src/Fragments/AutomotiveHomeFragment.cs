@@ -13,9 +13,7 @@ using Syroza.Android.UI;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.Localization;
-using Syroza.Selbevio.Network;
 using Syroza.Selbevio.UI.Presenters;
-using Syroza.Selbevio.UI.Controls;
 using Syroza.Selbevio.UI.Views;
 
 using Vernacular;

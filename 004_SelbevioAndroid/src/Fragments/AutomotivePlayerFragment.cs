@@ -342,9 +342,9 @@ namespace Selbevio.Android.Fragments
 		{
 			// Any mode other than RepeatTrack or RepeatAll shows the loop-off icon.
 			int resource = Resource.Drawable.player_buttons_loop_off;
-			if (repeatMode == RepeatMode.RepeatTrack) {
+			if (repeatMode == RepeatMode.One) {
 				resource = Resource.Drawable.player_buttons_loop_1;
-			} else if (repeatMode == RepeatMode.RepeatAll) {
+			} else if (repeatMode == RepeatMode.All) {
 				resource = Resource.Drawable.player_buttons_loop_all;
 			}
 			repeat_mode_button.SetImageDrawable (Resources.GetDrawable (resource));

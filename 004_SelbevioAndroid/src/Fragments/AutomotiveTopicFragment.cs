@@ -20,7 +20,6 @@ using Syroza.Selbevio.UI.Views;
 using Syroza.Android;
 using Syroza.Android.UI;
 
-using Swordfish;
 using Selbevio.Android.UI;
 using Selbevio.Android.UI.Adapters;
 

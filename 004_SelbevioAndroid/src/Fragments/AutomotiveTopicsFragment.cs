@@ -17,7 +17,6 @@ using Syroza.Selbevio.UI.Views;
 using Syroza.Android;
 using Syroza.Android.UI;
 
-using Swordfish;
 using Selbevio.Android.UI;
 using Selbevio.Android.UI.Adapters;
 
@@ -31,8 +30,7 @@ namespace Selbevio.Android.Fragments
 		protected override void CreatePresenters (Bundle savedInstanceState)
 		{
 			base.CreatePresenters (savedInstanceState);
-			// The presenter is asked for featured topics only, not the full topic list.
-			AddPresenter (() => new TopicsPresenter(this, featured_only: true));
+			AddPresenter (() => new TopicsPresenter(this));
 		}
 		
 		protected override Selbevio.Android.UI.Adapters.AutomotiveTopicsListAdapter CreateAdapter(Syroza.Selbevio.Data.Models.ListModel<Topic> list)

@@ -4,24 +4,18 @@ using Android.Views;
 using Android.Widget;
 using Android.Util;
 using Android.OS;
-using Android.Preferences;
 
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
-using Syroza.Selbevio.Sync;
 using Syroza.Selbevio.Localization;
 using Syroza.Selbevio.UI;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.UI.Views;
 
-using MySpin.SpinnerManager;
 
-using Selbevio.Android.Metrics;
 using Selbevio.Android.Util;
 using Selbevio.Android.UI;
 using Selbevio.Android.UI.Adapters;
-using Selbevio.Android.UI.SlidingMenu;
-using Selbevio.Android.UI.Notifications;
 
 using Stream = System.IO.Stream;
 

@@ -266,7 +266,7 @@ namespace Selbevio.Android.Fragments
 			if (ShowDragLoadingIndicator)
 				return;
 
-			RaiseLoadActivated (ListLoadType.Reload);
+			RaiseLoadActivated (ListLoadType.Refresh);
 		}
 
 		public override void OnSideNavOpen ()
@@ -338,7 +338,7 @@ namespace Selbevio.Android.Fragments
 
 		private void retry_button_Click (object sender, EventArgs e)
 		{
-			RaiseLoadActivated (ListLoadType.Retry);
+			RaiseLoadActivated (ListLoadType.Refresh);
 		}
 
 		private void go_online_button_Click (object sender, EventArgs e)
@@ -529,7 +529,7 @@ namespace Selbevio.Android.Fragments
 
 		public void OnRefresh (object sender, EventArgs args)
 		{
-			RaiseLoadActivated (ListLoadType.Reload);
+			RaiseLoadActivated (ListLoadType.Refresh);
 		}
 		
 		protected void AddMegaphone(AbsListView listView, ViewGroup container)

@@ -29,9 +29,9 @@ namespace Selbevio.Android.Fragments
         {
         }
 
-        public event EventHandler<Util.EventArgs<int>> TrackActivated;
-        public event EventHandler<Util.EventArgs<int>> UserActivated;
-        public event EventHandler<Util.EventArgs<int>> LikeActivated;
+        public event EventHandler<global::Util.EventArgs<int>> TrackActivated;
+        public event EventHandler<global::Util.EventArgs<int>> UserActivated;
+        public event EventHandler<global::Util.EventArgs<int>> LikeActivated;
         public event EventHandler WriteReviewActivated;
 
         protected override void CreatePresenters (Bundle savedInstanceState)

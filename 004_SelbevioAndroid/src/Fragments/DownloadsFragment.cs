@@ -8,7 +8,6 @@ using Android.Widget;
 using Android.Util;
 using Android.Content.Res;
 
-using MySpin.SpinnerManager;
 
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
@@ -17,11 +16,8 @@ using Syroza.Selbevio.UI;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.UI.Views;
 
-using Selbevio.Android.App;
 using Selbevio.Android.UI;
 using Selbevio.Android.UI.Adapters;
-using Selbevio.Android.UI.SlidingMenu;
-using Selbevio.Android.Settings;
 using Selbevio.Android.Util;
 
 namespace Selbevio.Android.Fragments
@@ -52,7 +48,7 @@ namespace Selbevio.Android.Fragments
 		protected override void CreatePresenters (Bundle savedInstanceState)
 		{
 			base.CreatePresenters (savedInstanceState);
-			AddPresenter (() => new DownloadsPresenter (this, initialDelay: 250, respondToChanges: true));
+			AddPresenter (() => new DownloadsPresenter (this));
 		}
 			
 		protected override View CreateView (LayoutInflater inflater, ViewGroup parent, Bundle onSaveInstanceState)
@@ -157,7 +153,7 @@ namespace Selbevio.Android.Fragments
 		{
 			// A vertical container becomes the single header, so the manage-downloads and
 			// personalized radio rows scroll together.
-			var headerParent = new LinearLayout (Activity){ Orientation = Orientation.Vertical };
+			var headerParent = new LinearLayout (Activity){ Orientation = global::Android.Widget.Orientation.Vertical };
 			listView.AddHeaderView(headerParent);
 
 			var manage_downloads = CreateManageDownloadsHeaderView (showBottomBorder);

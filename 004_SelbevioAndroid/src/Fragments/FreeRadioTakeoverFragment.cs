@@ -5,15 +5,11 @@ using Android.Views;
 using Android.Views.Animations;
 using Android.Webkit;
 using Android.Widget;
-using Syroza.Android.UI.Extensions;
-using Syroza.Android.UI.Web;
 using Syroza.Data;
-using Syroza.Selbevio.Entities;
 using Syroza.Selbevio.UI;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.UI.Views;
 using Selbevio.Android.UI.Adapters;
-using Selbevio.Android.UI.Extensions;
 
 namespace Selbevio.Android.Fragments
 {

@@ -7,8 +7,6 @@ using Android.Widget;
 using Android.Views.InputMethods;
 using Android.Graphics.Drawables;
 using Android.Content;
-using Syroza.Selbevio.UI.Views.Activity;
-using Syroza.Selbevio.UI.Presenters.Activity;
 using Android.Text;
 using Android.Text.Method;
 

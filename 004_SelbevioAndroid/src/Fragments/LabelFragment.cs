@@ -15,8 +15,7 @@ using Selbevio.Android;
 using Selbevio.Android.UI;
 using Selbevio.Android.UI.Adapters;
 using Object = Syroza.Selbevio.Data.ObjectModel;
-using Syroza.Selbevio.UI.Views.TransientPresenters;
-using Syroza.Selbevio.SelbevioServices;
+using static Syroza.Selbevio.SelbevioServices;
 
 namespace Selbevio.Android.Fragments
 {

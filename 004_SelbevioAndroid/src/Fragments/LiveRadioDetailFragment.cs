@@ -132,7 +132,7 @@ namespace Selbevio.Android.Fragments {
         }
       });
       // Success is set only after the adapter is in place.
-      State = ListViewState.Success;
+      State = ListViewState.Loaded;
     }
 
     public event EventHandler PlayActivated;
@@ -216,7 +216,7 @@ namespace Selbevio.Android.Fragments {
 
     #region RecentListenersView implementation
 
-    public event EventHandler<EventArgs<int>> UserSelected;
+    public event EventHandler<global::Util.EventArgs<int>> UserSelected;
 
     public void SetUserListItems(IList<Syroza.Selbevio.UI.ListItem> userListItems) {
       // clean up any old numbers...
@@ -239,7 +239,7 @@ namespace Selbevio.Android.Fragments {
       set {
         recent_listeners_state = value;
         // Only Success shows the section; other states store the value and never hide it again.
-        if (value == ListViewState.Success) {
+        if (value == ListViewState.Loaded) {
           Adapter.ShowLiveRadioSection(LiveRadioSectionType.RecentListeners);
         }
       }
@@ -248,7 +248,7 @@ namespace Selbevio.Android.Fragments {
     void OnUserSelected(object itemListener, int position, int section, Syroza.Selbevio.UI.ListItem listItem) {
       // Only the position is passed on; section and item are dropped, so subscribers must map the
       // index to their own data.
-      if (UserSelected != null) UserSelected(this, new Util.EventArgs<int>(position));
+      if (UserSelected != null) UserSelected(this, new global::Util.EventArgs<int>(position));
     }
 
     #endregion
@@ -294,8 +294,8 @@ namespace Selbevio.Android.Fragments {
       get { return recently_played_tracks_state; }
       set {
         recently_played_tracks_state = value;
-        if (value == ListViewState.Success) {
-          Adapter.ShowLiveRadioSection(LiveRadioSectionType.Tracks);
+        if (value == ListViewState.Loaded) {
+          Adapter.ShowLiveRadioSection(LiveRadioSectionType.RecentlyPlayed);
         }
       }
     }

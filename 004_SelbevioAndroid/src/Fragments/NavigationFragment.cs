@@ -26,7 +26,6 @@ using Selbevio.Android.UI.Adapters;
 using Selbevio.Android.Data;
 using Selbevio.Android.Util;
 
-using UI.Adapters;
 
 using Util;
 
@@ -501,7 +500,7 @@ namespace Selbevio.Android.Fragments
         {
             // The metric is sent before the field is cleared, so it records the text the user is
             // dismissing.
-            SearchSuggestionsPresenter.SendSegmentIOSearchSuggestionMetrics(SegmentIOEventType.SEARCH_SUGGESTION_CLOSE, SEARCH_LOCATION, this.search_text_field.Text);
+            SearchSuggestionsPresenter.SendSegmentIOSearchSuggestionMetrics(SegmentIOEventType.SearchSuggestionClose, SEARCH_LOCATION, this.search_text_field.Text);
             
             // Clear search
             search_text_field.Text = string.Empty;
@@ -512,7 +511,7 @@ namespace Selbevio.Android.Fragments
         
         private void NavigateToSearchResults(string query)
         {
-            SearchSuggestionsPresenter.SendSegmentIOSearchSuggestionMetrics(SegmentIOEventType.SEARCH_SUGGESTION_SHOW_MORE, SEARCH_LOCATION, query);
+            SearchSuggestionsPresenter.SendSegmentIOSearchSuggestionMetrics(SegmentIOEventType.SearchSuggestionShowMore, SEARCH_LOCATION, query);
             
             var data = new Dictionary<string, string>() { { NavigationManager.EXTRAS_QUERY, query } };
             
@@ -539,7 +538,7 @@ namespace Selbevio.Android.Fragments
         
         private void NavigateToResult(Syroza.Selbevio.Data.Source resultObject, string query, int position)
         {            
-            SearchSuggestionsPresenter.SendSegmentIOSearchSuggestionMetrics(SegmentIOEventType.SEARCH_SUGGESTION_CLICK, SEARCH_LOCATION, query, resultObject, position);
+            SearchSuggestionsPresenter.SendSegmentIOSearchSuggestionMetrics(SegmentIOEventType.SearchSuggestionClick, SEARCH_LOCATION, query, resultObject, position);
 
             // Remove search focus
             this.search_view.ClearFocus();
@@ -756,7 +755,7 @@ namespace Selbevio.Android.Fragments
                 {
                     var hide_nav_animation = AnimationUtils.LoadAnimation(this.Activity, Resource.Animation.navigation_hide);
                     
-                    this.user_view.RunAnimation(hide_nav_animation, endListener: delegate(object s, global::Android.Views.Animations.Animation.AnimationEndEventArgs e) {
+                    this.user_view.RunAnimation(hide_nav_animation, animationEnd: delegate(object s, global::Android.Views.Animations.Animation.AnimationEndEventArgs e) {
                         this.user_view.Visibility = ViewStates.Gone;
                     });
                 }
@@ -776,7 +775,7 @@ namespace Selbevio.Android.Fragments
                     {
                         var hide_nav_animation = AnimationUtils.LoadAnimation(this.Activity, Resource.Animation.navigation_hide);
                     
-                        this.upgrade_button.RunAnimation(hide_nav_animation, endListener: delegate(object s, global::Android.Views.Animations.Animation.AnimationEndEventArgs e) {
+                        this.upgrade_button.RunAnimation(hide_nav_animation, animationEnd: delegate(object s, global::Android.Views.Animations.Animation.AnimationEndEventArgs e) {
                             this.upgrade_button.Visibility = ViewStates.Gone;
                         });
                     }

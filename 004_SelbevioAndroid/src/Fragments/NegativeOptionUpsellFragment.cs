@@ -1,5 +1,4 @@
 using Android.OS;
-using Syroza.Android.UI.Fragments;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.UI.Views;
 using Android.Widget;

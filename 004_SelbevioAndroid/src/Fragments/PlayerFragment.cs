@@ -14,8 +14,6 @@ using Android.Support.V7.App;
 
 using Hyena;
 
-using Syroza.Android.Download;
-using Syroza.Selbevio.Collection;
 using Syroza.Selbevio.Connect;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Player;
@@ -78,7 +76,7 @@ namespace Selbevio.Android.Fragments
 		{
 			base.CreatePresenters (savedInstanceState);		
 			
-			AddPresenter(() => new PlayerPresenter(this, open: true, reloadIsPlayingState: false));
+			AddPresenter(() => new PlayerPresenter(this));
 		}
 
 		#region Setup/Cleanup
@@ -190,7 +188,7 @@ namespace Selbevio.Android.Fragments
 		{
 			var activity = Activity as BaseFragmentActivity;
 			if (activity != null) {
-				activity.ChangePlayerVisibility (open: true, as_ui_action: true);
+				activity.ChangePlayerVisibility (true, true);
 			}
 		}
 		
@@ -198,7 +196,7 @@ namespace Selbevio.Android.Fragments
 		{
 			var activity = Activity as BaseFragmentActivity;
 			if (activity != null) {
-				activity.ChangePlayerVisibility (open: false, as_ui_action: true);
+				activity.ChangePlayerVisibility (false, true);
 			}
 		}
 		
@@ -813,8 +811,8 @@ namespace Selbevio.Android.Fragments
 
 		public void SetAdUpgradeButtonVisibility (bool isHidden)
 		{
-			view_holder.ad_upgrade_text_view.SetBoolAsViewState (visibility: !isHidden, whenFalse: ViewStates.Gone);
-			view_holder.ad_interruption_text_view.SetBoolAsViewState (visibility: !isHidden, whenFalse: ViewStates.Gone);
+			view_holder.ad_upgrade_text_view.SetBoolAsViewState (!isHidden, ViewStates.Gone);
+			view_holder.ad_interruption_text_view.SetBoolAsViewState (!isHidden, ViewStates.Gone);
 		}
 		
 		public void UpdatePlayerListVisibility ()
@@ -1163,13 +1161,13 @@ namespace Selbevio.Android.Fragments
 			view_holder.player_handle_holder.player_header_text_switcher.DisplayedChild = visible ? 1 : 0;
 			// The menu button is made Invisible rather than Gone while an ad shows, so the header
 			// layout keeps its place.
-			view_holder.player_handle_holder.header_menu_button.SetBoolAsViewState (visibility: !visible, whenFalse: ViewStates.Invisible);
+			view_holder.player_handle_holder.header_menu_button.SetBoolAsViewState (!visible, ViewStates.Invisible);
 			
 			if (track_info_presets_flipper != null) {
 				track_info_presets_flipper.DisplayedChild = visible ? 1 : 0;
 			}
 			if (view_holder.player_handle_holder.footer_artwork_mini != null) {
-				view_holder.player_handle_holder.footer_artwork_mini.SetBoolAsViewState (visibility: !visible, whenFalse: ViewStates.Invisible);
+				view_holder.player_handle_holder.footer_artwork_mini.SetBoolAsViewState (!visible, ViewStates.Invisible);
 			}
 			if (visible) {
 				// Child 2 of the footer flipper is used while an ad is shown. UpdateRemote sets 0
@@ -1289,6 +1287,14 @@ namespace Selbevio.Android.Fragments
 			public WebView WebView { get; private set; }
 		}
 		
+		/// <summary>
+		/// The ad's click-through, reported off the UI thread, opens its target outside the app.
+		/// </summary>
+		private void HandleDidNavigate (object sender, WebClientEventArgs e)
+		{
+			ThreadAssist.ProxyToMain (() => NavigationManager.NavigateToExternalUri (new Uri (e.Url)));
+		}
+
 		private void HandleTouch (object sender, View.TouchEventArgs e)
 		{
 			// This assumes an ad page has already been loaded. web_client is only created in
@@ -1738,7 +1744,7 @@ namespace Selbevio.Android.Fragments
 			
 			public void SetChromecastButtonVisible (bool visible)
 			{
-				chromecast_button.SetBoolAsViewState (visibility: visible, whenFalse: ViewStates.Gone);
+				chromecast_button.SetBoolAsViewState (visible, ViewStates.Gone);
 				player_handle_holder.SetChromecastButtonVisible (visible);
 			}
 		}
@@ -1886,7 +1892,7 @@ namespace Selbevio.Android.Fragments
 			public void SetChromecastButtonVisible (bool visible)
 			{
 				if (chromecast_button != null) {
-					chromecast_button.SetBoolAsViewState (visibility: visible, whenFalse: ViewStates.Gone);
+					chromecast_button.SetBoolAsViewState (visible, ViewStates.Gone);
 
 					// On tablets, we hide the remote indicator in favor of the cast icon, on phones, we want both options.
 					if (!DeviceHelper.IsTablet) {

@@ -357,7 +357,7 @@ namespace Selbevio.Android.Fragments
                     ResetScrollCount();
                 }
             } else {
-                this.State = ListViewState.NoData;
+                this.State = ListViewState.Empty;
             }
         }
 

@@ -19,8 +19,7 @@ using Syroza.Data;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.Localization;
-using Syroza.Selbevio.Media;
-using Syroza.Selbevio.SelbevioServices;
+using static Syroza.Selbevio.SelbevioServices;
 using Syroza.Selbevio.UI;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.UI.Views;
@@ -156,7 +155,7 @@ namespace Selbevio.Android.Fragments
             search_text_field.Touch += (sender, e) => 
             {
                 if (e.Event.ActionMasked == MotionEventActions.Down)
-                    AnimateHeader(show: true);
+                    AnimateHeader(true);
                 e.Handled = gestureDetector.OnTouchEvent(e.Event);
             };
         }
@@ -631,11 +630,11 @@ namespace Selbevio.Android.Fragments
         private void HandleQueryTextChange(object sender, SearchView.QueryTextChangeEventArgs e)
         {
             Text = e.NewText.Trim();
-            bool clearText = Text.IsNullOrWhiteSpace();
+            bool clearText = string.IsNullOrWhiteSpace(Text);
 
             DisplayMainViewAndHeader(false, false);
 
-            if (Text.IsNullOrWhiteSpace() || Text.Length < 3)
+            if (string.IsNullOrWhiteSpace(Text) || Text.Length < 3)
             {
                 return;
             }
@@ -727,7 +726,7 @@ namespace Selbevio.Android.Fragments
         private void DisplayMainViewAndHeader(bool showMain = true, bool showHeader = true)
         {
             if (!DeviceHelper.IsLandscape)
-                ShowHeader(show: showMain && showHeader, animated: true);
+                ShowHeader(showMain && showHeader);
             AnimateHeader(!showHeader);
         }
 
@@ -752,8 +751,8 @@ namespace Selbevio.Android.Fragments
                               + Resources.GetDimension(Resource.Dimension.source_photo_size));
             collapse_expand_anim = new CollapseExpandAnimation(header, !showHeader, totalHeight);
 			header.RunAnimation(collapse_expand_anim, 
-			                    onAnimationStart: null, onAnimationRepeat: null, 
-			                    onAnimationEnd: (sender, e) => 
+			                    animationStart: null, animationRepeat: null, 
+			                    animationEnd: (sender, e) => 
 			{
 	            // The header becomes gone only after the collapse has finished, so it stays
 	            // visible while it shrinks.

@@ -6,6 +6,7 @@ using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.UI.Views;
+using Syroza.Selbevio.UI;
 using Selbevio.Android.UI;
 using Selbevio.Android.UI.Adapters;
 using Selbevio.Android.Util;

@@ -6,13 +6,10 @@ using Java.Interop;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.UI;
-using Syroza.Selbevio.UI.Actions;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.UI.Views;
 using Selbevio.Android.UI;
 using Selbevio.Android.UI.Adapters;
-using Selbevio.Android.UI.Analytics;
-using Selbevio.Android.UI.Factories;
 
 namespace Selbevio.Android.Fragments
 {

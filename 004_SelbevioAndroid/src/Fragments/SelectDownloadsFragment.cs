@@ -11,16 +11,13 @@ using Syroza.Selbevio.UI.Views;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.Localization;
 using Syroza.Selbevio.UI;
-using Syroza.Selbevio.UI.Presenters.Tracks;
 using Syroza.Selbevio.Data;
-using Syroza.Selbevio.Camelot.Data;
 
 using Selbevio.Android.UI;
 using Selbevio.Android.UI.Adapters;
 using Selbevio.Android.Data;
 using Selbevio.Android.Activities;
 using Selbevio.Android.Util;
-using Selbevio.Android.UI.Animation;
 using Android.Content;
 
 namespace Selbevio.Android.Fragments

@@ -226,7 +226,7 @@ namespace Selbevio.Android.Fragments
           );
         }
 
-        DialogManager.ShowToast (ToastType.Info, message, useStyle: true);
+        DialogManager.ShowToast (ToastType.Info, message);
       }
       // Always returns true, so the long click is consumed even on the clicks that don't toggle
       // anything.
@@ -410,9 +410,9 @@ namespace Selbevio.Android.Fragments
     private int MenuResourceForAutoSyncSetting (AutoSyncSetting setting)
     {
       switch (setting) {
-      case AutoSyncSetting.Full: return Resource.Id.auto_sync_full;
+      case AutoSyncSetting.Always: return Resource.Id.auto_sync_full;
       case AutoSyncSetting.WifiOnly: return Resource.Id.auto_sync_wifi_only;
-      case AutoSyncSetting.Off: return Resource.Id.auto_sync_off;
+      case AutoSyncSetting.Disabled: return Resource.Id.auto_sync_off;
       default: return -1;
       }
     }
@@ -420,11 +420,11 @@ namespace Selbevio.Android.Fragments
     private int ResourceIdForWifiQualitySetting (StreamQuality quality)
     {
       switch (quality) {
-      case StreamQuality.Q48: return Resource.Id.wifi_quality_premium_lossless_48;
-      case StreamQuality.Q64: return Resource.Id.wifi_quality_plus_160;
-      case StreamQuality.Q96: return Resource.Id.wifi_quality_web_app_96;
-      case StreamQuality.Q192: return Resource.Id.wifi_quality_apollo_192;
-      case StreamQuality.Q320: return Resource.Id.wifi_quality_stream14_320;
+      case StreamQuality.SuperLow: return Resource.Id.wifi_quality_premium_lossless_48;
+      case StreamQuality.VeryLow: return Resource.Id.wifi_quality_plus_160;
+      case StreamQuality.Low: return Resource.Id.wifi_quality_web_app_96;
+      case StreamQuality.High: return Resource.Id.wifi_quality_apollo_192;
+      case StreamQuality.VeryHigh: return Resource.Id.wifi_quality_stream14_320;
       default: return -1;
       }
     }
@@ -432,11 +432,11 @@ namespace Selbevio.Android.Fragments
     private int ResourceIdForCellularQualitySetting (StreamQuality quality)
     {
       switch (quality) {
-      case StreamQuality.Q48: return Resource.Id.cellular_quality_premium_lossless_48;
-      case StreamQuality.Q64: return Resource.Id.cellular_quality_plus_160;
-      case StreamQuality.Q96: return Resource.Id.cellular_quality_web_app_96;
-      case StreamQuality.Q192: return Resource.Id.cellular_quality_apollo_192;
-      case StreamQuality.Q320: return Resource.Id.cellular_quality_stream14_320;
+      case StreamQuality.SuperLow: return Resource.Id.cellular_quality_premium_lossless_48;
+      case StreamQuality.VeryLow: return Resource.Id.cellular_quality_plus_160;
+      case StreamQuality.Low: return Resource.Id.cellular_quality_web_app_96;
+      case StreamQuality.High: return Resource.Id.cellular_quality_apollo_192;
+      case StreamQuality.VeryHigh: return Resource.Id.cellular_quality_stream14_320;
       default: return -1;
       }
     }
@@ -444,11 +444,11 @@ namespace Selbevio.Android.Fragments
     private int ResourceIdForOfflineQualitySetting (StreamQuality quality)
     {
       switch (quality) {
-      case StreamQuality.Q48: return Resource.Id.offline_quality_premium_lossless_48;
-      case StreamQuality.Q64: return Resource.Id.offline_quality_plus_160;
-      case StreamQuality.Q96: return Resource.Id.offline_quality_web_app_96;
-      case StreamQuality.Q192: return Resource.Id.offline_quality_apollo_192;
-      case StreamQuality.Q320: return Resource.Id.offline_quality_stream14_320;
+      case StreamQuality.SuperLow: return Resource.Id.offline_quality_premium_lossless_48;
+      case StreamQuality.VeryLow: return Resource.Id.offline_quality_plus_160;
+      case StreamQuality.Low: return Resource.Id.offline_quality_web_app_96;
+      case StreamQuality.High: return Resource.Id.offline_quality_apollo_192;
+      case StreamQuality.VeryHigh: return Resource.Id.offline_quality_stream14_320;
       default: return -1;
       }
     }
@@ -496,7 +496,7 @@ namespace Selbevio.Android.Fragments
       foreach (var option in options) {
         string title = string.Format (Catalog.GetString("{0} kbps", "{0} is an integer indicating the kilobits per second"), option.Value);
         // Invalid means no option gets an asterisk. A match adds the footnote item after the loop.
-        if (asteriskQuality != StreamQuality.Invalid && asteriskQuality == option.Key) {
+        if (asteriskQuality != StreamQuality.Unknown && asteriskQuality == option.Key) {
           title += "* "; //extra space needed to prevent * from being cut off
           hasAsteriskQuality = true;
         }
@@ -607,58 +607,58 @@ namespace Selbevio.Android.Fragments
 
       switch (item.ItemId) {
       case Resource.Id.auto_sync_full:
-        autoSyncSetting = AutoSyncSetting.Full;
+        autoSyncSetting = AutoSyncSetting.Always;
         break;
       case Resource.Id.auto_sync_off:
-        autoSyncSetting = AutoSyncSetting.Off;
+        autoSyncSetting = AutoSyncSetting.Disabled;
         break;
       case Resource.Id.auto_sync_wifi_only:
         autoSyncSetting = AutoSyncSetting.WifiOnly;
         break;
       case Resource.Id.wifi_quality_premium_lossless_48:
-        wifiQualitySetting = StreamQuality.Q48;
+        wifiQualitySetting = StreamQuality.SuperLow;
         break;
       case Resource.Id.wifi_quality_plus_160:
-        wifiQualitySetting = StreamQuality.Q64;
+        wifiQualitySetting = StreamQuality.VeryLow;
         break;
       case Resource.Id.wifi_quality_web_app_96:
-        wifiQualitySetting = StreamQuality.Q96;
+        wifiQualitySetting = StreamQuality.Low;
         break;
       case Resource.Id.wifi_quality_apollo_192:
-        wifiQualitySetting = StreamQuality.Q192;
+        wifiQualitySetting = StreamQuality.High;
         break;
       case Resource.Id.wifi_quality_stream14_320:
-        wifiQualitySetting = StreamQuality.Q320;
+        wifiQualitySetting = StreamQuality.VeryHigh;
         break;
       case Resource.Id.cellular_quality_premium_lossless_48:
-        cellularQualitySetting = StreamQuality.Q48;
+        cellularQualitySetting = StreamQuality.SuperLow;
         break;
       case Resource.Id.cellular_quality_plus_160:
-        cellularQualitySetting = StreamQuality.Q64;
+        cellularQualitySetting = StreamQuality.VeryLow;
         break;
       case Resource.Id.cellular_quality_web_app_96:
-        cellularQualitySetting = StreamQuality.Q96;
+        cellularQualitySetting = StreamQuality.Low;
         break;
       case Resource.Id.cellular_quality_apollo_192:
-        cellularQualitySetting = StreamQuality.Q192;
+        cellularQualitySetting = StreamQuality.High;
         break;
       case Resource.Id.cellular_quality_stream14_320:
-        cellularQualitySetting = StreamQuality.Q320;
+        cellularQualitySetting = StreamQuality.VeryHigh;
         break;
       case Resource.Id.offline_quality_premium_lossless_48:
-        offlineQualitySetting = StreamQuality.Q48;
+        offlineQualitySetting = StreamQuality.SuperLow;
         break;
       case Resource.Id.offline_quality_plus_160:
-        offlineQualitySetting = StreamQuality.Q64;
+        offlineQualitySetting = StreamQuality.VeryLow;
         break;
       case Resource.Id.offline_quality_web_app_96:
-        offlineQualitySetting = StreamQuality.Q96;
+        offlineQualitySetting = StreamQuality.Low;
         break;
       case Resource.Id.offline_quality_apollo_192:
-        offlineQualitySetting = StreamQuality.Q192;
+        offlineQualitySetting = StreamQuality.High;
         break;
       case Resource.Id.offline_quality_stream14_320:
-        offlineQualitySetting = StreamQuality.Q320;
+        offlineQualitySetting = StreamQuality.VeryHigh;
         break;
       default:
         // Any item id not listed here, including the disabled footnote item, throws instead of
@@ -941,7 +941,7 @@ namespace Selbevio.Android.Fragments
       // The switch position maps directly onto the session's playback mode.
       Session.PlaybackMode = view_holder.gapless_switch.Checked
         ? AudioPlaybackMode.Gapless
-        : AudioPlaybackMode.Standard;
+        : AudioPlaybackMode.Normal;
     }
 
     private string GaplessUpsellPrimary
@@ -1081,7 +1081,7 @@ namespace Selbevio.Android.Fragments
 
         string versionString = Catalog.Format (
           Catalog.GetString("Version {0}", "{0} is the version number"), 
-          Hyena.Application.Instance.AppVersion) + " - " + Partner.CopyrightMessage;
+          Selbevio.Android.Application.Instance.AppVersion) + " - " + Partner.CopyrightMessage;
         view.FindViewById<TextView>(Resource.Id.settings_version_number).Text = versionString;
 
         company_address.Text = "Example Music, Inc. P.O. Box 100, Springfield, CA 90000";

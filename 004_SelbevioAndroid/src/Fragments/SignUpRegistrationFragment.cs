@@ -162,6 +162,20 @@ namespace Selbevio.Android.Fragments
 			Close ();
 		}
 
+		/// <summary>
+		/// Opens the first screen of the signed-in app as a top view.
+		/// </summary>
+		public void DoInitialNavigation (System.Collections.Generic.IDictionary<string, string> extras)
+		{
+			var top_extras = new System.Collections.Generic.Dictionary<string, string> ();
+			if (extras != null) {
+				foreach (var pair in extras)
+					top_extras [pair.Key] = pair.Value;
+			}
+			top_extras [NavigationManager.EXTRAS_TOP_VIEW] = true.ToString ();
+			NavigationManager.Navigate (NavigationManager.GetInitialNavigationViewType (), top_extras);
+		}
+
 		private class SignUpRegistrationFragmentViewHolder
 		{
 			public ViewFlipper view_flipper;

@@ -8,21 +8,15 @@ using Android.Support.V7.Widget;
 using Util;
 using Syroza.Data;
 using Syroza.Selbevio.Data;
-using Syroza.Selbevio.Client;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.UI.Views;
 using Syroza.Selbevio.UI;
 
 using Selbevio.Android.UI;
-using Selbevio.Android.Network;
-using Selbevio.Android.UI.Dialogs;
 using Selbevio.Android.UI.Adapters;
-using Selbevio.Android.UI.Menus;
 using Selbevio.Android.Localization;
 
-using Format = Syroza.Selbevio.Client.Format;
-using Action = Syroza.Selbevio.UI.Action;
 
 namespace Selbevio.Android.Fragments
 {

@@ -5,7 +5,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Selbevio.Android.Activities;
-using Selbevio.Android.Controller;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.UI.Views;
 using Selbevio.Android.UI;

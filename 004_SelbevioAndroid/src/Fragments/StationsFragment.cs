@@ -16,8 +16,6 @@ using Syroza.Selbevio.UI;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.UI.Views;
 
-using Vernacular = Syroza.Selbevio.Vernacular.Vernacular;
-using TrackActions = Syroza.Selbevio.UI.TrackActions;
 using SearchView = Android.Support.V7.Widget.SearchView;
 
 using Selbevio.Android.UI;
@@ -113,7 +111,7 @@ namespace Selbevio.Android.Fragments {
 
             AddPresenter (() => new StationsPresenter(this, Resources.GetInteger(Resource.Integer.page_size), type, key));
             // Suggestions are limited to the four result types listed above.
-            AddPresenter (() => new SearchSuggestionsPresenter (this, STATION_RESULT_TYPES, softKeyboard: true));
+            AddPresenter (() => new SearchSuggestionsPresenter (this, STATION_RESULT_TYPES));
         }
 
         #region XAbstracts

@@ -13,10 +13,8 @@ using Android.Views.Animations;
 using Android.Views.InputMethods;
 using Android.Widget;
 
-using Mono.Messaging;
 
 using Xamarin.Facebook;
-using Xamarin.Facebook.Widget;
 
 using Hyena;
 
@@ -24,10 +22,8 @@ using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.UI.Presenters;
-using Syroza.Selbevio.UI.Presenters.Events;
 using Syroza.Selbevio.UI.Views;
 
-using Syroza.Android.Loading;
 
 using Selbevio.Android.UI;
 using Selbevio.Android.UI.Adapters;
@@ -35,7 +31,6 @@ using Selbevio.Android.UI.Adapters;
 using Syroza.Android;
 using Syroza.Android.UI;
 
-using FacebookPermission = Syroza.Selbevio.Net.FacebookPermission;
 
 namespace Selbevio.Android.Fragments
 {

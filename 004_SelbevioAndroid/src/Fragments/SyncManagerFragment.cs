@@ -15,9 +15,6 @@ using Syroza.Selbevio.UI;
 using Selbevio.Android.Localization;
 using Selbevio.Android.UI;
 using Selbevio.Android.UI.Adapters;
-using Selbevio.Android.UI.Dialogs;
-using Selbevio.Android.UI.Menus;
-using Action = Syroza.Selbevio.UI.Action;
 
 namespace Selbevio.Android.Fragments
 {

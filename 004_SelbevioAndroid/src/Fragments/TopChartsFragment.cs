@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Android.Support.V7.Widget;
-using Syroza.Android.Adapters;
 
 using Util;
 using Syroza.Selbevio.Data;
@@ -15,10 +14,7 @@ using Syroza.Selbevio.UI;
 
 using Selbevio.Android.UI;
 using Selbevio.Android.UI.Adapters;
-using Selbevio.Android.UI.Dialogs;
-using Selbevio.Android.UI.Menus;
 using Selbevio.Android.Localization;
-using Action = Syroza.Selbevio.UI.Action;
 using Android.Content.Res;
 using Android.Util;
 using Android.Graphics;

@@ -4,7 +4,6 @@ using Syroza.Selbevio.Data;
 using Syroza.Selbevio.UI;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.UI.Views;
-using Syroza.Android.UI.Fragments;
 using Android.Widget;
 using Android.Views;
 using Android.Content.Res;

@@ -3,21 +3,16 @@ using Android.OS;
 using Syroza.Android.UI;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
-using Syroza.Selbevio.Data.Protocols;
 using Syroza.Selbevio.UI;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.UI.Views;
 using Selbevio.Android.UI;
 using Selbevio.Android.UI.Adapters;
-using Selbevio.Android.Views.Presenters;
-using Syroza.Selbevio.Audio.EmbeddedPlayback;
 using Android.Views;
 using Android.Widget;
-using Syroza.Selbevio.Controls;
 using System.Collections.Generic;
 using Native = Android;
 using Syroza.Selbevio.Localization;
-using Selbevio.Android.Views;
 
 namespace Selbevio.Android.Fragments
 {
@@ -208,7 +203,7 @@ namespace Selbevio.Android.Fragments
 		/// </summary>
 		public new void SetLoading(bool is_loading)
 		{
-			var state = is_loading ? ListViewState.Loading : ListViewState.Content;
+			var state = is_loading ? ListViewState.Loading : ListViewState.Loaded;
 			this.State = state;
 		}
 

@@ -10,7 +10,6 @@ using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.UI.Views;
 using Android.Text;
 using Android.Text.Method;
-using Android.Text.Util;
 using Java.Lang;
 using Android.Webkit;
 using Android.Views.InputMethods;

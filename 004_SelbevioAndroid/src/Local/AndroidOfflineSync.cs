@@ -34,7 +34,7 @@ namespace Selbevio.Android.Local
 		{
 			base.OnSyncEngineStateChanged (oldstate, newstate);
 			// Only the IdleStarting to Syncing transition marks the start of a sync run.
-			if (oldstate == SyncState.IdleStarting && newstate == SyncState.Syncing)
+			if (oldstate == SyncState.Idle && newstate == SyncState.Syncing)
 			{
 				if (OldAppFileMigrationHelper.Instance.CanMigrate() && !seen_migration_dialog)
 				{
@@ -45,7 +45,7 @@ namespace Selbevio.Android.Local
 		            string message = Vernacular.Catalog.GetString("The music will not be re-synced, but is being converted to a new format. Text-only information will be re-synced.", null);
 		            var buttons = new Dictionary<DialogButtonType, DialogButtonAttributes> {
 		                {
-		                    DialogButtonType.OK,
+		                    DialogButtonType.Positive,
 		                    new DialogButtonAttributes {
 		                        Title = SelbevioCatalog.Ok
 		                    }
@@ -54,7 +54,7 @@ namespace Selbevio.Android.Local
 		            DialogManager.Show(title, message, buttons, true);
 				}
 			}
-			else if (oldstate == SyncState.SyncingFinishing && newstate == SyncState.IdleStarting)
+			else if (oldstate == SyncState.Stopping && newstate == SyncState.Idle)
 			{
 				Hyena.Log.Info(TAG, "Finished syncing.");
 				// Delete old files from the old app, if they haven't already been deleted

@@ -40,11 +40,11 @@ namespace Selbevio.Android.MobileCarrier
 					Log.Warning(TAG, "Device does not have GSM or CDMA radio, cannot get CarrierName");
 				}
 				
-				// When the device reports no name but the MCC/MNC matches Syrafen, the mapped
-				// Syrafen name is used instead.
-				if (string.IsNullOrEmpty(name) && IsSyrafenMccMnc)
+				// When the device reports no name but the MCC/MNC matches Telus, the mapped
+				// Telus name is used instead.
+				if (string.IsNullOrEmpty(name) && IsTelusMccMnc)
 				{
-					name = (string)MobileCarrierType.Syrafen.ToMappedValue();
+					name = (string)MobileCarrierType.Telus.ToMappedValue();
 				}
 				// May be null on devices without a GSM or CDMA radio.
 				return name;

@@ -100,7 +100,7 @@ namespace Selbevio.Android.Player {
 				RemoteControls.SetStatus (newStatus);
 				// Status None releases audio focus and media buttons, mirroring what Load
 				// acquired.
-				if (newStatus == PlayerStatus.None) {
+				if (newStatus == PlayerStatus.Uninitialized) {
 					RemoteControls.AbandonFocus ();
 					RemoteControls.UnregisterMediaButtons (true);
 				}

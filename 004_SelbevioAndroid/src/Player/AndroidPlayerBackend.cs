@@ -199,7 +199,7 @@ namespace Selbevio.Android.Player
         {
             if (SupportsAudioFx) {
                 // Make sure we clean up the audio FX instances on the media player
-                int result = audio_fx_manager.RemoveFx(player);
+                audio_fx_manager.RemoveFx(player);
             }
         }
 
@@ -223,10 +223,10 @@ namespace Selbevio.Android.Player
                         }
                     }
 
-                    int result = audio_fx_manager.ApplyFx(fxType, player, pairs.ToArray());
+                    audio_fx_manager.ApplyFx(fxType, player, pairs.ToArray());
                 }
                 else {
-                    int result = audio_fx_manager.DisableFx(fxType, player);
+                    audio_fx_manager.DisableFx(fxType, player);
                 }
             }
         }
@@ -310,7 +310,7 @@ namespace Selbevio.Android.Player
 
             try {
                 if (!IsPaused) {
-                    OnStatusChanged (PlayerStatus.Preparing);
+                    OnStatusChanged (PlayerStatus.Contacting);
                     RemoteControls.RequestFocus ();
                 }
 
@@ -414,7 +414,7 @@ namespace Selbevio.Android.Player
             // Stations always use the standard playback mode; other sources follow the session's
             // mode.
             AudioPlaybackMode newPlaybackMode = curr_source_is_station
-                    ? AudioPlaybackMode.Standard
+                    ? AudioPlaybackMode.Normal
                     : Session.PlaybackMode;
 
             // Only reset the default playback mode if we're in a music queue, so that stations continue to use the standard MediaPlayer
@@ -492,14 +492,14 @@ namespace Selbevio.Android.Player
             if (manual) {
                 if (IsPaused) {
                     HardPause = false;
-                    OnStatusChanged(PlayerStatus.Loading);
+                    OnStatusChanged(PlayerStatus.Contacting);
                 }
                 // No transition to happen here, so just presumed to go straight to playing when Play() is called
                 ResetActivePlayer();
             } else {
                 // Only standard players are reset on automatic transitions; gapless players
                 // continue into the queued stream.
-                if ( mp_manager.ActiveMediaPlayer != null && mp_manager.ActiveMediaPlayer.PlaybackMode == AudioPlaybackMode.Standard ) {
+                if ( mp_manager.ActiveMediaPlayer != null && mp_manager.ActiveMediaPlayer.PlaybackMode == AudioPlaybackMode.Normal ) {
                     ResetActivePlayer();
                 }
 
@@ -528,7 +528,7 @@ namespace Selbevio.Android.Player
                 }
             }
             else if (CurrentSourceKey != (ObjectKey)(string)null) {
-                OnStatusChanged (PlayerStatus.Preparing);
+                OnStatusChanged (PlayerStatus.Contacting);
                 PlayLoadedSource (true);
             }
         }
@@ -593,7 +593,7 @@ namespace Selbevio.Android.Player
 
             // A transient duck lowers the player to one tenth of full volume rather than pausing
             // it.
-            float volume = (newFocus == SelbevioAudioFocus.Full) ? 1.0f : 0.1f;
+            float volume = (newFocus == SelbevioAudioFocus.Focused) ? 1.0f : 0.1f;
 
             mp_manager.ActiveMediaPlayer.SetVolume(volume, volume);
 
@@ -709,7 +709,7 @@ namespace Selbevio.Android.Player
                     return;
                 }
 
-                player.OnStatusChanged (PlayerStatus.Buffered);
+                player.OnStatusChanged (PlayerStatus.BufferingStopped);
                 player.Play();
 
                 player.NotifyTrackReady ();
@@ -774,13 +774,13 @@ namespace Selbevio.Android.Player
                     case AudioInfoDetail.BufferingStart:
                         // Buffering transitions are only surfaced while playing, so info events
                         // during pause or preparation do not change status.
-                        player.OnStatusChanged (PlayerStatus.Buffering);
+                        player.OnStatusChanged (PlayerStatus.BufferingStarted);
                         break;
                     case AudioInfoDetail.BufferingEnd:
                         // Buffered is only emitted if the last status was Buffering, then Playing
                         // follows immediately so the transport state is restored.
-                        if (player.CurrentStatus == PlayerStatus.Buffering) {
-                            player.OnStatusChanged (PlayerStatus.Buffered);
+                        if (player.CurrentStatus == PlayerStatus.BufferingStarted) {
+                            player.OnStatusChanged (PlayerStatus.BufferingStopped);
                             player.OnStatusChanged (PlayerStatus.Playing);
                         }
                         break;

@@ -36,9 +36,9 @@ namespace Selbevio.Android.Player
             // None needs no message and Authentication ends the session instead of showing a
             // toast, so both return before a message is chosen.
             switch (message.PlaybackInfoError) {
-                case TrackPlaybackInfoError.None:
+                case TrackPlaybackInfoError.Success:
                     return;
-                case TrackPlaybackInfoError.Authentication:
+                case TrackPlaybackInfoError.NotAllowed:
                     Session.SignOutCurrentUser(DeauthenticationReason.PlaybackDenied);
                     return;
             }
@@ -47,7 +47,7 @@ namespace Selbevio.Android.Player
             // gets a specific hint and every other error gets a generic one.
             if (Session.IsManuallyOffline) {
                 switch (message.PlaybackInfoError) {
-                    case TrackPlaybackInfoError.RadioOffline:
+                    case TrackPlaybackInfoError.LiveStreamFailed:
                         msg = Catalog.GetString("Go online to listen to live radio.");
                         break;
                     default:
@@ -56,8 +56,8 @@ namespace Selbevio.Android.Player
                 }
             } else {
                 switch (message.PlaybackInfoError) {
-                    case TrackPlaybackInfoError.CouldNotFindStream:
-                    case TrackPlaybackInfoError.FileNotFound:
+                    case TrackPlaybackInfoError.NotFound:
+                    case TrackPlaybackInfoError.HTTPResponseNotFound:
                         msg = Catalog.GetString("There was an error playing this song.");
                         break;
                     case TrackPlaybackInfoError.FileNotFoundBadConnection:
@@ -67,17 +67,17 @@ namespace Selbevio.Android.Player
                             ? Catalog.GetString("There was an error playing this song.")
                             : Catalog.GetString("You don't have an Internet connection.");
                         break;
-                    case TrackPlaybackInfoError.NetIO:
-                    case TrackPlaybackInfoError.ConnectionTimedOut:
+                    case TrackPlaybackInfoError.Network:
+                    case TrackPlaybackInfoError.ExcessiveConnectTime:
                     case TrackPlaybackInfoError.NoInternetConnectivity:
                         msg = Session.IsSelbevioServiceAccessible
                             ? Catalog.GetString("Unreliable Internet connection.")
                             : Catalog.GetString("No Internet connection.");
                         break;
-                    case TrackPlaybackInfoError.RadioOffline:
+                    case TrackPlaybackInfoError.LiveStreamFailed:
                         msg = Catalog.GetString("There was an error playing this station.");
                         break;
-                    case TrackPlaybackInfoError.RadioGeoBlocked:
+                    case TrackPlaybackInfoError.LiveStreamGeoblocked:
                         msg = Catalog.GetString("This live station is not available to stream in your area.");
                         break;
                     default:

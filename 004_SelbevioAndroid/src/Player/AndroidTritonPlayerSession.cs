@@ -79,13 +79,13 @@ namespace Selbevio.Android.Player
             // Only the Error state is acted on; every other state change is ignored here.
             if (state == MediaPlayer.State.Error)
             {
-                var error = TrackPlaybackInfoError.FailedToStart;
+                var error = TrackPlaybackInfoError.LiveStreamFailed;
 
                 // Geoblocked is the only error code told apart; all other errors report as
-                // FailedToStart.
+                // LiveStreamFailed.
                 if (player.ErrorCode == MediaPlayer.Error.Geoblocked)
                 {
-                    error = TrackPlaybackInfoError.Geoblocked;
+                    error = TrackPlaybackInfoError.LiveStreamGeoblocked;
                 }
 
                 backend.LiveStreamConnectionError(error);
@@ -210,7 +210,7 @@ namespace Selbevio.Android.Player
                 CueDisplay = bundle.GetBoolean("cue_display"),
                 TrackId = bundle.GetString("track_id"),
                 ProgramId = bundle.GetString("program_id"),
-                CueType = LiveStreamCueType.TrackCue
+                CueType = LiveStreamCueType.Track
             };
 
             return cueToReturn;

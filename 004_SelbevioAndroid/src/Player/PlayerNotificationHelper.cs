@@ -286,7 +286,7 @@ namespace Selbevio.Android.Player
                 }
                 else
                 {
-                    remoteViews.SetOnClickPendingIntent(Resource.Id.notification_large_skip, Widget.PlayerWidgetBase.CreatePlayerAction(remote, context, Syroza.Selbevio.Ipc.Messages.PlayerCommand.Next));
+                    remoteViews.SetOnClickPendingIntent(Resource.Id.notification_large_skip, Widget.PlayerWidgetBase.CreatePlayerAction(remote, context, Syroza.Selbevio.Ipc.Messages.PlayerCommand.SkipNext));
                     remoteViews.SetInt(Resource.Id.notification_large_skip, "setBackgroundResource", Resource.Drawable.highlight_blue_gradient);
                     remoteViews.SetImageViewResource(Resource.Id.notification_large_skip, Resource.Drawable.player_skip_btn_small);
                 }
@@ -297,8 +297,8 @@ namespace Selbevio.Android.Player
                 remoteViews.SetInt(Resource.Id.notification_large_skip, "setBackgroundResource", Resource.Drawable.highlight_blue_gradient);
                 remoteViews.SetInt(Resource.Id.notification_large_fav, "setBackgroundResource", Resource.Drawable.highlight_blue_gradient);
                 // Outside free radio and live, the fav slot sends Prev, not a like command.
-                remoteViews.SetOnClickPendingIntent(Resource.Id.notification_large_fav, Widget.PlayerWidgetBase.CreatePlayerAction(remote, context, Syroza.Selbevio.Ipc.Messages.PlayerCommand.Prev));
-                remoteViews.SetOnClickPendingIntent(Resource.Id.notification_large_skip, Widget.PlayerWidgetBase.CreatePlayerAction(remote, context, Syroza.Selbevio.Ipc.Messages.PlayerCommand.Next));
+                remoteViews.SetOnClickPendingIntent(Resource.Id.notification_large_fav, Widget.PlayerWidgetBase.CreatePlayerAction(remote, context, Syroza.Selbevio.Ipc.Messages.PlayerCommand.SkipPrevious));
+                remoteViews.SetOnClickPendingIntent(Resource.Id.notification_large_skip, Widget.PlayerWidgetBase.CreatePlayerAction(remote, context, Syroza.Selbevio.Ipc.Messages.PlayerCommand.SkipNext));
                 remoteViews.SetImageViewResource(Resource.Id.notification_large_fav, Resource.Drawable.player_like_btn);
                 remoteViews.SetImageViewResource(Resource.Id.notification_large_skip, Resource.Drawable.player_skip_btn_small);
             }
@@ -311,7 +311,7 @@ namespace Selbevio.Android.Player
             return remoteViews;
         }
 
-        public static Notification GetErrorNotification(Context context, string message)
+        public static Notification GetErrorNotification(Context context, string message = null)
 		{
 			// A null message falls back to the logged-out text.
 			var bodyTxt = message ?? Vernacular.Catalog.GetString("You have been logged out as our token has expired.");
@@ -370,7 +370,7 @@ namespace Selbevio.Android.Player
                 else
                 {
                     remoteViews.SetInt(Resource.Id.notification_small_skip, "setBackgroundResource", Resource.Drawable.highlight_blue_gradient);
-                    remoteViews.SetOnClickPendingIntent(Resource.Id.notification_small_skip, Widget.PlayerWidgetBase.CreatePlayerAction(remote, context, Syroza.Selbevio.Ipc.Messages.PlayerCommand.Next));
+                    remoteViews.SetOnClickPendingIntent(Resource.Id.notification_small_skip, Widget.PlayerWidgetBase.CreatePlayerAction(remote, context, Syroza.Selbevio.Ipc.Messages.PlayerCommand.SkipNext));
                     remoteViews.SetImageViewResource(Resource.Id.notification_small_skip, Resource.Drawable.player_skip_btn_small);
                 }
 

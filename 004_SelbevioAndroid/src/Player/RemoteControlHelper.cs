@@ -12,7 +12,6 @@ using Hyena;
 using Java.IO;
 using Selbevio.Android.Util;
 using Uri = System.Uri;
-using Syroza.Android.UI.Helpers;
 using Syroza.Selbevio;
 using Syroza.Selbevio.Local;
 using Vernacular;
@@ -366,7 +365,7 @@ namespace Selbevio.Android.Player
             // Any status not listed here leaves the last playback state showing.
             switch (remoteControlStatus)
             {
-            case PlayerStatus.Preparing:
+            case PlayerStatus.Contacting:
             case PlayerStatus.PausedBuffering:
             case PlayerStatus.PausedInBackground:
                 rc_client.SetPlaybackState (RemoteControlPlayState.Buffering);

@@ -66,7 +66,7 @@ namespace Selbevio.Android.Player
             RepeatMode = endpoint == null ? default(RepeatMode) : endpoint.Repeat;
             // Only the Remote master status counts as remote; every other status is treated as
             // local.
-            IsRemote = endpoint == null ? false : endpoint.MasterStatus == MasterStatus.Remote;
+            IsRemote = endpoint == null ? false : endpoint.MasterStatus == MasterStatus.Elsewhere;
         }
 
         /// <summary>

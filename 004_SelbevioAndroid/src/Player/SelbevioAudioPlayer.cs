@@ -362,7 +362,7 @@ namespace Selbevio.Android.Player
 			this.mp3_extractor = new MP3Extractor ();
 			this.aac_extractor = new AACExtractor ();
 			this.media_extractor = null;
-			this.State = InitializeMediaDecoder () ? AudioPlayerState.Reset : AudioPlayerState.Released;
+			this.State = InitializeMediaDecoder () ? AudioPlayerState.Reset : AudioPlayerState.Uninitialized;
 		}
 		#endregion
 
@@ -468,7 +468,7 @@ namespace Selbevio.Android.Player
 			if (this.State != expectedState) {
 				this.OnError (new SelbevioAudioError (string.Format ("{0}.{1}() - invalid audio state, expected: {2}, current state: {3}",
 				                                 TAG, methodName, expectedState.ToString (), this.State.ToString ()),
-				                                 TrackPlaybackInfoError.PlayerIllegalState, recoverable: false));
+				                                 TrackPlaybackInfoError.AudioError, stopPlayback: true));
 			}
 
 			return this.State == expectedState;
@@ -484,7 +484,7 @@ namespace Selbevio.Android.Player
 
 				this.OnError (new SelbevioAudioError (string.Format ("{0}.{1}() - invalid audio state, expected: {2}" +
 				                                                 "current state: {3}", TAG, methodName, exp_states, this.State.ToString ()),
-				                                                 TrackPlaybackInfoError.PlayerIllegalState, recoverable: false));
+				                                                 TrackPlaybackInfoError.AudioError, stopPlayback: true));
 				return false;
 			}
 			
@@ -636,7 +636,7 @@ namespace Selbevio.Android.Player
 	            	this.LastSeekOffsetMsec = 0;
 	            	this.CurrTrackOffsetMsec = 0;
 
-					State = AudioPlayerState.Initialized;
+					State = AudioPlayerState.Ready;
 				} else {
 					error = true;
 				}
@@ -649,7 +649,7 @@ namespace Selbevio.Android.Player
         
         public void SetNextDataSource (AudioStream stream)
         {
-			if (!CheckStates (new [] { AudioPlayerState.Initialized, AudioPlayerState.Prepared }, "SetNextDataSource"))
+			if (!CheckStates (new [] { AudioPlayerState.Ready, AudioPlayerState.Prepared }, "SetNextDataSource"))
 				return;
 
 			this.NextStream = stream;
@@ -667,7 +667,7 @@ namespace Selbevio.Android.Player
 
 		public void Prepare ()
 		{
-			if (!CheckStates (new [] { AudioPlayerState.Initialized, AudioPlayerState.Prepared }, "Prepare")) {
+			if (!CheckStates (new [] { AudioPlayerState.Ready, AudioPlayerState.Prepared }, "Prepare")) {
 				return;
 			}
 
@@ -677,14 +677,14 @@ namespace Selbevio.Android.Player
 				this.State = AudioPlayerState.Prepared;
 			} catch (MediaParseException e) {
 				Log.Error (TAG, "MediaParseException caught: {0}", e);
-				this.OnError (new SelbevioAudioError("MediaExtractor: MediaParseException in Prepare()", TrackPlaybackInfoError.TrackUnPlayable, recoverable: true));
+				this.OnError (new SelbevioAudioError("MediaExtractor: MediaParseException in Prepare()", TrackPlaybackInfoError.UnableToStreamTrack, stopPlayback: false));
 			}
 		}
 		
 		public void Reset ()
 		{
-			if (this.State == AudioPlayerState.Released ||
-			    this.State == AudioPlayerState.Releasing ||
+			if (this.State == AudioPlayerState.Uninitialized ||
+			    this.State == AudioPlayerState.Uninitializing ||
 			    this.State == AudioPlayerState.Reset) {
 				return;
 			}
@@ -694,8 +694,8 @@ namespace Selbevio.Android.Player
 			this.StopProcessing (() => {
 				lock (resource_lock) {
 					// check if we were reset while we were paused above
-					if (this.State == AudioPlayerState.Released ||
-						this.State == AudioPlayerState.Releasing ||
+					if (this.State == AudioPlayerState.Uninitialized ||
+						this.State == AudioPlayerState.Uninitializing ||
 						this.State == AudioPlayerState.Reset) {
 						return;
 					}
@@ -716,11 +716,11 @@ namespace Selbevio.Android.Player
 		public void Release ()
 		{
 			lock (resource_lock) {
-				if (this.State == AudioPlayerState.Released || this.State == AudioPlayerState.Releasing) {
+				if (this.State == AudioPlayerState.Uninitialized || this.State == AudioPlayerState.Uninitializing) {
 					return;
 				}
 				// Releasing is set under the lock so a concurrent Release or Reset returns early.
-				this.State = AudioPlayerState.Releasing;
+				this.State = AudioPlayerState.Uninitializing;
 			}
 
 			this.StopProcessing (() =>
@@ -739,7 +739,7 @@ namespace Selbevio.Android.Player
 				// initialized state, where we are able to set the data source and call selecttrack
 				this.mp3_extractor = null;
 				this.aac_extractor = null;
-				this.State = AudioPlayerState.Released;
+				this.State = AudioPlayerState.Uninitialized;
 				this.OnReleased ();
 			});
 		}
@@ -807,7 +807,7 @@ namespace Selbevio.Android.Player
 				// because it needs the extractor's track format.
 				if (this.configure_decoder && !this.ConfigureMediaDecoder (stream)) {
 					this.OnError (new SelbevioAudioError ("PerformStart() - Could not initialize or configure media decoder!",
-									 				  TrackPlaybackInfoError.MediaDecoderFailure, recoverable: true));
+									 				  TrackPlaybackInfoError.DecoderError, stopPlayback: false));
 					return;
 				}
 
@@ -845,7 +845,7 @@ namespace Selbevio.Android.Player
 			if (this.LastSeekOffsetMsec == NO_SEEK_REQUESTED) {
 				// something went wrong...
 				this.OnError (new SelbevioAudioError ("Unable to seek, mp3 extractor's media source is either null or its duration could not be determined",
-				                                  TrackPlaybackInfoError.PlayerIllegalState, recoverable: false));
+				                                  TrackPlaybackInfoError.AudioError, stopPlayback: true));
 	            // just set it to 0
 	            this.LastSeekOffsetMsec = 0;
 			}
@@ -1011,23 +1011,23 @@ namespace Selbevio.Android.Player
 				if (output_retries >= MAX_OUTPUT_RETRIES) {
 					Log.Error (TAG, "Unable to dequeue output buffer from mp3 decoder after {0} tries. Giving up!", output_retries);
 					this.OnError (new SelbevioAudioError ("media decoder - timed out while trying to dequeue output buffer",
-					                                  TrackPlaybackInfoError.MediaDecoderFailure, recoverable: true));
+					                                  TrackPlaybackInfoError.DecoderError, stopPlayback: false));
 				} else {
 					// The end of track is written only when the loop did not give up on output
 					// retries.
 					this.WriteEOT ();
 				}
 			} catch (Exception e) {
-				TrackPlaybackInfoError error = TrackPlaybackInfoError.PlayerIllegalState;
+				TrackPlaybackInfoError error = TrackPlaybackInfoError.AudioError;
 				if (e is NoProgressOnReadException) {
 					Log.Error (TAG, "NoProgressOnReadException caught! description: {0}", e.Message);
-					error = TrackPlaybackInfoError.NoProgressOnRead;
+					error = TrackPlaybackInfoError.StreamProgressTimedOut;
 				} else if (e is Java.Lang.IllegalStateException) {
 					Log.Error (TAG, "IllegalStateException caught! description: {0}, stack trace: {1}", e.Message, e.StackTrace);
 				} else {
 					Log.Error (TAG, "Unexpected exception caught! description: {0}, stack trace: {1}", e.Message, e.StackTrace);
 				}
-				this.OnError (new SelbevioAudioError (e, error, recoverable: true));
+				this.OnError (new SelbevioAudioError (e, error, stopPlayback: false));
 			} finally {
 				// The decoder is always stopped, so the next processing thread can Start it again.
 				this.media_decoder.Stop ();
@@ -1200,7 +1200,7 @@ namespace Selbevio.Android.Player
 			this.seeking_online.Set ();
 
 			lock (this.resource_lock) {
-				if (this.State != AudioPlayerState.Released && this.State != AudioPlayerState.Releasing &&
+				if (this.State != AudioPlayerState.Uninitialized && this.State != AudioPlayerState.Uninitializing &&
 				    this.State != AudioPlayerState.Reset &&
 				    this.media_extractor != null) {
 					
@@ -1246,7 +1246,7 @@ namespace Selbevio.Android.Player
 		{
 			// Resumes output only when the wait finished normally and playback had not been
 			// paused.
-			if (status == WaitStatus.Finished) {
+			if (status == WaitStatus.Success) {
 				if (this.IsPlaying)
 					this.PlayAudio ();
 			}

@@ -46,7 +46,7 @@ namespace Selbevio.Android.Player
 				samplingRateHz, min_buffer_size);
 
 			audio_track = new AudioTrack (
-				Stream.Music,
+				global::Android.Media.Stream.Music,
 				samplingRateHz,
 				ChannelConfiguration.Stereo,
 				Encoding.Pcm16bit,

@@ -25,7 +25,7 @@ namespace Selbevio.Android.Player
 				this.Detail = AudioInfoDetail.BufferingEnd;
 				break;
 			default:
-				this.Detail = AudioInfoDetail.Unknown;
+				this.Detail = AudioInfoDetail.None;
 				break;
 			}
 	    }

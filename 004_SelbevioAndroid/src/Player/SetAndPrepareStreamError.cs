@@ -13,7 +13,7 @@ namespace Selbevio.Android.Player
         {
             Description = "SetAndPrepareStreamError";
             StopPlayback = false;
-            Info = TrackPlaybackInfoError.SetAndPrepareRadioStreamError;
+            Info = TrackPlaybackInfoError.LiveStreamFailed;
         }
 
         public string Description { get; private set; }

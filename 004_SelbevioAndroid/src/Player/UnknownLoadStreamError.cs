@@ -11,7 +11,7 @@ namespace Selbevio.Android.Player
         {
             Description = "UnknownLoadStreamError";
             StopPlayback = false;
-            Info = TrackPlaybackInfoError.KnownTrackPlaybackInfoErrorStreamGenerationError;
+            Info = TrackPlaybackInfoError.LoadStreamError;
         }
 
         public string Description { get; private set; }

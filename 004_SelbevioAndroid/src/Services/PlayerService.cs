@@ -231,7 +231,7 @@ namespace Selbevio.Android.Services {
             if (wifi_manager == null) {
                 Log.Warning (TAG, "Failed to get WifiManager instance.");
             } else {
-                wifi_lock = wifi_manager.CreateWifiLock (Application.WifiLockMode, "PlayerService-wifi");
+                wifi_lock = wifi_manager.CreateWifiLock (global::Selbevio.Android.Application.WifiLockMode, "PlayerService-wifi");
                 // Same as the wake lock: one Release undoes any number of Acquire calls.
                 wifi_lock.SetReferenceCounted (false);
             }
@@ -538,7 +538,7 @@ namespace Selbevio.Android.Services {
                 // Only this error type also posts the separate error notification, under
                 // PLAYER_ERROR_NOTIFICATION_ID (50 >> 1 = 25), so it stays after the player
                 // notification is cleared.
-                if (errorType == TrackPlaybackInfoError.OoaErrorCode) {
+                if (errorType == TrackPlaybackInfoError.NotAllowed) {
                     Log.Warning (TAG, "Stopping playback due to fatal error: {0}", errorType);
                     var notification = PlayerNotificationHelper.GetErrorNotification (this);
                     notification_manager.SafeNotify (PLAYER_ERROR_NOTIFICATION_ID, notification);

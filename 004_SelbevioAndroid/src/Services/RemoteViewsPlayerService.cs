@@ -43,7 +43,7 @@ namespace Selbevio.Android.Services
 
             // Slave handlers are wired here only if the device is already a slave at construction;
             // otherwise OnMasterPlayerChanged adds them.
-            if (SelbevioPlayerFrontend.MasterStatus == MasterStatus.Slave) {
+            if (SelbevioPlayerFrontend.MasterStatus == MasterStatus.Elsewhere) {
                 PubSubConnection.Instance.MessageReceived += OnPubSubMessageReceived;
                 SelbevioPlayerFrontend.PlayerStateDataChanged += OnPlayerStateDataChanged;
             }
@@ -111,7 +111,7 @@ namespace Selbevio.Android.Services
 
             // Every change to slave adds the handlers again, with no removal first; repeated slave
             // notifications would make each event run more than once.
-            if (SelbevioPlayerFrontend.MasterStatus == MasterStatus.Slave) {
+            if (SelbevioPlayerFrontend.MasterStatus == MasterStatus.Elsewhere) {
                 PubSubConnection.Instance.MessageReceived += OnPubSubMessageReceived;
                 SelbevioPlayerFrontend.PlayerStateDataChanged += OnPlayerStateDataChanged;
                 // The status handler is added only here, never in the constructor, so a service
@@ -141,7 +141,7 @@ namespace Selbevio.Android.Services
         /// </summary>
         private void OnRemoteConnectionStateChanged(RemoteConnectionState state)
         {
-            if (state == RemoteConnectionState.Disconnecting || state == RemoteConnectionState.Error) {
+            if (state == RemoteConnectionState.Disconnected || state == RemoteConnectionState.ConnectionFailed) {
                 TearDownRemoteViews ();
             } else if (state == RemoteConnectionState.Connected) {
                 UpdateRemoteViews ();
@@ -164,7 +164,7 @@ namespace Selbevio.Android.Services
 
             // Getting here as a non-slave means some unsubscribe was missed, so it is logged and
             // ignored.
-            if (SelbevioPlayerFrontend.MasterStatus != MasterStatus.Slave) {
+            if (SelbevioPlayerFrontend.MasterStatus != MasterStatus.Elsewhere) {
                 Log.Warning (TAG, "Player MasterStatus is {0}, we should not be handling these events, ignoring.", SelbevioPlayerFrontend.MasterStatus);
                 return;
             }
@@ -208,21 +208,21 @@ namespace Selbevio.Android.Services
             case PlayerCommand.Play:
                 playback_control_proxy.Play ();
                 break;
-            case PlayerCommand.SkipForward:
+            case PlayerCommand.SkipNext:
                 SelbevioPlayerFrontend.SkipNext ();
                 break;
-            case PlayerCommand.SkipBackward:
+            case PlayerCommand.SkipPrevious:
                 SelbevioPlayerFrontend.SkipPrevious ();
                 break;
-            case PlayerCommand.ToggleShuffle:
+            case PlayerCommand.SetShuffle:
                 SelbevioPlayerFrontend.Shuffle = Convert.ToBoolean (value);
                 break;
-            case PlayerCommand.ToggleRepeat:
+            case PlayerCommand.SetRepeatMode:
                 SelbevioPlayerFrontend.Repeat = (RepeatMode)value;
                 break;
-            case PlayerCommand.Like:
-            case PlayerCommand.Ban:
-            case PlayerCommand.Skip:
+            case PlayerCommand.VoteUp:
+            case PlayerCommand.VoteDown:
+            case PlayerCommand.VoteSkip:
                 // Votes only count on a Station with a current track; in every other case the
                 // command does nothing.
                 if ((SelbevioPlayerFrontend.CurrentSource == null) || (SelbevioPlayerFrontend.CurrentTrack == null)) {
@@ -234,9 +234,9 @@ namespace Selbevio.Android.Services
                 }
 
                 var vote = StationVote.Favorite;
-                if (command == PlayerCommand.Ban) {
+                if (command == PlayerCommand.VoteDown) {
                     vote = StationVote.Ban;
-                } else if (command == PlayerCommand.Skip) {
+                } else if (command == PlayerCommand.VoteSkip) {
                     vote = StationVote.Skip;
                 }
 

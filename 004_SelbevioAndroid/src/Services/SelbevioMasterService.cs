@@ -141,7 +141,7 @@ namespace Selbevio.Android.Services
 			
 			void OnSessionStatusChanged (object sender, Secret.SessionStatusArgs args)
 			{
-				if (args.NewStatus == Secret.SessionStatus.Authenticated) {
+				if (args.NewStatus == Secret.SessionStatus.Ready) {
 					context.SendBroadcast(new Intent(USER_SIGNED_IN_BROADCAST));	
 				}
 			}
@@ -168,7 +168,7 @@ namespace Selbevio.Android.Services
 				
 				if (Session.CurrentUser != null) {
 					switch (Session.CurrentUser.SubscriptionType) {
-						case SubscriptionType.Free:
+						case SubscriptionType.None:
 							type = 0;
 							break;
 						case SubscriptionType.Trial:

@@ -116,14 +116,14 @@ namespace Selbevio.Android.Services
 		{
 			var state = sync_engine.State;;
 			switch (state) {
-				case SyncState.Paused:
+				case SyncState.Waiting:
 				case SyncState.Syncing:
 					Log.Info (TAG, "Grabbing wake and wifi locks");
 					wake_lock.Acquire ();
 					wifi_lock.Acquire ();
 					break;
                 case SyncState.Idle:
-				case SyncState.Stopped:
+				case SyncState.Unavailable:
 				case SyncState.Stopping:
 					if (unlockImmediately) {
 						if (wifi_lock.IsHeld) {
@@ -150,12 +150,12 @@ namespace Selbevio.Android.Services
 			var state = sync_engine.State;
 			switch (state) {
 				case SyncState.Stopping:
-                case SyncState.Stopped:
+                case SyncState.Unavailable:
 				case SyncState.Idle:
 					CancelSyncNotification ();
 					break;
 				case SyncState.Syncing:
-				case SyncState.Paused:
+				case SyncState.Waiting:
 					ShowSyncNotification (true, true, true);
 					break;
 				default:

@@ -15,7 +15,6 @@ using Hyena;
 using Syroza.Selbevio.UI;
 
 using Selbevio.Android.Fragments;
-using SuperHorizonVazLibrary.triton;
 
 using Com.Selbevio.Myspin;
 

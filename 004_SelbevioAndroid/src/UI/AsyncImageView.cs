@@ -12,7 +12,6 @@ using Android.OS;
 using Hyena;
 
 using Syroza.Selbevio;
-using Syroza.Selbevio.Radio;
 using Syroza.Selbevio.UI;
 using Syroza.Selbevio.Local;
 using Syroza.Android.UI.Drawables;

@@ -83,7 +83,7 @@ namespace Selbevio.Android.UI
 		public virtual void SetBadgeState (State state)
 		{
 			current_state = state;
-			if (state == State.Empty)
+			if (state == State.None)
 			{
 				SetImageResource (0);
 				// After Empty, the next image shown will animate.
@@ -117,7 +117,7 @@ namespace Selbevio.Android.UI
 				case State.AnonymousPlaylist:
 					SetImageResource (Resource.Drawable.playlist_icon_temp);
 					break;
-				case State.FollowingUser:
+				case State.Following:
 					SetImageResource (Resource.Drawable.checkmark_white);
 					break;
 				}

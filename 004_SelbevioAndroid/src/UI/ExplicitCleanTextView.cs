@@ -17,7 +17,7 @@ namespace Selbevio.Android.UI
 		/// <summary>
 		/// Until ExplicitState is set, the text is empty and the view keeps its layout visibility.
 		/// </summary>
-		ExplicitState explicit_state = ExplicitState.EditorChoice;
+		ExplicitState explicit_state = ExplicitState.None;
 
 		public ExplicitCleanTextView (Context context) : base (context) {}
 		public ExplicitCleanTextView (Context context, IAttributeSet attrs) : base (context, attrs) {}

@@ -43,19 +43,22 @@ namespace Selbevio.Android.UI
 
 		protected View.IOnClickListener action_activated_listener;
 		protected bool is_header_view;
+		ObjectModel watched_model;
 
 		/// <summary>
-		/// Callers passing setBackgroundResource false keep whatever background the layout defines.
-		/// SetAvailable still replaces it later.
+		/// Callers passing setBackgroundResource false keep whatever background the layout defines,
+		/// as do automotive rows, styled for the car display. SetAvailable still replaces it later.
 		/// </summary>
 		public ListItemView(Context context, int resource, View.IOnClickListener activatedListener = null,
-		                    View.IOnClickListener actionActivatedListener = null, bool setBackgroundResource = true)
+		                    View.IOnClickListener actionActivatedListener = null, bool setBackgroundResource = true,
+		                    bool isHeader = false, bool automotive = false)
 			: base(context, resource)
 		{
+			is_header_view = isHeader;
 			SetupResources();
 			UpdatePadding();
 
-			if(setBackgroundResource) this.SetBackgroundResource (BackgroundResourceId);
+			if(setBackgroundResource && !automotive) this.SetBackgroundResource (BackgroundResourceId);
 
 			// Clickable and focusable are set only when a row listener exists, so rows without one
 			// stay inert to taps.
@@ -199,6 +202,50 @@ namespace Selbevio.Android.UI
 			}
 		}
 
+		/// <summary>
+		/// Shows the model's icon. With respond_to_sync_changes the badge follows the model's sync
+		/// state while this row shows it; with tintWhenNoImage a model without icon shows the
+		/// placeholder instead of no image.
+		/// </summary>
+		public void UpdateIconForModel (ObjectModel model, bool respond_to_sync_changes = false, bool tintWhenNoImage = false)
+		{
+			if (watched_model != null) {
+				watched_model.PropertyChanged -= OnWatchedModelChanged;
+				watched_model = null;
+			}
+
+			if (model == null) {
+				SetImageUri (null);
+				return;
+			}
+
+			if (model.IconUri == null && tintWhenNoImage && image_view != null) {
+				SetVisibility (true, image_view);
+				image_view.SetImageResource (ImagePlaceholderResource);
+			} else {
+				SetImageUri (model.IconUri);
+			}
+
+			if (respond_to_sync_changes && model is Source) {
+				watched_model = model;
+				model.PropertyChanged += OnWatchedModelChanged;
+			}
+		}
+
+		void OnWatchedModelChanged (object sender, System.ComponentModel.PropertyChangedEventArgs args)
+		{
+			var source = sender as Source;
+			if (source != null && source == watched_model) {
+				SetBadgeIcon (source.GetBadgeState (null, SyncedOnly));
+			}
+		}
+
+		public void SetBottomBorderVisible (bool visible)
+		{
+			// Layouts without a border view ignore the call.
+			SetVisibility (visible, FindViewById<View> (Resource.Id.bottom_border));
+		}
+
 		public virtual void SetText (string primary, string secondary = null, string tertiary = null)
 		{
 			SetTextViewState(primary_textview, primary);
@@ -295,8 +342,8 @@ namespace Selbevio.Android.UI
 			Source = source;
 			if(source == null)
 			{
-				SetBadgeIcon(SourceBadgeState.NONE);
-				SetExplicitOrClean(ExplicitState.NEITHER);
+				SetBadgeIcon(SourceBadgeState.None);
+				SetExplicitOrClean(ExplicitState.None);
 				SetAvailable(true);
 				SetIndex(-1);
 
@@ -326,9 +373,9 @@ namespace Selbevio.Android.UI
 
 			SetBadgeIcon(source.GetBadgeState(context_source, SyncedOnly));
 
-			var explicit_state = ExplicitState.NEITHER;
-			if(source.IsExplicit) explicit_state = ExplicitState.EXPLICIT;
-			else if(source.IsClean) explicit_state = ExplicitState.CLEAN;
+			var explicit_state = ExplicitState.None;
+			if(source.IsExplicit) explicit_state = ExplicitState.Explicit;
+			else if(source.IsClean) explicit_state = ExplicitState.Clean;
 			SetExplicitOrClean(explicit_state);
 			
 			// Only tracks and albums are marked unavailable when they cannot stream. Other source

@@ -5,7 +5,6 @@ using Android.Graphics;
 using Android.Views;
 using Android.Widget;
 
-using Selbevio.Android.UI.Animation;
 
 namespace Selbevio.Android.UI
 {

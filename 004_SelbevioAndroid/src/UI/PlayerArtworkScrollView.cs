@@ -16,7 +16,6 @@ using Android.Animation;
 using Android.Content;
 using Android.Util;
 using Syroza.Android.UI.Drawables;
-using Syroza.Android.UI.Widgets;
 using Object = Java.Lang.Object;
 
 

@@ -7,7 +7,6 @@ using Android.OS;
 using Java.Lang;
 
 using Selbevio.Android;
-using Selbevio.Android.UI.Dialogs;
 
 namespace Selbevio.Android.UI
 {

@@ -7,9 +7,7 @@ using Android.Views;
 using Android.Widget;
 using Android.Support.V7.Widget;
 
-using Syroza.Android.Extensions;
 
-using Syroza.Selbevio.Android.UI;
 
 namespace Selbevio.Android.UI {
   public class SelectedListItemView : ListItemView {

@@ -3,7 +3,6 @@ using System;
 using Android.Views;
 using Android.Widget;
 
-using MySpin.SpinnerManager;
 
 using Selbevio.Android.Util;
 

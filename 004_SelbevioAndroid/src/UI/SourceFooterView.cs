@@ -11,11 +11,8 @@ using Android.Text;
 using Syroza.Android.UI;
 using Syroza.Selbevio;
 using Syroza.Selbevio.Data;
-using Syroza.Selbevio.Data.CatalogUpdates;
 
 using Selbevio.Android.Util;
-using Selbevio.Android.UI.Intents;
-using Selbevio.Android.ActivityModel;
 using Selbevio.Android.Data;
 
 namespace Selbevio.Android.UI {

@@ -9,7 +9,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 
-using Selbevio.Android.UI.Bindings;
 using System;
 
 using Syroza.Selbevio.Data;

@@ -90,9 +90,9 @@ namespace Selbevio.Android.UI
             SetBadgeIcon(item.BadgeState);
 			
 			if (item.IsLiveRadio) {
-				SetBadgeType (BadgeType.LiveRadioStation);
+				SetBadgeType (BadgeType.Live);
 			} else {
-				SetBadgeType (BadgeType.Default);
+				SetBadgeType (BadgeType.None);
 			}
 		}
     }

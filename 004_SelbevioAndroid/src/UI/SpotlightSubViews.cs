@@ -12,7 +12,6 @@ using Syroza.Android.UI.Drawables;
 using Android.Graphics.Drawables;
 using Syroza.Selbevio.Data;
 using Android.Views;
-using Syroza.Android.UI.Positioning;
 using System.Linq;
 
 namespace Selbevio.Android.UI
@@ -303,8 +302,8 @@ namespace Selbevio.Android.UI
             artwork_grid_item.SetBadgeIcon(content_item.BadgeState);
             artwork_grid_item.SetBadgeType(
                 content_item.IsLiveRadio
-                    ? BadgeType.LiveRadio
-                    : BadgeType.User
+                    ? BadgeType.Live
+                    : BadgeType.None
             );
 
             // The image is requested at the artwork view's current layout size, so SetParentWidth
@@ -493,7 +492,7 @@ namespace Selbevio.Android.UI
             content_container.AddView(search_cell);
             // The list is brought above the search cell so the carousel scrolls over it. Taps then
             // reach the spacer, not the buttons underneath.
-            content_container.BringChildToFront(ListView);
+            content_container.BringChildToFront((global::Android.Views.View)ListView);
         }
 
         void InitializeSearchCellButtons()

@@ -23,7 +23,7 @@ namespace Selbevio.Android.UI
 		public StationAttributionView(Context context)
 			: base(context)
 		{
-			Orientation = Orientation.Vertical;
+			Orientation = global::Android.Widget.Orientation.Vertical;
 			SetGravity (GravityFlags.Center);
 
 			attribution_image_view = new ImageView(context);

@@ -22,14 +22,14 @@ namespace Selbevio.Android.UI
 
 		public void SetFollowing (bool following)
 		{
-			SetBadgeIcon (following ? SourceBadgeState.FollowingUser : SourceBadgeState.Empty);
+			SetBadgeIcon (following ? SourceBadgeState.Following : SourceBadgeState.None);
 		}
 
 		protected override CircleDrawable GetBadgeDrawable ()
 		{
 			// The following badge is a white checkmark on a blue circle. It reuses the playlist
 			// checkmark button size and passes 0 as the final argument.
-			return new CircleDrawable (BitmapFactory.DecodeResource (this.Resources, Syroza.Selbevio.Resource.Drawable.checkmark_white),
+			return new CircleDrawable (BitmapFactory.DecodeResource (this.Resources, Resource.Drawable.checkmark_white),
 				this.Resources.GetColor (Resource.Color.selbevio_blue), 
 				this.Resources.GetDimensionPixelSize (Resource.Dimension.select_playlist_checkmark_btn_size), 
 				0);

@@ -13,14 +13,12 @@ using Android.Views.InputMethods;
 using Android.Widget;
 
 using Hyena;
-using Hyena.Gui.Canvas;
 
 using Syroza.Android.UI.Drawables;
 using Syroza.Selbevio;
 using Syroza.Selbevio.Local;
 using Syroza.Util;
 
-using Selbevio.Android.UI.Drawables;
 using Selbevio.Android.Util;
 
 namespace Selbevio.Android.UI

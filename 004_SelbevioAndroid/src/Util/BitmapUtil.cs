@@ -109,7 +109,7 @@ namespace Selbevio.Android.Util
         /// 
         /// this method may not return the same bitmap GetWestinghouseBlur(bitmap, outputSize)
         /// </summary>
-        public static Bitmap GetWestinghouseBlur(Bitmap bitmap, Size outputSize, out Color prominentColor, bool computeProminentColor)
+        public static Bitmap GetWestinghouseBlur(this Bitmap bitmap, Size outputSize, out Color prominentColor, bool computeProminentColor)
         {
 			prominentColor = Color.Black;
 

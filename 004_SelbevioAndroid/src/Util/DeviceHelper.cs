@@ -142,10 +142,10 @@ namespace Selbevio.Android.Util
             get {
                 bool val = true;
                 // When the setting is absent, native playback defaults to on.
-                return Services.Settings.TryGetValue (UseNativePlaybackKey, out val) ? val : true;
+                return Syroza.Services.Settings.TryGetValue (UseNativePlaybackKey, out val) ? val : true;
             }
             set {
-                Services.Settings [UseNativePlaybackKey] = value;
+                Syroza.Services.Settings [UseNativePlaybackKey] = value;
             }
         }
 
@@ -153,10 +153,10 @@ namespace Selbevio.Android.Util
             get {
                 uint val = 4;
                 // When the setting is absent, the frame factor defaults to 4.
-                return Services.Settings.TryGetValue (PlaybackNumFramesFactorKey, out val) ? val : 4;
+                return Syroza.Services.Settings.TryGetValue (PlaybackNumFramesFactorKey, out val) ? val : 4;
             }
             set {
-                Services.Settings [PlaybackNumFramesFactorKey] = value;
+                Syroza.Services.Settings [PlaybackNumFramesFactorKey] = value;
             }
         }
 
@@ -271,7 +271,7 @@ namespace Selbevio.Android.Util
                     return false;
 
                 bool result = false;
-                if (Services.Settings.TryGetValue (ChunkedEncodingPrefsKey, out result)) {
+                if (Syroza.Services.Settings.TryGetValue (ChunkedEncodingPrefsKey, out result)) {
                     return result;
                 }
                 return (bool)(dev_req_chunked_enc ?? (dev_req_chunked_enc = CheckReqChunkedEncoding ()));
@@ -343,7 +343,7 @@ namespace Selbevio.Android.Util
         public static bool DeviceCannotSeekPastBuffer {
             get {
                 if (RequiresHttpProxy) {
-                    string userAgent = Services.Settings.Get<string> ("background.useragent");
+                    string userAgent = Syroza.Services.Settings.Get<string> ("background.useragent");
                     if (((int)Build.VERSION.SdkInt) < 8) {
                         return true;
                     } else if (DeviceRequiresChunkedEncoding) {

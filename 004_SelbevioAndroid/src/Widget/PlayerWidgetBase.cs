@@ -11,7 +11,6 @@ using Selbevio.Android.Activities;
 using Syroza.Selbevio.AdPlayer;
 using Selbevio.Android.Data;
 using Selbevio.Android.Player;
-using Syroza.Android.Services;
 using Selbevio.Android.Services;
 using Syroza.Selbevio;
 using Syroza.Selbevio.Player;
@@ -28,10 +27,7 @@ using Syroza.Android.UI.Drawables;
 using Hyena;
 using File = System.IO.File;
 using Selbevio.Android.Util;
-using Syroza.Selbevio.Player.Extensions;
-using Syroza.Data.Processing.Extensions;
 using Android.Provider;
-using Syroza.Selbevio.Content;
 
 namespace Selbevio.Android.Widget
 {
@@ -393,17 +389,17 @@ namespace Selbevio.Android.Widget
 			
 			views.SetOnClickPendingIntent(Resource.Id.widget_playpause, CreatePlayerAction(isRemote, context, remoteViewsData.IsPlaying ? PlayerCommand.Pause : PlayerCommand.Play));
 			// Live streams get no Next or Skip action, and both buttons are disabled.
-			views.SetOnClickPendingIntent(Resource.Id.widget_next, isLive ? null : CreatePlayerAction(isRemote, context, PlayerCommand.Next));
-			views.SetOnClickPendingIntent(Resource.Id.widget_skip, isLive ? null : CreatePlayerAction(isRemote, context, PlayerCommand.TimeSkip));
+			views.SetOnClickPendingIntent(Resource.Id.widget_next, isLive ? null : CreatePlayerAction(isRemote, context, PlayerCommand.SkipNext));
+			views.SetOnClickPendingIntent(Resource.Id.widget_skip, isLive ? null : CreatePlayerAction(isRemote, context, PlayerCommand.VoteSkip));
 			views.SetBoolean(Resource.Id.widget_next, "setEnabled", !isLive);
 			views.SetBoolean(Resource.Id.widget_skip, "setEnabled", !isLive);
 			
 			// The shuffle value sent is the opposite of the current setting: 0 when shuffle is on,
 			// 1 when it is off.
-			views.SetOnClickPendingIntent(Resource.Id.widget_shuffle, CreatePlayerAction(isRemote, context, PlayerCommand.Shuffle, remoteViewsData.Shuffle ? 0 : 1));
+			views.SetOnClickPendingIntent(Resource.Id.widget_shuffle, CreatePlayerAction(isRemote, context, PlayerCommand.SetShuffle, remoteViewsData.Shuffle ? 0 : 1));
 			// Repeat sends the next mode in the cycle. For example, a tap while the mode is All
 			// sends One.
-			views.SetOnClickPendingIntent(Resource.Id.widget_repeat, CreatePlayerAction(isRemote, context, PlayerCommand.Repeat, (int)CycleRepeatMode(remoteViewsData.RepeatMode)));
+			views.SetOnClickPendingIntent(Resource.Id.widget_repeat, CreatePlayerAction(isRemote, context, PlayerCommand.SetRepeatMode, (int)CycleRepeatMode(remoteViewsData.RepeatMode)));
 			
 			UpdateVotingPendingIntents(isRemote, context, views);
 		}
@@ -468,8 +464,8 @@ namespace Selbevio.Android.Widget
 		{
 			// The thumbs-up button toggles: it sends Unfavorite when the track is already a
 			// favorite and Favorite otherwise.
-			views.SetOnClickPendingIntent(Resource.Id.voting_buttons_thums_up, CreatePlayerAction(isRemote, context, vote_state == VoteState.Favorite ? PlayerCommand.Unfavorite : PlayerCommand.Favorite));
-			views.SetOnClickPendingIntent(Resource.Id.voting_buttons_thums_down, CreatePlayerAction(isRemote, context, PlayerCommand.Ban));
+			views.SetOnClickPendingIntent(Resource.Id.voting_buttons_thums_up, CreatePlayerAction(isRemote, context, vote_state == VoteState.Favorite ? PlayerCommand.Unfavorite : PlayerCommand.VoteUp));
+			views.SetOnClickPendingIntent(Resource.Id.voting_buttons_thums_down, CreatePlayerAction(isRemote, context, PlayerCommand.VoteDown));
 		}
 		
 		static void UpdateWidgetWithBlur(Context context, RemoteViewsData remoteViewsData, AppWidgetProviderInfo providerInfo, int widgetId, int imageSize)
@@ -561,14 +557,14 @@ namespace Selbevio.Android.Widget
 		{
 			switch (mode)
 			{
-			case RepeatMode.Off:
+			case RepeatMode.None:
 				return RepeatMode.All;
 			case RepeatMode.All:
 				return RepeatMode.One;
 			case RepeatMode.One:
-				return RepeatMode.Off;
+				return RepeatMode.None;
 			default:
-				return RepeatMode.Off; //Should not happen, default to off.
+				return RepeatMode.None; //Should not happen, default to off.
 			}
 		}
 	}

@@ -8,13 +8,11 @@ using Android.Graphics.Drawables;
 using Android.Graphics;
 using Android.OS;
 using Android.Runtime;
-using Android.Service;
 using Android.Views;
 using Android.Widget;
 
 using Java.Lang;
 
-using Hyena.Data.Sqlite;
 
 using Syroza.Selbevio.Local;
 using Syroza.Selbevio.Data;

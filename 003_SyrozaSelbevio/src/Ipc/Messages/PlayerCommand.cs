@@ -21,5 +21,7 @@ namespace Syroza.Selbevio.Ipc.Messages
         VoteUp,
         VoteSkip,
         VoteDown,
+        Stop,
+        Unfavorite,
     }
 }

@@ -10,6 +10,7 @@ namespace Syroza.Selbevio.Local.Sync
         Waiting,
         GettingModels,
         Syncing,
+        Stopping,
         Disabled = Unavailable
     }
 }

@@ -18,13 +18,11 @@ using Selbevio.Android.UI;
 
 
 using Syroza.Selbevio.Data;
-using Syroza.Selbevio.Data.Types;
 using Syroza.Selbevio.Net;
 using Syroza.Selbevio.Local;
 using Syroza.Selbevio.MobileCarrier;
 using Syroza.Selbevio.Net.Secret;
 using Syroza.Selbevio.Player;
-using Syroza.Selbevio.Settings;
 using Syroza.Selbevio.UI;
 using Syroza.Selbevio.UI.Views;
 
@@ -59,7 +57,7 @@ namespace Selbevio.Android.MobileCarrier.Subscription
 			}
 		}
 		
-		public override void SetSyrafenCarrierSubscription (SelbevioResultCallback<JsonObject> callback, SubscriptionOperation operation)
+		public override void SetTelusCarrierSubscription (SelbevioResultCallback<JsonObject> callback, SubscriptionOperation operation)
 		{
 			// A request already in flight makes further calls return without invoking the
 			// callback.
@@ -73,7 +71,7 @@ namespace Selbevio.Android.MobileCarrier.Subscription
 			{
 				caller_subscription_callback = callback;
 				caller_operation = operation;
-				caller_subscription_provider = SubscriptionProvider.SyrafenCumulus;
+				caller_subscription_provider = SubscriptionProvider.Syrafen;
 				wifi_manager = context.GetSystemService (Context.WifiService) as WifiManager;
 				wifi_manager.SetWifiEnabled (false);
 				Session.ConnectionStatusChanged += Session_ConnectionStatusChanged;
@@ -87,11 +85,11 @@ namespace Selbevio.Android.MobileCarrier.Subscription
 			}
 			else
 			{
-				SetCarrierSubscription (callback, SubscriptionProvider.SyrafenCumulus, operation);
+				SetCarrierSubscription (callback, SubscriptionProvider.Syrafen, operation);
 			}
 		}
 		
-		public override void ShowSyrafenGiftCardDialog()
+		public override void ShowTelusGiftCardDialog()
 		{
 			EventHandler<DialogButtonEventArgs> handleRedeem =
 		            delegate(object sender, DialogButtonEventArgs e) {
@@ -101,7 +99,7 @@ namespace Selbevio.Android.MobileCarrier.Subscription
 		
 		    var buttons = new Dictionary<DialogButtonType, DialogButtonAttributes> (2) {
 		        {
-		            DialogButtonType.Option1,
+		            DialogButtonType.Positive,
 		            new DialogButtonAttributes {
 		                Title = Catalog.GetString ("Redeem", null),
 		                Activated = handleRedeem
@@ -134,7 +132,7 @@ namespace Selbevio.Android.MobileCarrier.Subscription
 			{
 				return;
 			}
-			if (!e.PreviousStatus.HasFlag(ConnectionStatus.NetworkReachable) && e.CurrentStatus.HasFlag(ConnectionStatus.NetworkReachable))
+			if (!e.PreviousStatus.HasFlag(ConnectionStatus.NetworkConnectionAvailable) && e.CurrentStatus.HasFlag(ConnectionStatus.NetworkConnectionAvailable))
 			{
 				if (!Session.IsWifiConnectionAvailable)
 				{

@@ -20,7 +20,7 @@ namespace Selbevio.Android.Player.AudioFx
 			switch(type) {
 			case AudioFxType.BassBoost:
 				return global::Android.Media.Audiofx.AudioEffect.EffectTypeBassBoost;
-			case AudioFxType.EnvironmentalReverb:
+			case AudioFxType.EnvReverb:
 				return global::Android.Media.Audiofx.AudioEffect.EffectTypeEnvReverb;
 			case AudioFxType.Equalizer:
 				return global::Android.Media.Audiofx.AudioEffect.EffectTypeEqualizer;
@@ -36,11 +36,11 @@ namespace Selbevio.Android.Player.AudioFx
 		}
 
 		public static AudioFxType GetAudioFxTypeForUUID(UUID id) {
-			var type = AudioFxType.Unknown;
+			var type = AudioFxType.None;
 			if (id.Equals(global::Android.Media.Audiofx.AudioEffect.EffectTypeBassBoost)) {
 				type = AudioFxType.BassBoost;
 			} else if (id.Equals(global::Android.Media.Audiofx.AudioEffect.EffectTypeEnvReverb)) {
-				type = AudioFxType.EnvironmentalReverb;
+				type = AudioFxType.EnvReverb;
 			} else if (id.Equals(global::Android.Media.Audiofx.AudioEffect.EffectTypeEqualizer)) {
 				type = AudioFxType.Equalizer;
 			} else if (id.Equals(global::Android.Media.Audiofx.AudioEffect.EffectTypePresetReverb)) {

@@ -49,7 +49,7 @@ namespace Selbevio.Android.Player.AudioFx
 			AudioFxType type;
 			foreach (var effect in effects) {
 				type = AndroidFxUtil.GetAudioFxTypeForUUID (effect.Type);
-				if (type != AudioFxType.Unknown && !supported_effects.Contains (type)) {
+				if (type != AudioFxType.None && !supported_effects.Contains (type)) {
 					supported_effects.Add (type);
 				}
 			}
@@ -77,7 +77,7 @@ namespace Selbevio.Android.Player.AudioFx
 			case AudioFxType.PresetReverb:
 				nativeType = NativeFxType.PresetReverb;
 				break;
-			case AudioFxType.EnvironmentalReverb:
+			case AudioFxType.EnvReverb:
 				nativeType = NativeFxType.EnvironmentalReverb;
 				break;
 			case AudioFxType.Visualizer:

@@ -6,7 +6,6 @@ using Android.Util;
 using Hyena;
 
 using Syroza.Selbevio.Player.AudioFx;
-using Syroza.Selbevio.Player.Implementation;
 
 namespace Selbevio.Android.Player.AudioFx
 {

@@ -420,7 +420,7 @@ namespace Selbevio.Android.UI.ActionBar
 			}
 
 			var scope = CurrentScope;
-			if (scope != ScopeAction.Invalid && scope_adapter != null && scope_adapter.ContainsScopeAction(scope))
+			if (scope != ScopeAction.None && scope_adapter != null && scope_adapter.ContainsScopeAction(scope))
 			{
 				ActionBar.Title = null;
 				ActionBar.Subtitle = null;
@@ -468,7 +468,7 @@ namespace Selbevio.Android.UI.ActionBar
 		#endregion
 
 		#region Scope Actions
-		public void RegisterScopeButton(IList<ScopeAction> actions, ScopeAction selected = ScopeAction.Invalid)
+		public void RegisterScopeButton(IList<ScopeAction> actions, ScopeAction selected = ScopeAction.None)
 		{
 			// Each registration builds a new adapter and listener, dropping any earlier scope
 			// list.
@@ -488,7 +488,7 @@ namespace Selbevio.Android.UI.ActionBar
 		public void ResetScopeButton()
 		{
 			Actions = null;
-			CurrentScope = ScopeAction.Invalid;
+			CurrentScope = ScopeAction.None;
 			scope_adapter = null;
 			nav_listener = null;
 		}

@@ -138,23 +138,23 @@ namespace Selbevio.Android.UI.Adapters {
 			string possessive_text = null;
 			
 			switch (update.Type) {
-				case UpdateType.AlbumCommented:
+				case UpdateType.CommentAddedToAlbum:
 					update_text = Catalog.GetString ("{0} commented on an album.", "{0} is the name of a user");
 					break;
 					
-				case UpdateType.ArtistCommented:
+				case UpdateType.CommentAddedToArtist:
 					update_text = Catalog.GetString ("{0} commented on an artist.", "{0} is the name of a user");
 					break;
 					
-				case UpdateType.PlaylistCommented:
+				case UpdateType.CommentAddedToPlaylist:
 					update_text = Catalog.GetString ("{0} commented on a playlist.", "{0} is the name of a user");
 					break;
 					
-				case UpdateType.TrackCommented:
+				case UpdateType.CommentAddedToTrack:
 					update_text = Catalog.GetString ("{0} commented on a song.", "{0} is the name of a user");
 					break;
 					
-				case UpdateType.AddTracksToCollection:
+				case UpdateType.AddTrackToLibrary:
 					update_text = Catalog.GetGenderString (update.Owner, 
 					                                       "{0} added some music to his collection.",
 					                                       "{0} added some music to her collection.",
@@ -163,22 +163,22 @@ namespace Selbevio.Android.UI.Adapters {
 					                                       );
 					break;
 					
-				case UpdateType.FollowedUsers:
+				case UpdateType.UserFollowed:
 					// Followed-user rows build their own text from the people list, so the generic
 					// owner text below is skipped when people is set.
 					people = (update as UserFollowedUpdate).People;
 					update_text = Catalog.GetString ("{0} started following {1}.", "{0} and {1} are the names of users");
 					break;
 					
-				case UpdateType.JoinedSite:
+				case UpdateType.UserJoined:
 					update_text = Catalog.GetString ("{0} joined [product_name].", "{0} is the name of a user");
 					break;
 					
-				case UpdateType.Subscribed:
+				case UpdateType.UserSubscribed:
 					update_text = Catalog.GetString ("{0} subscribed to [product_name].", "{0} is the name of a user");
 					break;
 					
-				case UpdateType.CreatedPlaylist:
+				case UpdateType.AddTrackToPlaylist:
 					var add_track = update as AddTrackToPlaylistUpdate;
 					if (add_track.Owner.ObjectKey == add_track.Playlist.OwnerKey) {
 						update_text = Catalog.GetGenderString (update.Owner, 
@@ -195,7 +195,7 @@ namespace Selbevio.Android.UI.Adapters {
 					}
 					break;
 					
-				case UpdateType.SyncedTracksToMobile:
+				case UpdateType.AddTrackToMobile:
 					update_text = Catalog.GetGenderString (update.Owner, 
 					                                       "{0} synced some music to his [product_name] mobile app.", 
 					                                       "{0} synced some music to her [product_name] mobile app.", 
@@ -290,26 +290,26 @@ namespace Selbevio.Android.UI.Adapters {
 		UpdateViewTypes GetUpdateViewType (UpdateType update_type)
 		{
 			switch (update_type) {
-			case UpdateType.AddTracksToCollection:
+			case UpdateType.AddTrackToLibrary:
 			// Collection additions and mobile syncs share the album grid row.
-			case UpdateType.AddCollectionUpdateToCollection:
-			case UpdateType.SyncedTracksToMobile:
+			case UpdateType.AddTrackToLibraryFromMatchCollection:
+			case UpdateType.AddTrackToMobile:
 				return UpdateViewTypes.AddToCollection;
 						
-			case UpdateType.CreatedPlaylist:
+			case UpdateType.AddTrackToPlaylist:
 				return UpdateViewTypes.AddToPlaylist;
 				
-			case UpdateType.ArtistCommented:
-			case UpdateType.PlaylistCommented:
-			case UpdateType.AlbumCommented:
-			case UpdateType.TrackCommented:
+			case UpdateType.CommentAddedToArtist:
+			case UpdateType.CommentAddedToPlaylist:
+			case UpdateType.CommentAddedToAlbum:
+			case UpdateType.CommentAddedToTrack:
 				return UpdateViewTypes.ReviewedItem;
 			
-			case UpdateType.FollowedUsers:
+			case UpdateType.UserFollowed:
 				return UpdateViewTypes.FollowedUser;
 				
-			case UpdateType.JoinedSite:
-			case UpdateType.Subscribed:
+			case UpdateType.UserJoined:
+			case UpdateType.UserSubscribed:
 				return UpdateViewTypes.UserJoined;
 				
 			default:

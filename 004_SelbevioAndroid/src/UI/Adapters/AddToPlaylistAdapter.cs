@@ -161,7 +161,7 @@ namespace Selbevio.Android.UI.Adapters
                 var involvement = GetInvolvement (position);
                 // None means the position matched no group, and the header keeps whatever title
                 // the recycled view had.
-                if (involvement != PlaylistInvolvement.None) {
+                if (involvement != PlaylistInvolvement.Unknown) {
                     string title = GetTitle (involvement);
                     header.Title = title;
                 }
@@ -190,7 +190,7 @@ namespace Selbevio.Android.UI.Adapters
                 position -= count;
             }
 
-            return PlaylistInvolvement.None;
+            return PlaylistInvolvement.Unknown;
         }
 
         /// <summary>
@@ -199,11 +199,11 @@ namespace Selbevio.Android.UI.Adapters
         private string GetTitle (PlaylistInvolvement involvement)
         {
             switch (involvement) {
-            case PlaylistInvolvement.CreatedByUser:
+            case PlaylistInvolvement.Owned:
                 return this.owned_title;
-            case PlaylistInvolvement.IsCollaborator:
+            case PlaylistInvolvement.Collaborated:
                 return Vernacular.Catalog.GetString ("COLLABORATIONS");
-            case PlaylistInvolvement.IsSubscribed:
+            case PlaylistInvolvement.Subscribed:
                 return Vernacular.Catalog.GetString ("SUBSCRIBED");
             }
             return Vernacular.Catalog.GetString ("UNKNOWN");

@@ -20,7 +20,7 @@ namespace Selbevio.Android.UI.Adapters
 		protected override ListItemView CreateView(int position, View.IOnClickListener activated_listener, 
 			View.IOnClickListener action_activated_listener)
 		{
-			return new ListItemView(Context, activated_listener, action_activated_listener: action_activated_listener);
+			return new ListItemView(Context, activated_listener, actionActivatedListener: action_activated_listener);
 		}
 
 		/// <summary>

@@ -95,7 +95,7 @@ namespace Selbevio.Android.UI.Adapters
 				title = SelbevioCatalog.GetShowMoreResultsTitle (typeof (Artist));
 				description = null;
 				break;
-			case ArtistViewCategory.ValueType.LiveEvents:
+			case ArtistViewCategory.ValueType.LiveEvent:
 				title = SelbevioCatalog.GetShowMoreResultsTitle (typeof (LiveEvent));
 				description = SelbevioCatalog.GetLiveEventsCountString ((int) count);
 				break;
@@ -138,7 +138,7 @@ namespace Selbevio.Android.UI.Adapters
 				return info.Influential == null ? 0 : info.Influential.Count;
 			case ArtistViewCategory.ValueType.Related:
 				return info.Related == null ? 0 : info.Related.Count;
-			case ArtistViewCategory.ValueType.LiveEvents:
+			case ArtistViewCategory.ValueType.LiveEvent:
 				return info.LiveEvents == null ? 0 : info.LiveEvents.Count;
 			}
 			return 0;
@@ -160,7 +160,7 @@ namespace Selbevio.Android.UI.Adapters
 				return info.Influential == null ? null : info.Influential[offset];
 			case ArtistViewCategory.ValueType.Related:
 				return info.Related == null ? null : info.Related[offset];
-			case ArtistViewCategory.ValueType.LiveEvents:
+			case ArtistViewCategory.ValueType.LiveEvent:
 				return info.LiveEvents == null ? null : info.LiveEvents[offset];
 			}
 			
@@ -180,7 +180,7 @@ namespace Selbevio.Android.UI.Adapters
 				return Catalog.GetString ("INSPIRED BY");
 			case ArtistViewCategory.ValueType.Related:
 				return Catalog.GetString ("SIMILAR ARTISTS");
-			case ArtistViewCategory.ValueType.LiveEvents:
+			case ArtistViewCategory.ValueType.LiveEvent:
 				return Catalog.GetString ("TOUR DATES");
 			}
 			

@@ -57,7 +57,7 @@ namespace Selbevio.Android.UI.Adapters
                 
                 // Home cells always hide the badge and the explicit marker, whatever the source
                 // carries.
-                view.SetBadgeIcon(SourceBadgeState.NoBadge);
+                view.SetBadgeIcon(SourceBadgeState.None);
                 view.SetTertiaryExplicitContainerVisibility(false);
             }
         }

@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Widget;
 using Android.OS;
 
-using Syroza.Selbevio.UI.Presenters.FilterList;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
 

@@ -3,7 +3,6 @@ using Syroza.Selbevio.UI;
 using Android.Content;
 using Android.Views;
 using Android.Views.Animations;
-using Selbevio.Android.UI.Widgets;
 
 namespace Selbevio.Android.UI.Adapters
 {

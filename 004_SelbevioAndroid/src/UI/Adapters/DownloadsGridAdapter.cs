@@ -52,7 +52,7 @@ namespace Selbevio.Android.UI.Adapters
 			// Only the icon follows sync changes; the source binding is static.
 			view.UpdateIconForModel (model, respond_to_sync_changes: true);
 			view.SetText (model.Name, artist, duration);
-			view.SetSource (model as Source, explicitFlagSource: null, respondToChanges: false);
+			view.SetSource (model as Source, null);
 		}
 	}
 }

@@ -26,7 +26,7 @@ namespace Selbevio.Android.UI.Adapters
 		{
 			view.UpdateIconForModel (model, respond_to_sync_changes: true);
 			view.SetText (model.Name, null, null);
-			view.SetSource (model as Source, explicitFlagSource: null, respondToChanges: false);
+			view.SetSource (model as Source, null);
 		}
 	}
 }

@@ -10,7 +10,6 @@ using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Data;
 
-using Selbevio.Android.UI.Animations;
 using Selbevio.Android.Util;
 
 namespace Selbevio.Android.UI.Adapters {

@@ -2,7 +2,6 @@ using Android.App;
 using Android.Content;
 
 using Syroza.Selbevio.Data;
-using Syroza.Selbevio.UI.Presenters.FilterList;
 using Android.OS;
 
 using Selbevio.Android.UI.Adapters;

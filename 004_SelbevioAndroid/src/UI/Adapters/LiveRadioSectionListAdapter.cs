@@ -209,13 +209,13 @@ namespace Selbevio.Android.UI.Adapters {
 		/// </summary>
 		private View GetViewForSectionType (Syroza.Selbevio.UI.LiveRadioSectionType type) {
 			switch (type) {
-			case (Syroza.Selbevio.UI.LiveRadioSectionType.RecentlyPlayedTracks):
+			case (Syroza.Selbevio.UI.LiveRadioSectionType.RecentlyPlayed):
 				return RecentlyPlayedTracksItem;
 			case (Syroza.Selbevio.UI.LiveRadioSectionType.RecentListeners):
 				return RecentListenersItem;
-			case (Syroza.Selbevio.UI.LiveRadioSectionType.ViewProfile):
+			case (Syroza.Selbevio.UI.LiveRadioSectionType.ViewProfileView):
 				return ViewProfileItem;
-			case (Syroza.Selbevio.UI.LiveRadioSectionType.AboutThisStation):
+			case (Syroza.Selbevio.UI.LiveRadioSectionType.AboutThisLiveStation):
 				return AboutThisLiveStationView;
 			default:
 				return null;
@@ -324,13 +324,13 @@ namespace Selbevio.Android.UI.Adapters {
 				RecentListenersItem.AnimateHeight (1, RecentListenersItem.MeasuredHeight, show_view_animation_duration);
 				return RecentListenersItem;
 
-			case Syroza.Selbevio.UI.LiveRadioSectionType.RecentlyPlayedTracks:
+			case Syroza.Selbevio.UI.LiveRadioSectionType.RecentlyPlayed:
 				return RecentlyPlayedTracksItem;
 
-			case Syroza.Selbevio.UI.LiveRadioSectionType.AboutThisStation:
+			case Syroza.Selbevio.UI.LiveRadioSectionType.AboutThisLiveStation:
 				return AboutThisLiveStationView;
 
-			case Syroza.Selbevio.UI.LiveRadioSectionType.ViewProfile:
+			case Syroza.Selbevio.UI.LiveRadioSectionType.ViewProfileView:
 				return ViewProfileItem;
 
 			default:
@@ -350,13 +350,13 @@ namespace Selbevio.Android.UI.Adapters {
 			case Syroza.Selbevio.UI.LiveRadioSectionType.RecentListeners:
 				break;
 
-			case Syroza.Selbevio.UI.LiveRadioSectionType.RecentlyPlayedTracks:
+			case Syroza.Selbevio.UI.LiveRadioSectionType.RecentlyPlayed:
 				break;
 
-			case Syroza.Selbevio.UI.LiveRadioSectionType.AboutThisStation:
+			case Syroza.Selbevio.UI.LiveRadioSectionType.AboutThisLiveStation:
 				break;
 
-			case Syroza.Selbevio.UI.LiveRadioSectionType.ViewProfile:
+			case Syroza.Selbevio.UI.LiveRadioSectionType.ViewProfileView:
 				break;
 
 			default:

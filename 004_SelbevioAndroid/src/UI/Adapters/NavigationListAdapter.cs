@@ -6,7 +6,6 @@ using Syroza.Android.UI.Drawables;
 using Syroza.Selbevio;
 using Syroza.Selbevio.Local;
 using Selbevio.Android.Fragments;
-using Selbevio.Android.UI.Widgets;
 using Android.Graphics.Drawables;
 
 namespace Selbevio.Android.UI.Adapters

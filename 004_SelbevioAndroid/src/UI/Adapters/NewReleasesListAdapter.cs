@@ -2,7 +2,6 @@ using Android.Content;
 using Android.Views;
 
 using Selbevio.Android.UI;
-using Selbevio.Android.UI.Helpers;
 
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;

@@ -48,6 +48,21 @@ namespace Selbevio.Android.UI.Adapters {
 		bool display_artists;
 		
 		/// <summary>
+		/// Sections in order: the now-playing tracks, the queued sources, then the autoplay station
+		/// shown by autoplayFooter.
+		/// </summary>
+		public PlayerListAdapter (Context context, AutoplayFooterView autoplayFooter, bool displayArtists)
+			: base (context, new List<PlayerListSection> {
+				new PlayerListSection (PlayerListSection.ValueType.NowPlaying),
+				new PlayerListSection (PlayerListSection.ValueType.Queue),
+				new PlayerListSection (PlayerListSection.ValueType.Station),
+			})
+		{
+			autoplay_footer = autoplayFooter;
+			display_artists = displayArtists;
+		}
+		
+		/// <summary>
 		/// Zero initial count together with empty section headers keeps every section present even
 		/// with no rows.
 		/// </summary>
@@ -134,7 +149,7 @@ namespace Selbevio.Android.UI.Adapters {
 			case PlayerListSection.ValueType.Queue:
 				return NowPlayingViewType.QueuedSource;
 				
-			case PlayerListSection.ValueType.AutoPlay:
+			case PlayerListSection.ValueType.Station:
 				return NowPlayingViewType.AutoPlayFooter;
 				
 			default:
@@ -303,7 +318,7 @@ namespace Selbevio.Android.UI.Adapters {
 			} else if (t == PlayerListSection.ValueType.Queue) {
 				// The queue is also hidden when the service cannot be reached.
 				return ((queue == null) || (!queue.IsLoaded) || queue.HasErrors || !Session.IsSelbevioServiceAccessible) ? 0 : queue.Count;
-			} else if (t == PlayerListSection.ValueType.AutoPlay) {
+			} else if (t == PlayerListSection.ValueType.Station) {
 				return ShowAutoPlayFooter ? 1 : 0;
 			}
 			
@@ -320,7 +335,7 @@ namespace Selbevio.Android.UI.Adapters {
 			} else if (t == PlayerListSection.ValueType.Queue) {
 				return (queue == null || !queue.IsLoaded) ? null : queue [index] as Source;
 				
-			} else if (t == PlayerListSection.ValueType.AutoPlay) {
+			} else if (t == PlayerListSection.ValueType.Station) {
 				// A new station object is built every time the footer entry is requested.
 				return new AutoPlayStation (Session.CurrentUser.AutoplayKey);
 			}

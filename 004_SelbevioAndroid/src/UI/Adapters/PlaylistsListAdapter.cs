@@ -3,7 +3,6 @@ using Android.Views;
 
 using Syroza.Selbevio.Data;
 using Selbevio.Android.UI;
-using Selbevio.Android.UI.Helpers;
 
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.Localization;

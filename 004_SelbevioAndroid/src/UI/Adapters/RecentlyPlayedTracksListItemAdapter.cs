@@ -7,7 +7,7 @@ using Selbevio.Android;
 using Selbevio.Android.UI.Adapters;
 using Selbevio.Android.UI;
 
-namespace UI.Adapters {
+namespace Selbevio.Android.UI.Adapters {
 	/// <summary>
 	/// Horizontal list of recently played tracks. A null list is treated as empty.
 	/// </summary>
@@ -27,7 +27,7 @@ namespace UI.Adapters {
 			get { return null != list_items && position < list_items.Count ? list_items[position] : null; }
 		}
 
-		protected override  GridListItemView CreateView (int position, Android.Views.View.IOnClickListener activatedListener, Android.Views.View.IOnClickListener actionActivatedListener) {
+		protected override  GridListItemView CreateView (int position, global::Android.Views.View.IOnClickListener activatedListener, global::Android.Views.View.IOnClickListener actionActivatedListener) {
 			return new RecentlyPlayedTracksContentListItemView (Context, activatedListener, actionActivatedListener);
 		}
 

@@ -8,10 +8,7 @@ using Java.Interop;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Data.Models;
 using Syroza.Selbevio.UI;
-using Syroza.Selbevio.UI.Actions;
-using Syroza.Selbevio.UI.Analytics;
 using Syroza.Selbevio.UI.Views;
-using Selbevio.Android.UI.Analytics;
 
 namespace Selbevio.Android.UI.Adapters
 {

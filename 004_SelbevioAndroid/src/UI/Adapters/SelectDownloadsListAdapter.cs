@@ -124,7 +124,7 @@ namespace Selbevio.Android.UI.Adapters {
         protected override void PopulateView (SelectDownloadListItem listItem, ListItemView view) {
             // Only album track rows are filled; any other type keeps whatever the recycled view
             // last showed.
-            if (null != view && null != listItem && listItem.Type == SelectDownloadListItemType.AlbumTrack) {
+            if (null != view && null != listItem && listItem.Type == SelectDownloadListItemType.Track) {
                 view.SetImageUri (listItem.IconUri);
                 view.SetText (listItem.PrimaryText, listItem.SecondaryText);
                 view.SetBadgeIcon (listItem.BadgeState);

@@ -17,7 +17,7 @@ using Syroza.Selbevio.UI;
 
 using Util;
 
-namespace UI.Adapters
+namespace Selbevio.Android.UI.Adapters
 {
 	/// <summary>
 	/// Cursor adapter for search suggestions; click events report the suggestion's "_id" value, not

@@ -41,7 +41,7 @@ namespace Selbevio.Android.UI.Adapters
                 var station = source as Station;
                 var lrs = source as LiveRadioStream;
                 int primaryIconResourceId = 0;
-                BadgeType badge = BadgeType.NONE;
+                BadgeType badge = BadgeType.None;
                 // Reset on every bind because recycled views may still hold the single-line
                 // setting used for live streams.
                 view.SetSecondaryTextLines(2);
@@ -60,7 +60,7 @@ namespace Selbevio.Android.UI.Adapters
                     secondaryText = lrs.Market;
                     secondaryText2 = lrs.Format;
                     primaryIconResourceId = Resource.Drawable.ic_album_disc_outline;
-                    badge = BadgeType.LIVE;
+                    badge = BadgeType.Live;
                     // Market and format each take one line for live streams.
                     view.SetSecondaryTextLines(1);
                 }

@@ -6,7 +6,6 @@ using Android.Widget;
 using Syroza.Selbevio.UI;
 using Android.Media;
 using System.Collections.Generic;
-using Selbevio.Android.Controls;
 using Selbevio.Android.Util;
 using Fragment = Android.Support.V4.App.Fragment;
 using Android.Content;

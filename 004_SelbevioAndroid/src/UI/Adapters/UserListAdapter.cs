@@ -4,7 +4,6 @@ using Android.Content;
 using Android.Views;
 
 using Syroza.Selbevio.UI.Views;
-using Syroza.Selbevio.Utilities;
 
 using Vernacular;
 

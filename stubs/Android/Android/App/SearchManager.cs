@@ -10,6 +10,7 @@ namespace Android.App {
 	[Register ("android/app/SearchManager", DoNotGenerateAcw=true)]
 	public class SearchManager : Java.Lang.Object {
 
+		public const string Query = "query";
 		public const string SuggestColumnIcon1 = "suggest_icon_1";
 		public const string SuggestColumnIntentDataId = "suggest_intent_data_id";
 		public const string SuggestColumnText1 = "suggest_text_1";

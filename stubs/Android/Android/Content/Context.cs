@@ -98,6 +98,14 @@ namespace Android.Content {
 			get { return MakeDir ("files"); }
 		}
 
+		// The app's folder on the shared (external) storage, beside the data partition here.
+		public virtual Java.IO.File GetExternalFilesDir (string type)
+		{
+			string path = System.IO.Path.Combine (DataRoot, "media", "Android", "data", PackageName, "files", type ?? "");
+			System.IO.Directory.CreateDirectory (path);
+			return new Java.IO.File (path);
+		}
+
 		public virtual Java.IO.File GetDir (string name, FileCreationMode mode)
 		{
 			return MakeDir ("app_" + name);

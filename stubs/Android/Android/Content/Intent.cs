@@ -12,6 +12,7 @@ namespace Android.Content {
 		public const string ActionGetContent = "android.intent.action.GET_CONTENT";
 		public const string ActionMain = "android.intent.action.MAIN";
 		public const string ActionMediaButton = "android.intent.action.MEDIA_BUTTON";
+		public const string ActionSearch = "android.intent.action.SEARCH";
 		public const string ActionSend = "android.intent.action.SEND";
 		public const string ActionView = "android.intent.action.VIEW";
 		public const string CategoryLauncher = "android.intent.category.LAUNCHER";

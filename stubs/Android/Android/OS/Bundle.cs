@@ -83,6 +83,16 @@ namespace Android.OS {
 			return Get<int[]> (key, null);
 		}
 
+		public byte[] GetByteArray (string key)
+		{
+			return Get<byte[]> (key, null);
+		}
+
+		public void PutByteArray (string key, byte[] value)
+		{
+			map [key] = value;
+		}
+
 		public void PutBoolean (string key, bool value)
 		{
 			map [key] = value;

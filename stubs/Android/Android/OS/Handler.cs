@@ -45,6 +45,15 @@ namespace Android.OS {
 			return looper.Enqueue (this, r.Run, null, SystemClock.UptimeMillis () + Math.Max (0, delayMillis));
 		}
 
+		public virtual void HandleMessage (Message msg)
+		{
+		}
+
+		public bool SendMessage (Message msg)
+		{
+			return looper.Enqueue (this, () => HandleMessage (msg), null, SystemClock.UptimeMillis ());
+		}
+
 		public void RemoveCallbacks (Action action)
 		{
 			looper.Remove (this, action);

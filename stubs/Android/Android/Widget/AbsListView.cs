@@ -46,6 +46,17 @@ namespace Android.Widget {
 		}
 
 		// Drawing only.
+		// The position of the child whose bounds hold the point, or InvalidPosition.
+		public virtual int PointToPosition (int x, int y)
+		{
+			for (int i = ChildCount - 1; i >= 0; i--) {
+				var child = GetChildAt (i);
+				if (child.Visibility == ViewStates.Visible && x >= child.Left && x < child.Right && y >= child.Top && y < child.Bottom)
+					return FirstVisiblePosition + i;
+			}
+			return InvalidPosition;
+		}
+
 		public virtual void InvalidateViews ()
 		{
 		}

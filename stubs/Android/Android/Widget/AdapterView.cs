@@ -13,6 +13,7 @@ namespace Android.Widget {
 	public abstract class AdapterView : ViewGroup {
 
 		public const int ItemViewTypeHeaderOrFooter = -2;
+		public const int InvalidPosition = -1;
 
 		int selection = -1;
 
@@ -57,10 +58,47 @@ namespace Android.Widget {
 			return RawAdapter == null || position < 0 ? null : RawAdapter.GetItem (position);
 		}
 
+		// The position of the item shown by view or one of its descendants among the children.
+		public virtual int GetPositionForView (View view)
+		{
+			while (view != null && view.Parent != this)
+				view = view.Parent as View;
+			if (view == null)
+				return InvalidPosition;
+			for (int i = 0; i < ChildCount; i++) {
+				if (GetChildAt (i) == view)
+					return FirstVisiblePosition + i;
+			}
+			return InvalidPosition;
+		}
+
+		// Raised when the selection moves to another item.
+		public event EventHandler<ItemSelectedEventArgs> ItemSelected;
+
 		public virtual void SetSelection (int position)
 		{
+			bool changed = selection != position;
 			selection = position;
 			FirstVisiblePosition = Math.Max (0, position);
+			var handler = ItemSelected;
+			if (changed && position >= 0 && handler != null)
+				handler (this, new ItemSelectedEventArgs (this, null, position, position));
+		}
+
+		public class ItemSelectedEventArgs : EventArgs {
+
+			public ItemSelectedEventArgs (AdapterView parent, View view, int position, long id)
+			{
+				Parent = parent;
+				View = view;
+				Position = position;
+				Id = id;
+			}
+
+			public AdapterView Parent { get; private set; }
+			public View View { get; private set; }
+			public int Position { get; private set; }
+			public long Id { get; private set; }
 		}
 	}
 
