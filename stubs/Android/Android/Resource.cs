@@ -18,6 +18,11 @@ namespace Android {
 			public const int StatSysWarning = 17301642;
 		}
 
+		public sealed class Id {
+			public const int Text1 = 16908308;
+			public const int Text2 = 16908309;
+		}
+
 		public sealed class Integer {
 			public const int ConfigMediumAnimTime = 17694721;
 			public const int ConfigShortAnimTime = 17694720;

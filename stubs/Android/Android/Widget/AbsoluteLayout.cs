@@ -15,12 +15,12 @@ namespace Android.Widget {
 		}
 
 		public AbsoluteLayout (Context context, IAttributeSet attrs)
-			: base (context)
+			: base (context, attrs)
 		{
 		}
 
 		public AbsoluteLayout (Context context, IAttributeSet attrs, int defStyleAttr)
-			: base (context)
+			: base (context, attrs)
 		{
 		}
 	}

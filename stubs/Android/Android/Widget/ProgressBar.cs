@@ -25,6 +25,9 @@ namespace Android.Widget {
 		public ProgressBar (Context context, IAttributeSet attrs, int defStyleAttr)
 			: base (context, attrs, defStyleAttr)
 		{
+			string value = attrs == null ? null : attrs.GetAttributeValue (LayoutInflater.AttributeSet.AndroidNamespace, "max");
+			if (value != null)
+				max = int.Parse (value);
 		}
 
 		protected ProgressBar (IntPtr javaReference, JniHandleOwnership transfer)

@@ -115,7 +115,7 @@ namespace Android.Content.Res {
 				if (ResType (nested.Name) != type)
 					continue;
 				foreach (var field in nested.GetFields (BindingFlags.Public | BindingFlags.Static))
-					if (field.IsLiteral && PlatformName (field.Name) == name)
+					if (field.IsLiteral && (PlatformName (field.Name) == name || Pascal (name) == field.Name))
 						return (int) field.GetRawConstantValue ();
 			}
 			return 0;

@@ -21,11 +21,23 @@ namespace Android.Support.V7.Widget {
 		public SearchView (Context context)
 			: base (context)
 		{
+			AddChildren (context);
 		}
 
 		public SearchView (Context context, IAttributeSet attrs)
 			: base (context, attrs)
 		{
+			AddChildren (context);
+		}
+
+		// The library's own children (its abc_search_view layout) under the app's ids for them: the query
+		// field, whose text is the query, and the close button.
+		void AddChildren (Context context)
+		{
+			var field = new EditText (context) { Id = context.Resources.GetIdentifier ("search_src_text", "id", context.PackageName) };
+			field.TextChanged += (sender, e) => SetQuery (field.Text, false);
+			AddView (field);
+			AddView (new ImageView (context) { Id = context.Resources.GetIdentifier ("search_close_btn", "id", context.PackageName) });
 		}
 
 		public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
