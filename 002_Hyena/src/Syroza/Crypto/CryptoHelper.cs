@@ -6,8 +6,8 @@ namespace Syroza.Crypto
 {
 	/// <summary>
 	/// AES for the app's own data (secure settings, the device key, stream addresses, offline
-	/// playback keys, the event log). Encrypt gives a random 16-byte IV followed by the AES-CBC
-	/// (PKCS7) ciphertext; Decrypt reads the same layout. Offline audio files are read through
+	/// playback keys, the event log). Encrypt gives a random 16-byte IV followed by the AES
+	/// counter-mode ciphertext, as long as the data; Decrypt reads the same layout. Offline audio files are read through
 	/// counter-mode streams: V2 uses AES with the given IV advanced by the chunk number, V1 uses DES
 	/// with a zero IV, so a file has the length of its audio.
 	/// </summary>
@@ -29,28 +29,36 @@ namespace Syroza.Crypto
 
 		public static byte [] Encrypt (byte [] key, byte [] data)
 		{
-			using (var aes = Aes.Create ()) {
-				aes.Key = key;
-				aes.GenerateIV ();
-				var cipher = aes.EncryptCbc (data, aes.IV);
-				var result = new byte [aes.IV.Length + cipher.Length];
-				Buffer.BlockCopy (aes.IV, 0, result, 0, aes.IV.Length);
-				Buffer.BlockCopy (cipher, 0, result, aes.IV.Length, cipher.Length);
-				return result;
-			}
+			var iv = new byte [16];
+			RandomNumberGenerator.Fill (iv);
+			var result = new byte [iv.Length + data.Length];
+			Buffer.BlockCopy (iv, 0, result, 0, iv.Length);
+			Apply (key, iv, data, 0, result, iv.Length);
+			return result;
 		}
 
 		public static byte [] Decrypt (byte [] key, byte [] data)
 		{
-			using (var aes = Aes.Create ()) {
-				aes.Key = key;
-				int iv_length = aes.BlockSize / 8;
-				if (data.Length < iv_length) {
-					throw new CryptographicException ("Encrypted data too short");
+			if (data.Length < 16) {
+				throw new CryptographicException ("Encrypted data too short");
+			}
+			var iv = new byte [16];
+			Buffer.BlockCopy (data, 0, iv, 0, iv.Length);
+			var result = new byte [data.Length - iv.Length];
+			Apply (key, iv, data, iv.Length, result, 0);
+			return result;
+		}
+
+		/// <summary>
+		/// AES in counter mode, as the offline streams: the same pass encrypts and decrypts.
+		/// </summary>
+		static void Apply (byte [] key, byte [] iv, byte [] input, int inputOffset, byte [] output, int outputOffset)
+		{
+			using (var stream = DecryptOfflineStreamV2 (key, new MemoryStream (input, inputOffset, input.Length - inputOffset), iv, 0)) {
+				int read;
+				while ((read = stream.Read (output, outputOffset, output.Length - outputOffset)) > 0) {
+					outputOffset += read;
 				}
-				var iv = new byte [iv_length];
-				Buffer.BlockCopy (data, 0, iv, 0, iv_length);
-				return aes.DecryptCbc (new ReadOnlySpan<byte> (data, iv_length, data.Length - iv_length), iv);
 			}
 		}
 

@@ -19,13 +19,16 @@ namespace Android.Views {
 		}
 
 		public ViewGroup (Context context, IAttributeSet attrs)
-			: base (context, attrs)
+			: this (context, attrs, 0)
 		{
 		}
 
 		public ViewGroup (Context context, IAttributeSet attrs, int defStyleAttr)
 			: base (context, attrs, defStyleAttr)
 		{
+			// android:animateLayoutChanges="true" gives the group a default LayoutTransition.
+			if (attrs != null && attrs.GetAttributeValue (LayoutInflater.AttributeSet.AndroidNamespace, "animateLayoutChanges") == "true")
+				LayoutTransition = new LayoutTransition ();
 		}
 
 		protected ViewGroup (IntPtr javaReference, JniHandleOwnership transfer)
