@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Util;
 using Android.Content;
 using Android.OS;
 using Android.Views;
@@ -64,23 +65,17 @@ namespace Selbevio.Android.Fragments
 
 		void OnParentUserActivated (object sender, EventArgs args)
 		{
-			Raise (ParentCommentUserActivated);
+			ParentCommentUserActivated.SafeRaise (this);
 		}
 
 		void OnParentTrackActivated (object sender, EventArgs args)
 		{
-			Raise (ParentCommentTrackActivated);
+			ParentCommentTrackActivated.SafeRaise (this);
 		}
 
 		void OnLikeDescriptionClick (object sender, EventArgs args)
 		{
-			Raise (ParentCommentLikeListActivated);
-		}
-
-		void Raise (EventHandler handler)
-		{
-			if (handler != null)
-				handler (this, EventArgs.Empty);
+			ParentCommentLikeListActivated.SafeRaise (this);
 		}
 
 		public event EventHandler ParentCommentUserActivated;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Util;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
@@ -72,9 +73,9 @@ namespace Selbevio.Android.Fragments
 			progress = view.FindViewById (Resource.Id.progress);
 
 			show_signup_controls.Click += OnShowSignUpClick;
-			signin_email_input.TextChanged += (sender, e) => Raise (LoginChanged);
-			password_input.TextChanged += (sender, e) => Raise (PasswordChanged);
-			signup_email_input.TextChanged += (sender, e) => Raise (EmailTextFieldChanged);
+			signin_email_input.TextChanged += (sender, e) => LoginChanged.SafeRaise (this);
+			password_input.TextChanged += (sender, e) => PasswordChanged.SafeRaise (this);
+			signup_email_input.TextChanged += (sender, e) => EmailTextFieldChanged.SafeRaise (this);
 			return view;
 		}
 
@@ -255,11 +256,5 @@ namespace Selbevio.Android.Fragments
 		}
 
 		#endregion
-
-		void Raise (EventHandler handler)
-		{
-			if (handler != null)
-				handler (this, EventArgs.Empty);
-		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Util;
 using Android.Content;
 using Android.OS;
 using Android.Views;
@@ -80,38 +81,32 @@ namespace Selbevio.Android.Fragments
 		{
 			base.adapter_ItemActivated (sender, index, section, item);
 			if (item.Type == StationSectionType.ViewProfile)
-				Raise (MoreRowActivated);
+				MoreRowActivated.SafeRaise (this);
 		}
 
 		void OnPlayActivated (object sender, EventArgs args)
 		{
-			Raise (PlayActivated);
+			PlayActivated.SafeRaise (this);
 		}
 
 		void OnShareActivated (object sender, EventArgs args)
 		{
-			Raise (ShareActivated);
+			ShareActivated.SafeRaise (this);
 		}
 
 		void OnFavoriteActivated (object sender, EventArgs args)
 		{
-			Raise (FavoriteActivated);
+			FavoriteActivated.SafeRaise (this);
 		}
 
 		void OnMinimumPresetLabelClick (object sender, EventArgs args)
 		{
-			Raise (MinimumPresetLabelActivated);
+			MinimumPresetLabelActivated.SafeRaise (this);
 		}
 
 		void OnMaximumPresetLabelClick (object sender, EventArgs args)
 		{
-			Raise (MaximumPresetLabelActivated);
-		}
-
-		void Raise (EventHandler handler)
-		{
-			if (handler != null)
-				handler (this, EventArgs.Empty);
+			MaximumPresetLabelActivated.SafeRaise (this);
 		}
 
 		void SetSectionText (StationSectionType type, string text)
