@@ -2,8 +2,9 @@
 // folder (ANDROID_DATA); the app's main thread prepares the main looper, the app's Application (the class
 // its manifest, here its [Application] declaration, names) is made and created, then its launcher activity
 // (MAIN/LAUNCHER) is started and the looper runs. The log is standard error; an exception nothing catches
-// ends the app as on a device.
-//   Device [--seconds N] [DATA-FOLDER]
+// ends the app as on a device. --server points the app at a server on this machine through its own developer-
+// server settings; --sign-in types the account into the signed-out screen's sign-in form and taps its button.
+//   Device [--seconds N] [--server HOST:PORT] [--sign-in EMAIL PASSWORD] [DATA-FOLDER]
 using System;
 using System.IO;
 using System.Reflection;
@@ -23,14 +24,19 @@ namespace Device {
 		static int Main (string[] args)
 		{
 			int seconds = 0;
-			string data = null;
+			string data = null, server = null, email = null, password = null;
 			for (int i = 0; i < args.Length; i++) {
 				if (args [i] == "--seconds" && i + 1 < args.Length)
 					seconds = int.Parse (args [++i]);
-				else if (!args [i].StartsWith ("-") && data == null)
+				else if (args [i] == "--server" && i + 1 < args.Length)
+					server = args [++i];
+				else if (args [i] == "--sign-in" && i + 2 < args.Length) {
+					email = args [++i];
+					password = args [++i];
+				} else if (!args [i].StartsWith ("-") && data == null)
 					data = args [i];
 				else {
-					Console.Error.WriteLine ("usage: Device [--seconds N] [DATA-FOLDER]");
+					Console.Error.WriteLine ("usage: Device [--seconds N] [--server HOST:PORT] [--sign-in EMAIL PASSWORD] [DATA-FOLDER]");
 					return 2;
 				}
 			}
@@ -56,6 +62,13 @@ namespace Device {
 				var application = (Application) (app_type.GetConstructor (new [] { typeof (IntPtr), typeof (JniHandleOwnership) }) != null
 					? Activator.CreateInstance (app_type, IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 					: Activator.CreateInstance (app_type, true));
+				if (server != null) {
+					// The app's settings store (what Session.UseDevServer and LocalDevServerBaseUri read
+					// and write), filled before the app opens it in OnCreate.
+					var settings = new Selbevio.Android.AndroidSettings (application, false);
+					settings.Set ("UseDevServer", true);
+					settings.Set ("LocalDevServerBaseUri", server);
+				}
 				application.OnCreate ();
 				if (launcher == null) {
 					Log.Warn (TAG, "No launcher activity in {0}", AppAssembly);
@@ -67,6 +80,8 @@ namespace Device {
 				Log.Info (TAG, "START " + intent);
 				application.StartActivity (intent);
 			});
+			if (email != null)
+				main.Post (() => SignIn (main, app_type, email, password));
 			if (seconds > 0)
 				main.PostDelayed (() => Looper.MyLooper ().Quit (), seconds * 1000L);
 
@@ -74,6 +89,24 @@ namespace Device {
 			Log.Info (TAG, "Stopped after " + seconds + " s");
 			Environment.Exit (0);
 			return 0;
+		}
+
+		// As a user on the signed-out screen: once its sign-in form (the intro view's fragment) is
+		// shown, opens it, types the account and taps the sign-in button.
+		static void SignIn (Handler main, Type app_type, string email, string password)
+		{
+			var application = app_type.GetProperty ("Instance").GetValue (null);
+			var activity = application?.GetType ().GetProperty ("ForegroundActivity").GetValue (application) as Android.Support.V4.App.FragmentActivity;
+			var form = (activity?.SupportFragmentManager.FindFragmentByTag ("ISignInView") ?? activity?.SupportFragmentManager.FindFragmentByTag ("IIntroView"))?.View;
+			var button = form?.FindViewById (Selbevio.Android.Resource.Id.signin_button);
+			if (button == null) {
+				main.PostDelayed (() => SignIn (main, app_type, email, password), 100);
+				return;
+			}
+			form.FindViewById (Selbevio.Android.Resource.Id.show_signin_button).PerformClick ();
+			form.FindViewById<Android.Widget.EditText> (Selbevio.Android.Resource.Id.signin_email_input).Text = email;
+			form.FindViewById<Android.Widget.EditText> (Selbevio.Android.Resource.Id.password_input).Text = password;
+			button.PerformClick ();
 		}
 
 		static bool IsLauncher (Type type)
