@@ -110,34 +110,34 @@ namespace Selbevio.Tests
 				Assert.Equal (2, events[2].OldStartingIndex);
 				Assert.Equal ((ObjectKey)"t9201", events[2].OldItems[0]);
 
-				var paged = new ListModel<Track> (new ObjectKey[] { "t9301", "t9302" });
+				var paged = new ListModel<Track> (new ObjectKey[] { "t9801", "t9802" });
 				var loaded = 0;
 				paged.Loaded += (o, e) => loaded++;
 				Assert.Equal (2, paged.Count);
 				Assert.False (paged.IsLoaded || paged.IsFullyInflated);
 				Assert.True (paged.IndexExists (1) && !paged.IndexExists (2) && !paged.IndexExists (-1));
-				Load<Track> (@"{""type"":""t"",""key"":""t9302"",""name"":""Late""}");
+				Load<Track> (@"{""type"":""t"",""key"":""t9802"",""name"":""Late""}");
 				Assert.Equal ("Late", paged[1].Name);
 				Assert.Null (paged[0]);
 				Assert.False (paged.IsLoaded);
-				Load<Track> (@"{""type"":""t"",""key"":""t9301""}");
+				Load<Track> (@"{""type"":""t"",""key"":""t9801""}");
 				Assert.True (paged.IsLoaded && paged.IsFullyInflated && !paged.HasErrors);
 				Assert.Equal (1, loaded);
 
 				var filtered = new FilteredListModel<Track> (paged, t => t.Name == "Late");
 				Assert.Equal (new[] { paged[1] }, filtered);
-				paged.Add (Load<Track> (@"{""type"":""t"",""key"":""t9303"",""name"":""Late""}"));
+				paged.Add (Load<Track> (@"{""type"":""t"",""key"":""t9803"",""name"":""Late""}"));
 				var late = paged[1];
 				paged.RemoveAt (1);
-				Assert.Equal (new[] { "t9303" }, filtered.Select (t => t.ObjectKey.ToString ()));
+				Assert.Equal (new[] { "t9803" }, filtered.Select (t => t.ObjectKey.ToString ()));
 				GC.KeepAlive (late);
 			});
 
 			var results = new List<bool> ();
-			var pages = new PagingListModel<Track> (results.Add, 2, null, new ObjectKey[] { "t9301", "t9303", "t9302" });
+			var pages = new PagingListModel<Track> (results.Add, 2, null, new ObjectKey[] { "t9801", "t9803", "t9802" });
 			pages.LoadMore ();
 			SpinWait.SpinUntil (() => results.Count == 1, 5000);
-			Assert.Equal (new[] { "t9301", "t9303" }, pages.Select (t => t.ObjectKey.ToString ()));
+			Assert.Equal (new[] { "t9801", "t9803" }, pages.Select (t => t.ObjectKey.ToString ()));
 			Assert.Equal (2, pages.LastLoadedIndex);
 			pages.LoadMore ();
 			SpinWait.SpinUntil (() => results.Count == 2, 5000);

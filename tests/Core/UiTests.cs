@@ -139,13 +139,13 @@ namespace Selbevio.Tests
 			Session.OverrideToFreeRadio = true;
 			bool? done = null;
 
-			new DownloadToMobileCommand (new Track ((ObjectKey)"t9001"), "test", ok => done = ok).Execute ();
+			new DownloadToMobileCommand (new Track ((ObjectKey)"t9601"), "test", ok => done = ok).Execute ();
 
 			Assert.Equal (new [] { "Upgrade to download music." }, dialogs.Notifications);
 			Assert.Null (done);
 
 			user.CanGetNegativeOptionTrial = true;
-			new DownloadToMobileCommand (new Track ((ObjectKey)"t9001"), "test").Execute ();
+			new DownloadToMobileCommand (new Track ((ObjectKey)"t9601"), "test").Execute ();
 			Assert.Equal ("Start a free trial to download music.", dialogs.Notifications.Last ());
 		}
 
@@ -196,13 +196,13 @@ namespace Selbevio.Tests
 				using (var server = new StandInServer (request => StandInServer.Ok (request.Form ["method"] == "addToSynced" ? "true" : "[]"))) {
 					var done = new TaskCompletionSource<bool> ();
 
-					new DownloadToMobileCommand (new Track ((ObjectKey)"t9001"), "test", ok => done.TrySetResult (ok)).Execute ();
+					new DownloadToMobileCommand (new Track ((ObjectKey)"t9601"), "test", ok => done.TrySetResult (ok)).Execute ();
 
 					Assert.True (done.Task.Wait (TimeSpan.FromSeconds (30)) && done.Task.Result);
 					Assert.Empty (dialogs.Notifications);
-					Assert.Equal ("t9001", server.Requests.Single (r => r.Form ["method"] == "addToSynced").Form ["keys"]);
-					WaitFor (() => user.Collection.IsSetOffline ((ObjectKey)"t9001"));
-					WaitFor (() => ((ICollectionKeyDatabase)database).SyncedExists ((ObjectKey)"t9001"));
+					Assert.Equal ("t9601", server.Requests.Single (r => r.Form ["method"] == "addToSynced").Form ["keys"]);
+					WaitFor (() => user.Collection.IsSetOffline ((ObjectKey)"t9601"));
+					WaitFor (() => ((ICollectionKeyDatabase)database).SyncedExists ((ObjectKey)"t9601"));
 				}
 			} finally {
 				object_models.SetValue (Session.Implementation, previous_models);
