@@ -41,9 +41,11 @@ namespace Syroza.Selbevio.Net
         private static readonly Uri web_base_uri = new Uri ("https://www.service.example/");
         private static readonly Uri media_base_uri = new Uri ("http://images.example/");
         private static readonly Uri versioned_web_uri = web_base_uri;
-        private static readonly Uri api_base_uri = new Uri ("https://www.service.example/api/1/");
-        private static readonly Uri api_invoke_uri = api_base_uri;
-        private static readonly Uri submit_app_log_uri = new Uri (api_base_uri, "submitAppLog");
+        // Requests under the API base are signed: the service's whole address, so the OAuth token
+        // requests are signed as well as the API calls under the invoke address.
+        private static readonly Uri api_base_uri = web_base_uri;
+        private static readonly Uri api_invoke_uri = new Uri (web_base_uri, "api/1/");
+        private static readonly Uri submit_app_log_uri = new Uri (api_invoke_uri, "submitAppLog");
         private static readonly Uri oauth_request_token_uri = new Uri ("https://www.service.example/oauth/request_token");
         private static readonly Uri oauth_access_token_uri = new Uri ("https://www.service.example/oauth/access_token");
         private static readonly Uri oauth_refresh_token_uri = oauth_access_token_uri;
@@ -73,23 +75,23 @@ namespace Syroza.Selbevio.Net
         }
 
         protected override Uri ApiBaseUri {
-            get { return api_base_uri; }
+            get { return Secret.SelbevioOAuth2Service.ServerUri (api_base_uri); }
         }
 
         protected virtual Uri ApiInvokeUri {
-            get { return api_invoke_uri; }
+            get { return Secret.SelbevioOAuth2Service.ServerUri (api_invoke_uri); }
         }
 
         protected override Uri OAuthRequestTokenUri {
-            get { return oauth_request_token_uri; }
+            get { return Secret.SelbevioOAuth2Service.ServerUri (oauth_request_token_uri); }
         }
 
         protected override Uri OAuthAccessTokenUri {
-            get { return oauth_access_token_uri; }
+            get { return Secret.SelbevioOAuth2Service.ServerUri (oauth_access_token_uri); }
         }
 
         protected override Uri OAuthRefreshTokenUri {
-            get { return oauth_refresh_token_uri; }
+            get { return Secret.SelbevioOAuth2Service.ServerUri (oauth_refresh_token_uri); }
         }
 
         public MaintenanceMode MaintenanceMode {

@@ -31,6 +31,9 @@ namespace Selbevio.Android.Widget
 	// http://developer.android.com/guide/topics/appwidgets/index.html
 	// https://github.com/android/platform_development/tree/master/samples/StackWidget
 
+	[BroadcastReceiver (Name = "selbevio.android.widget.SyncedPlaylistsWidget", Label = "@string/app_name")]
+	[IntentFilter (new [] { "android.appwidget.action.APPWIDGET_UPDATE" })]
+	[MetaData ("android.appwidget.provider", Resource = "@xml/widget_synced_playlists")]
 	public class SyncedPlaylistsWidget : AppWidgetProvider
 	{
 		const string TAG = "SyncedPlaylistsWidget";

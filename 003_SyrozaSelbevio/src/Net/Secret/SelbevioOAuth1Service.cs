@@ -25,7 +25,7 @@ namespace Syroza.Selbevio.Net.Secret
         {
         }
 
-        protected Uri OAuthAuthorizeTokenUri { get { return oauth_authorize_token_uri; } }
+        protected Uri OAuthAuthorizeTokenUri { get { return SelbevioOAuth2Service.ServerUri (oauth_authorize_token_uri); } }
         private static Uri oauth_authorize_token_uri = new Uri("https://www.service.example/oauth/authorize_token");
 
         public OAuth1aCredentials Credentials
