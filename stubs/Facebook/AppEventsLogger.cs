@@ -1,5 +1,5 @@
 // Stand-in of the Facebook SDK (binding namespace Xamarin.Facebook): the app-event logger. Its events
-// go to Facebook's servers, which this host has not, so it sends nothing.
+// go to Facebook's servers, which this host has not, so it sends nothing; the log names each.
 using Android.Content;
 using Android.Runtime;
 
@@ -10,6 +10,7 @@ namespace Xamarin.Facebook {
 
 		public static void ActivateApp (Context context, string applicationId)
 		{
+			Android.Util.Log.Info ("AppEventsLogger", "activateApp " + applicationId);
 		}
 	}
 }

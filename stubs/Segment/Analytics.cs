@@ -1,5 +1,6 @@
 // Stand-in of Segment's analytics SDK for Xamarin (namespace Segment): with no analytics service
-// to reach, the client keeps every identify, track and screen call it is given, in order.
+// to reach, the client keeps every identify, track and screen call it is given, in order, and logs
+// each (standard error, as the device's log).
 using System.Collections.Generic;
 
 using Segment.Model;
@@ -51,6 +52,7 @@ namespace Segment {
 			lock (sent) {
 				sent.Add (message);
 			}
+			System.Console.Error.WriteLine ("D/Segment: {0} {1}", message.Type, message.Name ?? message.UserId);
 		}
 	}
 }

@@ -18,7 +18,7 @@ using System.Web;
 
 namespace Server {
 
-	static class Server {
+	static partial class Server {
 
 		static readonly TimeSpan TokenLifetime = TimeSpan.FromHours (1);
 
@@ -66,6 +66,8 @@ namespace Server {
 				var path = context.Request.Url.AbsolutePath;
 				if (path == "/oauth2/token") {
 					(status, body) = Token (form);
+				} else if (path.StartsWith ("/oauth/")) {
+					(status, body) = OAuth1 (context.Request.Url, form);
 				} else if (path.StartsWith ("/api/1/")) {
 					(status, body) = Api (form, context.Request.Headers ["Authorization"]);
 				} else {
@@ -154,6 +156,8 @@ namespace Server {
 				// A crash or diagnostic log the app sends in: kept in this log.
 				Console.Error.WriteLine ("Server: app log from {0} ({1}), {2} chars", (string) user ["key"], form ["appName"], (form ["log"] ?? "").Length);
 				return Ok (new JsonObject { ["result"] = 0 });
+			case "applicationMetadata":
+				return ApplicationMetadata (form);
 			case "getClientDefaultSettings":
 				return Ok (data ["clientDefaultSettings"].DeepClone ());
 			case "getPriceAndIapInfo":
