@@ -3,6 +3,11 @@
 // on 127.0.0.1. Accounts and catalogue come from a JSON data file; the tokens are its own, random, and each
 // API call must carry a known, unexpired one (else 401). Answers use the service's envelope:
 // {"status":"ok","result":...} or, for a failure, {"status":"error","code":"...","message":"..."}.
+// Every answer is computed from the data, and what the app changes is kept in it while the server runs;
+// a path in an answer ("/images/...") is given as a URL on the address the request reached. POST
+// /admin/set (field, value as JSON) sets a top-level field of the data: "maintenance" ({"mode":
+// "scheduled"|"unscheduled", "expectedCompletion":...}, or null) puts every API answer in maintenance,
+// "inviteAllowed" says whether sign-up is open where the caller is.
 // The log (standard error) names every call.
 //   Server PORT [DATA-FILE]
 using System;
@@ -18,7 +23,7 @@ using System.Web;
 
 namespace Server {
 
-	static class Server {
+	static partial class Server {
 
 		static readonly TimeSpan TokenLifetime = TimeSpan.FromHours (1);
 
@@ -64,10 +69,33 @@ namespace Server {
 				}
 				var form = HttpUtility.ParseQueryString (text);
 				var path = context.Request.Url.AbsolutePath;
+				// An upload's fields come as the text parts of a multipart body; its method, in the path.
+				var boundary = (context.Request.ContentType ?? "").Split ("boundary=");
+				if (boundary.Length > 1) {
+					form = HttpUtility.ParseQueryString ("");
+					foreach (var part in text.Split ("--" + boundary [1].Trim ('"'))) {
+						var field = System.Text.RegularExpressions.Regex.Match (part, "name=\"([^\"]*)\"(;[^\r\n]*)?\r?\n(\r?\n)([^\r\n]*)");
+						if (field.Success && !field.Groups [2].Value.Contains ("filename"))
+							form [field.Groups [1].Value] = field.Groups [4].Value;
+					}
+				}
+				form ["method"] ??= path.StartsWith ("/api/1/") && path.Length > 7 ? path.Substring (7) : null;
+				host = context.Request.Headers ["Host"] ?? context.Request.Url.Authority;
 				if (path == "/oauth2/token") {
 					(status, body) = Token (form);
 				} else if (path.StartsWith ("/api/1/")) {
 					(status, body) = Api (form, context.Request.Headers ["Authorization"]);
+					var maintenance = data ["maintenance"] as JsonObject;
+					if (maintenance != null) {
+						context.Response.Headers ["X-Maintenance-Mode"] = (string) maintenance ["mode"];
+						context.Response.Headers ["X-Maintenance-Expected-Completion"] = (string) maintenance ["expectedCompletion"] ?? "";
+						// Not 503: the app's HTTP client retries that after a blocking wait.
+						(status, body) = (400, Error (503, "down for maintenance"));
+					}
+				} else if (path == "/admin/set") {
+					lock (data)
+						data [form ["field"]] = JsonNode.Parse (form ["value"] ?? "null");
+					(status, body) = (200, Ok (data [form ["field"]]?.DeepClone ()).Item2);
 				} else {
 					(status, body) = (400, Error (400, "no such address: " + path));
 				}
@@ -133,8 +161,14 @@ namespace Server {
 
 			var method = form ["method"];
 			var user = grant.User;
-			if (user == null && method != "get")
+			if (user == null && !AppMethods.Contains (method))
 				return (401, Error (401, method + " needs a signed-in user"));
+			// An account that owes more ads than the data allows gets no stream until it has heard them.
+			if (method == "getPlaybackInfo" && (int?) user ["adDebt"] > ((int?) data ["adDebtLimit"] ?? int.MaxValue))
+				return (484, Error (484, "high ad debt"));
+			me = user;
+			request = form;
+			lock (data)
 			switch (method) {
 			case "currentUser":
 				return Ok (CurrentUser (user));
@@ -158,17 +192,6 @@ namespace Server {
 				return Ok (data ["clientDefaultSettings"].DeepClone ());
 			case "getPriceAndIapInfo":
 				return Ok (data ["prices"].DeepClone ());
-			case "getPlaylists":
-				var owned = new JsonArray ();
-				foreach (var playlist in Objects ("p").Where (p => (string) p ["ownerKey"] == (string) user ["key"]))
-					owned.Add (playlist.DeepClone ());
-				return Ok (new JsonObject { ["owned"] = owned, ["collab"] = new JsonArray (), ["subscribed"] = new JsonArray () });
-			case "getKeysInFavoritesAndSynced":
-				return Ok (new JsonObject {
-					["version"] = (int?) user ["libraryVersion"] ?? 0,
-					["favoritesKeys"] = user ["favoritesKeys"]?.DeepClone () ?? new JsonArray (),
-					["syncedKeys"] = user ["syncedKeys"]?.DeepClone () ?? new JsonArray ()
-				});
 			case "getPlayerState":
 				return Ok (player_states.GetOrAdd ((string) user ["key"], k => new JsonObject {
 					["playerState"] = new JsonObject { ["version"] = 0 },
@@ -185,40 +208,150 @@ namespace Server {
 					state ["queue"] = new JsonObject { ["version"] = ((int?) state ["queue"]?["version"] ?? 0) + 1, ["data"] = queue is JsonArray ? queue : queue ["data"]?.DeepClone () };
 					return Ok (new JsonObject { ["playerStateVersion"] = player_state ["version"].DeepClone (), ["queueVersion"] = state ["queue"]["version"].DeepClone () });
 				}
-			case "get":
-				var keys = (form.GetValues ("keys") ?? new string [0]).SelectMany (k => k.Split (',')).Where (k => k.Length > 0);
-				var result = new JsonObject ();
-				foreach (var key in keys) {
-					var found = Objects (null).FirstOrDefault (o => (string) o ["key"] == key);
-					if (found != null)
-						result [key] = found.DeepClone ();
-				}
-				return Ok (result);
+			case "get": return Get ();
+			case "getObjectFromUrl": return GetObjectFromUrl ();
+			case "getObjectFromShortCode": return GetObjectFromShortCode ();
+			case "resolveAffiliateLink": return ResolveAffiliateLink ();
+			case "getAlbumsForArtist": return GetAlbumsForArtist ();
+			case "getTracksForArtist": return GetTracksForArtist ();
+			case "getRelatedArtists": return ArtistKeys ("relatedArtists");
+			case "getInfluentialArtists": return ArtistKeys ("influentialArtists");
+			case "getInfluencedArtists": return ArtistKeys ("influencedArtists");
+			case "getAlbumsForLabel": return GetAlbumsForLabel ();
+			case "getArtistsForLabel": return GetArtistsForLabel ();
+			case "getAlbumsByUPC": return ByField ("a", "upc");
+			case "getTracksByISRC": return ByField ("t", "isrc");
+			case "getTopCharts": return GetTopCharts ();
+			case "getNewReleases": return Ok (Page (NewReleases ()));
+			case "getNewReleasesStationAndAlbums": return GetNewReleasesStationAndAlbums ();
+			case "getHeavyRotation": return GetHeavyRotation ();
+			case "getKeepListening": return GetKeepListening ();
+			case "getRecommendations": return GetRecommendations ();
+			case "getMoreRecommendations": return GetRecommendations ();
+			case "getMusicFeed": return GetMusicFeed ();
+			case "getInitialMusicFeed": return GetMusicFeed ();
+			case "getTopics": return Ok (Page (Objects ("tpc")));
+			case "getTopicItems": return GetTopicItems ();
+			case "getPlaylistsContainingAlbum": return GetPlaylistsContainingAlbum ();
+			case "getOnboardingArtistSuggestions": return Ok (Page (ByPlayCount (Objects ("r"))));
+			case "getOnboardingStationSuggestions": return Ok (Page (Objects ("gr")));
+			case "search": return Search ();
+			case "searchSuggestions": return Search ();
+			case "stationsSearchSuggestions": return Search ();
+			case "splitSearch": return SplitSearch ();
+			case "getRecentConsumers": return GetRecentConsumers ();
+			case "getPlayHistory": return GetPlayHistory ();
+			case "getStations": return GetStations ();
+			case "getFriendAndTastemakerStations": return GetFriendAndTastemakerStations ();
+			case "getGenreStations": return GetGenreStations ();
+			case "getRelatedStations": return GetRelatedStations ();
+			case "generateStation": return GenerateStation ();
+			case "steerStation": return SteerStation ();
+			case "voteForTrackOnStation": return Vote ("station_key", "track_key");
+			case "voteForItemOnStation": return Vote ("stationKey", "itemKey");
+			case "banArtist": return BanArtist (true);
+			case "unbanArtist": return BanArtist (false);
+			case "getAlbumsInCollection": return GetAlbumsInCollection ();
+			case "getArtistsInCollection": return GetArtistsInCollection ();
+			case "getCollectionAlbumKeys": return GetCollectionAlbumKeys ();
+			case "getFavorites": return GetFavorites ();
+			case "getFavoritesByArtist": return GetFavoritesByArtist ();
+			case "getFavoritesTypes": return GetFavoritesTypes ();
+			case "getArtistsFromFavoriteTracks": return GetArtistsFromFavoriteTracks ();
+			case "addToFavorites": return ChangeSet ("favorites", true);
+			case "removeFromFavorites": return ChangeSet ("favorites", false);
+			case "addToSynced": return ChangeSet ("synced", true);
+			case "removeFromSynced": return ChangeSet ("synced", false);
+			case "addToSetType": return ChangeSet (Param ("setType"), true);
+			case "removeFromSetType": return ChangeSet (Param ("setType"), false);
+			case "resetSetType": return ResetSetType ();
+			case "getSetTypeContents": return Ok (Page (SetObjects (me, Param ("setType"))));
+			case "getSynced": return Ok (Page (SetObjects (User (), "synced")));
+			case "addToLimitedDownloads": return AddToLimitedDownloads ();
+			case "getKeysInFavoritesAndSynced": return GetKeysInFavoritesAndSynced ();
+			case "getKeysInSetTypes": return GetKeysInSetTypes ();
+			case "getKeysInSetType": return GetKeysInSetType ();
+			case "getKeysForOfflineSync": return GetKeysForOfflineSync ();
+			case "getSetContentsWithMetadata": return GetSetContentsWithMetadata ();
+			case "getPlaylists": return GetPlaylists ();
+			case "getUserPlaylists": return GetUserPlaylists ();
+			case "createPlaylist": return CreatePlaylist ();
+			case "addToPlaylist": return AddToPlaylist ();
+			case "removeFromPlaylist": return RemoveFromPlaylist ();
+			case "setPlaylistOrder": return SetPlaylistOrder ();
+			case "setPlaylistFields": return SetPlaylistFields ();
+			case "setPlaylistCollaborationMode": return SetPlaylistField ("collaborationMode", "mode");
+			case "setPlaylistPublished": return SetPlaylistField ("isPublished", "published");
+			case "setPlaylistCollaborating": return SetPlaylistCollaborating ();
+			case "setPlaylistArtwork": return SetPicture (Editable (Param ("playlist")));
+			case "deletePlaylist": return DeletePlaylist ();
+			case "addFriend": return Follow (true);
+			case "removeFriend": return Follow (false);
+			case "userFollowers": return UserFollowers ();
+			case "userFollowing": return UserFollowing ();
+			case "getFollowSuggestions": return GetFollowSuggestions ();
+			case "searchFollowers": return SearchFollowers ();
+			case "getActivityStream": return GetActivityStream ();
+			case "getComments": return Ok (Page (CommentsOn (Param ("object"))));
+			case "createComment": return CreateComment ();
+			case "like": return Like (true);
+			case "unlike": return Like (false);
+			case "shareItem": return ShareItem ();
+			case "createArtistAffiliateLink": return CreateArtistAffiliateLink ();
+			case "getNotifications": return GetNotifications ();
+			case "getNotificationsCount": return Ok (JsonValue.Create (Notifications ().Count ()));
+			case "getDeviceNotificationSettings": return GetDeviceNotificationSettings ();
+			case "updateDeviceNotificationSettings": return UpdateDeviceNotificationSettings ();
+			case "registerPushDevice": return Ok (JsonValue.Create (true));
+			case "findUser": return FindUser ();
+			case "setUserInfo": return SetUserInfo ();
+			case "changeEmail": return ChangeEmail ();
+			case "changePassword": return ChangePassword ();
+			case "forgotPassword": return ForgotPassword ();
+			case "savePref": return SavePref ();
+			case "setUserTOSVersion": return SetUserTOSVersion ();
+			case "getTOSVersion": return Ok (data ["clientDefaultSettings"]["tosVersion"].DeepClone ());
+			case "checkEmailAddress": return CheckEmailAddress ();
+			case "checkInviteAllowed": return Ok (new JsonObject { ["allowed"] = (bool?) data ["inviteAllowed"] ?? true });
+			case "letMeKnowWhenSelbevioIsAvailable": return LetMeKnow ();
+			case "signUp": return SignUp ();
+			case "setUserPicture": return SetPicture (me);
+			case "importUserPicture": return SetPicture (me);
+			case "connectFacebook": return Connect ("hasFacebook");
+			case "connectTwitter": return Connect ("hasTwitter");
+			case "applicationMetadata": return ApplicationMetadata ();
+			case "updateActivePlayer": return UpdateActivePlayer ();
+			case "startLiveSession": return Ok (new JsonObject { ["sessionId"] = NewToken () });
+			case "generateMobileSubscribeLink": return Ok (new JsonObject { ["url"] = "/account/subscribe/?type=" + Uri.EscapeDataString (Param ("subscriptionType") ?? "unlimited") });
+			case "createMobileTrial": return NotGranted ();
+			case "applyRedemptionCode": return NotGranted ();
+			case "setCarrierSubscription": return NotGranted ();
+			case "setAppStoreSubscription": return NotGranted ();
 			default:
 				return (400, Error (400, "unknown method: " + method));
 			}
 		}
 
-		// The account as the client sees it: the data file's fields but the password, and what this
-		// service keeps (devices); the licence state is the data's.
+		// The account as the client sees it: the data file's fields but the password and what the server
+		// keeps to itself, with its counts computed; the licence state is the data's.
 		static JsonObject CurrentUser (JsonObject user)
 		{
-			var result = new JsonObject ();
-			foreach (var field in user) {
-				if (field.Key != "password")
-					result [field.Key] = field.Value?.DeepClone ();
-			}
-			result ["type"] = "s";
-			result ["name"] = (string) user ["firstName"] + " " + (string) user ["lastName"];
+			var result = Expand (user);
+			result ["email"] = user ["email"]?.DeepClone ();
 			result ["activeDevices"] = new JsonArray ();
 			result ["prefs"] ??= new JsonObject ();
 			result ["features"] ??= new JsonObject ();
+			result ["libraryVersion"] = (int?) user ["libraryVersion"] ?? 0;
+			if (IsPlus (user))
+				result ["limitedDownloadsKey"] = "ld-" + (string) user ["key"];
 			return result;
 		}
 
-		static IEnumerable<JsonNode> Objects (string type)
+		// The objects of one type code (all with null); accounts are objects of type "s".
+		static IEnumerable<JsonObject> Objects (string type)
 		{
-			return data ["objects"].AsArray ().Where (o => type == null || (string) o ["type"] == type);
+			return data ["objects"].AsArray ().Concat (data ["users"].AsArray ()).Select (o => o.AsObject ())
+				.Where (o => type == null || (string) o ["type"] == type);
 		}
 
 		static IEnumerable<JsonObject> Users ()
@@ -233,7 +366,7 @@ namespace Server {
 
 		static (int, string) Ok (JsonNode result)
 		{
-			return (200, new JsonObject { ["status"] = "ok", ["result"] = result }.ToJsonString ());
+			return (200, new JsonObject { ["status"] = "ok", ["result"] = OnThisServer (result) }.ToJsonString ());
 		}
 
 		static string Error (int code, string message)

@@ -1,0 +1,166 @@
+// Stand-in of the Selbevio web service (see Server.cs): stations. Their lists, and the tracks a station
+// plays, drawn from the catalogue by the station's kind and the caller's preset, votes and bans; a
+// free-radio account has a number of skips an hour ("freeRadioSkipsPerHour" in the data).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace Server {
+
+	static partial class Server {
+
+		static bool IsFreeRadio (JsonObject user)
+		{
+			return (string) user? ["streamingAccess"]?["current"]?["subscriptionAccessType"] == "freeRadio";
+		}
+
+		// The caller's stations: favourites, those played (last first) and the taste-profile station.
+		static (int, string) GetStations ()
+		{
+			var played = List (me, "history").Select (Find).Where (o => o != null && StationTypes.Contains (Type (o))).Reverse ();
+			var stations = SetObjects (me, "favorites").Where (o => StationTypes.Contains (Type (o))).Concat (played)
+				.Append (Find ((string) me ["tasteProfileKey"])).Where (o => o != null).DistinctBy (Key);
+			return Ok (Page (stations));
+		}
+
+		// Stations of the people the caller follows.
+		static (int, string) GetFriendAndTastemakerStations ()
+		{
+			var following = List (me, "following");
+			return Ok (Page (Objects (null).Where (o => StationTypes.Contains (Type (o)) && following.Contains ((string) o ["ownerKey"]))));
+		}
+
+		static (int, string) GetGenreStations ()
+		{
+			var genre = Param ("genre");
+			return Ok (Page (Objects ("gr").Where (s => genre == null || (string) s ["genre"] == genre || Key (s) == genre)));
+		}
+
+		static (int, string) GetRelatedStations ()
+		{
+			var station = Find (Param ("station"));
+			return station == null ? NotFound ("station") : Ok (Page (List (station, "relatedStationKeys").Select (Find)));
+		}
+
+		// The tracks a station draws from. Preset 0 keeps an artist station to the artist; higher
+		// presets add the related artists.
+		static IEnumerable<JsonObject> StationTracks (JsonObject station, int preset)
+		{
+			var owner = Find ((string) station ["ownerKey"]);
+			switch (Type (station)) {
+			case "rr":
+			case "tr":
+			case "sr":
+			case "ap":
+				var artist = Find ((string) station ["artistKey"]);
+				var artists = new [] { Key (artist) }.Concat (preset > 0 ? List (artist, "relatedArtists") : new List<string> ()).ToList ();
+				return artists.SelectMany (r => Objects ("t").Where (t => (string) t ["artistKey"] == r));
+			case "gr":
+				return Objects ("t").Where (t => (string) AlbumOf (t)? ["genre"] == (string) station ["genre"]);
+			case "lr":
+				return Objects ("a").Where (a => (string) a ["labelKey"] == (string) station ["labelKey"]).SelectMany (TracksOf);
+			case "ar":
+			case "pr":
+				return TracksOf (Find ((string) station ["sourceKey"]));
+			case "tp":
+				var liked = SetObjects (owner, "favorites").Select (ArtistOf).Where (r => r != null).Select (Key).ToHashSet ();
+				return Objects ("t").Where (t => liked.Contains ((string) t ["artistKey"]));
+			case "c":
+				return SetObjects (owner, "favorites").SelectMany (TracksOf);
+			case "h":
+			case "e":
+				var users = owner == null ? Objects ("s") : new [] { owner };
+				return users.SelectMany (u => List (u, "history")).Select (Find).Where (o => o != null).SelectMany (TracksOf)
+					.GroupBy (Key).OrderByDescending (g => g.Count ()).Select (g => g.First ());
+			default:
+				return TracksOf (station);
+			}
+		}
+
+		static int PresetOf (JsonObject station)
+		{
+			return (int?) me ["presets"]?[Key (station)] ?? (int?) station ["presetIndex"] ?? 0;
+		}
+
+		static IEnumerable<JsonObject> Votes (JsonObject user)
+		{
+			return (user ["votes"] as JsonArray)?.Select (v => v.AsObject ()) ?? new JsonObject [0];
+		}
+
+		// The skips a free-radio account has left this hour, and the seconds until the oldest comes back.
+		static (int left, int seconds) Skips ()
+		{
+			var limit = (int?) data ["freeRadioSkipsPerHour"] ?? 6;
+			var hour_ago = DateTime.UtcNow.AddHours (-1);
+			var used = Votes (me).Where (v => (string) v ["vote"] == "skip").Select (v => DateTime.Parse ((string) v ["date"]).ToUniversalTime ())
+				.Where (d => d > hour_ago).OrderBy (d => d).ToList ();
+			var seconds = used.Count == 0 ? 0 : (int) (used [0] - hour_ago).TotalSeconds;
+			return (Math.Max (0, limit - used.Count), seconds);
+		}
+
+		static (int, string) GenerateStation ()
+		{
+			var station = Find (Param ("station_key"));
+			if (station == null)
+				return NotFound ("station_key");
+			var preset = Int ("preset") ?? PresetOf (station);
+			var excluded = KeysParam ("exclude_tracks").ToHashSet ();
+			excluded.UnionWith (Votes (me).Where (v => (string) v ["vote"] == "ban").Select (v => (string) v ["item"]));
+			excluded.UnionWith (List (me, "bannedArtists"));
+			var tracks = StationTracks (station, preset).Where (t => t != null && (bool?) t ["canStream"] != false
+				&& !excluded.Contains (Key (t)) && !excluded.Contains ((string) t ["artistKey"])).DistinctBy (Key).Take (Int ("count") ?? 10);
+			var result = Expand (station);
+			result ["tracks"] = new JsonObject { ["type"] = "list", ["items"] = Array (tracks.Select (t => Expand (t, 1))) };
+			result ["presetIndex"] = preset;
+			result ["availablePresets"] ??= data ["stationPresets"]?.DeepClone ();
+			result ["allowVoting"] = true;
+			if (IsFreeRadio (me)) {
+				var (left, seconds) = Skips ();
+				result ["restrictions"] = new JsonObject { ["skips"] = left, ["secondsUntilSkipsReset"] = seconds };
+			}
+			return Ok (result);
+		}
+
+		// The caller's preset for a station; one the station's presets mark disabled is refused.
+		static (int, string) SteerStation ()
+		{
+			var station = Find (Param ("station_key"));
+			var preset = Int ("preset");
+			if (station == null || preset == null)
+				return NotFound ("station_key");
+			var presets = (station ["availablePresets"] ?? data ["stationPresets"]) as JsonArray;
+			if (presets != null && (preset < 0 || preset >= presets.Count || (bool?) presets [preset.Value]?["enabled"] == false))
+				return Failure (400, "steerStation: preset " + preset + " is not available");
+			var kept = me ["presets"] as JsonObject ?? (JsonObject) (me ["presets"] = new JsonObject ());
+			kept [Key (station)] = preset;
+			return Ok (JsonValue.Create (true));
+		}
+
+		// A vote (skip, favorite, ban) on a station's track or item; a free-radio account's skips run out.
+		static (int, string) Vote (string station_parameter, string item_parameter)
+		{
+			var vote = Param ("vote");
+			if (Find (Param (station_parameter)) == null || vote == null)
+				return NotFound (station_parameter);
+			if (vote == "skip" && IsFreeRadio (me) && Skips ().left == 0)
+				return Ok (JsonValue.Create (false));
+			var votes = me ["votes"] as JsonArray ?? (JsonArray) (me ["votes"] = new JsonArray ());
+			votes.Add (new JsonObject { ["station"] = Param (station_parameter), ["item"] = Param (item_parameter), ["vote"] = vote, ["date"] = Now () });
+			return Ok (JsonValue.Create (true));
+		}
+
+		static (int, string) BanArtist (bool ban)
+		{
+			var banned = me ["bannedArtists"] as JsonArray ?? (JsonArray) (me ["bannedArtists"] = new JsonArray ());
+			foreach (var key in KeysParam ("artist_key")) {
+				var old = banned.FirstOrDefault (k => (string) k == key);
+				if (ban && old == null)
+					banned.Add (key);
+				else if (!ban && old != null)
+					banned.Remove (old);
+			}
+			return Ok (JsonValue.Create (true));
+		}
+	}
+}
