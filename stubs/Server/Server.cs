@@ -18,7 +18,7 @@ using System.Web;
 
 namespace Server {
 
-	static class Server {
+	static partial class Server {
 
 		static readonly TimeSpan TokenLifetime = TimeSpan.FromHours (1);
 
@@ -64,6 +64,8 @@ namespace Server {
 				}
 				var form = HttpUtility.ParseQueryString (text);
 				var path = context.Request.Url.AbsolutePath;
+				if (Route (context, form))
+					return;
 				if (path == "/oauth2/token") {
 					(status, body) = Token (form);
 				} else if (path.StartsWith ("/api/1/")) {
@@ -71,6 +73,7 @@ namespace Server {
 				} else {
 					(status, body) = (400, Error (400, "no such address: " + path));
 				}
+				Echo (form, context.Request.Headers ["Authorization"], status, body);
 				Console.Error.WriteLine ("Server: {0} {1} -> {2}", path, form ["method"] ?? form ["grant_type"], status);
 			} catch (Exception e) {
 				Console.Error.WriteLine ("Server: " + e);
@@ -93,6 +96,11 @@ namespace Server {
 					|| (string) u ["username"] == form ["username"]);
 				if (user == null || (string) user ["password"] != form ["password"])
 					return (400, OAuthError ("invalid_grant", "incorrect username or password"));
+				break;
+			case "facebook_token":
+				user = FacebookUser (form ["facebook_token"]);
+				if (user == null)
+					return (400, OAuthError ("facebook_user_not_found", "no account is joined to this Facebook login"));
 				break;
 			case "refresh_token":
 				if (form ["refresh_token"] == null || !refresh_tokens.TryRemove (form ["refresh_token"], out user))
@@ -139,17 +147,25 @@ namespace Server {
 			case "currentUser":
 				return Ok (CurrentUser (user));
 			case "registerDevice":
-				if (String.IsNullOrEmpty (form ["deviceId"]))
-					return (400, Error (400, "registerDevice: no deviceId"));
-				devices.GetOrAdd ((string) user ["key"], k => new ConcurrentDictionary<string, bool> ()) [form ["deviceId"]] = true;
-				return Ok (JsonValue.Create (true));
+				return RegisterDevice (user, form);
 			case "updateDevice":
-				return Ok (JsonValue.Create (true));
+				return UpdateDevice (user, form);
 			case "publishEvents":
-				// The app's usage reports: kept in the log, nothing more.
-				var events = JsonNode.Parse (form ["events"] ?? "[]").AsArray ();
-				Console.Error.WriteLine ("Server: {0} event(s) from {1}", events.Count, (string) user ["key"]);
-				return Ok (JsonValue.Create (true));
+				return PublishEvents (user, form);
+			case "uploadEvents":
+				return UploadEvents (user, form);
+			case "getPlaybackInfo":
+				return PlaybackInfo (user, form);
+			case "getAdInfo":
+				return AdInfo (user);
+			case "pubsubInfo":
+				return PubSubInfo (user);
+			case "getLiveRadioStreamHistory":
+				return LiveRadioStreamHistory (form);
+			case "matchTrack":
+				return MatchTrack (form);
+			case "startLiveSession":
+				return StartLiveSession (user, form);
 			case "submitAppLog":
 				// A crash or diagnostic log the app sends in: kept in this log.
 				Console.Error.WriteLine ("Server: app log from {0} ({1}), {2} chars", (string) user ["key"], form ["appName"], (form ["log"] ?? "").Length);
