@@ -71,7 +71,7 @@ namespace Server {
 				else if (cue)
 					Reply (context, 200, "application/json", Encoding.UTF8.GetBytes (Cue (stream).ToJsonString ()));
 				else
-					Task.Run (() => Live (context, stream));
+					new Thread (() => Live (context, stream)) { IsBackground = true }.Start ();
 			} else if (path.StartsWith ("/ads/")) {
 				Record (null, "adPing", JsonValue.Create (path));
 				Reply (context, 200, "text/plain", new byte [0]);

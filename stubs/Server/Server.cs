@@ -1,4 +1,4 @@
-// Stand-in of the Selbevio web service: the OAuth2 token endpoint (/oauth2/token: password, refresh_token and
+// Stand-in of the Selbevio web service: the OAuth2 token endpoint (/oauth2/token: password, facebook_token, refresh_token and
 // client_credentials grants) and the API (/api/1/..., dispatched on the form field "method") over plain HTTP
 // on 127.0.0.1. Accounts and catalogue come from a JSON data file; the tokens are its own, random, and each
 // API call must carry a known, unexpired one (else 401). Answers use the service's envelope:
