@@ -161,7 +161,16 @@ namespace Server {
 
 		static (int, string) GetKeysInSetType ()
 		{
-			return Ok (new JsonObject { ["keys"] = SetOf (me, Param ("setType") ?? "").DeepClone (), ["timestamp"] = Timestamp () });
+			var name = Param ("setType") ?? "";
+			var keys = name == "limitedDownloads" ? Array (OfflineObjects (me, name).Select (Key)) : SetOf (me, name).DeepClone ();
+			return Ok (new JsonObject { ["keys"] = keys, ["timestamp"] = Timestamp () });
+		}
+
+		// What a download set keeps on the device: its albums, playlists and tracks, and the tracks
+		// those albums and playlists hold.
+		static IEnumerable<JsonObject> OfflineObjects (JsonObject user, string name)
+		{
+			return SetObjects (user, name).SelectMany (o => new [] { o }.Concat (TracksOf (o))).GroupBy (Key).Select (g => g.First ());
 		}
 
 		// The downloads, and which of them changed since the timestamp the client sends back.
@@ -169,7 +178,7 @@ namespace Server {
 		{
 			var since = DateTimeOffset.FromUnixTimeSeconds (Int ("timestamp") ?? 0).UtcDateTime;
 			var changed = SetObjects (me, "synced").Where (o => o ["lastUpdated"] != null && DateTime.Parse ((string) o ["lastUpdated"]).ToUniversalTime () > since);
-			return Ok (new JsonObject { ["offline"] = SetOf (me, "synced").DeepClone (), ["changed"] = Array (changed.Select (Key)), ["timestamp"] = Timestamp () });
+			return Ok (new JsonObject { ["offline"] = Array (OfflineObjects (me, "synced").Select (Key)), ["changed"] = Array (changed.Select (Key)), ["timestamp"] = Timestamp () });
 		}
 
 		// Each asked key of a set (all, when none is asked) with when it went in and its place.
@@ -179,7 +188,7 @@ namespace Server {
 			var name = Param ("setType") ?? "";
 			var keys = KeysParam ("keys");
 			var result = new JsonObject ();
-			var objects = SetObjects (user, name).ToList ();
+			var objects = (name == "synced" || name == "limitedDownloads" ? OfflineObjects (user, name) : SetObjects (user, name)).ToList ();
 			for (int i = 0; i < objects.Count; i++) {
 				var key = Key (objects [i]);
 				if (keys.Count == 0 || keys.Contains (key))
