@@ -100,7 +100,7 @@ namespace Server {
 		static (int, string) GetTopCharts ()
 		{
 			if (!TypeNames.TryGetValue (Param ("type") ?? "", out string [] types))
-				return Failure (400, "getTopCharts: no such type: " + Param ("type"));
+				types = new [] { Param ("type") };
 			return Ok (Page (ByPlayCount (Objects (null).Where (o => types.Contains (Type (o))))));
 		}
 

@@ -80,7 +80,7 @@ namespace Server {
 			var playlist = new JsonObject {
 				["key"] = NewKey ("p"), ["type"] = "p", ["name"] = Param ("name"), ["description"] = Param ("description") ?? "",
 				["ownerKey"] = Key (me), ["trackKeys"] = Array (tracks), ["collaborationMode"] = Int ("collaborationMode") ?? 0,
-				["isPublished"] = Bool ("isPublished") ?? false, ["icon"] = "/images/playlist.png"
+				["isPublished"] = Bool ("isPublished") ?? false, ["icon"] = "/images/playlist.png?v=1"
 			};
 			data ["objects"].AsArray ().Add (playlist);
 			return Changed (playlist);

@@ -333,12 +333,12 @@ namespace Server {
 		}
 
 		// The account as the client sees it: the data file's fields but the password and what the server
-		// keeps to itself, with its counts computed; the licence state is the data's.
+		// keeps to itself, with its counts and registered devices; the licence state is the data's.
 		static JsonObject CurrentUser (JsonObject user)
 		{
 			var result = Expand (user);
 			result ["email"] = user ["email"]?.DeepClone ();
-			result ["activeDevices"] = new JsonArray ();
+			result ["activeDevices"] = Array (devices.TryGetValue ((string) user ["key"], out var registered) ? registered.Keys : new string [0]);
 			result ["prefs"] ??= new JsonObject ();
 			result ["features"] ??= new JsonObject ();
 			result ["libraryVersion"] = (int?) user ["libraryVersion"] ?? 0;

@@ -171,7 +171,7 @@ namespace Server {
 				result ["commenter"] = Nested (commenter, depth);
 				result ["commentedItem"] = Nested (item, depth);
 				result ["isReply"] = CommentTypes.Contains (Type (item));
-				result ["likes"] = new JsonObject { ["total"] = likes.Count, ["items"] = Array (likes.Select (Find).Where (u => u != null).Select (u => Nested (u, depth))) };
+				result ["likes"] = new JsonObject { ["type"] = "list", ["total"] = likes.Count, ["items"] = Array (likes.Select (Find).Where (u => u != null).Select (u => Nested (u, depth))) };
 				result ["liked"] = me != null && likes.Contains (Key (me));
 				result ["canEdit"] = own;
 				result ["canDelete"] = own;

@@ -65,9 +65,9 @@ namespace Syroza.Selbevio.Data.Updates
 				throw new SelbevioServiceException("<update>", "update does not contain update_type field", data);
 			}
 			Update update;
-			// The JSON number arrives boxed as a long, so it is unboxed to long before the enum
-			// cast; a direct cast to UpdateType would throw.
-			var type = (UpdateType)((long)update_type);
+			// The JSON number arrives boxed as an int (a long only when it does not fit), so it is
+			// converted rather than unboxed before the enum cast.
+			var type = (UpdateType)System.Convert.ToInt64(update_type);
 			switch (type)
 			{
 				case UpdateType.AddTrackToMobile:
