@@ -71,12 +71,6 @@ namespace Server {
 			return Ok (new JsonObject { ["success"] = true });
 		}
 
-		static (int, string) FindUser ()
-		{
-			var user = Param ("email") != null ? ByEmail (Param ("email")) : Objects ("s").FirstOrDefault (u => (string) u ["username"] == Param ("vanityName"));
-			return user == null ? NotFound ("email") : Ok (Expand (user));
-		}
-
 		// The fields sent (an empty one is left as it was); the vanity name is the username, one per account.
 		static (int, string) SetUserInfo ()
 		{
@@ -113,11 +107,6 @@ namespace Server {
 				return Failure (400, "the password needs at least 6 characters");
 			me ["password"] = Param ("newPassword");
 			return Ok (JsonValue.Create (true));
-		}
-
-		static (int, string) ForgotPassword ()
-		{
-			return ByEmail (Param ("email")) == null ? NotFound ("email") : Ok (JsonValue.Create (true));
 		}
 
 		// The preferences sent are merged into the account's.

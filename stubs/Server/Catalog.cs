@@ -42,17 +42,6 @@ namespace Server {
 			return One (Objects (null).FirstOrDefault (o => (string) o ["url"] == path || path.TrimEnd ('/').EndsWith ("/" + Key (o))), "url");
 		}
 
-		static (int, string) GetObjectFromShortCode ()
-		{
-			return One (Objects (null).FirstOrDefault (o => ((string) o ["shortUrl"])?.EndsWith ("/" + Param ("short_code")) == true), "short_code");
-		}
-
-		static (int, string) ResolveAffiliateLink ()
-		{
-			var found = Objects (null).FirstOrDefault (o => ((string) o ["shortUrl"])?.EndsWith ("/" + Param ("path")?.Trim ('/')) == true);
-			return found == null ? NotFound ("path") : Ok (new JsonObject { ["content"] = Expand (found) });
-		}
-
 		// The artist's own albums, or with "featuring" the albums of others that hold a track of theirs.
 		static (int, string) GetAlbumsForArtist ()
 		{
@@ -89,11 +78,6 @@ namespace Server {
 		{
 			var artists = Objects ("a").Where (a => (string) a ["labelKey"] == Param ("label")).Select (ArtistOf).Where (r => r != null).DistinctBy (Key);
 			return Ok (Page (Sorted (artists)));
-		}
-
-		static (int, string) ByField (string type, string field)
-		{
-			return Ok (Page (Objects (type).Where (o => (string) o [field] == Param (field))));
 		}
 
 		// The most played objects of a type ("Album", "Artist", "Track", "Playlist").
@@ -170,15 +154,13 @@ namespace Server {
 			}
 			rows.Add (("Stations", 5, null, Objects ("rr").Where (s => known.Contains ((string) s ["artistKey"]))));
 			rows.Add (("Playlists", 3, null, Objects ("p").Where (p => (bool?) p ["isPublished"] == true && (string) p ["ownerKey"] != Key (me))));
-			// More of the rows whose cursors getMoreRecommendations sends back.
-			var cursors = KeysParam ("cursors");
-			var skip = cursors.Count > 0 ? count : 0;
+			// The modules asked for; the client's list of them may arrive unreadable, and then all come.
 			var modules = KeysParam ("modules");
 			var answer = new JsonArray ();
 			foreach (var row in rows) {
 				var cursor = row.module + "/" + Key (row.seed);
-				var items = row.items.Skip (skip).Take (count).ToList ();
-				if (items.Count == 0 || (cursors.Count > 0 && !cursors.Contains (cursor)) || (modules.Any (Modules.Contains) && !modules.Contains (row.module)))
+				var items = row.items.Take (count).ToList ();
+				if (items.Count == 0 || (modules.Any (Modules.Contains) && !modules.Contains (row.module)))
 					continue;
 				answer.Add (new JsonObject { ["module"] = row.module, ["reason"] = row.reason, ["cursor"] = cursor,
 					["items"] = Array (items.Select (o => Expand (o, 1))), ["seed"] = row.seed == null ? null : Expand (row.seed, 1) });
@@ -198,12 +180,6 @@ namespace Server {
 				["cursor"] = start + count < cards.Count ? (start + count).ToString () : null,
 				["items"] = Array (cards.Skip (start).Take (count).Select (c => Resolve (c, 0)))
 			});
-		}
-
-		static (int, string) GetTopicItems ()
-		{
-			var topic = Find (Param ("topic"));
-			return topic == null ? NotFound ("topic") : Ok (Expand (topic) ["contents"].DeepClone ());
 		}
 
 		static (int, string) GetPlaylistsContainingAlbum ()
@@ -229,21 +205,6 @@ namespace Server {
 		static (int, string) Search ()
 		{
 			return Ok (Page (Found (KeysParam ("types"))));
-		}
-
-		static (int, string) SplitSearch ()
-		{
-			var count = Int ("count") ?? 10;
-			var result = new JsonObject ();
-			var top = Found (new string [0]).FirstOrDefault ();
-			if (top != null)
-				result ["top"] = Expand (top, 1);
-			foreach (var (group, type) in new [] { ("artist", "Artist"), ("album", "Album"), ("track", "Track"), ("playlist", "Playlist"), ("label", "Label"), ("user", "User") }) {
-				var found = Found (new [] { type }).ToList ();
-				result [group + "s"] = Array (found.Take (count).Select (o => Expand (o, 1)));
-				result [group + "_count"] = found.Count;
-			}
-			return Ok (result);
 		}
 
 		// Who played the object (or one of its tracks), the caller's friends first with preferNetwork.

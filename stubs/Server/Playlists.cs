@@ -176,21 +176,6 @@ namespace Server {
 			return Changed (playlist, false);
 		}
 
-		// Joining or leaving another's playlist that is open to collaboration.
-		static (int, string) SetPlaylistCollaborating ()
-		{
-			var playlist = Find (Param ("playlist"));
-			if (Type (playlist) != "p" || ((int?) playlist ["collaborationMode"] ?? 0) == 0)
-				return Failure (403, "setPlaylistCollaborating: the playlist is not open to collaboration");
-			var collaborators = playlist ["collaborators"] as JsonArray ?? (JsonArray) (playlist ["collaborators"] = new JsonArray ());
-			var old = collaborators.FirstOrDefault (k => (string) k == Key (me));
-			if (Bool ("collaborating") == true && old == null)
-				collaborators.Add (Key (me));
-			else if (Bool ("collaborating") != true && old != null)
-				collaborators.Remove (old);
-			return Ok (JsonValue.Create (true));
-		}
-
 		static (int, string) DeletePlaylist ()
 		{
 			var playlist = Find (Param ("playlist"));

@@ -1,5 +1,5 @@
 // Stand-in of the Selbevio web service (see Server.cs): stations. Their lists, and the tracks a station
-// plays, drawn from the catalogue by the station's kind and the caller's preset, votes and bans; a
+// plays, drawn from the catalogue by the station's kind and the caller's preset and bans; a
 // free-radio account has a number of skips an hour ("freeRadioSkipsPerHour" in the data).
 using System;
 using System.Collections.Generic;
@@ -35,12 +35,6 @@ namespace Server {
 		{
 			var genre = Param ("genre");
 			return Ok (Page (Objects ("gr").Where (s => genre == null || (string) s ["genre"] == genre || Key (s) == genre)));
-		}
-
-		static (int, string) GetRelatedStations ()
-		{
-			var station = Find (Param ("station"));
-			return station == null ? NotFound ("station") : Ok (Page (List (station, "relatedStationKeys").Select (Find)));
 		}
 
 		// The tracks a station draws from. Preset 0 keeps an artist station to the artist; higher
@@ -107,7 +101,6 @@ namespace Server {
 			var preset = Int ("preset") ?? PresetOf (station);
 			var excluded = KeysParam ("exclude_tracks").ToHashSet ();
 			excluded.UnionWith (Votes (me).Where (v => (string) v ["vote"] == "ban").Select (v => (string) v ["item"]));
-			excluded.UnionWith (List (me, "bannedArtists"));
 			var tracks = StationTracks (station, preset).Where (t => t != null && (bool?) t ["canStream"] != false
 				&& !excluded.Contains (Key (t)) && !excluded.Contains ((string) t ["artistKey"])).DistinctBy (Key).Take (Int ("count") ?? 10);
 			var result = Expand (station);
@@ -147,19 +140,6 @@ namespace Server {
 				return Ok (JsonValue.Create (false));
 			var votes = me ["votes"] as JsonArray ?? (JsonArray) (me ["votes"] = new JsonArray ());
 			votes.Add (new JsonObject { ["station"] = Param (station_parameter), ["item"] = Param (item_parameter), ["vote"] = vote, ["date"] = Now () });
-			return Ok (JsonValue.Create (true));
-		}
-
-		static (int, string) BanArtist (bool ban)
-		{
-			var banned = me ["bannedArtists"] as JsonArray ?? (JsonArray) (me ["bannedArtists"] = new JsonArray ());
-			foreach (var key in KeysParam ("artist_key")) {
-				var old = banned.FirstOrDefault (k => (string) k == key);
-				if (ban && old == null)
-					banned.Add (key);
-				else if (!ban && old != null)
-					banned.Remove (old);
-			}
 			return Ok (JsonValue.Create (true));
 		}
 	}

@@ -23,7 +23,7 @@ namespace Server {
 
 		// Fields the server keeps to itself.
 		static readonly HashSet<string> Hidden = new HashSet<string> { "password", "email", "sets", "following", "history", "votes", "presets",
-			"bannedArtists", "adDebt", "likeKeys", "collaborators", "commenterKey", "itemKey", "contentKeys", "downloads", "activePlayer",
+			"adDebt", "likeKeys", "collaborators", "commenterKey", "itemKey", "contentKeys", "downloads", "activePlayer",
 			"notificationTypes", "libraryVersion" };
 
 		static readonly string [] StationTypes = { "rr", "tr", "lr", "h", "e", "c", "tp", "sr", "ap", "gr", "pr", "ar", "lrs" };
