@@ -84,9 +84,10 @@ namespace Server {
 				if (path == "/oauth2/token") {
 					(status, body) = Token (form);
 				} else if (path.StartsWith ("/api/1/")) {
-					(status, body) = Api (form, context.Request.Headers ["Authorization"]);
 					var maintenance = data ["maintenance"] as JsonObject;
-					if (maintenance != null) {
+					if (maintenance == null) {
+						(status, body) = Api (form, context.Request.Headers ["Authorization"]);
+					} else {
 						context.Response.Headers ["X-Maintenance-Mode"] = (string) maintenance ["mode"];
 						context.Response.Headers ["X-Maintenance-Expected-Completion"] = (string) maintenance ["expectedCompletion"] ?? "";
 						// Not 503: the app's HTTP client retries that after a blocking wait.

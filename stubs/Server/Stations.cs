@@ -43,8 +43,9 @@ namespace Server {
 		{
 			var owner = Find ((string) station ["ownerKey"]);
 			switch (Type (station)) {
-			case "rr":
 			case "tr":
+				return ByPlayCount (Objects ("t").Where (t => (string) t ["artistKey"] == (string) station ["artistKey"]));
+			case "rr":
 			case "sr":
 			case "ap":
 				var artist = Find ((string) station ["artistKey"]);
