@@ -118,8 +118,9 @@ namespace Server {
 			JsonObject user;
 			switch (form ["grant_type"]) {
 			case "password":
-				user = Users ().FirstOrDefault (u => String.Equals ((string) u ["email"], form ["username"], StringComparison.OrdinalIgnoreCase)
-					|| (string) u ["username"] == form ["username"]);
+				lock (data)
+					user = Users ().FirstOrDefault (u => String.Equals ((string) u ["email"], form ["username"], StringComparison.OrdinalIgnoreCase)
+						|| (string) u ["username"] == form ["username"]);
 				if (user == null || (string) user ["password"] != form ["password"])
 					return (400, OAuthError ("invalid_grant", "incorrect username or password"));
 				break;
