@@ -23,7 +23,7 @@ namespace Server {
 
 		// Fields the server keeps to itself.
 		static readonly HashSet<string> Hidden = new HashSet<string> { "password", "email", "sets", "following", "history", "votes", "presets",
-			"bannedArtists", "adDebt", "likeKeys", "collaborators", "commenterKey", "itemKey", "contentKeys", "downloads", "activePlayer",
+			"adDebt", "likeKeys", "collaborators", "commenterKey", "itemKey", "contentKeys", "downloads", "activePlayer",
 			"notificationTypes", "libraryVersion" };
 
 		static readonly string [] StationTypes = { "rr", "tr", "lr", "h", "e", "c", "tp", "sr", "ap", "gr", "pr", "ar", "lrs" };
@@ -171,7 +171,7 @@ namespace Server {
 				result ["commenter"] = Nested (commenter, depth);
 				result ["commentedItem"] = Nested (item, depth);
 				result ["isReply"] = CommentTypes.Contains (Type (item));
-				result ["likes"] = new JsonObject { ["total"] = likes.Count, ["items"] = Array (likes.Select (Find).Where (u => u != null).Select (u => Nested (u, depth))) };
+				result ["likes"] = new JsonObject { ["type"] = "list", ["total"] = likes.Count, ["items"] = Array (likes.Select (Find).Where (u => u != null).Select (u => Nested (u, depth))) };
 				result ["liked"] = me != null && likes.Contains (Key (me));
 				result ["canEdit"] = own;
 				result ["canDelete"] = own;
