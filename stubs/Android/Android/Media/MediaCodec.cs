@@ -1,6 +1,7 @@
-// Stand-in of the Android platform: android.media.MediaCodec. Decoding is a device's work, so
-// this codec makes no samples: each queued input comes out as an empty output buffer with the
-// input's time and flags, so a caller's loop runs to the end of its stream.
+// Stand-in of the Android platform: android.media.MediaCodec. The MP3 decoder ("audio/mpeg")
+// decodes each queued input, MPEG audio frames, with the NLayer package into 16-bit stereo PCM
+// that comes out in the next output buffer with the input's time and flags. Other types make no
+// samples: each input comes out as an empty output buffer, so a caller's loop runs to its end.
 using System.Collections.Generic;
 using Android.Runtime;
 using Java.Nio;
@@ -12,6 +13,7 @@ namespace Android.Media {
 
 		const int BufferCount = 4;
 		const int InputBufferSize = 65536;
+		const int OutputBufferSize = 65536;
 
 		readonly object sync = new object ();
 		readonly Queue<int> free_inputs = new Queue<int> ();
@@ -20,12 +22,16 @@ namespace Android.Media {
 		ByteBuffer [] input_buffers;
 		ByteBuffer [] output_buffers;
 		MediaFormat format;
+		NLayer.MpegFrameDecoder mp3;
+		float [] samples;
 		bool started;
 		bool released;
 
 		MediaCodec (string type)
 		{
 			Name = "stand-in." + type;
+			if (type == "audio/mpeg")
+				mp3 = new NLayer.MpegFrameDecoder ();
 		}
 
 		public string Name { get; private set; }
@@ -57,7 +63,7 @@ namespace Android.Media {
 				output_buffers = new ByteBuffer [BufferCount];
 				for (int i = 0; i < BufferCount; i++) {
 					input_buffers [i] = ByteBuffer.Allocate (InputBufferSize);
-					output_buffers [i] = ByteBuffer.Allocate (0);
+					output_buffers [i] = ByteBuffer.Allocate (mp3 != null ? OutputBufferSize : 0);
 				}
 				started = true;
 				Reset ();
@@ -93,7 +99,10 @@ namespace Android.Media {
 		{
 			lock (sync) {
 				CheckStarted ();
-				pending_outputs.Enqueue (new BufferInfo { PresentationTimeUs = presentationTimeUs, Flags = flags });
+				var info = new BufferInfo { PresentationTimeUs = presentationTimeUs, Flags = flags };
+				if (mp3 != null)
+					info.Pcm = Decode (input_buffers [index].Bytes, offset, size);
+				pending_outputs.Enqueue (info);
 				free_inputs.Enqueue (index);
 			}
 		}
@@ -107,6 +116,13 @@ namespace Android.Media {
 					return (int) MediaCodecInfoState.TryAgainLater;
 				var next = pending_outputs.Dequeue ();
 				info.Size = 0;
+				if (next.Pcm != null) {
+					var output = output_buffers [index];
+					System.Array.Copy (next.Pcm, output.Bytes, next.Pcm.Length);
+					output.Clear ();
+					output.Position (0);
+					info.Size = next.Pcm.Length;
+				}
 				info.PresentationTimeUs = next.PresentationTimeUs;
 				info.Flags = next.Flags;
 				output_taken [index] = true;
@@ -144,8 +160,35 @@ namespace Android.Media {
 			}
 		}
 
+		// The frames in data [offset, offset + size) as interleaved 16-bit stereo samples.
+		byte [] Decode (byte [] data, int offset, int size)
+		{
+			var pcm = new System.IO.MemoryStream ();
+			int end = offset + size;
+			while (offset < end) {
+				var frame = MpegAudioFrame.Parse (data, offset, end - offset);
+				if (frame == null)
+					break;
+				if (samples == null)
+					samples = new float [1152 * 2];
+				int count = mp3.DecodeFrame (frame, samples, 0);
+				bool mono = frame.ChannelMode == NLayer.MpegChannelMode.Mono;
+				for (int i = 0; i < count; i++) {
+					short value = (short) System.Math.Max (short.MinValue, System.Math.Min (short.MaxValue, samples [i] * 32767f));
+					for (int copies = mono ? 2 : 1; copies > 0; copies--) {
+						pcm.WriteByte ((byte) value);
+						pcm.WriteByte ((byte) (value >> 8));
+					}
+				}
+				offset += frame.FrameLength;
+			}
+			return pcm.ToArray ();
+		}
+
 		void Reset ()
 		{
+			if (mp3 != null)
+				mp3.Reset ();
 			free_inputs.Clear ();
 			pending_outputs.Clear ();
 			for (int i = 0; i < BufferCount; i++) {
@@ -166,6 +209,9 @@ namespace Android.Media {
 			public MediaCodecBufferFlags Flags { get; set; }
 			public long PresentationTimeUs { get; set; }
 			public int Size { get; set; }
+
+			// The decoded samples waiting for an output buffer.
+			internal byte [] Pcm { get; set; }
 		}
 	}
 }

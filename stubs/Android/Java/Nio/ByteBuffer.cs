@@ -15,6 +15,11 @@ namespace Java.Nio {
 			this.array = array;
 		}
 
+		// The bytes behind the buffer, for the platform's own codecs.
+		internal byte [] Bytes {
+			get { return array; }
+		}
+
 		public static ByteBuffer Allocate (int capacity)
 		{
 			if (capacity < 0)
