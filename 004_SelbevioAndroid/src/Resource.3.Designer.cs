@@ -27,6 +27,26 @@ namespace Selbevio.Android {
 		
 		public class Id {
 			
+			public const int station_tuning_title = 2131559901;
+			
+			public const int station_tuning_subtitle = 2131559902;
+			
+			public const int station_tuning_favorite = 2131559903;
+			
+			public const int station_tuning_download = 2131559904;
+			
+			public const int station_tuning_thumbs_up = 2131559905;
+			
+			public const int station_tuning_ban_song = 2131559906;
+			
+			public const int station_tuning_ban_artist = 2131559907;
+			
+			public const int station_tuning_thumbs_down = 2131559908;
+			
+			public const int tutorial_text = 2131559909;
+			
+			public const int tutorial_done_button = 2131559910;
+			
 			public const int OAuth_AllowButton = 2131558782;
 			
 			public const int OAuth_DenyButton = 2131558781;

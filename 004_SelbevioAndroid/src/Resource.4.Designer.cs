@@ -97,6 +97,10 @@ namespace Selbevio.Android {
 		
 		public class Layout {
 			
+			public const int station_tuning = 2130903901;
+			
+			public const int tutorial = 2130903902;
+			
 			// aapt resource value: 0x7f030000
 			public const int abc_action_bar_decor = 2130903040;
 			

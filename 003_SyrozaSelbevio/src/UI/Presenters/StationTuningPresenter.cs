@@ -58,6 +58,8 @@ namespace Syroza.Selbevio.UI.Presenters
 				}
 
 				View.ThumbsUpActivated += view_ThumbsUpActivated;
+
+				SelbevioPlayerFrontend.PlayerStateDataChanged += OnPlayerStateDataChanged;
 			} else {
 				View.BanSongActivated += view_BanSongActivated;
 				View.BanArtistActivated += view_BanArtistActivated;
