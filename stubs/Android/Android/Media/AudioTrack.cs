@@ -1,6 +1,7 @@
-// Stand-in of the Android platform: android.media.AudioTrack. It takes the 16-bit PCM written
-// to it and keeps its settings, but plays nothing: the head stays at frame 0, so the marker
-// listener is never called.
+// Stand-in of the Android platform: android.media.AudioTrack. The 16-bit stereo PCM written to
+// it is played in real time into the device's speaker-audiotrack.wav (see Speaker); writing
+// blocks while its queue is full. The head follows what was played since the last flush, and the
+// marker listener hears when it passes the marker.
 using Android.Runtime;
 
 namespace Android.Media {
@@ -11,8 +12,10 @@ namespace Android.Media {
 		const int MinSampleRate = 4000;
 		const int MaxSampleRate = 192000;
 
+		readonly Speaker speaker;
 		IOnPlaybackPositionUpdateListener listener;
 		int marker_position;
+		bool marker_pending;
 		int playback_rate;
 		bool released;
 
@@ -24,6 +27,17 @@ namespace Android.Media {
 				throw new Java.Lang.IllegalArgumentException ("Invalid audio buffer size.");
 			SampleRate = playback_rate = sampleRateInHz;
 			AudioSessionId = AudioManager.NewAudioSessionId ();
+			speaker = new Speaker ("speaker-audiotrack", sampleRateInHz);
+			speaker.Played += OnPlayed;
+		}
+
+		void OnPlayed (long bytes)
+		{
+			var l = listener;
+			if (marker_pending && bytes / 4 >= marker_position && l != null) {
+				marker_pending = false;
+				l.OnMarkerReached (this);
+			}
 		}
 
 		public virtual int SampleRate { get; private set; }
@@ -31,7 +45,7 @@ namespace Android.Media {
 		public virtual int AudioSessionId { get; private set; }
 
 		public virtual int PlaybackHeadPosition {
-			get { return 0; }
+			get { return (int) (speaker.PlayedBytes / 4); }
 		}
 
 		// The smallest buffer for two periods of the output mixer, or ErrorBadValue for a rate
@@ -47,30 +61,33 @@ namespace Android.Media {
 		public virtual void Play ()
 		{
 			CheckNotReleased ();
+			speaker.Play ();
 		}
 
 		public virtual void Pause ()
 		{
 			CheckNotReleased ();
+			speaker.Pause ();
 		}
 
 		public virtual void Flush ()
 		{
+			speaker.Flush ();
 		}
 
 		public virtual void Release ()
 		{
 			released = true;
+			speaker.Release ();
 		}
 
-		// All the bytes are taken at once, as nothing is played from them.
 		public virtual int Write (byte [] audioData, int offsetInBytes, int sizeInBytes)
 		{
 			if (released)
 				return (int) TrackStatus.ErrorInvalidOperation;
 			if (audioData == null || offsetInBytes < 0 || sizeInBytes < 0 || offsetInBytes + sizeInBytes > audioData.Length)
 				return (int) TrackStatus.ErrorBadValue;
-			return sizeInBytes;
+			return speaker.Write (audioData, offsetInBytes, sizeInBytes);
 		}
 
 		public virtual TrackStatus SetNotificationMarkerPosition (int markerInFrames)
@@ -78,6 +95,7 @@ namespace Android.Media {
 			if (released)
 				return TrackStatus.ErrorInvalidOperation;
 			marker_position = markerInFrames;
+			marker_pending = true;
 			return TrackStatus.Success;
 		}
 
@@ -98,7 +116,10 @@ namespace Android.Media {
 
 		public virtual TrackStatus SetStereoVolume (float leftGain, float rightGain)
 		{
-			return released ? TrackStatus.ErrorInvalidOperation : TrackStatus.Success;
+			if (released)
+				return TrackStatus.ErrorInvalidOperation;
+			speaker.Volume = (leftGain + rightGain) / 2;
+			return TrackStatus.Success;
 		}
 
 		void CheckNotReleased ()
