@@ -88,6 +88,20 @@ namespace Android.Media {
 			return AudioFocusRequest.Granted;
 		}
 
+		// Another app takes the focus (Loss, LossTransient or LossTransientCanDuck): the owner hears it;
+		// Gain gives it back to the owner of a transient loss.
+		internal static void ChangeFocus (AudioFocus change)
+		{
+			IOnAudioFocusChangeListener owner;
+			lock (sync) {
+				owner = focus_owner;
+				if (change == AudioFocus.Loss)
+					focus_owner = null;
+			}
+			if (owner != null)
+				ThreadPool.QueueUserWorkItem (_ => owner.OnAudioFocusChange (change));
+		}
+
 		public virtual AudioFocusRequest AbandonAudioFocus (IOnAudioFocusChangeListener l)
 		{
 			lock (sync) {
