@@ -47,6 +47,9 @@ namespace Device {
 			AppDomain.CurrentDomain.UnhandledException += (o, e) =>
 				Log.Error ("AndroidRuntime", "FATAL EXCEPTION: " + System.Threading.Thread.CurrentThread.Name + ": " + ((Exception) e.ExceptionObject).Message);
 
+			if (server != null)
+				LiveRadio.Install (server);
+
 			System.Threading.Thread.CurrentThread.Name = "main";
 			Looper.PrepareMainLooper ();
 			var main = new Handler (Looper.MyLooper ());

@@ -22,7 +22,7 @@ namespace Android.Media {
 		int generation;
 		int position;
 		int duration;
-		NLayer.MpegFile decoder;
+		Mp3Source decoder;
 		Speaker speaker;
 		Thread play_thread;
 		IOnPreparedListener prepared_listener;
@@ -113,10 +113,10 @@ namespace Android.Media {
 			} else {
 				stream = File.OpenRead (source.StartsWith ("file://") ? new System.Uri (source).LocalPath : source);
 			}
-			var mp3 = new NLayer.MpegFile (stream);
+			var mp3 = new Mp3Source (stream);
 			lock (sync) {
 				decoder = mp3;
-				duration = stream.CanSeek ? (int) mp3.Duration.TotalMilliseconds : -1;
+				duration = mp3.DurationMsec;
 				if (speaker == null)
 					speaker = new Speaker ("speaker-mediaplayer", mp3.SampleRate);
 				speaker.Volume = (LeftVolume + RightVolume) / 2;
@@ -164,7 +164,7 @@ namespace Android.Media {
 			lock (sync) {
 				Expect (State.Prepared, State.Started, State.Paused, State.PlaybackCompleted);
 				if (state == State.PlaybackCompleted) {
-					decoder.Position = 0;
+					decoder.Seek (0);
 					position = 0;
 					speaker.Flush ();
 				}
@@ -186,7 +186,7 @@ namespace Android.Media {
 			var pcm = new byte [samples.Length * 4];
 			try {
 				while (true) {
-					NLayer.MpegFile mp3;
+					Mp3Source mp3;
 					Speaker out_;
 					lock (sync) {
 						if (generation != current || state == State.Stopped)
@@ -194,7 +194,7 @@ namespace Android.Media {
 						mp3 = decoder;
 						out_ = speaker;
 					}
-					int count = mp3.ReadSamples (samples, 0, samples.Length);
+					int count = mp3.ReadSamples (samples);
 					if (count <= 0)
 						break;
 					int bytes = 0;
@@ -273,8 +273,8 @@ namespace Android.Media {
 			lock (sync) {
 				Expect (State.Prepared, State.Started, State.Paused, State.PlaybackCompleted);
 				position = System.Math.Max (0, msec);
-				if (decoder != null && decoder.CanSeek)
-					decoder.Time = System.TimeSpan.FromMilliseconds (position);
+				if (decoder != null)
+					decoder.Seek (position);
 				if (speaker != null)
 					speaker.Flush ();
 				current = generation;

@@ -28,15 +28,22 @@ namespace Android.Media {
 			Reset ();
 		}
 
-		// The frame at data [offset], or null where no valid header starts there.
+		// The frame at data [offset], or null where no valid header starts there or the frame is cut off.
 		public static MpegAudioFrame Parse (byte [] data, int offset, int count)
 		{
+			int length = LengthAt (data, offset, count);
+			return length > 0 && length <= count ? new MpegAudioFrame (data, offset, count) : null;
+		}
+
+		// The length of the frame whose header is at data [offset], or -1 where no valid header starts there.
+		public static int LengthAt (byte [] data, int offset, int count)
+		{
 			if (count < 4 || data [offset] != 0xFF || (data [offset + 1] & 0xE0) != 0xE0)
-				return null;
+				return -1;
 			var frame = new MpegAudioFrame (data, offset, count);
 			if (frame.Version == MpegVersion.Unknown || frame.Layer == MpegLayer.Unknown || frame.BitRateIndex == 0 || frame.BitRateIndex == 15 || frame.SampleRateIndex == 3)
-				return null;
-			return frame.FrameLength <= count ? frame : null;
+				return -1;
+			return frame.FrameLength;
 		}
 
 		int Header (int i)

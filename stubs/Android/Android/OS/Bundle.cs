@@ -103,6 +103,11 @@ namespace Android.OS {
 			map [key] = value;
 		}
 
+		public void PutLong (string key, long value)
+		{
+			map [key] = value;
+		}
+
 		public void PutDouble (string key, double value)
 		{
 			map [key] = value;
