@@ -24,6 +24,8 @@ namespace Android.Media {
 		MediaFormat format;
 		NLayer.MpegFrameDecoder mp3;
 		float [] samples;
+		MediaFormat output_format;
+		bool format_announced;
 		bool started;
 		bool released;
 
@@ -36,8 +38,10 @@ namespace Android.Media {
 
 		public string Name { get; private set; }
 
+		// What the decoder puts out: its input's format until the first frame tells its rate, then
+		// 16-bit stereo at that rate (announced once by OutputFormatChanged).
 		public MediaFormat OutputFormat {
-			get { return format; }
+			get { return output_format ?? format; }
 		}
 
 		public static MediaCodec CreateDecoderByType (string type)
@@ -114,6 +118,10 @@ namespace Android.Media {
 				int index = System.Array.IndexOf (output_taken, false);
 				if (pending_outputs.Count == 0 || index < 0)
 					return (int) MediaCodecInfoState.TryAgainLater;
+				if (output_format != null && !format_announced) {
+					format_announced = true;
+					return (int) MediaCodecInfoState.OutputFormatChanged;
+				}
 				var next = pending_outputs.Dequeue ();
 				info.Size = 0;
 				if (next.Pcm != null) {
@@ -172,6 +180,8 @@ namespace Android.Media {
 				if (samples == null)
 					samples = new float [1152 * 2];
 				int count = mp3.DecodeFrame (frame, samples, 0);
+				if (output_format == null)
+					output_format = MediaFormat.CreateAudioFormat ("audio/raw", frame.SampleRate, 2);
 				bool mono = frame.ChannelMode == NLayer.MpegChannelMode.Mono;
 				for (int i = 0; i < count; i++) {
 					short value = (short) System.Math.Max (short.MinValue, System.Math.Min (short.MaxValue, samples [i] * 32767f));
