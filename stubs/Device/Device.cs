@@ -4,6 +4,9 @@
 // (MAIN/LAUNCHER) is started and the looper runs. The log is standard error; an exception nothing catches
 // ends the app as on a device. --server points the app at a server on this machine through its own developer-
 // server settings; --sign-in types the account into the signed-out screen's sign-in form and taps its button.
+// This is the app's main process; another process the app declares (":remote") is this program again,
+// started by the device when first needed (see Processes.cs): --process names it, --channel is the socket
+// to the main process, --main-pid its pid; it makes the Application, and its components when asked.
 //   Device [--seconds N] [--server HOST:PORT] [--sign-in EMAIL PASSWORD] [DATA-FOLDER]
 using System;
 using System.IO;
@@ -24,9 +27,16 @@ namespace Device {
 		static int Main (string[] args)
 		{
 			int seconds = 0;
-			string data = null, server = null, email = null, password = null;
+			string data = null, server = null, email = null, password = null, process = null, channel = null;
+			int main_pid = 0;
 			for (int i = 0; i < args.Length; i++) {
-				if (args [i] == "--seconds" && i + 1 < args.Length)
+				if (args [i] == "--process" && i + 1 < args.Length)
+					process = args [++i];
+				else if (args [i] == "--channel" && i + 1 < args.Length)
+					channel = args [++i];
+				else if (args [i] == "--main-pid" && i + 1 < args.Length)
+					main_pid = int.Parse (args [++i]);
+				else if (args [i] == "--seconds" && i + 1 < args.Length)
 					seconds = int.Parse (args [++i]);
 				else if (args [i] == "--server" && i + 1 < args.Length)
 					server = args [++i];
@@ -54,14 +64,17 @@ namespace Device {
 			Assembly app = Assembly.Load (AppAssembly);
 			Type app_type = Array.Find (app.GetTypes (), t => t.IsDefined (typeof (ApplicationAttribute), false)) ?? typeof (Application);
 			Type launcher = Array.Find (app.GetTypes (), IsLauncher);
-			Log.Info (TAG, "Start proc " + AppAssembly.ToLowerInvariant () + " for activity " + (launcher == null ? "(none)" : launcher.FullName) + ", data " + data);
+			if (process != null) {
+				RunProcess (app_type, process, channel, main_pid);
+				return 0;
+			}
+			Processes.Serve (data);
 
 			// As the platform's bindApplication: the Application is made through its handle constructor
 			// when it has one, then created on the main thread before any of its components.
 			main.Post (() => {
-				var application = (Application) (app_type.GetConstructor (new [] { typeof (IntPtr), typeof (JniHandleOwnership) }) != null
-					? Activator.CreateInstance (app_type, IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
-					: Activator.CreateInstance (app_type, true));
+				var application = MakeApplication (app_type);
+				Log.Info (TAG, "Start proc " + application.PackageName + " (pid " + Environment.ProcessId + ") for activity " + (launcher == null ? "(none)" : launcher.FullName) + ", data " + data);
 				if (server != null) {
 					// The app's settings store (what Session.UseDevServer and LocalDevServerBaseUri read
 					// and write), filled before the app opens it in OnCreate.
@@ -87,8 +100,29 @@ namespace Device {
 
 			Looper.Loop ();
 			Log.Info (TAG, "Stopped after " + seconds + " s");
+			Processes.EndAll ();
 			Environment.Exit (0);
 			return 0;
+		}
+
+		// The app's Application, made through its handle constructor when it has one.
+		static Application MakeApplication (Type app_type)
+		{
+			return (Application) (app_type.GetConstructor (new [] { typeof (IntPtr), typeof (JniHandleOwnership) }) != null
+				? Activator.CreateInstance (app_type, IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
+				: Activator.CreateInstance (app_type, true));
+		}
+
+		// Another process of the app: its Application is made and created on its main looper (the app's
+		// code reads its role from the process's name), then the main process's calls make its components.
+		// It ends with the main process.
+		static void RunProcess (Type app_type, string process, string channel, int main_pid)
+		{
+			ProcessChannel.Current = process;
+			var main = new Handler (Looper.MyLooper ());
+			main.Post (() => MakeApplication (app_type).OnCreate ());
+			ProcessChannel.ConnectToMain (channel, main_pid);
+			Looper.Loop ();
 		}
 
 		// As a user on the signed-out screen: once its sign-in form (the intro view's fragment) is

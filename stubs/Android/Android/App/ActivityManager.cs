@@ -1,5 +1,6 @@
-// Stand-in of the Android platform: android.app.ActivityManager, the "activity" service. The app runs
-// in one process, the host's; memory figures are the host's as .NET sees them.
+// Stand-in of the Android platform: android.app.ActivityManager, the "activity" service. The app's
+// running processes are this one and those it has a channel to (see Android.OS.ProcessChannel); memory
+// figures are the host's as .NET sees them.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -32,13 +33,20 @@ namespace Android.App {
 
 		public virtual IList<RunningAppProcessInfo> RunningAppProcesses {
 			get {
-				return new List<RunningAppProcessInfo> {
+				var processes = new List<RunningAppProcessInfo> {
 					new RunningAppProcessInfo {
 						Pid = Android.OS.Process.MyPid (),
-						ProcessName = context.PackageName,
+						ProcessName = Android.OS.ProcessChannel.FullName (context, Android.OS.ProcessChannel.Current),
 						Importance = ActivityThread.HasResumedActivity ? Importance.Foreground : Importance.Background
 					}
 				};
+				foreach (var peer in Android.OS.ProcessChannel.All)
+					processes.Add (new RunningAppProcessInfo {
+						Pid = peer.Pid,
+						ProcessName = Android.OS.ProcessChannel.FullName (context, peer.Name),
+						Importance = Importance.Background
+					});
+				return processes;
 			}
 		}
 

@@ -1,8 +1,10 @@
 // Stand-in of the Android platform: android.app.ActivityThread, which runs the app's components on
 // the main looper. The app's manifest is its classes' declarations: a component is found by its
-// class, or by an action its [IntentFilter] names. One process holds everything: a service is made
-// once and bound in place; activities form one task, the last one started on top. The device has no
-// other apps, so an intent none of the app's activities takes goes nowhere.
+// class, or by an action its [IntentFilter] names. A service declared in another process is started,
+// stopped and bound there (see Android.OS.ProcessChannel); a broadcast reaches the receivers of each
+// running process. In its process a service is made once and bound in place; activities live in the
+// main process and form one task, the last one started on top. The device has no other apps, so an
+// intent none of the app's activities takes goes nowhere.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -127,9 +129,29 @@ namespace Android.App {
 			}
 		}
 
-		// Each receiver registered for the action, then each declared receiver that takes it (a new
-		// instance for every broadcast, as on a device).
+		// Here, and in each other running process of the app (a process of a declared receiver that
+		// takes it is started for it).
 		internal static void SendBroadcast (Context context, Intent intent)
+		{
+			var targets = new List<ProcessChannel> (ProcessChannel.All);
+			foreach (Type type in Resolve (intent, typeof (BroadcastReceiver))) {
+				var channel = ProcessChannel.IsHere (type) ? null : ProcessChannel.To (ProcessChannel.ProcessOf (type), true);
+				if (channel != null && !targets.Contains (channel))
+					targets.Add (channel);
+			}
+			foreach (var channel in targets) {
+				try {
+					channel.Broadcast (intent);
+				} catch (Java.Lang.RuntimeException) {
+					// that process has just died
+				}
+			}
+			DeliverBroadcast (context, intent);
+		}
+
+		// Each receiver registered here for the action, then each declared receiver of this process
+		// that takes it (a new instance for every broadcast, as on a device).
+		internal static void DeliverBroadcast (Context context, Intent intent)
 		{
 			Post (() => {
 				List<Registration> matching;
@@ -138,6 +160,8 @@ namespace Android.App {
 				foreach (var r in matching)
 					r.Receiver.OnReceive (r.Context, new Intent (intent));
 				foreach (Type type in Resolve (intent, typeof (BroadcastReceiver))) {
+					if (!ProcessChannel.IsHere (type))
+						continue;
 					var receiver = (BroadcastReceiver) Activator.CreateInstance (type, true);
 					receiver.OnReceive (App (context) ?? context, new Intent (intent));
 				}
@@ -172,6 +196,10 @@ namespace Android.App {
 			Type type = ResolveOne (intent, typeof (Service));
 			if (type == null)
 				return null;
+			if (!ProcessChannel.IsHere (type)) {
+				ProcessChannel.To (ProcessChannel.ProcessOf (type), true).StartService (intent);
+				return new ComponentName (context.PackageName, type.FullName);
+			}
 			Post (() => {
 				ServiceRecord record = Create (context, type);
 				record.Started = true;
@@ -185,7 +213,10 @@ namespace Android.App {
 			Type type = ResolveOne (intent, typeof (Service));
 			if (type == null)
 				return false;
-			Post (() => Stop (type));
+			if (!ProcessChannel.IsHere (type))
+				ProcessChannel.To (ProcessChannel.ProcessOf (type), false)?.StopService (intent);
+			else
+				Post (() => Stop (type));
 			return true;
 		}
 
@@ -208,6 +239,11 @@ namespace Android.App {
 			Type type = ResolveOne (intent, typeof (Service));
 			if (type == null)
 				return false;
+			if (!ProcessChannel.IsHere (type)) {
+				var channel = ProcessChannel.To (ProcessChannel.ProcessOf (type), (flags & Bind.AutoCreate) != 0);
+				channel?.Bind (intent, conn, flags, new ComponentName (context.PackageName, type.FullName));
+				return channel != null;
+			}
 			Post (() => {
 				ServiceRecord record;
 				if (!services.TryGetValue (type, out record)) {
@@ -227,6 +263,8 @@ namespace Android.App {
 
 		internal static void UnbindService (IServiceConnection conn)
 		{
+			foreach (var channel in ProcessChannel.All)
+				channel.Unbind (conn);
 			Post (() => {
 				foreach (var entry in new List<KeyValuePair<Type, ServiceRecord>> (services)) {
 					if (entry.Value.Connections.Remove (conn))
@@ -250,6 +288,10 @@ namespace Android.App {
 
 		internal static void StartActivity (Context context, Intent intent, int requestCode)
 		{
+			if (ProcessChannel.Main != null) {
+				ProcessChannel.Main.StartActivity (intent);
+				return;
+			}
 			Type type = ResolveOne (intent, typeof (Activity));
 			if (type == null && intent.Component == null)
 				return;	// for the device's other apps (a browser, the store, a chooser): there are none here

@@ -1,5 +1,6 @@
 // Stand-in of the Android platform: android.app.NotificationManager, the "notification" service. It
-// keeps the notifications the app shows, by id, until they are cancelled.
+// keeps the notifications the app shows, by id, until they are cancelled: the main process keeps those
+// of each of the app's processes.
 using System.Collections.Generic;
 using Android.Runtime;
 
@@ -16,12 +17,20 @@ namespace Android.App {
 
 		public virtual void Notify (int id, Notification notification)
 		{
+			if (Android.OS.ProcessChannel.Main != null) {
+				Android.OS.ProcessChannel.Main.Notify (id, notification);
+				return;
+			}
 			lock (shown)
 				shown [id] = notification;
 		}
 
 		public virtual void Cancel (int id)
 		{
+			if (Android.OS.ProcessChannel.Main != null) {
+				Android.OS.ProcessChannel.Main.Cancel (id);
+				return;
+			}
 			lock (shown)
 				shown.Remove (id);
 		}

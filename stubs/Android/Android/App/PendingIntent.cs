@@ -51,6 +51,24 @@ namespace Android.App {
 			return a.Action == b.Action && Equals (a.Data, b.Data) && a.Type == b.Type && Equals (a.Component, b.Component);
 		}
 
+		// As another process gets it (see Android.OS.ProcessChannel): the same one when it is asked for again.
+		internal static PendingIntent FromParcel (Context context, int kind, int requestCode, Intent intent)
+		{
+			return Get (context, (Kind) kind, requestCode, intent, PendingIntentFlags.UpdateCurrent);
+		}
+
+		internal int KindValue {
+			get { return (int) kind; }
+		}
+
+		internal int RequestCode {
+			get { return request_code; }
+		}
+
+		internal Intent TargetIntent {
+			get { return intent; }
+		}
+
 		public static PendingIntent GetActivity (Context context, int requestCode, Intent intent, PendingIntentFlags flags)
 		{
 			return Get (context, Kind.Activity, requestCode, intent, flags);

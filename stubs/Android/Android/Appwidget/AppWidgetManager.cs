@@ -1,5 +1,6 @@
 // Stand-in of the Android platform: android.appwidget.AppWidgetManager. The host has no home screen,
-// so the user has placed no widget: there are no widget ids, and views sent for an id are kept.
+// so the user has placed no widget: there are no widget ids, and views sent for an id are kept. The main
+// process keeps them; another process of the app asks it.
 using System.Collections.Generic;
 using Android.Content;
 using Android.OS;
@@ -31,21 +32,31 @@ namespace Android.Appwidget {
 
 		public virtual int[] GetAppWidgetIds (ComponentName provider)
 		{
+			if (ProcessChannel.Main != null)
+				return (int[]) ProcessChannel.Main.Widgets ("GetAppWidgetIds", provider);
 			return new int [0];
 		}
 
 		public virtual AppWidgetProviderInfo GetAppWidgetInfo (int appWidgetId)
 		{
+			if (ProcessChannel.Main != null)
+				return (AppWidgetProviderInfo) ProcessChannel.Main.Widgets ("GetAppWidgetInfo", appWidgetId);
 			return null;
 		}
 
 		public virtual Bundle GetAppWidgetOptions (int appWidgetId)
 		{
+			if (ProcessChannel.Main != null)
+				return (Bundle) ProcessChannel.Main.Widgets ("GetAppWidgetOptions", appWidgetId);
 			return new Bundle ();
 		}
 
 		public virtual void UpdateAppWidget (int appWidgetId, RemoteViews views)
 		{
+			if (ProcessChannel.Main != null) {
+				ProcessChannel.Main.UpdateAppWidget (appWidgetId, views);
+				return;
+			}
 			lock (this.views)
 				this.views [appWidgetId] = views;
 		}

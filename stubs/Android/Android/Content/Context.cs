@@ -44,6 +44,7 @@ namespace Android.Content {
 		};
 		static readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object> ();
 		static readonly Dictionary<string, SharedPreferencesImpl> preferences = new Dictionary<string, SharedPreferencesImpl> ();
+		static readonly Dictionary<System.Reflection.Assembly, string> package_names = new Dictionary<System.Reflection.Assembly, string> ();
 
 		Resources resources;
 		Java.Lang.Object layout_inflater;
@@ -65,9 +66,21 @@ namespace Android.Content {
 			get { return Application.Context ?? this; }
 		}
 
-		// As Xamarin.Android does without a manifest entry, the package is the app assembly's name in lower case.
+		// The package the app's manifest names (AndroidManifest.xml beside the app's assembly); without one,
+		// as Xamarin.Android does without a manifest entry, the app assembly's name in lower case.
 		public virtual string PackageName {
-			get { return ApplicationContext.GetType ().Assembly.GetName ().Name.ToLowerInvariant (); }
+			get {
+				var assembly = ApplicationContext.GetType ().Assembly;
+				lock (package_names) {
+					string name;
+					if (!package_names.TryGetValue (assembly, out name)) {
+						string manifest = System.IO.Path.Combine (System.IO.Path.GetDirectoryName (assembly.Location), "AndroidManifest.xml");
+						name = System.IO.File.Exists (manifest) ? (string) System.Xml.Linq.XDocument.Load (manifest).Root.Attribute ("package") : null;
+						package_names [assembly] = name = name ?? assembly.GetName ().Name.ToLowerInvariant ();
+					}
+					return name;
+				}
+			}
 		}
 
 		public virtual PackageManager PackageManager {

@@ -56,6 +56,17 @@ namespace Android.Content {
 				extras = new Bundle (o.extras);
 		}
 
+		// As another process gets it (see Android.OS.ProcessChannel).
+		internal Intent (string action, Android.Net.Uri data, string type, ActivityFlags flags, ComponentName component, Bundle extras)
+		{
+			Action = action;
+			Data = data;
+			Type = type;
+			Flags = flags;
+			Component = component;
+			this.extras = extras;
+		}
+
 		public virtual string Action { get; private set; }
 		public virtual Android.Net.Uri Data { get; private set; }
 		public virtual string Type { get; private set; }

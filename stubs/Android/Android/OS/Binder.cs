@@ -1,5 +1,6 @@
-// Stand-in of the Android platform: android.os.Binder, the local end of a call channel. Everything
-// runs in one process here, so a transaction is a direct call of OnTransact.
+// Stand-in of the Android platform: android.os.Binder, the local end of a call channel. A transaction
+// on a binder of this process is a direct call of OnTransact; another process's binder is reached
+// through a Messenger on it (see ProcessChannel).
 using System;
 using Android.Runtime;
 

@@ -43,6 +43,14 @@ namespace Android.OS {
 			return map.TryGetValue (key, out value) && value is T ? (T) value : defaultValue;
 		}
 
+		// The value as it is kept, for a parcel to another process.
+		internal object GetValue (string key)
+		{
+			object value;
+			map.TryGetValue (key, out value);
+			return value;
+		}
+
 		internal void Put (string key, object value)
 		{
 			map [key] = value;

@@ -9,6 +9,8 @@ namespace Android.OS {
 		Bundle data;
 
 		public int What;
+		public int Arg1;
+		public int Arg2;
 		public Messenger ReplyTo;
 
 		public static Message Obtain ()

@@ -1,5 +1,6 @@
-// Stand-in of the Android platform: android.os.Messenger, a handler reachable through a binder.
-// Everything runs in one process here, so Send hands the message to the binder's handler directly.
+// Stand-in of the Android platform: android.os.Messenger, a handler reachable through a binder. A
+// Messenger of this process hands the message to its handler; one whose binder is another process's
+// (see ProcessChannel) sends it there, where that process's handler gets it on its looper.
 using Android.Runtime;
 
 namespace Android.OS {
@@ -11,7 +12,7 @@ namespace Android.OS {
 
 		public Messenger (Handler target)
 		{
-			binder = new MessengerBinder (target);
+			binder = new MessengerBinder (target, this);
 		}
 
 		public Messenger (IBinder target)
@@ -23,8 +24,26 @@ namespace Android.OS {
 			get { return binder; }
 		}
 
+		// The one Messenger of a binder, so that a ReplyTo that comes back is the same object.
+		internal static Messenger For (IBinder binder)
+		{
+			var local = binder as MessengerBinder;
+			if (local != null)
+				return local.Owner;
+			var remote = binder as ProcessChannel.RemoteBinder;
+			if (remote == null)
+				return binder == null ? null : new Messenger (binder);
+			lock (remote)
+				return remote.Messenger ?? (remote.Messenger = new Messenger (binder));
+		}
+
 		public void Send (Message message)
 		{
+			var remote = binder as ProcessChannel.RemoteBinder;
+			if (remote != null) {
+				remote.Channel.SendMessage (remote, message);
+				return;
+			}
 			var messenger_binder = binder as MessengerBinder;
 			if (messenger_binder == null)
 				throw new Java.Lang.RuntimeException ("not a Messenger binder");
@@ -33,10 +52,12 @@ namespace Android.OS {
 
 		sealed class MessengerBinder : Binder {
 			public readonly Handler Target;
+			public readonly Messenger Owner;
 
-			public MessengerBinder (Handler target)
+			public MessengerBinder (Handler target, Messenger owner)
 			{
 				Target = target;
+				Owner = owner;
 			}
 		}
 	}

@@ -1,5 +1,6 @@
 // Stand-in of the Android platform: android.os.Process. A background priority lowers the calling
-// managed thread's priority. The app has one process here, the host process; killing it ends it at once.
+// managed thread's priority. Each of the app's processes is an OS process (see ProcessChannel); the app
+// may kill its own processes, each at once.
 namespace Android.OS {
 
 	public class Process : Java.Lang.Object {
@@ -9,11 +10,12 @@ namespace Android.OS {
 			return System.Environment.ProcessId;
 		}
 
-		// An app may only kill its own processes, and it has no other.
 		public static void KillProcess (int pid)
 		{
 			if (pid == MyPid ())
 				System.Diagnostics.Process.GetCurrentProcess ().Kill ();
+			else
+				ProcessChannel.Kill (pid);
 		}
 
 		public static void SetThreadPriority (ThreadPriority priority)
