@@ -45,6 +45,7 @@ namespace Android.OS {
 		readonly List<byte[]> pending = new List<byte[]> ();
 		Stream stream;
 		bool dead;
+		ManualResetEventSlim ready;
 
 		readonly Dictionary<int, IBinder> exported = new Dictionary<int, IBinder> ();
 		readonly Dictionary<IBinder, int> export_ids = new Dictionary<IBinder, int> ();
@@ -75,9 +76,10 @@ namespace Android.OS {
 			return service?.Process ?? provider?.Process ?? "";
 		}
 
+		// Without a device to start processes (the app hosted by a test), everything runs in this one.
 		internal static bool IsHere (Type type)
 		{
-			return ProcessOf (type) == Current;
+			return ProcessOf (type) == Current || (Current == "" && Launch == null);
 		}
 
 		// The channel to the named process; the main process starts another one when asked to.
@@ -114,20 +116,17 @@ namespace Android.OS {
 		}
 
 		// In a process the device started: the channel to the main one, whose end ends this process. The
-		// calls that come in wait for what the main looper already holds (the Application's creation).
+		// calls that come in wait for what the main looper already holds (the Application's creation);
+		// answers to this process's own calls don't.
 		internal static void ConnectToMain (string path, int mainPid)
 		{
 			var socket = new Socket (AddressFamily.Unix, SocketType.Stream, ProtocolType.Unspecified);
 			socket.Connect (new UnixDomainSocketEndPoint (path));
-			var channel = new ProcessChannel ("") { Pid = mainPid };
+			var channel = new ProcessChannel ("") { Pid = mainPid, ready = new ManualResetEventSlim () };
 			lock (peers)
 				peers [""] = channel;
-			var ready = new ManualResetEventSlim ();
-			new Handler (Looper.MainLooper).Post (ready.Set);
-			new Thread (() => {
-				ready.Wait ();
-				channel.Run (new NetworkStream (socket, true));
-			}) { IsBackground = true, Name = "binder" }.Start ();
+			new Handler (Looper.MainLooper).Post (channel.ready.Set);
+			new Thread (() => channel.Run (new NetworkStream (socket, true))) { IsBackground = true, Name = "binder" }.Start ();
 		}
 
 		internal static List<ProcessChannel> All {
@@ -156,13 +155,6 @@ namespace Android.OS {
 			return false;
 		}
 
-		internal static void KillAll ()
-		{
-			foreach (var channel in All)
-				if (channel.name != "")
-					Kill (channel.Pid);
-		}
-
 		void Run (Stream connected)
 		{
 			lock (write_sync) {
@@ -176,8 +168,11 @@ namespace Android.OS {
 				for (;;) {
 					int length = reader.ReadInt32 ();
 					var frame = new BinaryReader (new MemoryStream (reader.ReadBytes (length)));
+					var call = (Call) frame.ReadByte ();
+					if (call != Call.Reply && ready != null)
+						ready.Wait ();
 					try {
-						Dispatch ((Call) frame.ReadByte (), frame);
+						Dispatch (call, frame);
 					} catch (Exception e) when (!(e is IOException)) {
 						Log.WriteLine (LogPriority.Error, TAG, "A call from " + FullName (null, name) + " failed: " + e);
 					}
