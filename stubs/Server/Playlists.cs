@@ -80,7 +80,7 @@ namespace Server {
 			var playlist = new JsonObject {
 				["key"] = NewKey ("p"), ["type"] = "p", ["name"] = Param ("name"), ["description"] = Param ("description") ?? "",
 				["ownerKey"] = Key (me), ["trackKeys"] = Array (tracks), ["collaborationMode"] = Int ("collaborationMode") ?? 0,
-				["isPublished"] = Bool ("isPublished") ?? false, ["icon"] = "/images/playlist.png"
+				["isPublished"] = Bool ("isPublished") ?? false, ["icon"] = "/images/playlist.png?v=1"
 			};
 			data ["objects"].AsArray ().Add (playlist);
 			return Changed (playlist);
@@ -174,21 +174,6 @@ namespace Server {
 			}
 			playlist [field] = Int (parameter) ?? 0;
 			return Changed (playlist, false);
-		}
-
-		// Joining or leaving another's playlist that is open to collaboration.
-		static (int, string) SetPlaylistCollaborating ()
-		{
-			var playlist = Find (Param ("playlist"));
-			if (Type (playlist) != "p" || ((int?) playlist ["collaborationMode"] ?? 0) == 0)
-				return Failure (403, "setPlaylistCollaborating: the playlist is not open to collaboration");
-			var collaborators = playlist ["collaborators"] as JsonArray ?? (JsonArray) (playlist ["collaborators"] = new JsonArray ());
-			var old = collaborators.FirstOrDefault (k => (string) k == Key (me));
-			if (Bool ("collaborating") == true && old == null)
-				collaborators.Add (Key (me));
-			else if (Bool ("collaborating") != true && old != null)
-				collaborators.Remove (old);
-			return Ok (JsonValue.Create (true));
 		}
 
 		static (int, string) DeletePlaylist ()

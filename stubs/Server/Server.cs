@@ -86,9 +86,10 @@ namespace Server {
 				if (path == "/oauth2/token") {
 					(status, body) = Token (form);
 				} else if (path.StartsWith ("/api/1/")) {
-					(status, body) = Api (form, context.Request.Headers ["Authorization"]);
 					var maintenance = data ["maintenance"] as JsonObject;
-					if (maintenance != null) {
+					if (maintenance == null) {
+						(status, body) = Api (form, context.Request.Headers ["Authorization"]);
+					} else {
 						context.Response.Headers ["X-Maintenance-Mode"] = (string) maintenance ["mode"];
 						context.Response.Headers ["X-Maintenance-Expected-Completion"] = (string) maintenance ["expectedCompletion"] ?? "";
 						// Not 503: the app's HTTP client retries that after a blocking wait.
@@ -120,8 +121,9 @@ namespace Server {
 			JsonObject user;
 			switch (form ["grant_type"]) {
 			case "password":
-				user = Users ().FirstOrDefault (u => String.Equals ((string) u ["email"], form ["username"], StringComparison.OrdinalIgnoreCase)
-					|| (string) u ["username"] == form ["username"]);
+				lock (data)
+					user = Users ().FirstOrDefault (u => String.Equals ((string) u ["email"], form ["username"], StringComparison.OrdinalIgnoreCase)
+						|| (string) u ["username"] == form ["username"]);
 				if (user == null || (string) user ["password"] != form ["password"])
 					return (400, OAuthError ("invalid_grant", "incorrect username or password"));
 				break;
@@ -226,8 +228,6 @@ namespace Server {
 				}
 			case "get": return Get ();
 			case "getObjectFromUrl": return GetObjectFromUrl ();
-			case "getObjectFromShortCode": return GetObjectFromShortCode ();
-			case "resolveAffiliateLink": return ResolveAffiliateLink ();
 			case "getAlbumsForArtist": return GetAlbumsForArtist ();
 			case "getTracksForArtist": return GetTracksForArtist ();
 			case "getRelatedArtists": return ArtistKeys ("relatedArtists");
@@ -235,38 +235,28 @@ namespace Server {
 			case "getInfluencedArtists": return ArtistKeys ("influencedArtists");
 			case "getAlbumsForLabel": return GetAlbumsForLabel ();
 			case "getArtistsForLabel": return GetArtistsForLabel ();
-			case "getAlbumsByUPC": return ByField ("a", "upc");
-			case "getTracksByISRC": return ByField ("t", "isrc");
 			case "getTopCharts": return GetTopCharts ();
-			case "getNewReleases": return Ok (Page (NewReleases ()));
 			case "getNewReleasesStationAndAlbums": return GetNewReleasesStationAndAlbums ();
 			case "getHeavyRotation": return GetHeavyRotation ();
 			case "getKeepListening": return GetKeepListening ();
 			case "getRecommendations": return GetRecommendations ();
-			case "getMoreRecommendations": return GetRecommendations ();
 			case "getMusicFeed": return GetMusicFeed ();
 			case "getInitialMusicFeed": return GetMusicFeed ();
 			case "getTopics": return Ok (Page (Objects ("tpc")));
-			case "getTopicItems": return GetTopicItems ();
 			case "getPlaylistsContainingAlbum": return GetPlaylistsContainingAlbum ();
 			case "getOnboardingArtistSuggestions": return Ok (Page (ByPlayCount (Objects ("r"))));
 			case "getOnboardingStationSuggestions": return Ok (Page (Objects ("gr")));
 			case "search": return Search ();
 			case "searchSuggestions": return Search ();
-			case "stationsSearchSuggestions": return Search ();
-			case "splitSearch": return SplitSearch ();
 			case "getRecentConsumers": return GetRecentConsumers ();
 			case "getPlayHistory": return GetPlayHistory ();
 			case "getStations": return GetStations ();
 			case "getFriendAndTastemakerStations": return GetFriendAndTastemakerStations ();
 			case "getGenreStations": return GetGenreStations ();
-			case "getRelatedStations": return GetRelatedStations ();
 			case "generateStation": return GenerateStation ();
 			case "steerStation": return SteerStation ();
 			case "voteForTrackOnStation": return Vote ("station_key", "track_key");
 			case "voteForItemOnStation": return Vote ("stationKey", "itemKey");
-			case "banArtist": return BanArtist (true);
-			case "unbanArtist": return BanArtist (false);
 			case "getAlbumsInCollection": return GetAlbumsInCollection ();
 			case "getArtistsInCollection": return GetArtistsInCollection ();
 			case "getCollectionAlbumKeys": return GetCollectionAlbumKeys ();
@@ -278,11 +268,7 @@ namespace Server {
 			case "removeFromFavorites": return ChangeSet ("favorites", false);
 			case "addToSynced": return ChangeSet ("synced", true);
 			case "removeFromSynced": return ChangeSet ("synced", false);
-			case "addToSetType": return ChangeSet (Param ("setType"), true);
-			case "removeFromSetType": return ChangeSet (Param ("setType"), false);
 			case "resetSetType": return ResetSetType ();
-			case "getSetTypeContents": return Ok (Page (SetObjects (me, Param ("setType"))));
-			case "getSynced": return Ok (Page (SetObjects (User (), "synced")));
 			case "addToLimitedDownloads": return AddToLimitedDownloads ();
 			case "getKeysInFavoritesAndSynced": return GetKeysInFavoritesAndSynced ();
 			case "getKeysInSetTypes": return GetKeysInSetTypes ();
@@ -298,7 +284,6 @@ namespace Server {
 			case "setPlaylistFields": return SetPlaylistFields ();
 			case "setPlaylistCollaborationMode": return SetPlaylistField ("collaborationMode", "mode");
 			case "setPlaylistPublished": return SetPlaylistField ("isPublished", "published");
-			case "setPlaylistCollaborating": return SetPlaylistCollaborating ();
 			case "setPlaylistArtwork": return SetPicture (Editable (Param ("playlist")));
 			case "deletePlaylist": return DeletePlaylist ();
 			case "addFriend": return Follow (true);
@@ -308,25 +293,19 @@ namespace Server {
 			case "getFollowSuggestions": return GetFollowSuggestions ();
 			case "searchFollowers": return SearchFollowers ();
 			case "getActivityStream": return GetActivityStream ();
-			case "getComments": return Ok (Page (CommentsOn (Param ("object"))));
 			case "createComment": return CreateComment ();
 			case "like": return Like (true);
 			case "unlike": return Like (false);
 			case "shareItem": return ShareItem ();
 			case "createArtistAffiliateLink": return CreateArtistAffiliateLink ();
 			case "getNotifications": return GetNotifications ();
-			case "getNotificationsCount": return Ok (JsonValue.Create (Notifications ().Count ()));
 			case "getDeviceNotificationSettings": return GetDeviceNotificationSettings ();
 			case "updateDeviceNotificationSettings": return UpdateDeviceNotificationSettings ();
-			case "registerPushDevice": return Ok (JsonValue.Create (true));
-			case "findUser": return FindUser ();
 			case "setUserInfo": return SetUserInfo ();
 			case "changeEmail": return ChangeEmail ();
 			case "changePassword": return ChangePassword ();
-			case "forgotPassword": return ForgotPassword ();
 			case "savePref": return SavePref ();
 			case "setUserTOSVersion": return SetUserTOSVersion ();
-			case "getTOSVersion": return Ok (data ["clientDefaultSettings"]["tosVersion"].DeepClone ());
 			case "checkEmailAddress": return CheckEmailAddress ();
 			case "checkInviteAllowed": return Ok (new JsonObject { ["allowed"] = (bool?) data ["inviteAllowed"] ?? true });
 			case "letMeKnowWhenSelbevioIsAvailable": return LetMeKnow ();
@@ -341,19 +320,18 @@ namespace Server {
 			case "createMobileTrial": return NotGranted ();
 			case "applyRedemptionCode": return NotGranted ();
 			case "setCarrierSubscription": return NotGranted ();
-			case "setAppStoreSubscription": return NotGranted ();
 			default:
 				return (400, Error (400, "unknown method: " + method));
 			}
 		}
 
 		// The account as the client sees it: the data file's fields but the password and what the server
-		// keeps to itself, with its counts computed; the licence state is the data's.
+		// keeps to itself, with its counts and registered devices; the licence state is the data's.
 		static JsonObject CurrentUser (JsonObject user)
 		{
 			var result = Expand (user);
 			result ["email"] = user ["email"]?.DeepClone ();
-			result ["activeDevices"] = new JsonArray ();
+			result ["activeDevices"] = Array (devices.TryGetValue ((string) user ["key"], out var registered) ? registered.Keys : new string [0]);
 			result ["prefs"] ??= new JsonObject ();
 			result ["features"] ??= new JsonObject ();
 			result ["libraryVersion"] = (int?) user ["libraryVersion"] ?? 0;
