@@ -85,6 +85,7 @@ namespace Device {
 			if (seconds > 0)
 				main.PostDelayed (() => Looper.MyLooper ().Quit (), seconds * 1000L);
 
+			Controls.Start (main);
 			Looper.Loop ();
 			Log.Info (TAG, "Stopped after " + seconds + " s");
 			Environment.Exit (0);

@@ -1,6 +1,7 @@
 // Stand-in of the Android platform: android.app.Dialog, a window over an activity. Showing and
 // dismissing keep their state and tell the listeners; its content sits in its window's decor view.
 using System;
+using System.Collections.Generic;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
@@ -42,6 +43,9 @@ namespace Android.App {
 		}
 
 		public bool IsShowing { get; private set; }
+
+		// The dialogs shown, the last one on top (what the device's screen shows).
+		internal static readonly List<Dialog> Shown = new List<Dialog> ();
 
 		internal bool Cancelable {
 			get { return cancelable; }
@@ -105,6 +109,7 @@ namespace Android.App {
 				OnCreate (null);
 			}
 			IsShowing = true;
+			Shown.Add (this);
 		}
 
 		// Out of sight, still showing.
@@ -118,6 +123,7 @@ namespace Android.App {
 			if (!IsShowing)
 				return;
 			IsShowing = false;
+			Shown.Remove (this);
 			if (dismiss_listener != null)
 				dismiss_listener.OnDismiss (this);
 		}

@@ -240,6 +240,18 @@ namespace Android.Views {
 			return menu.Count > 0;
 		}
 
+		// The long-click listener and handlers first; when none takes it, the context menu.
+		public virtual bool PerformLongClick ()
+		{
+			bool handled = long_click_listener != null && long_click_listener.OnLongClick (this);
+			if (!handled && LongClick != null) {
+				var args = new LongClickEventArgs (true);
+				LongClick (this, args);
+				handled = args.Handled;
+			}
+			return handled || ShowContextMenu ();
+		}
+
 		public virtual bool PerformClick ()
 		{
 			bool handled = false;

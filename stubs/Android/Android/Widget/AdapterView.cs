@@ -85,6 +85,34 @@ namespace Android.Widget {
 				handler (this, new ItemSelectedEventArgs (this, null, position, position));
 		}
 
+		// Raised when a tap on a row is taken by no view in it.
+		public event EventHandler<ItemClickEventArgs> ItemClick;
+
+		public virtual bool PerformItemClick (View view, int position, long id)
+		{
+			var handler = ItemClick;
+			if (handler == null)
+				return false;
+			handler (this, new ItemClickEventArgs (this, view, position, id));
+			return true;
+		}
+
+		public class ItemClickEventArgs : EventArgs {
+
+			public ItemClickEventArgs (AdapterView parent, View view, int position, long id)
+			{
+				Parent = parent;
+				View = view;
+				Position = position;
+				Id = id;
+			}
+
+			public AdapterView Parent { get; private set; }
+			public View View { get; private set; }
+			public int Position { get; private set; }
+			public long Id { get; private set; }
+		}
+
 		public class ItemSelectedEventArgs : EventArgs {
 
 			public ItemSelectedEventArgs (AdapterView parent, View view, int position, long id)

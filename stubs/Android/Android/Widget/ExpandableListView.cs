@@ -52,6 +52,32 @@ namespace Android.Widget {
 			return expanded.Contains (groupPosition);
 		}
 
+		// A tap on a group's row (the device's touch): its handlers take it, else the group opens or closes.
+		internal bool PerformGroupClick (View v, int groupPosition)
+		{
+			var h = GroupClick;
+			if (h != null) {
+				var args = new GroupClickEventArgs (true, this, v, groupPosition, expandable_adapter.GetGroupId (groupPosition));
+				h (this, args);
+				if (args.Handled)
+					return true;
+			}
+			if (!expanded.Remove (groupPosition))
+				expanded.Add (groupPosition);
+			return true;
+		}
+
+		// A tap on a child's row.
+		internal bool PerformChildClick (View v, int groupPosition, int childPosition)
+		{
+			var h = ChildClick;
+			if (h == null)
+				return false;
+			var args = new ChildClickEventArgs (true, this, v, groupPosition, childPosition, expandable_adapter.GetChildId (groupPosition, childPosition));
+			h (this, args);
+			return args.Handled;
+		}
+
 		public class ChildClickEventArgs : EventArgs {
 
 			public ChildClickEventArgs (bool handled, ExpandableListView parent, View clickedView, int groupPosition, int childPosition, long id)

@@ -1,0 +1,528 @@
+// Stand-in of an Android device's screen, keys and touch: the controls a person uses. Standard input takes
+// one command a line; each runs on the app's main thread, as a touch or key would, and its answer goes to
+// standard output, ended by a line holding only "."; a failed command's answer starts with "error: ".
+// Whatever the app itself writes to standard output goes to standard error with the log. A TARGET is a
+// view's id name (signin_button) or its shown text (Sign In); list rows are the adapters' views.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Android.App;
+using Android.OS;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+
+namespace Device {
+
+	static partial class Controls {
+
+		const string TAG = "Device";
+		const int MaxRows = 100;
+
+		// A command the device can't carry out; its message is the answer.
+		class Failure : Exception {
+			public Failure (string message) : base (message)
+			{
+			}
+		}
+
+		// A shown view: its line on the screen, and the list row it belongs to.
+		class Node {
+			public View View;
+			public int Depth;
+			public string Line;
+			public AdapterView List;
+			public int Row = -1;
+			public int Group = -1;
+			public View RowView;
+		}
+
+		static Handler main;
+		static TextWriter answers;
+		static Dictionary<int, string> id_names;
+		static readonly Dictionary<string, Func<string, string>> commands = new Dictionary<string, Func<string, string>> ();
+
+		internal static void Start (Handler handler)
+		{
+			main = handler;
+			answers = Console.Out;
+			Console.SetOut (Console.Error);
+			Add ("screen", a => OnMain (Screen));
+			Add ("tap", a => OnMain (() => Tap (Find (a))));
+			Add ("long-tap", a => OnMain (() => LongTap (Find (a))));
+			Add ("type", Type);
+			Add ("check", a => OnMain (() => Check (Find (a))));
+			Add ("back", a => OnMain (Back));
+			Add ("drawer", a => OnMain (Drawer));
+			Add ("wait", Wait);
+			Add ("quit", a => "");
+			new Thread (Read) { IsBackground = true, Name = "controls" }.Start ();
+		}
+
+		static void Add (string name, Func<string, string> command)
+		{
+			commands [name] = command;
+		}
+
+		static void Read ()
+		{
+			string line;
+			while ((line = Console.In.ReadLine ()) != null) {
+				line = line.Trim ();
+				if (line.Length == 0)
+					continue;
+				int space = line.IndexOf (' ');
+				string name = space < 0 ? line : line.Substring (0, space);
+				string args = space < 0 ? "" : line.Substring (space + 1).Trim ();
+				string answer;
+				Func<string, string> command;
+				try {
+					if (!commands.TryGetValue (name, out command))
+						throw new Failure ("unknown command: " + name);
+					answer = command (args);
+					Settle ();
+				} catch (Failure e) {
+					answer = "error: " + e.Message;
+				}
+				lock (answers) {
+					if (!string.IsNullOrEmpty (answer))
+						answers.WriteLine (answer.TrimEnd ('\n'));
+					answers.WriteLine (".");
+					answers.Flush ();
+				}
+				if (name == "quit") {
+					main.Post (() => Looper.MyLooper ().Quit ());
+					return;
+				}
+			}
+		}
+
+		// Runs the work on the main thread and gives its answer; what the app throws is the command's failure.
+		static string OnMain (Func<string> work)
+		{
+			string answer = null;
+			Exception error = null;
+			var done = new ManualResetEventSlim ();
+			if (!main.Post (() => {
+				try {
+					answer = work ();
+				} catch (Exception e) {
+					error = e;
+				}
+				done.Set ();
+			}))
+				throw new Failure ("the device is stopping");
+			if (!done.Wait (30000))
+				throw new Failure ("the app is not responding");
+			if (error is Failure)
+				throw new Failure (error.Message);
+			if (error != null) {
+				Log.Error (TAG, "The command failed in the app: " + error);
+				throw new Failure (error.GetType ().Name + ": " + error.Message);
+			}
+			return answer;
+		}
+
+		// Lets what the command posted to the main thread (a started activity, a fragment transaction) run.
+		static void Settle ()
+		{
+			for (int i = 0; i < 5; i++) {
+				Thread.Sleep (20);
+				OnMain (() => null);
+			}
+		}
+
+		// The words of a command; "..." keeps spaces in one word.
+		static List<string> Words (string args)
+		{
+			var words = new List<string> ();
+			int i = 0;
+			while (i < args.Length) {
+				if (args [i] == ' ') {
+					i++;
+					continue;
+				}
+				if (args [i] == '"') {
+					int end = args.IndexOf ('"', i + 1);
+					if (end < 0)
+						end = args.Length;
+					words.Add (args.Substring (i + 1, end - i - 1));
+					i = end + 1;
+				} else {
+					int end = args.IndexOf (' ', i);
+					if (end < 0)
+						end = args.Length;
+					words.Add (args.Substring (i, end - i));
+					i = end;
+				}
+			}
+			return words;
+		}
+
+		static string Unquote (string text)
+		{
+			return text.Length > 1 && text [0] == '"' && text [text.Length - 1] == '"' ? text.Substring (1, text.Length - 2) : text;
+		}
+
+		// The screen
+
+		static Activity Foreground ()
+		{
+			var field = typeof (Activity).Assembly.GetType ("Android.App.ActivityThread").GetField ("task", BindingFlags.NonPublic | BindingFlags.Static);
+			var task = (List<Activity>) field.GetValue (null);
+			lock (task) {
+				for (int i = task.Count - 1; i >= 0; i--)
+					if (!task [i].IsFinishing)
+						return task [i];
+			}
+			return null;
+		}
+
+		static SlideMenu.Lib.SlidingMenu SlidingMenu (Activity activity)
+		{
+			foreach (var property in activity.GetType ().GetProperties (BindingFlags.Public | BindingFlags.Instance))
+				if (property.PropertyType == typeof (SlideMenu.Lib.SlidingMenu) && property.GetIndexParameters ().Length == 0)
+					return (SlideMenu.Lib.SlidingMenu) property.GetValue (activity);
+			return null;
+		}
+
+		// The windows shown, bottom first: the activity, its sliding menu when open, the dialogs.
+		static List<KeyValuePair<string, View>> Windows ()
+		{
+			var windows = new List<KeyValuePair<string, View>> ();
+			var activity = Foreground ();
+			if (activity != null) {
+				windows.Add (new KeyValuePair<string, View> ("activity " + activity.GetType ().Name, activity.Window.DecorView));
+				var sliding = SlidingMenu (activity);
+				if (sliding != null && sliding.IsMenuShowing && sliding.Menu != null)
+					windows.Add (new KeyValuePair<string, View> ("drawer", sliding.Menu));
+			}
+			foreach (var dialog in Dialog.Shown.ToArray ())
+				if (dialog.Window.DecorView.Visibility == ViewStates.Visible)
+					windows.Add (new KeyValuePair<string, View> ("dialog " + dialog.GetType ().Name, dialog.Window.DecorView));
+			return windows;
+		}
+
+		static string Screen ()
+		{
+			var text = new StringBuilder ();
+			var activity = Foreground ();
+			foreach (var window in Windows ()) {
+				text.Append (window.Key).Append ('\n');
+				if (window.Key.StartsWith ("activity "))
+					ActionBar (activity, text);
+				foreach (var node in Nodes (window.Value))
+					text.Append (' ', 2 * node.Depth).Append (node.Line).Append ('\n');
+			}
+			lock (Toast.Shown) {
+				Toast.Shown.RemoveAll (t => t.Value < SystemClock.UptimeMillis ());
+				foreach (var toast in Toast.Shown)
+					text.Append ("toast ").Append (Quote (toast.Key)).Append ('\n');
+			}
+			return text.Length == 0 ? "home" : text.ToString ();
+		}
+
+		static void ActionBar (Activity activity, StringBuilder text)
+		{
+			var bar_activity = activity as Android.Support.V7.App.ActionBarActivity;
+			var bar = bar_activity?.SupportActionBar;
+			if (bar == null || !bar.IsShowing || (bar.Title == null && bar.Subtitle == null))
+				return;
+			text.Append ("  ActionBar");
+			if (bar.Title != null)
+				text.Append (' ').Append (Quote (bar.Title));
+			if (bar.Subtitle != null)
+				text.Append (' ').Append (Quote (bar.Subtitle));
+			text.Append ('\n');
+		}
+
+		static List<Node> Nodes (View root)
+		{
+			var nodes = new List<Node> ();
+			Collect (root, 1, null, -1, null, nodes);
+			return nodes;
+		}
+
+		// The shown views under v; plain containers give no line of their own. A list's rows are what its
+		// adapter's GetView gives for each position.
+		static void Collect (View v, int depth, AdapterView list, int row, View row_view, List<Node> nodes)
+		{
+			if (v == null || v.Visibility != ViewStates.Visible)
+				return;
+			string line = Describe (v);
+			if (line != null) {
+				nodes.Add (new Node { View = v, Depth = depth, Line = line, List = list, Row = row, RowView = row_view });
+				depth++;
+			}
+			var expandable = v as ExpandableListView;
+			if (expandable != null && expandable.ExpandableListAdapter != null) {
+				CollectGroups (expandable, depth, nodes);
+				return;
+			}
+			var adapter_view = v as AdapterView;
+			if (adapter_view != null) {
+				var adapter = adapter_view.RawAdapter;
+				int count = adapter == null ? 0 : Math.Min (adapter.Count, MaxRows);
+				for (int i = 0; i < count; i++)
+					CollectRow (adapter_view, i, -1, "row " + i, () => adapter.GetView (i, null, adapter_view), depth, nodes);
+				return;
+			}
+			var group = v as ViewGroup;
+			for (int i = 0; group != null && i < group.ChildCount; i++)
+				Collect (group.GetChildAt (i), depth, list, row, row_view, nodes);
+		}
+
+		// An expandable list's groups, each open one followed by its children.
+		static void CollectGroups (ExpandableListView list, int depth, List<Node> nodes)
+		{
+			var adapter = list.ExpandableListAdapter;
+			for (int g = 0; g < Math.Min (adapter.GroupCount, MaxRows); g++) {
+				CollectRow (list, -1, g, "group " + g, () => adapter.GetGroupView (g, list.IsGroupExpanded (g), null, list), depth, nodes);
+				int children = list.IsGroupExpanded (g) ? Math.Min (adapter.GetChildrenCount (g), MaxRows) : 0;
+				for (int c = 0; c < children; c++)
+					CollectRow (list, c, g, "child " + g + "." + c, () => adapter.GetChildView (g, c, c == children - 1, null, list), depth + 1, nodes);
+			}
+		}
+
+		static void CollectRow (AdapterView list, int row, int group, string label, Func<View> get_view, int depth, List<Node> nodes)
+		{
+			View item;
+			try {
+				item = get_view ();
+			} catch (Exception e) {
+				Log.Error (TAG, label + " of " + list.GetType ().Name + ": " + e);
+				nodes.Add (new Node { Depth = depth, Line = label + " (the adapter failed: " + e.Message + ")" });
+				return;
+			}
+			var node = new Node { View = item, Depth = depth, Line = label, List = list, Row = row, Group = group, RowView = item };
+			nodes.Add (node);
+			int first = nodes.Count;
+			Collect (item, depth + 1, list, row, item, nodes);
+			for (int i = first; i < nodes.Count; i++)
+				nodes [i].Group = group;
+		}
+
+		static string Describe (View v)
+		{
+			var line = new StringBuilder (v.GetType ().Name);
+			string name = IdName (v.Id);
+			bool worth = name != null || v is AdapterView || v is TextView;
+			if (name != null)
+				line.Append (" #").Append (name);
+			var text = v as TextView;
+			if (text != null) {
+				if (!string.IsNullOrEmpty (text.Text))
+					line.Append (' ').Append (Quote (text.Text));
+				else if (!string.IsNullOrEmpty (text.Hint))
+					line.Append (" hint=").Append (Quote (text.Hint));
+				else if (!(v is EditText) && name == null && !v.Clickable)
+					worth = false;
+			}
+			var compound = v as CompoundButton;
+			if (compound != null)
+				line.Append (compound.Checked ? " checked" : " unchecked");
+			var adapter_view = v as AdapterView;
+			var expandable = v as ExpandableListView;
+			if (expandable != null && expandable.ExpandableListAdapter != null)
+				line.Append (" (").Append (expandable.ExpandableListAdapter.GroupCount).Append (" groups)");
+			else if (adapter_view != null)
+				line.Append (" (").Append (adapter_view.Count).Append (adapter_view.Count == 1 ? " row)" : " rows)");
+			if (!v.Enabled)
+				line.Append (" disabled");
+			return worth || v.Clickable ? line.ToString () : null;
+		}
+
+		static string Quote (string text)
+		{
+			return "\"" + text.Replace ("\\", "\\\\").Replace ("\"", "\\\"").Replace ("\n", "\\n") + "\"";
+		}
+
+		// The id's entry name, from the app's Resource.Id.
+		static string IdName (int id)
+		{
+			if (id == -1 || id == 0)
+				return null;
+			if (id_names == null) {
+				id_names = new Dictionary<int, string> ();
+				foreach (var field in typeof (Selbevio.Android.Resource.Id).GetFields (BindingFlags.Public | BindingFlags.Static))
+					if (field.FieldType == typeof (int))
+						id_names [(int) field.GetValue (null)] = field.Name;
+			}
+			string name;
+			return id_names.TryGetValue (id, out name) ? name : null;
+		}
+
+		// The view a person means by the target, topmost window first: its id name, its text or hint,
+		// the same ignoring case, then a text holding it. A dialog keeps the windows below from touches.
+		static Node Find (string target)
+		{
+			target = Unquote (target.Trim ());
+			if (target.Length == 0)
+				throw new Failure ("no target given");
+			var windows = Windows ();
+			var reachable = new List<List<Node>> ();
+			for (int i = windows.Count - 1; i >= 0; i--) {
+				reachable.Add (Nodes (windows [i].Value));
+				if (windows [i].Key.StartsWith ("dialog "))
+					break;
+			}
+			for (int pass = 0; pass < 3; pass++)
+				foreach (var nodes in reachable)
+					foreach (var node in nodes)
+						if (node.View != null && Matches (node.View, target, pass))
+							return node;
+			throw new Failure ("no view \"" + target + "\" on the screen");
+		}
+
+		static bool Matches (View v, string target, int pass)
+		{
+			var text = v as TextView;
+			var comparison = pass == 0 ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+			if (pass < 2)
+				return string.Equals (IdName (v.Id), target, comparison)
+					|| (text != null && (string.Equals (text.Text, target, comparison) || (string.IsNullOrEmpty (text.Text) && string.Equals (text.Hint, target, comparison))));
+			return text != null && text.Text != null && text.Text.IndexOf (target, comparison) >= 0;
+		}
+
+		// Touch
+
+		// The touch goes to the view and up through its parents to the first that takes a click; in a
+		// list row nobody takes, the list's item click has it.
+		static string Tap (Node node)
+		{
+			if (!node.View.Enabled)
+				throw new Failure (node.Line + " is disabled");
+			for (View v = node.View; v != null; v = v.Parent as View) {
+				if (!v.Enabled)
+					break;
+				if (v is CompoundButton || v.PerformClick ())
+					return "tapped " + Describe (v);
+				if (v == node.RowView)
+					break;
+			}
+			var expandable = node.List as ExpandableListView;
+			if (expandable != null && node.Row < 0 && expandable.PerformGroupClick (node.RowView, node.Group))
+				return "tapped group " + node.Group;
+			if (expandable != null && node.Row >= 0 && expandable.PerformChildClick (node.RowView, node.Group, node.Row))
+				return "tapped child " + node.Group + "." + node.Row;
+			if (expandable == null && node.List != null && node.List.PerformItemClick (node.RowView, node.Row, node.List.RawAdapter.GetItemId (node.Row)))
+				return "tapped row " + node.Row;
+			throw new Failure ("nothing takes a tap on " + node.Line);
+		}
+
+		static string LongTap (Node node)
+		{
+			for (View v = node.View; v != null; v = v.Parent as View) {
+				if (v.PerformLongClick ())
+					return "long-tapped " + Describe (v);
+				if (v == node.RowView)
+					break;
+			}
+			throw new Failure ("nothing takes a long tap on " + node.Line);
+		}
+
+		static string Check (Node node)
+		{
+			var compound = node.View as CompoundButton;
+			if (compound == null)
+				throw new Failure (node.Line + " can't be checked");
+			if (!compound.Enabled)
+				throw new Failure (node.Line + " is disabled");
+			compound.PerformClick ();
+			return Describe (compound);
+		}
+
+		// type TARGET TEXT: the text replaces what the field holds.
+		static string Type (string args)
+		{
+			var words = Words (args);
+			if (words.Count < 1)
+				throw new Failure ("usage: type TARGET TEXT");
+			string target = words [0];
+			string rest = args.TrimStart ();
+			rest = rest.StartsWith ("\"") ? rest.Substring (rest.IndexOf ('"', 1) + 1) : rest.Substring (target.Length);
+			string text = Unquote (rest.Trim ());
+			return OnMain (() => {
+				var field = Find (target).View as EditText;
+				if (field == null)
+					throw new Failure ("\"" + target + "\" is no text field");
+				if (!field.Enabled)
+					throw new Failure (Describe (field) + " is disabled");
+				field.RequestFocus ();
+				field.Text = text;
+				return Describe (field);
+			});
+		}
+
+		// Keys
+
+		// Back goes to the topmost dialog, else to the activity as the key's press and release.
+		static string Back ()
+		{
+			var dialogs = Dialog.Shown;
+			for (int i = dialogs.Count - 1; i >= 0; i--) {
+				if (dialogs [i].Window.DecorView.Visibility == ViewStates.Visible) {
+					dialogs [i].OnBackPressed ();
+					return "";
+				}
+			}
+			var activity = Foreground ();
+			if (activity == null)
+				throw new Failure ("no activity is shown");
+			if (activity.OnKeyDown (Keycode.Back, new KeyEvent (KeyEventActions.Down, Keycode.Back)))
+				activity.OnKeyUp (Keycode.Back, new KeyEvent (KeyEventActions.Up, Keycode.Back));
+			return "";
+		}
+
+		// Opens the foreground activity's sliding menu, as a swipe from the edge does, and shows the screen.
+		static string Drawer ()
+		{
+			var activity = Foreground ();
+			var sliding = activity == null ? null : SlidingMenu (activity);
+			if (sliding == null || sliding.Menu == null)
+				throw new Failure ("no sliding menu on this screen");
+			if (!sliding.SlidingEnabled)
+				throw new Failure ("the sliding menu is disabled here");
+			if (!sliding.IsMenuShowing)
+				sliding.ShowMenu ();
+			return Screen ();
+		}
+
+		// wait SECONDS, or wait TEXT [SECONDS] (10 s unless given): until the screen shows the text.
+		static string Wait (string args)
+		{
+			var words = Words (args);
+			double seconds;
+			if (words.Count == 1 && double.TryParse (words [0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) {
+				Thread.Sleep (TimeSpan.FromSeconds (seconds));
+				return "";
+			}
+			seconds = 10;
+			string text = args;
+			if (words.Count > 1 && double.TryParse (words [words.Count - 1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
+				text = args.Substring (0, args.LastIndexOf (' '));
+			else
+				seconds = 10;
+			text = Unquote (text.Trim ());
+			if (text.Length == 0)
+				throw new Failure ("usage: wait TEXT [SECONDS] | wait SECONDS");
+			var until = DateTime.UtcNow.AddSeconds (seconds);
+			for (;;) {
+				string screen = OnMain (Screen);
+				if (screen.Contains (text)) {
+					var lines = new StringBuilder ();
+					foreach (string line in screen.Split ('\n'))
+						if (line.Contains (text))
+							lines.Append (line.Trim ()).Append ('\n');
+					return lines.ToString ();
+				}
+				if (DateTime.UtcNow > until)
+					throw new Failure ("\"" + text + "\" not shown after " + seconds + " s");
+				Thread.Sleep (100);
+			}
+		}
+	}
+}
