@@ -51,7 +51,7 @@ namespace Device {
 			answers = Console.Out;
 			Console.SetOut (Console.Error);
 			Add ("screen", a => OnMain (Screen));
-			Add ("tap", a => OnMain (() => Tap (Find (a))));
+			Add ("tap", a => OnMain (() => TapContextItem (a) ?? Tap (Find (a))));
 			Add ("long-tap", a => OnMain (() => LongTap (Find (a))));
 			Add ("type", Type);
 			Add ("check", a => OnMain (() => Check (Find (a))));
@@ -59,6 +59,7 @@ namespace Device {
 			Add ("drawer", a => OnMain (Drawer));
 			Add ("wait", Wait);
 			Add ("quit", a => "");
+			AddMenus ();
 			new Thread (Read) { IsBackground = true, Name = "controls" }.Start ();
 		}
 
@@ -217,6 +218,8 @@ namespace Device {
 				foreach (var node in Nodes (window.Value))
 					text.Append (' ', 2 * node.Depth).Append (node.Line).Append ('\n');
 			}
+			if (ContextMenu () != null)
+				text.Append (MenuText ("context menu", ContextMenu ()));
 			lock (Toast.Shown) {
 				Toast.Shown.RemoveAll (t => t.Value < SystemClock.UptimeMillis ());
 				foreach (var toast in Toast.Shown)
@@ -416,8 +419,9 @@ namespace Device {
 		static string LongTap (Node node)
 		{
 			for (View v = node.View; v != null; v = v.Parent as View) {
+				View.Shown = null;
 				if (v.PerformLongClick ())
-					return "long-tapped " + Describe (v);
+					return ContextMenu () != null ? MenuText ("context menu", ContextMenu ()) : "long-tapped " + Describe (v);
 				if (v == node.RowView)
 					break;
 			}
@@ -462,6 +466,10 @@ namespace Device {
 		// Back goes to the topmost dialog, else to the activity as the key's press and release.
 		static string Back ()
 		{
+			if (ContextMenu () != null) {
+				View.Shown = null;
+				return "";
+			}
 			var dialogs = Dialog.Shown;
 			for (int i = dialogs.Count - 1; i >= 0; i--) {
 				if (dialogs [i].Window.DecorView.Visibility == ViewStates.Visible) {

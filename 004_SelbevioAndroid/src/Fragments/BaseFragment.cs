@@ -103,6 +103,7 @@ namespace Selbevio.Android.Fragments
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
 			var activity = Activity as BaseFragmentActivity;
+			HasOptionsMenu = activity != null && activity.ShouldHaveOptionsMenu;
 			if (ViewHasHeader && IsMainFragment && HeaderView == null && activity != null && activity.SupportActionBar != null) {
 				var arguments = Arguments;
 				bool is_top_view = arguments != null && arguments.GetString (NavigationManager.EXTRAS_TOP_VIEW) == true.ToString ();

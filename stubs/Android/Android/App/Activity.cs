@@ -140,9 +140,41 @@ namespace Android.App {
 			return mode;
 		}
 
-		// Menus and transitions are drawn by the device.
+		// The options menu is made afresh each time the device shows it, so there is nothing to redo.
 		public virtual void InvalidateOptionsMenu ()
 		{
+		}
+
+		// The options menu panel (feature 0): the device makes it when a person opens the menu and hands
+		// it the item picked.
+		public virtual bool OnCreatePanelMenu (int featureId, IMenu menu)
+		{
+			return OnCreateOptionsMenu (menu);
+		}
+
+		public virtual bool OnPreparePanel (int featureId, View view, IMenu menu)
+		{
+			return OnPrepareOptionsMenu (menu);
+		}
+
+		public virtual bool OnMenuItemSelected (int featureId, IMenuItem item)
+		{
+			return OnOptionsItemSelected (item);
+		}
+
+		public virtual bool OnCreateOptionsMenu (IMenu menu)
+		{
+			return true;
+		}
+
+		public virtual bool OnPrepareOptionsMenu (IMenu menu)
+		{
+			return true;
+		}
+
+		public virtual bool OnOptionsItemSelected (IMenuItem item)
+		{
+			return false;
 		}
 
 		public virtual void OverridePendingTransition (int enterAnim, int exitAnim)

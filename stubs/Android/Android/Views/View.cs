@@ -231,12 +231,17 @@ namespace Android.Views {
 		// The context menu its listener fills, kept for the host to show; false when it has no item.
 		internal IContextMenu ContextMenu { get; private set; }
 
+		// The context menu shown over the activity (one at a time) until an item is picked or it is closed.
+		internal static IContextMenu Shown { get; set; }
+
 		public virtual bool ShowContextMenu ()
 		{
 			var menu = new MenuBuilder ();
 			if (context_menu_listener != null)
 				context_menu_listener.OnCreateContextMenu (menu, this, null);
 			ContextMenu = menu;
+			if (menu.Count > 0)
+				Shown = menu;
 			return menu.Count > 0;
 		}
 

@@ -91,6 +91,19 @@ namespace Android.Widget {
 				scroll_listener.OnScroll (this, position, ChildCount, Count);
 		}
 
+		// A person's fling to the end of the list (the device's scroll): the last screenful of rows shows.
+		internal void ScrollToEnd (int screenful)
+		{
+			int total = Count;
+			int visible = Math.Min (screenful, total);
+			FirstVisiblePosition = total - visible;
+			if (scroll_listener == null)
+				return;
+			scroll_listener.OnScrollStateChanged (this, ScrollState.TouchScroll);
+			scroll_listener.OnScroll (this, FirstVisiblePosition, visible, total);
+			scroll_listener.OnScrollStateChanged (this, ScrollState.Idle);
+		}
+
 		[Register ("android/widget/AbsListView$OnScrollListener", "", "")]
 		public interface IOnScrollListener : IJavaObject {
 			void OnScroll (AbsListView view, int firstVisibleItem, int visibleItemCount, int totalItemCount);

@@ -136,7 +136,19 @@ namespace Android.Support.V4.App {
 		{
 		}
 
+		// Whether the fragment adds items to its activity's options menu.
+		public bool HasOptionsMenu { get; set; }
+
+		public void SetHasOptionsMenu (bool hasMenu)
+		{
+			HasOptionsMenu = hasMenu;
+		}
+
 		public virtual void OnCreateOptionsMenu (IMenu menu, MenuInflater inflater)
+		{
+		}
+
+		public virtual void OnPrepareOptionsMenu (IMenu menu)
 		{
 		}
 

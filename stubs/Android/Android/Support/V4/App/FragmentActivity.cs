@@ -62,6 +62,41 @@ namespace Android.Support.V4.App {
 				base.OnBackPressed ();
 		}
 
+		// The fragments that have an options menu add their items after the activity's.
+		public override bool OnCreatePanelMenu (int featureId, IMenu menu)
+		{
+			bool show = base.OnCreatePanelMenu (featureId, menu);
+			foreach (var fragment in AllFragments (SupportFragmentManager)) {
+				if (fragment.HasOptionsMenu && fragment.View != null) {
+					fragment.OnCreateOptionsMenu (menu, MenuInflater);
+					show = true;
+				}
+			}
+			return show;
+		}
+
+		public override bool OnPreparePanel (int featureId, Android.Views.View view, IMenu menu)
+		{
+			bool show = base.OnPreparePanel (featureId, view, menu);
+			foreach (var fragment in AllFragments (SupportFragmentManager)) {
+				if (fragment.HasOptionsMenu && fragment.View != null) {
+					fragment.OnPrepareOptionsMenu (menu);
+					show = true;
+				}
+			}
+			return show;
+		}
+
+		public override bool OnMenuItemSelected (int featureId, IMenuItem item)
+		{
+			if (base.OnMenuItemSelected (featureId, item))
+				return true;
+			foreach (var fragment in AllFragments (SupportFragmentManager))
+				if (fragment.HasOptionsMenu && fragment.View != null && fragment.OnOptionsItemSelected (item))
+					return true;
+			return false;
+		}
+
 		public override bool OnContextItemSelected (IMenuItem item)
 		{
 			if (base.OnContextItemSelected (item))
