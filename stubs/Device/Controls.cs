@@ -60,6 +60,7 @@ namespace Device {
 			Add ("wait", Wait);
 			Add ("quit", a => "");
 			AddMenus ();
+			AddHome ();
 			new Thread (Read) { IsBackground = true, Name = "controls" }.Start ();
 		}
 

@@ -1,5 +1,6 @@
 // Stand-in of the Android platform: android.app.NotificationManager, the "notification" service. It
-// keeps the notifications the app shows, by id, until they are cancelled.
+// keeps the notifications the app shows, by id, until they are cancelled: one shade for the device, what
+// the device's notifications command shows.
 using System.Collections.Generic;
 using Android.Runtime;
 
@@ -8,7 +9,15 @@ namespace Android.App {
 	[Register ("android/app/NotificationManager", DoNotGenerateAcw=true)]
 	public class NotificationManager : Java.Lang.Object {
 
-		readonly Dictionary<int, Notification> shown = new Dictionary<int, Notification> ();
+		static readonly Dictionary<int, Notification> shown = new Dictionary<int, Notification> ();
+
+		// The shade: each notification shown, with its id.
+		internal static List<KeyValuePair<int, Notification>> Shown {
+			get {
+				lock (shown)
+					return new List<KeyValuePair<int, Notification>> (shown);
+			}
+		}
 
 		internal NotificationManager ()
 		{

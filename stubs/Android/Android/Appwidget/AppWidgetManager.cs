@@ -1,9 +1,15 @@
-// Stand-in of the Android platform: android.appwidget.AppWidgetManager. The host has no home screen,
-// so the user has placed no widget: there are no widget ids, and views sent for an id are kept.
+// Stand-in of the Android platform: android.appwidget.AppWidgetManager. The device's home screen places
+// widgets (Place): each gets an id under its provider, and the views sent for an id are kept for the home
+// screen to show. One store for the device, whichever process sends the views.
+using System;
 using System.Collections.Generic;
+using System.Xml;
+using System.Xml.Linq;
+using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
+using Android.Views;
 using Android.Widget;
 
 namespace Android.Appwidget {
@@ -16,8 +22,8 @@ namespace Android.Appwidget {
 		public const string OptionAppwidgetHostCategory = "appWidgetCategory";
 
 		static AppWidgetManager instance;
-
-		readonly Dictionary<int, RemoteViews> views = new Dictionary<int, RemoteViews> ();
+		static readonly Dictionary<int, RemoteViews> views = new Dictionary<int, RemoteViews> ();
+		static readonly SortedDictionary<int, Type> placed = new SortedDictionary<int, Type> ();
 
 		AppWidgetManager ()
 		{
@@ -29,13 +35,62 @@ namespace Android.Appwidget {
 				return instance ?? (instance = new AppWidgetManager ());
 		}
 
-		public virtual int[] GetAppWidgetIds (ComponentName provider)
+		// A widget of the provider put on the home screen: its new id.
+		internal static int Place (Type provider)
 		{
-			return new int [0];
+			lock (placed) {
+				int id = placed.Count + 1;
+				placed [id] = provider;
+				return id;
+			}
 		}
 
+		// The widgets placed, by id, with their providers and the views last sent (null before any).
+		internal static List<Tuple<int, Type, RemoteViews>> Placed {
+			get {
+				var list = new List<Tuple<int, Type, RemoteViews>> ();
+				lock (placed)
+					lock (views)
+						foreach (var widget in placed) {
+							RemoteViews sent;
+							views.TryGetValue (widget.Key, out sent);
+							list.Add (Tuple.Create (widget.Key, widget.Value, sent));
+						}
+				return list;
+			}
+		}
+
+		public virtual int[] GetAppWidgetIds (ComponentName provider)
+		{
+			Type type = ActivityThread.FindClass (provider.ClassName);
+			var ids = new List<int> ();
+			lock (placed)
+				foreach (var widget in placed)
+					if (widget.Value == type)
+						ids.Add (widget.Key);
+			return ids.ToArray ();
+		}
+
+		// What the provider's widget resource (its android.appwidget.provider metadata) declares.
 		public virtual AppWidgetProviderInfo GetAppWidgetInfo (int appWidgetId)
 		{
+			Type provider;
+			lock (placed)
+				if (!placed.TryGetValue (appWidgetId, out provider))
+					return null;
+			Context context = Application.Context;
+			foreach (MetaDataAttribute data in provider.GetCustomAttributes (typeof (MetaDataAttribute), false)) {
+				if (data.Name != "android.appwidget.provider" || data.Resource == null)
+					continue;
+				int xml = context.Resources.GetIdentifier (data.Resource.TrimStart ('@'), "xml", context.PackageName);
+				using (XmlReader parser = context.Resources.GetXml (xml)) {
+					var attrs = new LayoutInflater.AttributeSet (XElement.Load (parser), context);
+					return new AppWidgetProviderInfo {
+						InitialLayout = attrs.GetAttributeResourceValue (LayoutInflater.AttributeSet.AndroidNamespace, "initialLayout", 0),
+						MinHeight = attrs.GetDimension ("minHeight", 0),
+					};
+				}
+			}
 			return null;
 		}
 
@@ -46,11 +101,11 @@ namespace Android.Appwidget {
 
 		public virtual void UpdateAppWidget (int appWidgetId, RemoteViews views)
 		{
-			lock (this.views)
-				this.views [appWidgetId] = views;
+			lock (AppWidgetManager.views)
+				AppWidgetManager.views [appWidgetId] = views;
 		}
 
-		// Lists of placed widgets are filled again from their factories; none is placed here.
+		// Lists of widgets are filled by the launcher from their factories; the home screen shows none.
 		public virtual void NotifyAppWidgetViewDataChanged (int[] appWidgetIds, int viewId)
 		{
 		}

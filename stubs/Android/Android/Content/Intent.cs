@@ -168,6 +168,12 @@ namespace Android.Content {
 			return this;
 		}
 
+		public virtual Intent PutExtra (string name, int[] value)
+		{
+			Extra.PutIntArray (name, value);
+			return this;
+		}
+
 		public virtual Intent PutExtra (string name, string value)
 		{
 			Extra.PutString (name, value);

@@ -88,6 +88,11 @@ namespace Android.OS {
 			return Get<byte[]> (key, null);
 		}
 
+		public void PutIntArray (string key, int[] value)
+		{
+			map [key] = value;
+		}
+
 		public void PutByteArray (string key, byte[] value)
 		{
 			map [key] = value;
