@@ -61,6 +61,7 @@ namespace Device {
 			Add ("quit", a => "");
 			AddMenus ();
 			AddHome ();
+			AddIntents ();
 			new Thread (Read) { IsBackground = true, Name = "controls" }.Start ();
 		}
 

@@ -1,8 +1,8 @@
 // Stand-in of the Android platform: android.app.ActivityThread, which runs the app's components on
 // the main looper. The app's manifest is its classes' declarations: a component is found by its
 // class, or by an action its [IntentFilter] names. One process holds everything: a service is made
-// once and bound in place; activities form one task, the last one started on top. The device has no
-// other apps, so an intent none of the app's activities takes goes nowhere.
+// once and bound in place; activities form one task, the last one started on top. An intent none of the
+// app's activities takes goes to the device's other apps (OtherApps).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -251,8 +251,10 @@ namespace Android.App {
 		internal static void StartActivity (Context context, Intent intent, int requestCode)
 		{
 			Type type = ResolveOne (intent, typeof (Activity));
-			if (type == null && intent.Component == null)
-				return;	// for the device's other apps (a browser, the store, a chooser): there are none here
+			if (type == null && intent.Component == null) {
+				OtherApps.Open (intent);	// for the device's other apps (a browser, the store, a chooser)
+				return;
+			}
 			if (type == null)
 				throw new ActivityNotFoundException ("Unable to find explicit activity class " + intent.Component.FlattenToString ());
 			Activity caller = context as Activity;
