@@ -62,6 +62,7 @@ namespace Device {
 			AddMenus ();
 			AddHome ();
 			AddIntents ();
+			AddConditions ();
 			new Thread (Read) { IsBackground = true, Name = "controls" }.Start ();
 		}
 

@@ -1,6 +1,6 @@
 // Stand-in of the Android platform: android.net.ConnectivityManager, the "connectivity" service. The
-// active network is the host's first working interface: a wireless one is Wi-Fi (while Wi-Fi is
-// enabled), a wired one Ethernet.
+// active network is the one a run set (the device's network command: Wi-Fi, mobile or none), else the
+// host's first working interface: a wireless one is Wi-Fi (while Wi-Fi is enabled), a wired one Ethernet.
 using System.Net.NetworkInformation;
 using Android.Net.Wifi;
 using Android.Runtime;
@@ -16,8 +16,20 @@ namespace Android.Net {
 		{
 		}
 
+		static bool network_set;
+		static ConnectivityType? network;
+
+		// The network the device is on from now: a type, or none (null).
+		internal static void SetNetwork (ConnectivityType? type)
+		{
+			network = type;
+			network_set = true;
+		}
+
 		public virtual NetworkInfo ActiveNetworkInfo {
 			get {
+				if (network_set)
+					return network == null ? null : new NetworkInfo (network.Value);
 				foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces ()) {
 					if (nic.OperationalStatus != OperationalStatus.Up || nic.NetworkInterfaceType == NetworkInterfaceType.Loopback)
 						continue;

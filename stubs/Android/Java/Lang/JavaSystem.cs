@@ -1,4 +1,5 @@
-// Stand-in of the Android platform: java.lang.System, answered from the host.
+// Stand-in of the Android platform: java.lang.System, answered from the host; the device's clock may be
+// set ahead of the host's.
 using System;
 using Android.Runtime;
 
@@ -11,9 +12,12 @@ namespace Java.Lang {
 		{
 		}
 
+		// How far a run moved the device's clock forward (the device's clock command).
+		internal static long ClockOffset;
+
 		public static long CurrentTimeMillis ()
 		{
-			return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds ();
+			return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds () + ClockOffset;
 		}
 
 		// The system properties known here; any other key gives null, as an unset one does.
