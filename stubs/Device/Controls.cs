@@ -442,7 +442,8 @@ namespace Device {
 			return Describe (compound);
 		}
 
-		// type TARGET TEXT: the text replaces what the field holds.
+		// type TARGET TEXT: the text replaces what the field holds; a TEXT that ends in \n then presses the
+		// keyboard's action key (the field's imeOptions: Search in a search box).
 		static string Type (string args)
 		{
 			var words = Words (args);
@@ -459,7 +460,10 @@ namespace Device {
 				if (!field.Enabled)
 					throw new Failure (Describe (field) + " is disabled");
 				field.RequestFocus ();
-				field.Text = text;
+				bool action_key = text.EndsWith ("\\n");
+				field.Text = action_key ? text.Substring (0, text.Length - 2) : text;
+				if (action_key)
+					field.OnEditorAction (field.ImeOptions);
 				return Describe (field);
 			});
 		}

@@ -31,7 +31,7 @@ namespace Android.Widget {
 		{
 		}
 
-		// From a layout: the text and hint it gives.
+		// From a layout: the text, hint and keyboard action key it gives.
 		public TextView (Context context, IAttributeSet attrs, int defStyleAttr)
 			: base (context, attrs, defStyleAttr)
 		{
@@ -40,7 +40,14 @@ namespace Android.Widget {
 				return;
 			Text = a.GetText ("text") ?? "";
 			Hint = a.GetText ("hint");
+			ImeAction action;
+			string ime = a.GetText ("imeOptions");
+			if (ime != null && ime.StartsWith ("action") && Enum.TryParse (ime.Substring (6), out action))
+				ImeOptions = action;
 		}
+
+		// The keyboard's action key for this field (android:imeOptions).
+		public virtual ImeAction ImeOptions { get; set; }
 
 		protected TextView (IntPtr javaReference, JniHandleOwnership transfer)
 			: base (javaReference, transfer)

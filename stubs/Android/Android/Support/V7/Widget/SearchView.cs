@@ -1,6 +1,6 @@
 // Stand-in of the Android support library v7 (appcompat): android.support.v7.widget.SearchView. It
 // keeps the query, hint, suggestions adapter and searchable info; a new query text raises
-// QueryTextChange and a submitted one QueryTextSubmit.
+// QueryTextChange and a submitted one (the query field's search key) QueryTextSubmit.
 using System;
 using Android.App;
 using Android.Content;
@@ -36,6 +36,8 @@ namespace Android.Support.V7.Widget {
 		{
 			var field = new EditText (context) { Id = context.Resources.GetIdentifier ("search_src_text", "id", context.PackageName) };
 			field.TextChanged += (sender, e) => SetQuery (field.Text, false);
+			field.ImeOptions = Android.Views.InputMethods.ImeAction.Search;
+			field.EditorAction += (sender, e) => SetQuery (field.Text, true);
 			AddView (field);
 			AddView (new ImageView (context) { Id = context.Resources.GetIdentifier ("search_close_btn", "id", context.PackageName) });
 		}
