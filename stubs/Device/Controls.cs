@@ -173,10 +173,17 @@ namespace Device {
 
 		// The screen
 
+		// The top activity of the platform's task (the app's own idea of its foreground activity where the
+		// platform keeps no task).
 		static Activity Foreground ()
 		{
 			var field = typeof (Activity).Assembly.GetType ("Android.App.ActivityThread").GetField ("task", BindingFlags.NonPublic | BindingFlags.Static);
-			var task = (List<Activity>) field.GetValue (null);
+			var task = field == null ? null : field.GetValue (null) as List<Activity>;
+			if (task == null) {
+				var app = Application.Context;
+				var foreground = app == null ? null : app.GetType ().GetProperty ("ForegroundActivity");
+				return foreground == null ? null : foreground.GetValue (app) as Activity;
+			}
 			lock (task) {
 				for (int i = task.Count - 1; i >= 0; i--)
 					if (!task [i].IsFinishing)
@@ -401,6 +408,12 @@ namespace Device {
 		{
 			if (!node.View.Enabled)
 				throw new Failure (node.Line + " is disabled");
+			// A spinner's rows are its drop-down: a tap picks one.
+			var spinner = node.List as AbsSpinner;
+			if (spinner != null) {
+				spinner.SetSelection (node.Row);
+				return "selected row " + node.Row;
+			}
 			for (View v = node.View; v != null; v = v.Parent as View) {
 				if (!v.Enabled)
 					break;
