@@ -51,7 +51,7 @@ namespace Device {
 			answers = Console.Out;
 			Console.SetOut (Console.Error);
 			Add ("screen", a => OnMain (Screen));
-			Add ("tap", a => OnMain (() => TapContextItem (a) ?? Tap (Find (a))));
+			Add ("tap", a => OnMain (() => TapContextItem (a) ?? TapActionBar (a) ?? Tap (Find (a))));
 			Add ("long-tap", a => OnMain (() => LongTap (Find (a))));
 			Add ("type", Type);
 			Add ("check", a => OnMain (() => Check (Find (a))));
@@ -238,11 +238,18 @@ namespace Device {
 			return text.Length == 0 ? "home" : text.ToString ();
 		}
 
-		static void ActionBar (Activity activity, StringBuilder text)
+		static Android.Support.V7.App.ActionBar Bar (Activity activity)
 		{
 			var bar_activity = activity as Android.Support.V7.App.ActionBarActivity;
-			var bar = bar_activity?.SupportActionBar;
-			if (bar == null || !bar.IsShowing || (bar.Title == null && bar.Subtitle == null))
+			var bar = bar_activity == null ? null : bar_activity.SupportActionBar;
+			return bar != null && bar.IsShowing ? bar : null;
+		}
+
+		// The action bar: its title, then its tabs or its navigation list's rows.
+		static void ActionBar (Activity activity, StringBuilder text)
+		{
+			var bar = Bar (activity);
+			if (bar == null || (bar.Title == null && bar.Subtitle == null && bar.Tabs.Count == 0 && bar.List == null))
 				return;
 			text.Append ("  ActionBar");
 			if (bar.Title != null)
@@ -250,6 +257,53 @@ namespace Device {
 			if (bar.Subtitle != null)
 				text.Append (' ').Append (Quote (bar.Subtitle));
 			text.Append ('\n');
+			foreach (var tab in bar.Tabs)
+				text.Append ("    Tab ").Append (Quote (tab.Text ?? tab.ContentDescription ?? "")).Append (bar.SelectedNavigationIndex == tab.Position ? " selected\n" : "\n");
+			for (int i = 0; bar.List != null && i < Math.Min (bar.List.Count, MaxRows); i++) {
+				text.Append ("    navigation ").Append (i).Append (bar.SelectedNavigationIndex == i ? " selected" : "");
+				View item;
+				try {
+					item = bar.List.GetView (i, null, (ViewGroup) activity.Window.DecorView);
+				} catch (Exception e) {
+					Log.Error (TAG, "navigation " + i + " of " + bar.List.GetType ().Name + ": " + e);
+					text.Append (" (the adapter failed: ").Append (e.Message).Append (")\n");
+					continue;
+				}
+				text.Append ('\n');
+				foreach (var node in Nodes (item))
+					text.Append (' ', 2 * (node.Depth + 2)).Append (node.Line).Append ('\n');
+			}
+		}
+
+		// A tap on one of the action bar's tabs (by its text) or on a row of its navigation list selects it.
+		static string TapActionBar (string target)
+		{
+			target = Unquote (target.Trim ());
+			var activity = Foreground ();
+			var bar = activity == null || Dialog.Shown.Count > 0 ? null : Bar (activity);
+			if (bar == null)
+				return null;
+			foreach (var tab in bar.Tabs) {
+				if (string.Equals (tab.Text, target, StringComparison.OrdinalIgnoreCase) || string.Equals (tab.ContentDescription, target, StringComparison.OrdinalIgnoreCase)) {
+					bar.SetSelectedNavigationItem (tab.Position);
+					return "selected tab " + Quote (tab.Text ?? tab.ContentDescription);
+				}
+			}
+			for (int i = 0; bar.List != null && i < bar.List.Count; i++) {
+				View item;
+				try {
+					item = bar.List.GetView (i, null, (ViewGroup) activity.Window.DecorView);
+				} catch (Exception) {
+					continue;
+				}
+				foreach (var node in Nodes (item)) {
+					if (node.View != null && Matches (node.View, target, 1)) {
+						bar.SetSelectedNavigationItem (i);
+						return "selected navigation " + i;
+					}
+				}
+			}
+			return null;
 		}
 
 		static List<Node> Nodes (View root)

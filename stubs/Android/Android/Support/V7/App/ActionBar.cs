@@ -31,6 +31,15 @@ namespace Android.Support.V7.App {
 			this.activity = activity;
 		}
 
+		// What the bar shows in its navigation mode (for the device's screen): its tabs, or its list.
+		internal IList<Tab> Tabs {
+			get { return navigation_mode == NavigationModeTabs ? tabs : new List<Tab> (); }
+		}
+
+		internal ISpinnerAdapter List {
+			get { return navigation_mode == NavigationModeList ? list_adapter : null; }
+		}
+
 		public string Title { get; set; }
 
 		public string Subtitle { get; set; }
