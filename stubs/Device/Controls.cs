@@ -90,6 +90,9 @@ namespace Device {
 					Settle ();
 				} catch (Failure e) {
 					answer = "error: " + e.Message;
+				} catch (Exception e) {
+					Log.Error (TAG, "The command failed: " + e);
+					answer = "error: " + e.GetType ().Name + ": " + e.Message;
 				}
 				lock (answers) {
 					if (!string.IsNullOrEmpty (answer))
@@ -573,7 +576,8 @@ namespace Device {
 			return Screen ();
 		}
 
-		// wait SECONDS, or wait TEXT [SECONDS] (10 s unless given): until the screen shows the text.
+		// wait SECONDS, or wait TEXT [SECONDS] (10 s unless given): until the screen shows the text (quotes
+		// and all: wait "Home" waits for a view whose text is Home).
 		static string Wait (string args)
 		{
 			var words = Words (args);
@@ -588,7 +592,7 @@ namespace Device {
 				text = args.Substring (0, args.LastIndexOf (' '));
 			else
 				seconds = 10;
-			text = Unquote (text.Trim ());
+			text = text.Trim ();
 			if (text.Length == 0)
 				throw new Failure ("usage: wait TEXT [SECONDS] | wait SECONDS");
 			var until = DateTime.UtcNow.AddSeconds (seconds);
@@ -603,7 +607,7 @@ namespace Device {
 				}
 				if (DateTime.UtcNow > until)
 					throw new Failure ("\"" + text + "\" not shown after " + seconds + " s");
-				Thread.Sleep (100);
+				Thread.Sleep (200);
 			}
 		}
 	}
