@@ -74,6 +74,7 @@ namespace Selbevio.Android.UI
             {typeof(IArtistView), typeof(ArtistFragment)},
             {typeof(IAudioFxSettingsView), typeof(AudioFxSettingsFragment)},
             {typeof(ICommentsView), typeof(CommentsFragment)},
+            {typeof(ICommentLikeListView), typeof(CommentLikeListFragment)},
             {typeof(ICommentWriterView), typeof (CommentWriterFragment)},
             {typeof(ICommentThreadView), typeof (CommentThreadFragment)},
             {typeof(IEmailSentView), typeof(SignUpEmailSentFragment)},
