@@ -80,6 +80,9 @@ namespace Xamarin.Facebook {
 			if (!state.IsOpened)
 				SetState (SessionState.Opening, null);
 			var intent = new Intent ().SetComponent (new ComponentName (activity, "com.facebook.LoginActivity"));
+			intent.PutExtra (LoginActivity.ExtraPermissions, string.Join (",", asked));
+			if (access_token != null)
+				intent.PutExtra (LoginActivity.ExtraAccessToken, access_token);
 			try {
 				if (fragment != null)
 					fragment.StartActivityForResult (intent, DefaultAuthorizeActivityCode);

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using Util;
+using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
+using Syroza.Selbevio.Net;
 using Syroza.Selbevio.UI;
 using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.UI.Views;
@@ -15,7 +17,7 @@ namespace Selbevio.Android.Fragments
 	/// at a time, with a button to switch to the other. The sign-in and sign-up forms keep their
 	/// own e-mail fields, so the two Email members are implemented separately.
 	/// </summary>
-	public class IntroFragment : BaseFragment, IIntroView, ISignInView, ISignUpView
+	public class IntroFragment : BaseFragment, IIntroView, ISignInView, ISignUpView, IFacebookSignInView
 	{
 		TextView heading;
 		View signin_controls;
@@ -34,6 +36,10 @@ namespace Selbevio.Android.Fragments
 		TextView subscription_extra_info_text;
 		Button subscribe_button;
 		View progress;
+		Button facebook_signin;
+		View facebook_signin_progress;
+		FacebookConnectService facebook_connect_service;
+		string[] facebook_required_permissions;
 
 		public IntroFragment ()
 		{
@@ -49,6 +55,7 @@ namespace Selbevio.Android.Fragments
 			AddPresenter (() => new IntroPresenter (this));
 			AddPresenter (() => new SignInPresenter (this));
 			AddPresenter (() => new SignUpPresenter (this));
+			AddPresenter (() => new FacebookSignInPresenter (this));
 		}
 
 		protected override View CreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -71,6 +78,9 @@ namespace Selbevio.Android.Fragments
 			subscription_extra_info_text = view.FindViewById<TextView> (Resource.Id.subscription_extra_info_text);
 			subscribe_button = view.FindViewById<Button> (Resource.Id.subscribe_button);
 			progress = view.FindViewById (Resource.Id.progress);
+			facebook_signin = view.FindViewById<Button> (Resource.Id.facebook_signin);
+			facebook_signin_progress = view.FindViewById (Resource.Id.facebook_signin_progress_indicator);
+			facebook_signin.Click += OnFacebookSignInClick;
 
 			show_signup_controls.Click += OnShowSignUpClick;
 			signin_email_input.TextChanged += (sender, e) => LoginChanged.SafeRaise (this);
@@ -82,6 +92,10 @@ namespace Selbevio.Android.Fragments
 		protected override void DestroyView ()
 		{
 			show_signup_controls.Click -= OnShowSignUpClick;
+			facebook_signin.Click -= OnFacebookSignInClick;
+			DestroyFacebookConnectService ();
+			facebook_signin = null;
+			facebook_signin_progress = null;
 			heading = subscription_extra_info_text = dev_server_options = null;
 			signin_controls = signup_controls = show_signin_controls = show_signup_controls = null;
 			signin_email_input = password_input = signup_email_input = null;
@@ -253,6 +267,105 @@ namespace Selbevio.Android.Fragments
 		public void SetSignUpButtonEnabled (bool enabled)
 		{
 			signup_button.Enabled = enabled;
+		}
+
+		#endregion
+
+		#region IFacebookSignInView
+
+		public event EventHandler FacebookSignInActivated {
+			add { facebook_signin.Click += value; }
+			remove { facebook_signin.Click -= value; }
+		}
+
+		public event EventHandler<FacebookAuthClickedEventArgs> FacebookAuthActivated;
+		public event EventHandler<FacebookLoggedInEventArgs> FacebookFinished;
+		public event EventHandler FacebookFailed;
+		public event EventHandler FacebookCancelled;
+		public event EventHandler<RequiredPermissionsNotGrantedEventArgs> FacebookRequiredPermissionsNotGranted;
+
+		void OnFacebookSignInClick (object sender, EventArgs args)
+		{
+			var handler = FacebookAuthActivated;
+			if (handler != null)
+				handler (this, new FacebookAuthClickedEventArgs { IsSigningIn = signin_controls.Visibility == ViewStates.Visible });
+		}
+
+		/// <summary>
+		/// Opens Facebook's login for the read permissions; the connect service asks for the
+		/// required and write permissions after it and reports the token.
+		/// </summary>
+		public void StartFacebookRegistration (string[] readPermissions, string[] writePermissions)
+		{
+			if (Xamarin.Facebook.Session.ActiveSession != null)
+				Xamarin.Facebook.Session.ActiveSession.CloseAndClearTokenInformation ();
+
+			DestroyFacebookConnectService ();
+			facebook_connect_service = new FacebookConnectService (this, writePermissions, facebook_required_permissions, true);
+			facebook_connect_service.FacebookFinished += OnFacebookFinished;
+			facebook_connect_service.FacebookFailed += OnFacebookFailed;
+			facebook_connect_service.FacebookCancelled += OnFacebookCancelled;
+			facebook_connect_service.FacebookRequiredPermissionsNotGranted += OnFacebookRequiredPermissionsNotGranted;
+			Xamarin.Facebook.Session.OpenActiveSession (Activity, this, true, readPermissions, facebook_connect_service);
+		}
+
+		public void SetFacebookLoading (bool loading)
+		{
+			SetVisible (facebook_signin_progress, loading);
+			if (facebook_signin != null)
+				facebook_signin.Enabled = !loading;
+		}
+
+		public void SetRequiredPermissions (string[] requiredPermissions)
+		{
+			facebook_required_permissions = requiredPermissions;
+		}
+
+		public override void OnActivityResult (int requestCode, int resultCode, Intent data)
+		{
+			base.OnActivityResult (requestCode, resultCode, data);
+			var session = Xamarin.Facebook.Session.ActiveSession;
+			if (session != null)
+				session.OnActivityResult (Activity, requestCode, resultCode, data);
+		}
+
+		void OnFacebookFinished (object sender, FacebookLoggedInEventArgs args)
+		{
+			DestroyFacebookConnectService ();
+			var handler = FacebookFinished;
+			if (handler != null)
+				handler (this, args);
+		}
+
+		void OnFacebookFailed (object sender, EventArgs args)
+		{
+			DestroyFacebookConnectService ();
+			FacebookFailed.SafeRaise (this);
+		}
+
+		void OnFacebookCancelled (object sender, EventArgs args)
+		{
+			DestroyFacebookConnectService ();
+			FacebookCancelled.SafeRaise (this);
+		}
+
+		void OnFacebookRequiredPermissionsNotGranted (object sender, RequiredPermissionsNotGrantedEventArgs args)
+		{
+			DestroyFacebookConnectService ();
+			var handler = FacebookRequiredPermissionsNotGranted;
+			if (handler != null)
+				handler (this, args);
+		}
+
+		void DestroyFacebookConnectService ()
+		{
+			if (facebook_connect_service == null)
+				return;
+			facebook_connect_service.FacebookFinished -= OnFacebookFinished;
+			facebook_connect_service.FacebookFailed -= OnFacebookFailed;
+			facebook_connect_service.FacebookCancelled -= OnFacebookCancelled;
+			facebook_connect_service.FacebookRequiredPermissionsNotGranted -= OnFacebookRequiredPermissionsNotGranted;
+			facebook_connect_service = null;
 		}
 
 		#endregion
