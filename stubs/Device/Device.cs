@@ -50,6 +50,7 @@ namespace Device {
 			System.Threading.Thread.CurrentThread.Name = "main";
 			Looper.PrepareMainLooper ();
 			var main = new Handler (Looper.MyLooper ());
+			Car.Install ();
 
 			Assembly app = Assembly.Load (AppAssembly);
 			Type app_type = Array.Find (app.GetTypes (), t => t.IsDefined (typeof (ApplicationAttribute), false)) ?? typeof (Application);

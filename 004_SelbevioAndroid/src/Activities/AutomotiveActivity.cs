@@ -36,6 +36,9 @@ namespace Selbevio.Android.Activities
             // changes reach OnConnectionStateChanged.
             Com.Selbevio.Myspin.MySpinSession.Instance.RegisterApplication(this.Application, this);
 
+            // Dialogs go to the car display while this screen is up; OnConnectionStateChanged puts
+            // the phone's dialog manager back.
+            ImplementationContainer<DialogManagerImplementationBase>.Implementation = new Selbevio.Android.UI.AndroidAutomotiveDialogManager();
             Selbevio.Android.Application.Instance.SetForeground(true);
             Selbevio.Android.Application.Instance.ForegroundActivity = this;
 
@@ -170,6 +173,10 @@ namespace Selbevio.Android.Activities
                 new_intent.PutExtra(ADD_FRAGMENT_KEY, initial_view_type.AssemblyQualifiedName);
                 this.StartActivity(new_intent);
                 this.Finish();
+            }
+            else
+            {
+                Session.AlertAutomotiveConnectionStatusChanged(true);
             }
         }
 

@@ -140,6 +140,7 @@ namespace Selbevio.Android.UI
             { typeof(IPlaylistView), typeof(AutomotivePlayerFragment) },
             { typeof(ILiveRadioView), typeof(AutomotivePlayerFragment) },
             { typeof(ISpotlightView), typeof(AutomotiveHomeFragment) },
+            { typeof(IAutomotiveHomeView), typeof(AutomotiveHomeFragment) },
             { typeof(ITopAlbumsView), typeof(PersonalTopAlbumsFragment) },
             { typeof(IAutomotiveSearchView), typeof(AutomotiveSearchFragment) },
             { typeof(ISearchResultsView), typeof(AutomotiveSearchResultFragment) },

@@ -1,6 +1,7 @@
 // Stand-in of the Android platform: the JNI calls of the bindings. There is no Java behind it:
 // a new object or class gets a fresh handle, strings live in a table, fields keep what is set,
-// and method calls answer the default of their return type.
+// and method calls answer the default of their return type, unless a stand-in plays that Java
+// class (RegisterJavaClass): then the stand-in answers its calls, by method name.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -16,6 +17,19 @@ namespace Android.Runtime {
 		static readonly Dictionary<IntPtr, IntPtr> object_classes = new Dictionary<IntPtr, IntPtr> ();
 		static readonly Dictionary<IntPtr, string> strings = new Dictionary<IntPtr, string> ();
 		static readonly Dictionary<KeyValuePair<IntPtr, IntPtr>, object> fields = new Dictionary<KeyValuePair<IntPtr, IntPtr>, object> ();
+		static readonly Dictionary<IntPtr, string> method_names = new Dictionary<IntPtr, string> ();
+		static readonly Dictionary<IntPtr, JavaMethod> java_classes = new Dictionary<IntPtr, JavaMethod> ();
+
+		// A Java method played by a stand-in: the object (the class for a static call), the method's
+		// name and its arguments; the answer is the method's value (a handle for an object).
+		public delegate object JavaMethod (IntPtr jobject, string name, JValue[] args);
+
+		public static void RegisterJavaClass (string classname, JavaMethod call)
+		{
+			IntPtr klass = FindClass (classname);
+			lock (sync)
+				java_classes [klass] = call;
+		}
 
 		public static IntPtr Handle {
 			get { return IntPtr.Zero; }
@@ -104,12 +118,20 @@ namespace Android.Runtime {
 
 		public static IntPtr GetMethodID (IntPtr kls, string name, string signature)
 		{
-			return NewHandle ();
+			return NewMethod (name);
 		}
 
 		public static IntPtr GetStaticMethodID (IntPtr jclass, string name, string signature)
 		{
-			return NewHandle ();
+			return NewMethod (name);
+		}
+
+		static IntPtr NewMethod (string name)
+		{
+			IntPtr id = NewHandle ();
+			lock (sync)
+				method_names [id] = name;
+			return id;
 		}
 
 		public static IntPtr GetFieldID (IntPtr jclass, string name, string sig)
@@ -201,28 +223,46 @@ namespace Android.Runtime {
 			}
 		}
 
-		// Method calls: no Java runs them, so each answers its type's default.
+		// Method calls: no Java runs them, so each answers its type's default, or what the stand-in
+		// playing the class answers.
 
-		public static void CallVoidMethod (IntPtr jobject, IntPtr jmethod, params JValue[] parms) { }
-		public static bool CallBooleanMethod (IntPtr jobject, IntPtr jmethod, params JValue[] parms) { return false; }
-		public static int CallIntMethod (IntPtr jobject, IntPtr jmethod, params JValue[] parms) { return 0; }
-		public static long CallLongMethod (IntPtr jobject, IntPtr jmethod, params JValue[] parms) { return 0; }
-		public static float CallFloatMethod (IntPtr jobject, IntPtr jmethod, params JValue[] parms) { return 0; }
-		public static double CallDoubleMethod (IntPtr jobject, IntPtr jmethod, params JValue[] parms) { return 0; }
-		public static IntPtr CallObjectMethod (IntPtr jobject, IntPtr jmethod, params JValue[] parms) { return IntPtr.Zero; }
+		static object Call (IntPtr jclass, IntPtr jobject, IntPtr jmethod, JValue[] parms)
+		{
+			JavaMethod call;
+			string name;
+			lock (sync) {
+				if (!java_classes.TryGetValue (jclass, out call) || !method_names.TryGetValue (jmethod, out name))
+					return null;
+			}
+			return call (jobject, name, parms);
+		}
 
-		public static void CallNonvirtualVoidMethod (IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { }
-		public static bool CallNonvirtualBooleanMethod (IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return false; }
-		public static int CallNonvirtualIntMethod (IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return 0; }
-		public static long CallNonvirtualLongMethod (IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return 0; }
-		public static float CallNonvirtualFloatMethod (IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return 0; }
-		public static IntPtr CallNonvirtualObjectMethod (IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return IntPtr.Zero; }
+		static T Call<T> (IntPtr jclass, IntPtr jobject, IntPtr jmethod, JValue[] parms)
+		{
+			object value = Call (jclass, jobject, jmethod, parms);
+			return value is T ? (T) value : default (T);
+		}
 
-		public static void CallStaticVoidMethod (IntPtr jclass, IntPtr jmethod, params JValue[] parms) { }
-		public static bool CallStaticBooleanMethod (IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return false; }
-		public static int CallStaticIntMethod (IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return 0; }
-		public static long CallStaticLongMethod (IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return 0; }
-		public static IntPtr CallStaticObjectMethod (IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return IntPtr.Zero; }
+		public static void CallVoidMethod (IntPtr jobject, IntPtr jmethod, params JValue[] parms) { Call (GetObjectClass (jobject), jobject, jmethod, parms); }
+		public static bool CallBooleanMethod (IntPtr jobject, IntPtr jmethod, params JValue[] parms) { return Call<bool> (GetObjectClass (jobject), jobject, jmethod, parms); }
+		public static int CallIntMethod (IntPtr jobject, IntPtr jmethod, params JValue[] parms) { return Call<int> (GetObjectClass (jobject), jobject, jmethod, parms); }
+		public static long CallLongMethod (IntPtr jobject, IntPtr jmethod, params JValue[] parms) { return Call<long> (GetObjectClass (jobject), jobject, jmethod, parms); }
+		public static float CallFloatMethod (IntPtr jobject, IntPtr jmethod, params JValue[] parms) { return Call<float> (GetObjectClass (jobject), jobject, jmethod, parms); }
+		public static double CallDoubleMethod (IntPtr jobject, IntPtr jmethod, params JValue[] parms) { return Call<double> (GetObjectClass (jobject), jobject, jmethod, parms); }
+		public static IntPtr CallObjectMethod (IntPtr jobject, IntPtr jmethod, params JValue[] parms) { return Call<IntPtr> (GetObjectClass (jobject), jobject, jmethod, parms); }
+
+		public static void CallNonvirtualVoidMethod (IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { Call (jclass, jobject, jmethod, parms); }
+		public static bool CallNonvirtualBooleanMethod (IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return Call<bool> (jclass, jobject, jmethod, parms); }
+		public static int CallNonvirtualIntMethod (IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return Call<int> (jclass, jobject, jmethod, parms); }
+		public static long CallNonvirtualLongMethod (IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return Call<long> (jclass, jobject, jmethod, parms); }
+		public static float CallNonvirtualFloatMethod (IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return Call<float> (jclass, jobject, jmethod, parms); }
+		public static IntPtr CallNonvirtualObjectMethod (IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return Call<IntPtr> (jclass, jobject, jmethod, parms); }
+
+		public static void CallStaticVoidMethod (IntPtr jclass, IntPtr jmethod, params JValue[] parms) { Call (jclass, jclass, jmethod, parms); }
+		public static bool CallStaticBooleanMethod (IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return Call<bool> (jclass, jclass, jmethod, parms); }
+		public static int CallStaticIntMethod (IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return Call<int> (jclass, jclass, jmethod, parms); }
+		public static long CallStaticLongMethod (IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return Call<long> (jclass, jclass, jmethod, parms); }
+		public static IntPtr CallStaticObjectMethod (IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return Call<IntPtr> (jclass, jclass, jmethod, parms); }
 
 		// Fields keep what is set, per object and field id.
 
