@@ -51,6 +51,7 @@ namespace Device {
 			Looper.PrepareMainLooper ();
 			var main = new Handler (Looper.MyLooper ());
 			Car.Install ();
+			CastReceiver.Install ();
 
 			Assembly app = Assembly.Load (AppAssembly);
 			Type app_type = Array.Find (app.GetTypes (), t => t.IsDefined (typeof (ApplicationAttribute), false)) ?? typeof (Application);

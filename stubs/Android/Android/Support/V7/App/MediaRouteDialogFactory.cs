@@ -11,6 +11,11 @@ namespace Android.Support.V7.App {
 		{
 		}
 
+		public virtual MediaRouteChooserDialogFragment OnCreateChooserDialogFragment ()
+		{
+			return new MediaRouteChooserDialogFragment ();
+		}
+
 		public virtual MediaRouteControllerDialogFragment OnCreateControllerDialogFragment ()
 		{
 			return new MediaRouteControllerDialogFragment ();
