@@ -43,6 +43,14 @@ namespace Android.OS {
 			return map.TryGetValue (key, out value) && value is T ? (T) value : defaultValue;
 		}
 
+		// The value as it is kept, for a parcel to another process.
+		internal object GetValue (string key)
+		{
+			object value;
+			map.TryGetValue (key, out value);
+			return value;
+		}
+
 		internal void Put (string key, object value)
 		{
 			map [key] = value;
@@ -88,6 +96,11 @@ namespace Android.OS {
 			return Get<byte[]> (key, null);
 		}
 
+		public void PutIntArray (string key, int[] value)
+		{
+			map [key] = value;
+		}
+
 		public void PutByteArray (string key, byte[] value)
 		{
 			map [key] = value;
@@ -99,6 +112,11 @@ namespace Android.OS {
 		}
 
 		public void PutInt (string key, int value)
+		{
+			map [key] = value;
+		}
+
+		public void PutLong (string key, long value)
 		{
 			map [key] = value;
 		}

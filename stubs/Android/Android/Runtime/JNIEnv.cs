@@ -146,9 +146,12 @@ namespace Android.Runtime {
 
 		// Objects
 
+		// A class a stand-in plays hears its constructor's arguments as a call of "<init>".
 		public static IntPtr StartCreateInstance (IntPtr jclass, IntPtr constructorId, params JValue[] constructorParameters)
 		{
-			return NewObject (jclass);
+			IntPtr instance = NewObject (jclass);
+			Call (jclass, instance, constructorId, constructorParameters);
+			return instance;
 		}
 
 		public static IntPtr StartCreateInstance (Type type, string jniCtorSignature, params JValue[] constructorParameters)
