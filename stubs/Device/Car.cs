@@ -2,7 +2,7 @@
 // binding (001_Com, com.selbevio.myspin): the session is one object whose connection state the
 // device sets (`car connect`, `car disconnect`); the listener the app registers hears each change on
 // the app's main thread. Dialogs registered for the car display are kept, not drawn.
-//   car connect|disconnect     car (answers connected or disconnected)
+//   car connect|disconnect, car    (answers connected or disconnected)
 using System;
 using System.Collections.Generic;
 using Android.OS;
@@ -70,22 +70,28 @@ namespace Device {
 				Java.Lang.Object.GetObject<IMySpinConnectionStateListener> (to, JniHandleOwnership.DoNotTransfer)?.OnConnectionStateChanged (value));
 		}
 
+	}
+
+	static partial class Controls {
+
 		// `car connect|disconnect`, or `car` for the state.
-		public static string Command (string args)
+		static void AddCar ()
 		{
-			switch ((args ?? "").Trim ()) {
-			case "connect":
-				SetConnected (true);
-				break;
-			case "disconnect":
-				SetConnected (false);
-				break;
-			case "":
-				break;
-			default:
-				return "error: usage: car connect|disconnect";
-			}
-			return IsConnected ? "connected" : "disconnected";
+			Add ("car", a => {
+				switch (a) {
+				case "connect":
+					Car.SetConnected (true);
+					break;
+				case "disconnect":
+					Car.SetConnected (false);
+					break;
+				case "":
+					break;
+				default:
+					throw new Failure ("usage: car connect|disconnect");
+				}
+				return Car.IsConnected ? "connected" : "disconnected";
+			});
 		}
 	}
 }

@@ -170,8 +170,8 @@ namespace Device {
 				client.SendAsync (new ArraySegment<byte> (bytes), WebSocketMessageType.Text, true, CancellationToken.None).Wait ();
 		}
 
-		// `cast`: what the TV shows.
-		public static string Command (string args)
+		// What the TV shows.
+		public static string State ()
 		{
 			lock (instance.sync) {
 				if (instance.application == null)
@@ -180,6 +180,14 @@ namespace Device {
 					instance.master ? "master" : "not master", instance.volume,
 					instance.last_command == null ? "" : ", last command " + instance.last_command);
 			}
+		}
+	}
+
+	static partial class Controls {
+
+		static void AddCast ()
+		{
+			Add ("cast", a => CastReceiver.State ());
 		}
 	}
 }

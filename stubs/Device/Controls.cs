@@ -61,6 +61,9 @@ namespace Device {
 			Add ("quit", a => "");
 			AddMenus ();
 			AddHome ();
+			AddCar ();
+			AddCast ();
+			AddKeys ();
 			new Thread (Read) { IsBackground = true, Name = "controls" }.Start ();
 		}
 
