@@ -1,6 +1,8 @@
 // Stand-in of the Android platform: android.telephony.TelephonyManager, the "phone" service. The host
-// is a device without a phone line of its own: no SIM, no operator, no identity. Its call state is what
-// the device sets (SetCallState), told to the call-state listeners of the process.
+// is a device without a phone until a run puts a SIM in (the device's sim command): then it is a GSM
+// phone on the SIM's operator. Calls come only when a run makes them (the device's call command); each
+// call-state listener is told of the new state.
+using System.Collections.Generic;
 using Android.OS;
 using Android.Runtime;
 
@@ -9,12 +11,37 @@ namespace Android.Telephony {
 	[Register ("android/telephony/TelephonyManager", DoNotGenerateAcw=true)]
 	public class TelephonyManager : Java.Lang.Object {
 
+		static string sim_operator, sim_operator_name;
+		static CallState call_state = CallState.Idle;
+		static string call_number = "";
+		static readonly List<PhoneStateListener> call_listeners = new List<PhoneStateListener> ();
+
 		internal TelephonyManager ()
 		{
 		}
 
+		// The SIM put in: its operator's MCC and MNC, and the operator's name.
+		internal static void InsertSim (string mccMnc, string name)
+		{
+			sim_operator = mccMnc;
+			sim_operator_name = name;
+		}
+
+		// The phone's call state changes: each listener hears of it on the main thread.
+		internal static void SetCallState (CallState state, string number)
+		{
+			List<PhoneStateListener> listeners;
+			lock (call_listeners) {
+				call_state = state;
+				call_number = number ?? "";
+				listeners = new List<PhoneStateListener> (call_listeners);
+			}
+			foreach (var listener in listeners)
+				new Handler (Looper.MainLooper).Post (() => listener.OnCallStateChanged (state, number ?? ""));
+		}
+
 		public virtual PhoneType PhoneType {
-			get { return PhoneType.None; }
+			get { return sim_operator == null ? PhoneType.None : PhoneType.Gsm; }
 		}
 
 		public virtual string DeviceId {
@@ -30,30 +57,23 @@ namespace Android.Telephony {
 		}
 
 		public virtual string NetworkOperator {
-			get { return ""; }
+			get { return sim_operator ?? ""; }
 		}
 
 		public virtual string NetworkOperatorName {
-			get { return ""; }
+			get { return sim_operator_name ?? ""; }
 		}
 
 		public virtual string SimOperator {
-			get { return ""; }
+			get { return sim_operator ?? ""; }
 		}
 
 		public virtual string SimOperatorName {
-			get { return ""; }
-		}
-
-		static readonly System.Collections.Generic.List<PhoneStateListener> call_listeners = new System.Collections.Generic.List<PhoneStateListener> ();
-		static CallState call_state = CallState.Idle;
-
-		public virtual CallState CallState {
-			get { lock (call_listeners) return call_state; }
+			get { return sim_operator_name ?? ""; }
 		}
 
 		// As on a device, a new call-state listener is told the current state at once; listening to
-		// no events ends it.
+		// nothing stops it.
 		public virtual void Listen (PhoneStateListener listener, PhoneStateListenerFlags events)
 		{
 			lock (call_listeners) {
@@ -61,18 +81,9 @@ namespace Android.Telephony {
 				if ((events & PhoneStateListenerFlags.CallState) == 0)
 					return;
 				call_listeners.Add (listener);
-				var state = call_state;
-				new Handler (Looper.MainLooper).Post (() => listener.OnCallStateChanged (state, ""));
-			}
-		}
-
-		// The device's phone: a call rings, is taken or ends; the listeners hear it on the main thread.
-		internal static void SetCallState (CallState state, string incomingNumber)
-		{
-			lock (call_listeners) {
-				call_state = state;
-				foreach (var listener in call_listeners.ToArray ())
-					new Handler (Looper.MainLooper).Post (() => listener.OnCallStateChanged (state, incomingNumber ?? ""));
+				CallState state = call_state;
+				string number = call_number;
+				new Handler (Looper.MainLooper).Post (() => listener.OnCallStateChanged (state, number));
 			}
 		}
 	}
