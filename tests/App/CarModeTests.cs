@@ -1,0 +1,47 @@
+using Xunit;
+
+namespace Selbevio.Tests
+{
+	/// <summary>
+	/// Car mode: the device starts AutomotiveActivity as the car display's launcher would and
+	/// connects the car's head unit stand-in through the MySpin binding.
+	/// </summary>
+	public class CarModeTests
+	{
+		const string Automotive = "am start -n com.selbevio.android.ui/selbevio.android.activities.AutomotiveActivity";
+
+		/// <summary>
+		/// With Unlimited, connecting shows the car shell (Home, Collection, Stations, Now Playing)
+		/// and its first screen, and disconnecting brings the phone's screen back; without it, the
+		/// car shows the roadblock.
+		/// </summary>
+		[Fact]
+		public void CarShowsTheShellWithUnlimitedAndTheRoadblockWithout ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("activity GeneralFragmentActivity");
+				device.Send (Automotive);
+				device.Send ("car connect");
+				device.WaitFor ("\"Now Playing\"");
+				var screen = device.Screen ();
+				Assert.StartsWith ("activity AutomotiveActivity", screen);
+				Assert.Contains ("#home_button", screen);
+				Assert.Contains ("\"Collection\"", screen);
+				Assert.Contains ("\"Stations\"", screen);
+				Assert.Contains ("#top_albums_button", screen);
+				device.Send ("tap Collection");
+				device.WaitFor ("\"Favorites\"");
+
+				device.Send ("car disconnect");
+				device.WaitFor ("activity GeneralFragmentActivity");
+			}
+			using (var device = new DeviceSession (email: "bob@example.org", password: "bob-secret")) {
+				device.WaitFor ("activity GeneralFragmentActivity");
+				device.Send (Automotive);
+				device.Send ("car connect");
+				device.WaitFor ("Selbevio Unlimited is required");
+				Assert.DoesNotContain ("\"Now Playing\"", device.Screen ());
+			}
+		}
+	}
+}
