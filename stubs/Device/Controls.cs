@@ -51,7 +51,7 @@ namespace Device {
 			answers = Console.Out;
 			Console.SetOut (Console.Error);
 			Add ("screen", a => OnMain (Screen));
-			Add ("tap", a => OnMain (() => TapContextItem (a) ?? Tap (Find (a))));
+			Add ("tap", a => OnMain (() => TapContextItem (a) ?? TapActionBar (a) ?? Tap (Find (a))));
 			Add ("long-tap", a => OnMain (() => LongTap (Find (a))));
 			Add ("type", Type);
 			Add ("check", a => OnMain (() => Check (Find (a))));
@@ -61,6 +61,11 @@ namespace Device {
 			Add ("quit", a => "");
 			AddMenus ();
 			AddHome ();
+			AddIntents ();
+			AddConditions ();
+			AddCar ();
+			AddCast ();
+			AddKeys ();
 			new Thread (Read) { IsBackground = true, Name = "controls" }.Start ();
 		}
 
@@ -88,6 +93,9 @@ namespace Device {
 					Settle ();
 				} catch (Failure e) {
 					answer = "error: " + e.Message;
+				} catch (Exception e) {
+					Log.Error (TAG, "The command failed: " + e);
+					answer = "error: " + e.GetType ().Name + ": " + e.Message;
 				}
 				lock (answers) {
 					if (!string.IsNullOrEmpty (answer))
@@ -171,10 +179,17 @@ namespace Device {
 
 		// The screen
 
+		// The top activity of the platform's task (the app's own idea of its foreground activity where the
+		// platform keeps no task).
 		static Activity Foreground ()
 		{
 			var field = typeof (Activity).Assembly.GetType ("Android.App.ActivityThread").GetField ("task", BindingFlags.NonPublic | BindingFlags.Static);
-			var task = (List<Activity>) field.GetValue (null);
+			var task = field == null ? null : field.GetValue (null) as List<Activity>;
+			if (task == null) {
+				var app = Application.Context;
+				var foreground = app == null ? null : app.GetType ().GetProperty ("ForegroundActivity");
+				return foreground == null ? null : foreground.GetValue (app) as Activity;
+			}
 			lock (task) {
 				for (int i = task.Count - 1; i >= 0; i--)
 					if (!task [i].IsFinishing)
@@ -229,11 +244,18 @@ namespace Device {
 			return text.Length == 0 ? "home" : text.ToString ();
 		}
 
-		static void ActionBar (Activity activity, StringBuilder text)
+		static Android.Support.V7.App.ActionBar Bar (Activity activity)
 		{
 			var bar_activity = activity as Android.Support.V7.App.ActionBarActivity;
-			var bar = bar_activity?.SupportActionBar;
-			if (bar == null || !bar.IsShowing || (bar.Title == null && bar.Subtitle == null))
+			var bar = bar_activity == null ? null : bar_activity.SupportActionBar;
+			return bar != null && bar.IsShowing ? bar : null;
+		}
+
+		// The action bar: its title, then its tabs or its navigation list's rows.
+		static void ActionBar (Activity activity, StringBuilder text)
+		{
+			var bar = Bar (activity);
+			if (bar == null || (bar.Title == null && bar.Subtitle == null && bar.Tabs.Count == 0 && bar.List == null))
 				return;
 			text.Append ("  ActionBar");
 			if (bar.Title != null)
@@ -241,6 +263,53 @@ namespace Device {
 			if (bar.Subtitle != null)
 				text.Append (' ').Append (Quote (bar.Subtitle));
 			text.Append ('\n');
+			foreach (var tab in bar.Tabs)
+				text.Append ("    Tab ").Append (Quote (tab.Text ?? tab.ContentDescription ?? "")).Append (bar.SelectedNavigationIndex == tab.Position ? " selected\n" : "\n");
+			for (int i = 0; bar.List != null && i < Math.Min (bar.List.Count, MaxRows); i++) {
+				text.Append ("    navigation ").Append (i).Append (bar.SelectedNavigationIndex == i ? " selected" : "");
+				View item;
+				try {
+					item = bar.List.GetView (i, null, (ViewGroup) activity.Window.DecorView);
+				} catch (Exception e) {
+					Log.Error (TAG, "navigation " + i + " of " + bar.List.GetType ().Name + ": " + e);
+					text.Append (" (the adapter failed: ").Append (e.Message).Append (")\n");
+					continue;
+				}
+				text.Append ('\n');
+				foreach (var node in Nodes (item))
+					text.Append (' ', 2 * (node.Depth + 2)).Append (node.Line).Append ('\n');
+			}
+		}
+
+		// A tap on one of the action bar's tabs (by its text) or on a row of its navigation list selects it.
+		static string TapActionBar (string target)
+		{
+			target = Unquote (target.Trim ());
+			var activity = Foreground ();
+			var bar = activity == null || Dialog.Shown.Count > 0 ? null : Bar (activity);
+			if (bar == null)
+				return null;
+			foreach (var tab in bar.Tabs) {
+				if (string.Equals (tab.Text, target, StringComparison.OrdinalIgnoreCase) || string.Equals (tab.ContentDescription, target, StringComparison.OrdinalIgnoreCase)) {
+					bar.SetSelectedNavigationItem (tab.Position);
+					return "selected tab " + Quote (tab.Text ?? tab.ContentDescription);
+				}
+			}
+			for (int i = 0; bar.List != null && i < bar.List.Count; i++) {
+				View item;
+				try {
+					item = bar.List.GetView (i, null, (ViewGroup) activity.Window.DecorView);
+				} catch (Exception) {
+					continue;
+				}
+				foreach (var node in Nodes (item)) {
+					if (node.View != null && Matches (node.View, target, 1)) {
+						bar.SetSelectedNavigationItem (i);
+						return "selected navigation " + i;
+					}
+				}
+			}
+			return null;
 		}
 
 		static List<Node> Nodes (View root)
@@ -399,6 +468,12 @@ namespace Device {
 		{
 			if (!node.View.Enabled)
 				throw new Failure (node.Line + " is disabled");
+			// A spinner's rows are its drop-down: a tap picks one.
+			var spinner = node.List as AbsSpinner;
+			if (spinner != null) {
+				spinner.SetSelection (node.Row);
+				return "selected row " + node.Row;
+			}
 			for (View v = node.View; v != null; v = v.Parent as View) {
 				if (!v.Enabled)
 					break;
@@ -440,7 +515,8 @@ namespace Device {
 			return Describe (compound);
 		}
 
-		// type TARGET TEXT: the text replaces what the field holds.
+		// type TARGET TEXT: the text replaces what the field holds; a TEXT that ends in \n then presses the
+		// keyboard's action key (the field's imeOptions: Search in a search box).
 		static string Type (string args)
 		{
 			var words = Words (args);
@@ -457,7 +533,10 @@ namespace Device {
 				if (!field.Enabled)
 					throw new Failure (Describe (field) + " is disabled");
 				field.RequestFocus ();
-				field.Text = text;
+				bool action_key = text.EndsWith ("\\n");
+				field.Text = action_key ? text.Substring (0, text.Length - 2) : text;
+				if (action_key)
+					field.OnEditorAction (field.ImeOptions);
 				return Describe (field);
 			});
 		}
@@ -500,7 +579,8 @@ namespace Device {
 			return Screen ();
 		}
 
-		// wait SECONDS, or wait TEXT [SECONDS] (10 s unless given): until the screen shows the text.
+		// wait SECONDS, or wait TEXT [SECONDS] (10 s unless given): until the screen shows the text (quotes
+		// and all: wait "Home" waits for a view whose text is Home).
 		static string Wait (string args)
 		{
 			var words = Words (args);
@@ -515,7 +595,7 @@ namespace Device {
 				text = args.Substring (0, args.LastIndexOf (' '));
 			else
 				seconds = 10;
-			text = Unquote (text.Trim ());
+			text = text.Trim ();
 			if (text.Length == 0)
 				throw new Failure ("usage: wait TEXT [SECONDS] | wait SECONDS");
 			var until = DateTime.UtcNow.AddSeconds (seconds);
@@ -530,7 +610,7 @@ namespace Device {
 				}
 				if (DateTime.UtcNow > until)
 					throw new Failure ("\"" + text + "\" not shown after " + seconds + " s");
-				Thread.Sleep (100);
+				Thread.Sleep (200);
 			}
 		}
 	}
