@@ -31,7 +31,8 @@ namespace Selbevio.Tests
 	}
 
 	/// <summary>
-	/// Downloads to the phone and the home screen's widgets, as ann uses them.
+	/// Downloads to the phone, the home screen's widgets, and other apps calling the app, with ann
+	/// signed in.
 	/// </summary>
 	public class DownloadsTests : IClassFixture<AnnsDevice>
 	{
@@ -100,6 +101,101 @@ namespace Selbevio.Tests
 
 			device.Send ("tap-widget widget_placeholder_overlay");
 			device.WaitFor ("activity MainActivity");
+		}
+
+		static void WaitForLog (DeviceSession device, string text, int seconds = 30)
+		{
+			var until = DateTime.UtcNow.AddSeconds (seconds);
+			while (!device.DeviceLog.Contains (text) && DateTime.UtcNow < until) {
+				Thread.Sleep (200);
+			}
+			Assert.Contains (text, device.DeviceLog);
+		}
+
+		/// <summary>
+		/// The search suggestions provider, queried as the system search does: the server's
+		/// suggestions for a signed-in user, nothing for a signed-out one.
+		/// </summary>
+		[Fact]
+		public void SearchProviderSuggestsOnlyWhenSignedIn ()
+		{
+			var rows = fixture.Device.Send ("query content://com.selbevio.android.ui.SearchSuggestions/search_suggest_query/Harbour");
+			Assert.Contains ("suggest_text_1=\"Harbour Lights\" suggest_text_2=\"Album\"", rows);
+			Assert.Contains ("suggest_intent_data_id=\"a2\"", rows);
+
+			using (var signed_out = new DeviceSession ()) {
+				signed_out.WaitFor ("#signin_button");
+				rows = signed_out.Send ("query content://com.selbevio.android.ui.SearchSuggestions/search_suggest_query/Harbour");
+				Assert.StartsWith ("columns _id suggest_text_1", rows);
+				Assert.DoesNotContain ("row ", rows);
+			}
+		}
+
+		/// <summary>
+		/// A partner app binds the exported master service and asks who is signed in; the app
+		/// told other apps of the sign-in by its UserSignedIn broadcast.
+		/// </summary>
+		[Fact]
+		public void PartnerAppGetsTheSignedInUser ()
+		{
+			var device = fixture.Device;
+			Assert.Equal ("\"ann\"\n", device.Send ("bind com.selbevio.android.api.services.ISelbevioService GetUsername"));
+			int.Parse (device.Send ("bind com.selbevio.android.api.services.ISelbevioService GetUserSubscriptionType").Trim ());
+			Assert.Contains ("Broadcast Intent { act=com.selbevio.android.intent.broadcast.UserSignedIn }", device.DeviceLog);
+		}
+
+		/// <summary>
+		/// Another app asks ann to authorize it: the screen names the app (applicationMetadata);
+		/// Allow returns the app's OAuth 1.0a token and secret, Deny returns nothing.
+		/// </summary>
+		[Fact]
+		public void ThirdPartyAppIsAuthorizedOnlyOnAllow ()
+		{
+			var device = fixture.Device;
+			const string authorize = "am start -a com.selbevio.android.ui.AUTHORIZE_THIRD_PARTY_APP -e extra.appkey party-mix-key -e extra.appsecret party-mix-secret";
+			device.Send (authorize);
+			Assert.Contains ("The application \\\"Party Mix\\\" would like to access your Selbevio account.", device.WaitFor ("would like to access your Selbevio account"));
+			device.Send ("tap Allow");
+			WaitForLog (device, "Result of OAuthAuthorizationActivity to the calling app: 100 extra.appkey=");
+			Assert.Matches ("calling app: 100 extra.appkey=[0-9a-f]+ extra.appsecret=[0-9a-f]+", device.DeviceLog);
+			Assert.Contains ("s1 granted party-mix-key an access token", device.ServerLog);
+
+			device.Send (authorize);
+			device.WaitFor ("would like to access your Selbevio account");
+			device.Send ("tap Deny");
+			WaitForLog (device, "Result of OAuthAuthorizationActivity to the calling app: 101\n");
+		}
+
+		/// <summary>
+		/// Artwork by object key, opened as a widget or notification opens it: the images provider of
+		/// the app's process and that of the player process.
+		/// </summary>
+		[Fact]
+		public void ImagesProvidersOpenArtworkByKey ()
+		{
+			var device = fixture.Device;
+			foreach (var authority in new [] { "com.selbevio.android.ui.Images", "com.selbevio.android.ui.Images.BG" }) {
+				var size = device.Send ("open content://" + authority + "/?key=a1&width=64&height=64");
+				Assert.Matches ("^[1-9][0-9]* bytes", size);
+			}
+			Assert.Contains ("[:remote] I/SELBEVIO: [SelbevioImagesProvider.BG]", device.DeviceLog);
+		}
+
+		/// <summary>
+		/// The legacy home activity's name still starts the app: it relaunches the launcher.
+		/// </summary>
+		[Fact]
+		public void LegacyHomeActivityRelaunchesTheLauncher ()
+		{
+			var device = fixture.Device;
+			var before = device.DeviceLog.Length;
+			device.Send ("am start -n com.selbevio.android.ui/com.selbevio.android.ui.HomeActivity");
+			var until = DateTime.UtcNow.AddSeconds (30);
+			while (!device.DeviceLog.Substring (before).Contains ("OnResume: MainActivity") && DateTime.UtcNow < until) {
+				Thread.Sleep (200);
+			}
+			Assert.Contains ("Old home activity started. Redirecting to new main", device.DeviceLog.Substring (before));
+			Assert.Contains ("OnResume: MainActivity", device.DeviceLog.Substring (before));
 		}
 	}
 }

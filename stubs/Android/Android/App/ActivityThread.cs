@@ -343,6 +343,19 @@ namespace Android.App {
 		}
 
 		// Takes the activity out of the task; the one below comes back when the top one goes.
+		// An activity another app started ends with a result: what that app, had it asked for one,
+		// gets back (the code and the extras).
+		static void LogResultToOtherApp (Activity activity)
+		{
+			var extras = new System.Text.StringBuilder ();
+			var bundle = activity.ResultData == null ? null : activity.ResultData.Extras;
+			if (bundle != null) {
+				foreach (string key in bundle.KeySet ())
+					extras.Append (' ').Append (key).Append ('=').Append ((object) bundle.GetString (key) ?? bundle.Get (key));
+			}
+			Android.Util.Log.Info ("ActivityManager", "Result of " + activity.GetType ().Name + " to the calling app: " + (int) activity.ResultCode + extras);
+		}
+
 		static void Finish (Activity activity, bool resumeNext)
 		{
 			int index = task.IndexOf (activity);
@@ -355,6 +368,8 @@ namespace Android.App {
 			Activity next = Top;
 			if (activity.ResultTo != null && task.Contains (activity.ResultTo))
 				activity.ResultTo.DispatchActivityResult (activity.RequestCode, activity.ResultCode, activity.ResultData);
+			else if (activity.ResultTo == null && (activity.ResultCode != Result.Canceled || activity.ResultData != null))
+				LogResultToOtherApp (activity);
 			if (resumeNext && was_top && next != null)
 				next.PerformResume ();
 			activity.PerformStop ();
