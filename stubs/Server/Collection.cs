@@ -145,7 +145,7 @@ namespace Server {
 			return Ok (new JsonObject {
 				["version"] = (int?) me ["libraryVersion"] ?? 0,
 				["favoritesKeys"] = SetOf (me, "favorites").DeepClone (),
-				["syncedKeys"] = SetOf (me, "synced").DeepClone ()
+				["syncedKeys"] = Array (OfflineObjects (me, "synced").Select (Key))
 			});
 		}
 
@@ -153,7 +153,7 @@ namespace Server {
 		{
 			var result = new JsonObject { ["version"] = (int?) me ["libraryVersion"] ?? 0 };
 			foreach (var name in KeysParam ("setTypes"))
-				result [name] = new JsonObject { ["keys"] = SetOf (me, name).DeepClone () };
+				result [name] = new JsonObject { ["keys"] = name == "limitedDownloads" ? Array (OfflineObjects (me, name).Select (Key)) : SetOf (me, name).DeepClone () };
 			return Ok (result);
 		}
 

@@ -70,6 +70,12 @@ namespace Selbevio.Android.Fragments
 			if (list != null) {
 				AddHeaderViews (list, false);
 			}
+
+			// The switcher starts on its first child, the grid, which every scope but Artists
+			// shows; the list the base class found takes over only when SetCurrentScope switches.
+			if (grid != null) {
+				AdapterView = grid;
+			}
 			
 			var empty_layout = view.FindViewById<FrameLayout> (Resource.Id.empty_layout);
 			if (empty_layout != null) {
