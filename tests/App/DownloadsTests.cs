@@ -75,6 +75,16 @@ namespace Selbevio.Tests
 			Assert.All (tracks, t => Assert.True (new FileInfo (t).Length > 0));
 			Assert.Contains ("addToSynced", device.ServerLog);
 			Assert.Contains ("Finished downloading audio for t5 from source a2", device.DeviceLog);
+
+			// The downloads screen lists the album, and by artist its artist; the sync manager
+			// tells the sync is done.
+			device.Send ("drawer");
+			device.Send ("tap Downloads");
+			device.WaitFor ("\"Harbour Lights\"");
+			device.Send ("tap Albums & Songs");
+			device.WaitFor ("#list_item_primary_textview \"The Quiet Hours\"");
+			device.Send ("tap Check Progress");
+			device.WaitFor ("#header_primary \"Download complete\"");
 		}
 
 		/// <summary>
