@@ -1,4 +1,4 @@
-// Stand-in of the Selbevio web service: the OAuth2 token endpoint (/oauth2/token: password, refresh_token and
+// Stand-in of the Selbevio web service: the OAuth2 token endpoint (/oauth2/token: password, facebook_token, refresh_token and
 // client_credentials grants) and the API (/api/1/..., dispatched on the form field "method") over plain HTTP
 // on 127.0.0.1. Accounts and catalogue come from a JSON data file; the tokens are its own, random, and each
 // API call must carry a known, unexpired one (else 401). Answers use the service's envelope:
@@ -81,12 +81,15 @@ namespace Server {
 				}
 				form ["method"] ??= path.StartsWith ("/api/1/") && path.Length > 7 ? path.Substring (7) : null;
 				host = context.Request.Headers ["Host"] ?? context.Request.Url.Authority;
+				if (Route (context, form))
+					return;
 				if (path == "/oauth2/token") {
 					(status, body) = Token (form);
 				} else if (path.StartsWith ("/api/1/")) {
-					(status, body) = Api (form, context.Request.Headers ["Authorization"]);
 					var maintenance = data ["maintenance"] as JsonObject;
-					if (maintenance != null) {
+					if (maintenance == null) {
+						(status, body) = Api (form, context.Request.Headers ["Authorization"]);
+					} else {
 						context.Response.Headers ["X-Maintenance-Mode"] = (string) maintenance ["mode"];
 						context.Response.Headers ["X-Maintenance-Expected-Completion"] = (string) maintenance ["expectedCompletion"] ?? "";
 						// Not 503: the app's HTTP client retries that after a blocking wait.
@@ -99,6 +102,7 @@ namespace Server {
 				} else {
 					(status, body) = (400, Error (400, "no such address: " + path));
 				}
+				Echo (form, context.Request.Headers ["Authorization"], status, body);
 				Console.Error.WriteLine ("Server: {0} {1} -> {2}", path, form ["method"] ?? form ["grant_type"], status);
 			} catch (Exception e) {
 				Console.Error.WriteLine ("Server: " + e);
@@ -117,10 +121,16 @@ namespace Server {
 			JsonObject user;
 			switch (form ["grant_type"]) {
 			case "password":
-				user = Users ().FirstOrDefault (u => String.Equals ((string) u ["email"], form ["username"], StringComparison.OrdinalIgnoreCase)
-					|| (string) u ["username"] == form ["username"]);
+				lock (data)
+					user = Users ().FirstOrDefault (u => String.Equals ((string) u ["email"], form ["username"], StringComparison.OrdinalIgnoreCase)
+						|| (string) u ["username"] == form ["username"]);
 				if (user == null || (string) user ["password"] != form ["password"])
 					return (400, OAuthError ("invalid_grant", "incorrect username or password"));
+				break;
+			case "facebook_token":
+				user = FacebookUser (form ["facebook_token"]);
+				if (user == null)
+					return (400, OAuthError ("facebook_user_not_found", "no account is joined to this Facebook login"));
 				break;
 			case "refresh_token":
 				if (form ["refresh_token"] == null || !refresh_tokens.TryRemove (form ["refresh_token"], out user))
@@ -173,17 +183,25 @@ namespace Server {
 			case "currentUser":
 				return Ok (CurrentUser (user));
 			case "registerDevice":
-				if (String.IsNullOrEmpty (form ["deviceId"]))
-					return (400, Error (400, "registerDevice: no deviceId"));
-				devices.GetOrAdd ((string) user ["key"], k => new ConcurrentDictionary<string, bool> ()) [form ["deviceId"]] = true;
-				return Ok (JsonValue.Create (true));
+				return RegisterDevice (user, form);
 			case "updateDevice":
-				return Ok (JsonValue.Create (true));
+				return UpdateDevice (user, form);
 			case "publishEvents":
-				// The app's usage reports: kept in the log, nothing more.
-				var events = JsonNode.Parse (form ["events"] ?? "[]").AsArray ();
-				Console.Error.WriteLine ("Server: {0} event(s) from {1}", events.Count, (string) user ["key"]);
-				return Ok (JsonValue.Create (true));
+				return PublishEvents (user, form);
+			case "uploadEvents":
+				return UploadEvents (user, form);
+			case "getPlaybackInfo":
+				return PlaybackInfo (user, form);
+			case "getAdInfo":
+				return AdInfo (user);
+			case "pubsubInfo":
+				return PubSubInfo (user);
+			case "getLiveRadioStreamHistory":
+				return LiveRadioStreamHistory (form);
+			case "matchTrack":
+				return MatchTrack (form);
+			case "startLiveSession":
+				return StartLiveSession (user, form);
 			case "submitAppLog":
 				// A crash or diagnostic log the app sends in: kept in this log.
 				Console.Error.WriteLine ("Server: app log from {0} ({1}), {2} chars", (string) user ["key"], form ["appName"], (form ["log"] ?? "").Length);
@@ -210,8 +228,6 @@ namespace Server {
 				}
 			case "get": return Get ();
 			case "getObjectFromUrl": return GetObjectFromUrl ();
-			case "getObjectFromShortCode": return GetObjectFromShortCode ();
-			case "resolveAffiliateLink": return ResolveAffiliateLink ();
 			case "getAlbumsForArtist": return GetAlbumsForArtist ();
 			case "getTracksForArtist": return GetTracksForArtist ();
 			case "getRelatedArtists": return ArtistKeys ("relatedArtists");
@@ -219,38 +235,28 @@ namespace Server {
 			case "getInfluencedArtists": return ArtistKeys ("influencedArtists");
 			case "getAlbumsForLabel": return GetAlbumsForLabel ();
 			case "getArtistsForLabel": return GetArtistsForLabel ();
-			case "getAlbumsByUPC": return ByField ("a", "upc");
-			case "getTracksByISRC": return ByField ("t", "isrc");
 			case "getTopCharts": return GetTopCharts ();
-			case "getNewReleases": return Ok (Page (NewReleases ()));
 			case "getNewReleasesStationAndAlbums": return GetNewReleasesStationAndAlbums ();
 			case "getHeavyRotation": return GetHeavyRotation ();
 			case "getKeepListening": return GetKeepListening ();
 			case "getRecommendations": return GetRecommendations ();
-			case "getMoreRecommendations": return GetRecommendations ();
 			case "getMusicFeed": return GetMusicFeed ();
 			case "getInitialMusicFeed": return GetMusicFeed ();
 			case "getTopics": return Ok (Page (Objects ("tpc")));
-			case "getTopicItems": return GetTopicItems ();
 			case "getPlaylistsContainingAlbum": return GetPlaylistsContainingAlbum ();
 			case "getOnboardingArtistSuggestions": return Ok (Page (ByPlayCount (Objects ("r"))));
 			case "getOnboardingStationSuggestions": return Ok (Page (Objects ("gr")));
 			case "search": return Search ();
 			case "searchSuggestions": return Search ();
-			case "stationsSearchSuggestions": return Search ();
-			case "splitSearch": return SplitSearch ();
 			case "getRecentConsumers": return GetRecentConsumers ();
 			case "getPlayHistory": return GetPlayHistory ();
 			case "getStations": return GetStations ();
 			case "getFriendAndTastemakerStations": return GetFriendAndTastemakerStations ();
 			case "getGenreStations": return GetGenreStations ();
-			case "getRelatedStations": return GetRelatedStations ();
 			case "generateStation": return GenerateStation ();
 			case "steerStation": return SteerStation ();
 			case "voteForTrackOnStation": return Vote ("station_key", "track_key");
 			case "voteForItemOnStation": return Vote ("stationKey", "itemKey");
-			case "banArtist": return BanArtist (true);
-			case "unbanArtist": return BanArtist (false);
 			case "getAlbumsInCollection": return GetAlbumsInCollection ();
 			case "getArtistsInCollection": return GetArtistsInCollection ();
 			case "getCollectionAlbumKeys": return GetCollectionAlbumKeys ();
@@ -262,11 +268,7 @@ namespace Server {
 			case "removeFromFavorites": return ChangeSet ("favorites", false);
 			case "addToSynced": return ChangeSet ("synced", true);
 			case "removeFromSynced": return ChangeSet ("synced", false);
-			case "addToSetType": return ChangeSet (Param ("setType"), true);
-			case "removeFromSetType": return ChangeSet (Param ("setType"), false);
 			case "resetSetType": return ResetSetType ();
-			case "getSetTypeContents": return Ok (Page (SetObjects (me, Param ("setType"))));
-			case "getSynced": return Ok (Page (SetObjects (User (), "synced")));
 			case "addToLimitedDownloads": return AddToLimitedDownloads ();
 			case "getKeysInFavoritesAndSynced": return GetKeysInFavoritesAndSynced ();
 			case "getKeysInSetTypes": return GetKeysInSetTypes ();
@@ -282,7 +284,6 @@ namespace Server {
 			case "setPlaylistFields": return SetPlaylistFields ();
 			case "setPlaylistCollaborationMode": return SetPlaylistField ("collaborationMode", "mode");
 			case "setPlaylistPublished": return SetPlaylistField ("isPublished", "published");
-			case "setPlaylistCollaborating": return SetPlaylistCollaborating ();
 			case "setPlaylistArtwork": return SetPicture (Editable (Param ("playlist")));
 			case "deletePlaylist": return DeletePlaylist ();
 			case "addFriend": return Follow (true);
@@ -292,25 +293,19 @@ namespace Server {
 			case "getFollowSuggestions": return GetFollowSuggestions ();
 			case "searchFollowers": return SearchFollowers ();
 			case "getActivityStream": return GetActivityStream ();
-			case "getComments": return Ok (Page (CommentsOn (Param ("object"))));
 			case "createComment": return CreateComment ();
 			case "like": return Like (true);
 			case "unlike": return Like (false);
 			case "shareItem": return ShareItem ();
 			case "createArtistAffiliateLink": return CreateArtistAffiliateLink ();
 			case "getNotifications": return GetNotifications ();
-			case "getNotificationsCount": return Ok (JsonValue.Create (Notifications ().Count ()));
 			case "getDeviceNotificationSettings": return GetDeviceNotificationSettings ();
 			case "updateDeviceNotificationSettings": return UpdateDeviceNotificationSettings ();
-			case "registerPushDevice": return Ok (JsonValue.Create (true));
-			case "findUser": return FindUser ();
 			case "setUserInfo": return SetUserInfo ();
 			case "changeEmail": return ChangeEmail ();
 			case "changePassword": return ChangePassword ();
-			case "forgotPassword": return ForgotPassword ();
 			case "savePref": return SavePref ();
 			case "setUserTOSVersion": return SetUserTOSVersion ();
-			case "getTOSVersion": return Ok (data ["clientDefaultSettings"]["tosVersion"].DeepClone ());
 			case "checkEmailAddress": return CheckEmailAddress ();
 			case "checkInviteAllowed": return Ok (new JsonObject { ["allowed"] = (bool?) data ["inviteAllowed"] ?? true });
 			case "letMeKnowWhenSelbevioIsAvailable": return LetMeKnow ();
@@ -321,24 +316,22 @@ namespace Server {
 			case "connectTwitter": return Connect ("hasTwitter");
 			case "applicationMetadata": return ApplicationMetadata ();
 			case "updateActivePlayer": return UpdateActivePlayer ();
-			case "startLiveSession": return Ok (new JsonObject { ["sessionId"] = NewToken () });
 			case "generateMobileSubscribeLink": return Ok (new JsonObject { ["url"] = "/account/subscribe/?type=" + Uri.EscapeDataString (Param ("subscriptionType") ?? "unlimited") });
 			case "createMobileTrial": return NotGranted ();
 			case "applyRedemptionCode": return NotGranted ();
 			case "setCarrierSubscription": return NotGranted ();
-			case "setAppStoreSubscription": return NotGranted ();
 			default:
 				return (400, Error (400, "unknown method: " + method));
 			}
 		}
 
 		// The account as the client sees it: the data file's fields but the password and what the server
-		// keeps to itself, with its counts computed; the licence state is the data's.
+		// keeps to itself, with its counts and registered devices; the licence state is the data's.
 		static JsonObject CurrentUser (JsonObject user)
 		{
 			var result = Expand (user);
 			result ["email"] = user ["email"]?.DeepClone ();
-			result ["activeDevices"] = new JsonArray ();
+			result ["activeDevices"] = Array (devices.TryGetValue ((string) user ["key"], out var registered) ? registered.Keys : new string [0]);
 			result ["prefs"] ??= new JsonObject ();
 			result ["features"] ??= new JsonObject ();
 			result ["libraryVersion"] = (int?) user ["libraryVersion"] ?? 0;

@@ -43,6 +43,14 @@ namespace Android.OS {
 			return map.TryGetValue (key, out value) && value is T ? (T) value : defaultValue;
 		}
 
+		// The value as it is kept, for a parcel to another process.
+		internal object GetValue (string key)
+		{
+			object value;
+			map.TryGetValue (key, out value);
+			return value;
+		}
+
 		internal void Put (string key, object value)
 		{
 			map [key] = value;
@@ -86,6 +94,11 @@ namespace Android.OS {
 		public byte[] GetByteArray (string key)
 		{
 			return Get<byte[]> (key, null);
+		}
+
+		public void PutIntArray (string key, int[] value)
+		{
+			map [key] = value;
 		}
 
 		public void PutByteArray (string key, byte[] value)
