@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Threading;
+using Xunit;
+
+namespace Selbevio.Tests
+{
+	/// <summary>
+	/// Playback as a subscriber plays it: from a tap on a screen, through the player process, to
+	/// sound in the device's speaker (the WAV file the native audio stand-in plays into).
+	/// </summary>
+	public class PlaybackTests
+	{
+		/// <summary>
+		/// Non-silent samples the speaker has played so far (16-bit PCM after the WAV header).
+		/// </summary>
+		public static int SoundSamples (DeviceSession device, string speaker = "speaker.wav")
+		{
+			byte [] wav;
+			try {
+				using (var file = new FileStream (Path.Combine (device.DataFolder, speaker), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
+					wav = new byte [file.Length];
+					file.Read (wav, 0, wav.Length);
+				}
+			} catch (FileNotFoundException) {
+				return 0;
+			}
+			int count = 0;
+			for (int i = 44; i + 1 < wav.Length; i += 2) {
+				if (Math.Abs ((short) (wav [i] | wav [i + 1] << 8)) > 100) {
+					count++;
+				}
+			}
+			return count;
+		}
+
+		public static void WaitForSound (DeviceSession device, int atLeast, string speaker = "speaker.wav")
+		{
+			var until = DateTime.UtcNow.AddSeconds (30);
+			while (SoundSamples (device, speaker) < atLeast) {
+				Assert.True (DateTime.UtcNow < until, "no sound in " + speaker + "; the device's log:\n" + device.DeviceLog);
+				Thread.Sleep (100);
+			}
+		}
+
+		/// <summary>Opens the album from the home screen and taps one of its tracks.</summary>
+		public static void PlayFromAlbum (DeviceSession device, string album, string track)
+		{
+			device.WaitFor (album, 60);
+			device.Send ("tap " + album);
+			device.WaitFor ("\"" + track + "\"");
+			device.Send ("tap " + track);
+		}
+
+		[Fact]
+		public void TappingATrackPlaysIt ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				PlayFromAlbum (device, "Low Light", "Morning");
+				device.WaitFor ("#footer_track_name \"Morning\"");
+				WaitForSound (device, 10000);
+				Assert.Contains ("getPlaybackInfo", device.ServerLog);
+			}
+		}
+
+		[Fact]
+		public void PauseStopsTheSoundAndNextPlaysTheNextTrack ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				PlayFromAlbum (device, "Low Light", "Morning");
+				WaitForSound (device, 10000);
+
+				device.Send ("tap footer_button_play");
+				Thread.Sleep (500);
+				int paused = SoundSamples (device);
+				Thread.Sleep (1000);
+				Assert.Equal (paused, SoundSamples (device));
+
+				device.Send ("tap footer_button_next");
+				device.WaitFor ("#footer_track_name \"Evening\"");
+				WaitForSound (device, paused + 10000);
+			}
+		}
+	}
+}
