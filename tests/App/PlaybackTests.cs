@@ -81,5 +81,16 @@ namespace Selbevio.Tests
 				WaitForSound (device, paused + 10000);
 			}
 		}
+
+		[Fact]
+		public void AFreeRadioListenersRequestBecomesAStation ()
+		{
+			using (var device = new DeviceSession (email: "bob@example.org", password: "bob-secret")) {
+				PlayFromAlbum (device, "Low Light", "Morning");
+				device.WaitFor ("#upgrade_title \"We've started a station.\"");
+				WaitForSound (device, 10000);
+				Assert.Contains ("Transforming a1 to rr1 because Free Radio", device.DeviceLog);
+			}
+		}
 	}
 }
