@@ -92,5 +92,29 @@ namespace Selbevio.Tests
 				Assert.Contains ("Transforming a1 to rr1 because Free Radio", device.DeviceLog);
 			}
 		}
+
+		[Fact]
+		public void ALiveStationPlaysWithWhatIsOnAir ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("drawer");
+				device.Send ("tap Stations");
+				device.WaitFor ("New this spring");
+				device.Send ("tap Indie Radio, Northern Static Radio, Static 101");
+				device.WaitFor ("Static 101");
+				device.Send ("tap Static 101");
+				device.WaitFor ("\"Live Station\"");
+				device.Send ("tap play_button");
+				WaitForSound (device, 10000, "speaker-mediaplayer.wav");
+				// The footer turns from the station to the track on air, as its cue point tells.
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!System.Text.RegularExpressions.Regex.IsMatch (device.Screen (), "#footer_artist_name \"(The Quiet Hours|Northern Static|Mira Vale)\"")) {
+					Assert.True (DateTime.UtcNow < until, "no track on air in the footer");
+					Thread.Sleep (200);
+				}
+				Assert.Contains ("GET /live/STATIC101/cue", device.ServerLog);
+			}
+		}
 	}
 }
