@@ -116,5 +116,27 @@ namespace Selbevio.Tests
 				Assert.Contains ("GET /live/STATIC101/cue", device.ServerLog);
 			}
 		}
+
+		[Fact]
+		public void TheNowPlayingNotificationSkipsAndPauses ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("tap Low Light");
+				device.WaitFor ("\"Morning\"");
+				device.Send ("tap play_button");
+				WaitForSound (device, 10000);
+				Assert.Contains ("\"Morning - The Quiet Hours\"", device.Send ("notifications"));
+
+				device.Send ("tap-notification notification_small_skip");
+				device.WaitFor ("#footer_track_name \"Evening\"");
+				WaitForSound (device, SoundSamples (device) + 10000);
+				device.Send ("tap-notification notification_small_play");
+				Thread.Sleep (500);
+				int paused = SoundSamples (device);
+				Thread.Sleep (1000);
+				Assert.Equal (paused, SoundSamples (device));
+			}
+		}
 	}
 }
