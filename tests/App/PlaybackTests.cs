@@ -27,7 +27,7 @@ namespace Selbevio.Tests
 			}
 			int count = 0;
 			for (int i = 44; i + 1 < wav.Length; i += 2) {
-				if (Math.Abs ((short) (wav [i] | wav [i + 1] << 8)) > 100) {
+				if (Math.Abs ((int) (short) (wav [i] | wav [i + 1] << 8)) > 100) {
 					count++;
 				}
 			}
@@ -136,6 +136,28 @@ namespace Selbevio.Tests
 				int paused = SoundSamples (device);
 				Thread.Sleep (1000);
 				Assert.Equal (paused, SoundSamples (device));
+			}
+		}
+
+		[Fact]
+		public void APlayIsReportedToTheServer ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				PlayFromAlbum (device, "Low Light", "Morning");
+				// A play counts once it has gone on for two seconds; skipping ends it.
+				WaitForSound (device, 44100 * 2 * 3);
+				device.Send ("tap footer_button_next");
+				device.WaitFor ("#footer_track_name \"Evening\"");
+				var until = DateTime.UtcNow.AddSeconds (30);
+				string events;
+				using (var http = new System.Net.Http.HttpClient ()) {
+					while (!(events = http.GetStringAsync ("http://" + device.ServerAddress + "/debug/events?user=s1").Result).Contains ("\"method\":\"uploadEvents\"")) {
+						Assert.True (DateTime.UtcNow < until, "no play reported: " + events);
+						Thread.Sleep (200);
+					}
+				}
+				Assert.Contains ("\"key\":\"t1\"", events);
+				Assert.Contains ("\"type\":\"skip\"", events);
 			}
 		}
 	}
