@@ -71,10 +71,8 @@ namespace Selbevio.Tests
 				WaitForSound (device, 10000);
 
 				device.Send ("tap footer_button_play");
-				Thread.Sleep (500);
+				AssertSilent (device);
 				int paused = SoundSamples (device);
-				Thread.Sleep (1000);
-				Assert.Equal (paused, SoundSamples (device));
 
 				device.Send ("tap footer_button_next");
 				device.WaitFor ("#footer_track_name \"Evening\"");
@@ -132,10 +130,7 @@ namespace Selbevio.Tests
 				device.WaitFor ("#footer_track_name \"Evening\"");
 				WaitForSound (device, SoundSamples (device) + 10000);
 				device.Send ("tap-notification notification_small_play");
-				Thread.Sleep (500);
-				int paused = SoundSamples (device);
-				Thread.Sleep (1000);
-				Assert.Equal (paused, SoundSamples (device));
+				AssertSilent (device);
 			}
 		}
 
@@ -158,6 +153,37 @@ namespace Selbevio.Tests
 				}
 				Assert.Contains ("\"key\":\"t1\"", events);
 				Assert.Contains ("\"type\":\"skip\"", events);
+			}
+		}
+
+		static void AssertSilent (DeviceSession device)
+		{
+			Thread.Sleep (500);
+			int paused = SoundSamples (device);
+			Thread.Sleep (1000);
+			Assert.Equal (paused, SoundSamples (device));
+		}
+
+		[Fact]
+		public void AHeadsetUnplugAndACallPausePlayback ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("tap Low Light");
+				device.WaitFor ("\"Morning\"");
+				device.Send ("tap play_button");
+				WaitForSound (device, 10000);
+
+				device.Send ("unplug");
+				AssertSilent (device);
+				device.Send ("tap footer_button_play");
+				WaitForSound (device, SoundSamples (device) + 10000);
+
+				// A call takes the audio focus while it rings; playback goes on after it.
+				device.Send ("call ringing");
+				AssertSilent (device);
+				device.Send ("call idle");
+				WaitForSound (device, SoundSamples (device) + 10000);
 			}
 		}
 	}

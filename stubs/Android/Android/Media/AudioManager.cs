@@ -78,6 +78,7 @@ namespace Android.Media {
 		// later and on another thread, as a device tells it from its main loop.
 		public virtual AudioFocusRequest RequestAudioFocus (IOnAudioFocusChangeListener l, Stream streamType, AudioFocus durationHint)
 		{
+			Android.Telephony.TelephonyManager.FollowDeviceCalls ();
 			IOnAudioFocusChangeListener previous;
 			lock (sync) {
 				previous = focus_owner;
