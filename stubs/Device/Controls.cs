@@ -63,6 +63,9 @@ namespace Device {
 			AddHome ();
 			AddIntents ();
 			AddConditions ();
+			AddCar ();
+			AddCast ();
+			AddKeys ();
 			new Thread (Read) { IsBackground = true, Name = "controls" }.Start ();
 		}
 
