@@ -186,5 +186,51 @@ namespace Selbevio.Tests
 				WaitForSound (device, SoundSamples (device) + 10000);
 			}
 		}
+
+		[Fact]
+		public void AStationPlaysFromItsScreen ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("drawer");
+				device.Send ("tap Stations");
+				device.WaitFor ("New this spring");
+				device.Send ("tap Indie Radio, Northern Static Radio, Static 101");
+				device.WaitFor ("\"Indie Radio\"");
+				device.Send ("tap Indie Radio");
+				device.WaitFor ("\"Station\"");
+				device.Send ("tap play_button");
+				WaitForSound (device, 10000);
+				Assert.Contains ("generateStation", device.ServerLog);
+			}
+		}
+
+		static void CheckGapless (DeviceSession device)
+		{
+			device.WaitFor ("Low Light", 60);
+			device.Send ("drawer");
+			device.Send ("tap Settings");
+			device.WaitFor ("#gapless_switch unchecked");
+			device.Send ("check gapless_switch");
+		}
+
+		[Fact]
+		public void GaplessReachesThePlayerAndIsRefusedToAFreeListener ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				CheckGapless (device);
+				device.WaitFor ("#gapless_switch checked");
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!device.DeviceLog.Contains ("[:remote] I/SELBEVIO: [AndroidPlayerBackend.BG] MainThread: Recreating audio players in Gapless playback mode")) {
+					Assert.True (DateTime.UtcNow < until, "the player process was not told");
+					Thread.Sleep (200);
+				}
+			}
+			using (var device = new DeviceSession (email: "bob@example.org", password: "bob-secret")) {
+				CheckGapless (device);
+				device.WaitFor ("Upgrade to turn on gapless playback.");
+				Assert.Contains ("#gapless_switch unchecked", device.Screen ());
+			}
+		}
 	}
 }
