@@ -64,7 +64,7 @@ namespace Selbevio.Tests
 		}
 
 		[Fact]
-		public void PauseStopsTheSoundAndNextPlaysTheNextTrack ()
+		public void PauseStopsTheSoundNextAndPreviousChangeTheTrack ()
 		{
 			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
 				PlayFromAlbum (device, "Low Light", "Morning");
@@ -77,6 +77,8 @@ namespace Selbevio.Tests
 				device.Send ("tap footer_button_next");
 				device.WaitFor ("#footer_track_name \"Evening\"");
 				WaitForSound (device, paused + 10000);
+				device.Send ("tap footer_button_prev");
+				device.WaitFor ("#footer_track_name \"Morning\"");
 			}
 		}
 
