@@ -527,6 +527,15 @@ namespace Device {
 			rest = rest.StartsWith ("\"") ? rest.Substring (rest.IndexOf ('"', 1) + 1) : rest.Substring (target.Length);
 			string text = Unquote (rest.Trim ());
 			return OnMain (() => {
+				// On a seek bar, the text is the progress its thumb is dragged to.
+				var seek_bar = Find (target).View as SeekBar;
+				if (seek_bar != null) {
+					int progress;
+					if (!int.TryParse (text, out progress))
+						throw new Failure ("usage: type SEEKBAR PROGRESS");
+					seek_bar.Drag (progress);
+					return Describe (seek_bar);
+				}
 				var field = Find (target).View as EditText;
 				if (field == null)
 					throw new Failure ("\"" + target + "\" is no text field");

@@ -234,5 +234,25 @@ namespace Selbevio.Tests
 				Assert.Contains ("#gapless_switch unchecked", device.Screen ());
 			}
 		}
+
+		[Fact]
+		public void DraggingTheSeekBarSeeksInThePlayer ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("tap Low Light");
+				device.WaitFor ("\"Morning\"");
+				device.Send ("tap play_button");
+				WaitForSound (device, 10000);
+				// One hundredth of the track's 3:21.
+				device.Send ("type footer_player_seekbar 1");
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!device.DeviceLog.Contains ("[:remote] I/SELBEVIO: [AndroidPlayerBackend.BG] MainThread: Seeking to position 2010")) {
+					Assert.True (DateTime.UtcNow < until, "the player did not seek");
+					Thread.Sleep (200);
+				}
+				WaitForSound (device, SoundSamples (device) + 10000);
+			}
+		}
 	}
 }
