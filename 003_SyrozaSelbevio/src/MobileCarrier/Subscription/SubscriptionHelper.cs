@@ -100,13 +100,33 @@ namespace Syroza.Selbevio.MobileCarrier.Subscription
 		}
 
 		/// <summary>
-		/// A signed-in user is always sent to the web page. Otherwise the unlimited plan is
-		/// subscribed only when pricing has an "unlimited" entry, else nothing happens. Extras and
-		/// skipTrial are not read here.
+		/// A signed-in user gets the first screen that fits: the mobile trial (unless skipTrial),
+		/// the negative option trial, the Unlimited upsell for what only Unlimited allows, the
+		/// choice of products where Plus is sold (skipTrial or a download attempt), else the web
+		/// page. Otherwise the unlimited plan is subscribed only when pricing has an "unlimited"
+		/// entry, else nothing happens.
 		/// </summary>
 		public static void ShowStartTrialOrSubscribe(Action<bool> callback, IDictionary<string, string> extras, bool skipTrial = false)
 		{
-			if (Session.CurrentUser != null)
+			var user = Session.CurrentUser;
+			bool plus_available = Session.ClientDefaultSettings != null && Session.ClientDefaultSettings.IsPlusAvailable;
+			if (user != null && user.CanGetMobileTrial && !skipTrial)
+			{
+				NavigationManager.Navigate (typeof(UI.Views.IStartTrialView), extras);
+			}
+			else if (user != null && user.CanGetNegativeOptionTrial)
+			{
+				NavigationManager.Navigate (typeof(UI.Views.INegativeOptionUpsellView), extras);
+			}
+			else if (user != null && IsUnlimitedUpsellReason (extras))
+			{
+				NavigationManager.Navigate (typeof(UI.Views.IUnlimitedUpsellView), extras);
+			}
+			else if (user != null && plus_available && (skipTrial || IsAttemptedDownloadReason (extras)))
+			{
+				NavigationManager.Navigate (typeof(UI.Views.IUpgradeMultipleProductsView), extras);
+			}
+			else if (user != null)
 			{
 				NavigationManager.NavigateToExternalUri (new Uri ("https://www.streaming.example/account/subscribe/"));
 			}

@@ -170,6 +170,7 @@ namespace Android.App {
 			if (state == Started) {
 				OnResume ();
 				state = ResumedState;
+				Window.DecorView.DispatchAttachedToWindow (true);
 			}
 		}
 
@@ -197,6 +198,7 @@ namespace Android.App {
 				return;
 			OnDestroy ();
 			state = 0;
+			Window.DecorView.DispatchAttachedToWindow (false);
 		}
 
 		protected virtual void OnCreate (Bundle savedInstanceState)

@@ -98,6 +98,7 @@ namespace Android.App {
 		public virtual void Show ()
 		{
 			Window.DecorView.Visibility = ViewStates.Visible;
+			Window.DecorView.DispatchAttachedToWindow (true);
 			if (IsShowing)
 				return;
 			if (!created) {
@@ -120,6 +121,7 @@ namespace Android.App {
 			IsShowing = false;
 			if (dismiss_listener != null)
 				dismiss_listener.OnDismiss (this);
+			Window.DecorView.DispatchAttachedToWindow (false);
 		}
 
 		public virtual void Cancel ()

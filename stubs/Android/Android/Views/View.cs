@@ -472,6 +472,24 @@ namespace Android.Views {
 			OnFinishInflate ();
 		}
 
+		// In a shown window: its window's decor view is attached when its activity resumes or its
+		// dialog shows, and a view added to an attached group is attached with it.
+		internal bool AttachedToWindow { get; private set; }
+
+		internal void DispatchAttachedToWindow (bool attached)
+		{
+			if (AttachedToWindow == attached)
+				return;
+			AttachedToWindow = attached;
+			if (attached)
+				OnAttachedToWindow ();
+			var group = this as ViewGroup;
+			for (int i = 0; group != null && i < group.ChildCount; i++)
+				group.GetChildAt (i).DispatchAttachedToWindow (attached);
+			if (!attached)
+				OnDetachedFromWindow ();
+		}
+
 		protected virtual void OnAttachedToWindow ()
 		{
 		}

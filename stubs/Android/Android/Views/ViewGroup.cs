@@ -66,6 +66,8 @@ namespace Android.Views {
 			else
 				children.Insert (index, child);
 			child.Parent = this;
+			if (AttachedToWindow)
+				child.DispatchAttachedToWindow (true);
 		}
 
 		protected virtual LayoutParams GenerateDefaultLayoutParams ()
@@ -82,8 +84,10 @@ namespace Android.Views {
 
 		public virtual void RemoveView (View view)
 		{
-			if (children.Remove (view))
+			if (children.Remove (view)) {
 				view.Parent = null;
+				view.DispatchAttachedToWindow (false);
+			}
 		}
 
 		public virtual void RemoveViewAt (int index)
