@@ -231,13 +231,30 @@ namespace Android.Views {
 		// The context menu its listener fills, kept for the host to show; false when it has no item.
 		internal IContextMenu ContextMenu { get; private set; }
 
+		// The context menu shown over the activity (one at a time) until an item is picked or it is closed.
+		internal static IContextMenu Shown { get; set; }
+
 		public virtual bool ShowContextMenu ()
 		{
 			var menu = new MenuBuilder ();
 			if (context_menu_listener != null)
 				context_menu_listener.OnCreateContextMenu (menu, this, null);
 			ContextMenu = menu;
+			if (menu.Count > 0)
+				Shown = menu;
 			return menu.Count > 0;
+		}
+
+		// The long-click listener and handlers first; when none takes it, the context menu.
+		public virtual bool PerformLongClick ()
+		{
+			bool handled = long_click_listener != null && long_click_listener.OnLongClick (this);
+			if (!handled && LongClick != null) {
+				var args = new LongClickEventArgs (true);
+				LongClick (this, args);
+				handled = args.Handled;
+			}
+			return handled || ShowContextMenu ();
 		}
 
 		public virtual bool PerformClick ()
