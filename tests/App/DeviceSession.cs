@@ -18,9 +18,11 @@ namespace Selbevio.Tests
 	{
 		public static readonly string Root = FindRoot ();
 
-		readonly Process server, device;
+		readonly Process server;
+		Process device;
 		readonly StringBuilder server_log = new StringBuilder (), device_log = new StringBuilder ();
-		readonly BlockingCollection<string> answers = new BlockingCollection<string> ();
+		BlockingCollection<string> answers;
+		readonly System.Collections.Generic.List<string> device_args = new System.Collections.Generic.List<string> ();
 
 		/// <param name="withServer">start the server stand-in and point the app at it</param>
 		/// <param name="email">with <paramref name="password"/>: an account of stubs/Server/data.json,
@@ -45,20 +47,43 @@ namespace Selbevio.Tests
 				args.Add ("--server");
 				args.Add (ServerAddress);
 			}
+			device_args.AddRange (args);
+			device_args.Add (DataFolder);
 			if (email != null) {
 				args.Add ("--sign-in");
 				args.Add (email);
 				args.Add (password);
 			}
 			args.Add (DataFolder);
+			StartDevice (args);
+		}
+
+		void StartDevice (System.Collections.Generic.List<string> args)
+		{
+			var lines = answers = new BlockingCollection<string> ();
 			device = Start ("Device", device_log, args.ToArray ());
 			device.OutputDataReceived += (sender, e) => {
 				if (e.Data == null)
-					answers.CompleteAdding ();
+					lines.CompleteAdding ();
 				else
-					answers.Add (e.Data);
+					lines.Add (e.Data);
 			};
 			device.BeginOutputReadLine ();
+		}
+
+		/// <summary>
+		/// Ends the app (the device's quit) and starts it again on the same data folder and server,
+		/// as after a reboot; whoever was signed in stays signed in.
+		/// </summary>
+		public void Restart ()
+		{
+			device.StandardInput.WriteLine ("quit");
+			device.StandardInput.Flush ();
+			if (!device.WaitForExit (30000))
+				device.Kill (true);
+			device.WaitForExit ();
+			device.Dispose ();
+			StartDevice (device_args);
 		}
 
 		public static string FindRoot ()

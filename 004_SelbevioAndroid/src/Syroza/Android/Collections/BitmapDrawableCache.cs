@@ -62,10 +62,9 @@ namespace Syroza.Android.Collections
         public void Add (Uri key, SelfDisposingBitmapDrawable value)
         {
             lock (monitor) {
-                if (nodes.ContainsKey (key)) {
-                    throw new ArgumentException ("An item with the same key has already been added");
-                }
-                if (value == null || !CanHold (value)) {
+                // Two requests for one uri in flight at once both load it; the first one cached
+                // stays.
+                if (nodes.ContainsKey (key) || value == null || !CanHold (value)) {
                     return;
                 }
                 nodes [key] = order.AddFirst (new KeyValuePair<Uri, SelfDisposingBitmapDrawable> (key, value));
