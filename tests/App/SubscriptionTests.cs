@@ -68,5 +68,79 @@ namespace Selbevio.Tests
 				WaitForServer (device, "generateMobileSubscribeLink -> 200");
 			}
 		}
+
+		/// <summary>
+		/// The menu's Upgrade offers a free-radio listener both products where Plus is sold;
+		/// backing out of the offer (a change of mind) leaves the app as it was, and choosing
+		/// Select asks the server for the Select subscribe page.
+		/// </summary>
+		[Fact]
+		public void UpgradeOffersBothProductsAndOpensTheChosenOnesPage ()
+		{
+			using (var device = new DeviceSession (email: "bob@example.org", password: "bob-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				device.Send ("drawer");
+				device.Send ("tap upgrade_button");
+				device.WaitFor ("How would you like to listen?");
+				device.Send ("back");
+				Assert.DoesNotContain ("How would you like to listen?", device.Screen ());
+				Assert.DoesNotContain ("generateMobileSubscribeLink", device.ServerLog);
+
+				device.Send ("drawer");
+				device.Send ("tap upgrade_button");
+				device.WaitFor ("\"Selbevio Select\"");
+				device.Send ("tap Selbevio Select");
+				WaitForServer (device, "generateMobileSubscribeLink -> 200");
+			}
+		}
+
+		/// <summary>
+		/// Where Plus is not sold, a listener the data lets have a mobile trial is offered it; the
+		/// server (unpaid) grants none and its answer is shown. Gapless playback is refused to the
+		/// free listener first.
+		/// </summary>
+		[Fact]
+		public void MobileTrialIsOfferedWhereTheAccountMayHaveOne ()
+		{
+			using (var device = new DeviceSession ()) {
+				SetServerData (device, "clientDefaultSettings", ClientDefaultSettings (false));
+				device.WaitFor ("#signin_button");
+				device.Send ("type signin_email_input erin@example.org");
+				device.Send ("type password_input erin-secret");
+				device.Send ("tap signin_button");
+				device.WaitFor ("\"People you follow\"");
+
+				device.Send ("drawer");
+				device.Send ("tap upgrade_button");
+				device.WaitFor ("#trial_button");
+				device.Send ("tap trial_button");
+				WaitForServer (device, "createMobileTrial -> 200");
+				device.WaitFor ("Only the account's own data gives it a subscription here.");
+			}
+		}
+
+		/// <summary>
+		/// A free-radio listener the data lets have a negative option trial gets its offer from the
+		/// menu's Upgrade; closing it first (the close button) is no harm, and its button asks the
+		/// server for the subscribe page.
+		/// </summary>
+		[Fact]
+		public void NegativeOptionTrialIsOfferedWhereTheAccountMayHaveOne ()
+		{
+			using (var device = new DeviceSession (email: "ivy@example.org", password: "ivy-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				device.Send ("drawer");
+				device.Send ("tap upgrade_button");
+				device.WaitFor ("#negative_upsell_layout_upgrade_button");
+				device.Send ("tap close_image_button");
+				Assert.DoesNotContain ("negative_upsell_layout_upgrade_button", device.Screen ());
+
+				device.Send ("drawer");
+				device.Send ("tap upgrade_button");
+				device.WaitFor ("#negative_upsell_layout_upgrade_button");
+				device.Send ("tap negative_upsell_layout_upgrade_button");
+				WaitForServer (device, "generateMobileSubscribeLink -> 200");
+			}
+		}
 	}
 }
