@@ -29,11 +29,16 @@ namespace Selbevio.Tests
 			return settings.ToJsonString ();
 		}
 
-		/// <summary>Waits until the server's log holds the text (a method it answered).</summary>
-		internal static void WaitForServer (DeviceSession device, string text, int seconds = 30)
+		internal static int Count (string text, string part)
+		{
+			return System.Text.RegularExpressions.Regex.Matches (text, System.Text.RegularExpressions.Regex.Escape (part)).Count;
+		}
+
+		/// <summary>Waits until the server's log holds the text (a method it answered) the times given.</summary>
+		internal static void WaitForServer (DeviceSession device, string text, int times = 1, int seconds = 30)
 		{
 			var until = DateTime.UtcNow.AddSeconds (seconds);
-			while (!device.ServerLog.Contains (text)) {
+			while (Count (device.ServerLog, text) < times) {
 				if (DateTime.UtcNow > until)
 					throw new Xunit.Sdk.XunitException ("The server never logged \"" + text + "\":\n" + device.ServerLog);
 				System.Threading.Thread.Sleep (100);
@@ -140,6 +145,98 @@ namespace Selbevio.Tests
 				device.WaitFor ("#negative_upsell_layout_upgrade_button");
 				device.Send ("tap negative_upsell_layout_upgrade_button");
 				WaitForServer (device, "generateMobileSubscribeLink -> 200");
+			}
+		}
+
+		/// <summary>
+		/// An account whose trial has ended is shown the ended-trial offer at start: both
+		/// products where Plus is sold, Unlimited alone where it isn't. Choosing free stations
+		/// (declining) closes it; the offer's button asks the server for the subscribe page.
+		/// </summary>
+		[Fact]
+		public void EndedTrialOffersOneOrBothProductsAtStart ()
+		{
+			using (var device = new DeviceSession (email: "fay@example.org", password: "fay-secret")) {
+				device.WaitFor ("Selbevio Unlimited trial expired.");
+				Assert.Contains ("\"Selbevio Select\"", device.Screen ());
+				device.Send ("tap Selbevio Unlimited");
+				WaitForServer (device, "generateMobileSubscribeLink -> 200");
+
+				SetServerData (device, "clientDefaultSettings", ClientDefaultSettings (false));
+				device.Restart ();
+				device.WaitFor ("#trial_ended_fragment_layout_subscribe_button");
+				var screen = device.Screen ();
+				Assert.Contains ("Your trial has ended.", screen);
+				Assert.DoesNotContain ("\"Selbevio Select\"", screen);
+				device.Send ("back");
+				Assert.DoesNotContain ("#trial_ended_fragment_layout_subscribe_button", device.Screen ());
+			}
+		}
+
+		/// <summary>
+		/// A Plus account whose billing failed and whose data names the Select takeover gets both at
+		/// start: the reminder, put off once ("Remind me later", which the server keeps), and the
+		/// takeover, whose button asks the server for the Select subscribe page.
+		/// </summary>
+		[Fact]
+		public void BillingReminderAndSelectTakeoverShowAtStart ()
+		{
+			using (var device = new DeviceSession (email: "gus@example.org", password: "gus-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				device.Restart ();
+				device.WaitFor ("Introducing Selbevio Select.");
+				device.Send ("tap upgrade_button");
+				WaitForServer (device, "generateMobileSubscribeLink -> 200");
+				device.Send ("back");
+				device.WaitFor ("Please update your payment information");
+				int saved = Count (device.ServerLog, "savePref -> 200");
+				device.Send ("tap Remind me later");
+				WaitForServer (device, "savePref -> 200", saved + 1);
+
+				device.Restart ();
+				device.WaitFor ("Introducing Selbevio Select.");
+				Assert.DoesNotContain ("Please update your payment information", device.Screen ());
+			}
+		}
+
+		/// <summary>
+		/// A Web-only subscriber is nagged to upgrade as the app starts; dismissing it is no harm,
+		/// and after a restart "Upgrade Now" asks the server for the subscribe page.
+		/// </summary>
+		[Fact]
+		public void WebSubscriberIsNaggedToUpgrade ()
+		{
+			using (var device = new DeviceSession (email: "hal@example.org", password: "hal-secret")) {
+				device.WaitFor ("You currently have an Selbevio Web subscription.");
+				device.Send ("tap Dismiss");
+				Assert.DoesNotContain ("Upgrade Now", device.Screen ());
+
+				device.Restart ();
+				device.WaitFor ("You currently have an Selbevio Web subscription.");
+				device.Send ("tap Upgrade Now");
+				WaitForServer (device, "generateMobileSubscribeLink -> 200");
+			}
+		}
+
+		/// <summary>
+		/// Redeeming a gift card from Settings sends the code to applyRedemptionCode; a wrong code
+		/// gets the server's refusal, and the account stays as it was.
+		/// </summary>
+		[Fact]
+		public void GiftCardCodeIsSentAndAWrongOneRefused ()
+		{
+			using (var device = new DeviceSession (email: "erin@example.org", password: "erin-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				device.Send ("drawer");
+				device.Send ("tap Settings");
+				device.WaitFor ("#gift_card_view");
+				device.Send ("tap gift_card_view");
+				device.WaitFor ("Redeem Gift Card");
+				device.Send ("type Code NOT-A-CARD");
+				device.Send ("tap OK");
+				WaitForServer (device, "applyRedemptionCode -> 200");
+				device.WaitFor ("Only the account's own data gives it a subscription here.");
+				Assert.Contains ("\"Error\"", device.Screen ());
 			}
 		}
 	}
