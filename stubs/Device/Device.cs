@@ -72,6 +72,8 @@ namespace Device {
 				return 0;
 			}
 			Processes.Serve (data);
+			Car.Install ();
+			CastReceiver.Install ();
 
 			// As the platform's bindApplication: the Application is made through its handle constructor
 			// when it has one, then created on the main thread before any of its components.

@@ -3,8 +3,8 @@
 // class, or by an action its [IntentFilter] names. A service declared in another process is started,
 // stopped and bound there (see Android.OS.ProcessChannel); a broadcast reaches the receivers of each
 // running process. In its process a service is made once and bound in place; activities live in the
-// main process and form one task, the last one started on top. The device has no other apps, so an
-// intent none of the app's activities takes goes nowhere.
+// main process and form one task, the last one started on top. An intent none of the app's activities
+// takes goes to the device's other apps (OtherApps).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -293,8 +293,10 @@ namespace Android.App {
 				return;
 			}
 			Type type = ResolveOne (intent, typeof (Activity));
-			if (type == null && intent.Component == null)
-				return;	// for the device's other apps (a browser, the store, a chooser): there are none here
+			if (type == null && intent.Component == null) {
+				OtherApps.Open (intent);	// for the device's other apps (a browser, the store, a chooser)
+				return;
+			}
 			if (type == null)
 				throw new ActivityNotFoundException ("Unable to find explicit activity class " + intent.Component.FlattenToString ());
 			Activity caller = context as Activity;
