@@ -358,6 +358,8 @@ namespace Device {
 				for (int c = 0; c < children; c++)
 					CollectRow (list, c, g, "child " + g + "." + c, () => adapter.GetChildView (g, c, c == children - 1, null, list), depth + 1, nodes);
 			}
+			foreach (var footer in list.FooterViews)
+				Collect (footer.View, depth, null, -1, null, nodes);
 		}
 
 		static void CollectRow (AdapterView list, int row, int group, string label, Func<View> get_view, int depth, List<Node> nodes)

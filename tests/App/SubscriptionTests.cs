@@ -29,6 +29,19 @@ namespace Selbevio.Tests
 			return settings.ToJsonString ();
 		}
 
+		/// <summary>Waits until the app has handed the subscribe page of the product to the browser.</summary>
+		internal static void WaitForSubscribePage (DeviceSession device, string product)
+		{
+			WaitForServer (device, "generateMobileSubscribeLink -> 200");
+			var page = "opened android.intent.action.VIEW http://" + device.ServerAddress + "/account/subscribe/?type=" + product;
+			var until = DateTime.UtcNow.AddSeconds (30);
+			while (!device.Send ("opened").Contains (page)) {
+				if (DateTime.UtcNow > until)
+					throw new Xunit.Sdk.XunitException ("The app never opened " + page + ":\n" + device.Send ("opened"));
+				System.Threading.Thread.Sleep (200);
+			}
+		}
+
 		internal static int Count (string text, string part)
 		{
 			return System.Text.RegularExpressions.Regex.Matches (text, System.Text.RegularExpressions.Regex.Escape (part)).Count;
@@ -70,7 +83,7 @@ namespace Selbevio.Tests
 				device.Send ("tap upgrade_container");
 				device.WaitFor ("Upgrade to Selbevio Unlimited");
 				device.Send ("tap trial_button");
-				WaitForServer (device, "generateMobileSubscribeLink -> 200");
+				WaitForSubscribePage (device, "unlimited");
 			}
 		}
 
@@ -95,7 +108,7 @@ namespace Selbevio.Tests
 				device.Send ("tap upgrade_button");
 				device.WaitFor ("\"Selbevio Select\"");
 				device.Send ("tap Selbevio Select");
-				WaitForServer (device, "generateMobileSubscribeLink -> 200");
+				WaitForSubscribePage (device, "select");
 			}
 		}
 
@@ -144,7 +157,7 @@ namespace Selbevio.Tests
 				device.Send ("tap upgrade_button");
 				device.WaitFor ("#negative_upsell_layout_upgrade_button");
 				device.Send ("tap negative_upsell_layout_upgrade_button");
-				WaitForServer (device, "generateMobileSubscribeLink -> 200");
+				WaitForSubscribePage (device, "unlimited");
 			}
 		}
 
@@ -160,7 +173,7 @@ namespace Selbevio.Tests
 				device.WaitFor ("Selbevio Unlimited trial expired.");
 				Assert.Contains ("\"Selbevio Select\"", device.Screen ());
 				device.Send ("tap Selbevio Unlimited");
-				WaitForServer (device, "generateMobileSubscribeLink -> 200");
+				WaitForSubscribePage (device, "unlimited");
 
 				SetServerData (device, "clientDefaultSettings", ClientDefaultSettings (false));
 				device.Restart ();
@@ -186,7 +199,7 @@ namespace Selbevio.Tests
 				device.Restart ();
 				device.WaitFor ("Introducing Selbevio Select.");
 				device.Send ("tap upgrade_button");
-				WaitForServer (device, "generateMobileSubscribeLink -> 200");
+				WaitForSubscribePage (device, "select");
 				device.Send ("back");
 				device.WaitFor ("Please update your payment information");
 				int saved = Count (device.ServerLog, "savePref -> 200");
@@ -214,7 +227,7 @@ namespace Selbevio.Tests
 				device.Restart ();
 				device.WaitFor ("You currently have an Selbevio Web subscription.");
 				device.Send ("tap Upgrade Now");
-				WaitForServer (device, "generateMobileSubscribeLink -> 200");
+				WaitForSubscribePage (device, "unlimited");
 			}
 		}
 
@@ -237,6 +250,24 @@ namespace Selbevio.Tests
 				WaitForServer (device, "applyRedemptionCode -> 200");
 				device.WaitFor ("Only the account's own data gives it a subscription here.");
 				Assert.Contains ("\"Error\"", device.Screen ());
+			}
+		}
+
+		/// <summary>
+		/// A Plus subscriber who plays an album not downloaded (which Select doesn't allow) gets the
+		/// Select station takeover, not the album; its "start a station" closes it.
+		/// </summary>
+		[Fact]
+		public void SelectSubscribersUndownloadedPlayOffersAStation ()
+		{
+			using (var device = new DeviceSession (email: "carol@example.org", password: "carol-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				device.Send ("long-tap Static Bloom");
+				device.Send ("tap Play now");
+				device.WaitFor ("As a Select subscriber, you can play this album by downloading it first.");
+				Assert.DoesNotContain ("getPlaybackInfo", device.ServerLog);
+				device.Send ("tap start_station_text_view");
+				Assert.DoesNotContain ("As a Select subscriber", device.Screen ());
 			}
 		}
 	}

@@ -53,6 +53,11 @@ namespace Android.Widget {
 			get { return headers.Count; }
 		}
 
+		// For the device's screen: the views shown below the rows.
+		internal IList<FixedViewInfo> FooterViews {
+			get { return footers; }
+		}
+
 		public virtual int FooterViewsCount {
 			get { return footers.Count; }
 		}
