@@ -139,6 +139,9 @@ namespace Server {
 					result ["tracks"] = new JsonObject { ["type"] = "list", ["items"] = Array (tracks.Select (t => Expand (t, 1))) };
 			}
 			switch (type) {
+			case "a":
+				result ["playlistCount"] = Objects ("p").Count (p => List (p, "trackKeys").Intersect (List (stored, "trackKeys")).Any ());
+				break;
 			case "r":
 				var albums = Objects ("a").Where (a => (string) a ["artistKey"] == key).ToList ();
 				result ["albumKeys"] = Array (albums.Select (Key));
