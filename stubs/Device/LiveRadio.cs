@@ -47,6 +47,10 @@ namespace Device {
 
 		// Plays com.miredex.player.SyvoraPlayer for the binding's JNI calls, with the live streams of the
 		// server at HOST:PORT.
+		public static string Server {
+			get { return server; }
+		}
+
 		public static void Install (string serverAddress)
 		{
 			server = serverAddress;

@@ -36,6 +36,11 @@ namespace Device {
 				start.ArgumentList.Add (typeof (Processes).Assembly.Location);
 			foreach (string arg in new [] { "--process", name, "--channel", socket, "--main-pid", Environment.ProcessId.ToString (), data })
 				start.ArgumentList.Add (arg);
+			// The live-radio SDK's stand-in plays the server's streams in every process.
+			if (LiveRadio.Server != null) {
+				start.ArgumentList.Add ("--server");
+				start.ArgumentList.Add (LiveRadio.Server);
+			}
 			var process = new Process { StartInfo = start };
 			DataReceivedEventHandler log = (o, e) => {
 				if (e.Data != null)

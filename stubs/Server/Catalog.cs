@@ -25,7 +25,7 @@ namespace Server {
 			foreach (var key in KeysParam ("keys")) {
 				var found = Find (key);
 				if (found != null)
-					result [key] = Expand (found);
+					result [key] = WithStationTrackKeys (found, Expand (found));
 			}
 			return Ok (result);
 		}

@@ -94,16 +94,30 @@ namespace Server {
 			return (Math.Max (0, limit - used.Count), seconds);
 		}
 
+		// The tracks a station can play for the caller: streamable, not excluded, not banned by them.
+		static IEnumerable<JsonObject> PlayableStationTracks (JsonObject station, int preset, IEnumerable<string> exclude)
+		{
+			var excluded = exclude.ToHashSet ();
+			excluded.UnionWith (Votes (me).Where (v => (string) v ["vote"] == "ban").Select (v => (string) v ["item"]));
+			return StationTracks (station, preset).Where (t => t != null && (bool?) t ["canStream"] != false
+				&& !excluded.Contains (Key (t)) && !excluded.Contains ((string) t ["artistKey"])).DistinctBy (Key);
+		}
+
+		// A station asked for with its track keys (a player loading it) starts with the first ones generated.
+		static JsonObject WithStationTrackKeys (JsonObject station, JsonObject expanded)
+		{
+			if (StationTypes.Contains (Type (station)) && Type (station) != "lrs" && expanded ["trackKeys"] == null && (Param ("extras") ?? "").Contains ("trackKeys"))
+				expanded ["trackKeys"] = Array (PlayableStationTracks (station, PresetOf (station), new string [0]).Take (10).Select (Key));
+			return expanded;
+		}
+
 		static (int, string) GenerateStation ()
 		{
 			var station = Find (Param ("station_key"));
 			if (station == null)
 				return NotFound ("station_key");
 			var preset = Int ("preset") ?? PresetOf (station);
-			var excluded = KeysParam ("exclude_tracks").ToHashSet ();
-			excluded.UnionWith (Votes (me).Where (v => (string) v ["vote"] == "ban").Select (v => (string) v ["item"]));
-			var tracks = StationTracks (station, preset).Where (t => t != null && (bool?) t ["canStream"] != false
-				&& !excluded.Contains (Key (t)) && !excluded.Contains ((string) t ["artistKey"])).DistinctBy (Key).Take (Int ("count") ?? 10);
+			var tracks = PlayableStationTracks (station, preset, KeysParam ("exclude_tracks")).Take (Int ("count") ?? 10);
 			var result = Expand (station);
 			result ["tracks"] = new JsonObject { ["type"] = "list", ["items"] = Array (tracks.Select (t => Expand (t, 1))) };
 			result ["presetIndex"] = preset;

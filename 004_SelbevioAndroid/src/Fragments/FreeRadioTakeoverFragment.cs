@@ -39,6 +39,11 @@ namespace Selbevio.Android.Fragments
 			remove { upgrade_container.Click -= value; }
 		}
 
+		protected override int Layout
+		{
+			get { return Resource.Layout.free_radio_takeover; }
+		}
+
 		protected override void CreatePresenters(Bundle savedInstanceState)
 		{
 			base.CreatePresenters(savedInstanceState);
