@@ -512,7 +512,7 @@ namespace Device {
 			return Describe (compound);
 		}
 
-		// type TARGET TEXT: the text replaces what the field holds; a TEXT that ends in \n then presses the
+		// type TARGET TEXT: the text replaces what the field holds (on a seek bar, NUMBER drags its thumb there); a TEXT that ends in \n then presses the
 		// keyboard's action key (the field's imeOptions: Search in a search box).
 		static string Type (string args)
 		{
@@ -524,6 +524,11 @@ namespace Device {
 			rest = rest.StartsWith ("\"") ? rest.Substring (rest.IndexOf ('"', 1) + 1) : rest.Substring (target.Length);
 			string text = Unquote (rest.Trim ());
 			return OnMain (() => {
+				var bar = Find (target).View as SeekBar;
+				if (bar != null && bar.Enabled) {
+					bar.Drag (int.Parse (text, System.Globalization.CultureInfo.InvariantCulture));
+					return Describe (bar);
+				}
 				var field = Find (target).View as EditText;
 				if (field == null)
 					throw new Failure ("\"" + target + "\" is no text field");

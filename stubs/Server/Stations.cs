@@ -108,7 +108,21 @@ namespace Server {
 		{
 			if (StationTypes.Contains (Type (station)) && Type (station) != "lrs" && expanded ["trackKeys"] == null && (Param ("extras") ?? "").Contains ("trackKeys"))
 				expanded ["trackKeys"] = Array (PlayableStationTracks (station, PresetOf (station), new string [0]).Take (10).Select (Key));
+			if (StationTypes.Contains (Type (station)) && Type (station) != "lrs" && (Param ("extras") ?? "").Contains ("availablePresets")) {
+				expanded ["availablePresets"] ??= Presets (station);
+				expanded ["presetIndex"] = PresetOf (station);
+			}
 			return expanded;
+		}
+
+		// The station's presets; for a free-radio caller those marked "freeRadio": false are disabled (DMCA).
+		static JsonNode Presets (JsonObject station)
+		{
+			var presets = (station ["availablePresets"] ?? data ["stationPresets"])?.DeepClone () as JsonArray;
+			foreach (var preset in presets ?? new JsonArray ())
+				if (IsFreeRadio (me) && (bool?) preset ["freeRadio"] == false)
+					preset ["disabledForDMCA"] = true;
+			return presets;
 		}
 
 		static (int, string) GenerateStation ()
@@ -121,7 +135,7 @@ namespace Server {
 			var result = Expand (station);
 			result ["tracks"] = new JsonObject { ["type"] = "list", ["items"] = Array (tracks.Select (t => Expand (t, 1))) };
 			result ["presetIndex"] = preset;
-			result ["availablePresets"] ??= data ["stationPresets"]?.DeepClone ();
+			result ["availablePresets"] ??= Presets (station);
 			result ["allowVoting"] = true;
 			if (IsFreeRadio (me)) {
 				var (left, seconds) = Skips ();
@@ -138,7 +152,8 @@ namespace Server {
 			if (station == null || preset == null)
 				return NotFound ("station_key");
 			var presets = (station ["availablePresets"] ?? data ["stationPresets"]) as JsonArray;
-			if (presets != null && (preset < 0 || preset >= presets.Count || (bool?) presets [preset.Value]?["enabled"] == false))
+			if (presets != null && (preset < 0 || preset >= presets.Count || (bool?) presets [preset.Value]?["enabled"] == false
+				|| IsFreeRadio (me) && (bool?) presets [preset.Value]?["freeRadio"] == false))
 				return Failure (400, "steerStation: preset " + preset + " is not available");
 			var kept = me ["presets"] as JsonObject ?? (JsonObject) (me ["presets"] = new JsonObject ());
 			kept [Key (station)] = preset;

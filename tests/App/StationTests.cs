@@ -1,0 +1,149 @@
+using System;
+using System.IO;
+using System.Threading;
+using Xunit;
+
+namespace Selbevio.Tests
+{
+	/// <summary>
+	/// Stations as a subscriber plays them, from their screens: a station, artist radio, label
+	/// radio, votes and tuning; and the tuning upsell a free-radio listener meets.
+	/// </summary>
+	public class StationTests : IClassFixture<StationTests.Subscriber>
+	{
+		public class Subscriber : IDisposable
+		{
+			public readonly DeviceSession Device = new DeviceSession (email: "ann@example.org", password: "ann-secret");
+
+			public Subscriber ()
+			{
+				Device.WaitFor ("\"People you follow\"", 60);
+			}
+
+			public void Dispose ()
+			{
+				Device.Dispose ();
+			}
+		}
+
+		readonly DeviceSession device;
+
+		public StationTests (Subscriber subscriber)
+		{
+			device = subscriber.Device;
+		}
+
+		/// <summary>Bytes the speakers have played so far.</summary>
+		public static long Played (DeviceSession device)
+		{
+			long played = 0;
+			foreach (var speaker in Directory.GetFiles (device.DataFolder, "speaker*.wav"))
+				played += new FileInfo (speaker).Length;
+			return played;
+		}
+
+		/// <summary>Waits until the speakers play more than <paramref name="bytes"/> beyond <paramref name="from"/>.</summary>
+		public static void WaitForSound (DeviceSession device, long from, long bytes = 20000)
+		{
+			var until = DateTime.UtcNow.AddSeconds (30);
+			while (Played (device) < from + bytes) {
+				Assert.True (DateTime.UtcNow < until, "no sound; the device's log:\n" + device.DeviceLog);
+				Thread.Sleep (100);
+			}
+		}
+
+		/// <summary>Opens a station of the Stations screen's "Stations for the end of the day".</summary>
+		public static void OpenStation (DeviceSession device, string station)
+		{
+			device.Send ("drawer");
+			device.Send ("tap Stations");
+			device.WaitFor ("end of the day");
+			device.Send ("tap Stations for the end of the day");
+			device.WaitFor ("\"" + station + "\"");
+			device.Send ("tap " + station);
+			device.WaitFor ("\"Station\"");
+		}
+
+		[Fact]
+		public void AStationPlaysFromItsPage ()
+		{
+			OpenStation (device, "Ambient Radio");
+			long before = Played (device);
+			device.Send ("tap play_button");
+			WaitForSound (device, before);
+			Assert.Contains (":gr1:", device.DeviceLog);
+		}
+
+		static void OpenAlbum (DeviceSession device)
+		{
+			device.Send ("drawer");
+			device.Send ("tap Trending");
+			device.WaitFor ("\"Low Light\"");
+			device.Send ("tap Low Light");
+			device.WaitFor ("More by The Quiet Hours");
+		}
+
+		[Fact]
+		public void ArtistAndLabelRadioPlayFromTheirPages ()
+		{
+			OpenAlbum (device);
+			device.Send ("tap label_container");
+			device.WaitFor ("\"Start Label Station\"");
+			long before = Played (device);
+			device.Send ("tap Start Label Station");
+			WaitForSound (device, before);
+			Assert.Contains (":lr1:", device.DeviceLog);
+
+			OpenAlbum (device);
+			device.Send ("tap More by The Quiet Hours");
+			device.WaitFor ("\"Start Artist Station\"");
+			device.Send ("tap Start Artist Station");
+			device.WaitFor ("\"The Quiet Hours Radio\"");
+			before = Played (device);
+			device.Send ("tap play_button");
+			WaitForSound (device, before);
+			Assert.Contains (":rr1:", device.DeviceLog);
+		}
+
+		[Fact]
+		public void ThumbsReachTheServerAndThumbsDownSkipsTheSong ()
+		{
+			OpenStation (device, "The Quiet Hours Radio");
+			device.Send ("tap play_button");
+			var playing = device.WaitFor ("#player_track_name \"");
+			device.Send ("tap player_button_vote_up");
+			device.Send ("tap player_button_vote_down");
+			var until = DateTime.UtcNow.AddSeconds (30);
+			while (device.WaitFor ("#player_track_name \"") == playing) {
+				Assert.True (DateTime.UtcNow < until, "thumbs down did not skip the song");
+				Thread.Sleep (200);
+			}
+			Assert.Equal (2, System.Text.RegularExpressions.Regex.Matches (device.ServerLog, "voteForTrackOnStation -> 200").Count);
+		}
+
+		[Fact]
+		public void TuningAStationSteersIt ()
+		{
+			OpenStation (device, "The Quiet Hours Radio");
+			device.Send ("type preset_control 2");
+			var until = DateTime.UtcNow.AddSeconds (30);
+			while (!device.ServerLog.Contains ("steerStation -> 200")) {
+				Assert.True (DateTime.UtcNow < until, "no steerStation; the device's log:\n" + device.DeviceLog);
+				Thread.Sleep (100);
+			}
+		}
+
+		[Fact]
+		public void AFreeRadioListenerGetsTheUpsellForAnArtistOnlyPreset ()
+		{
+			using (var bob = new DeviceSession (email: "bob@example.org", password: "bob-secret")) {
+				bob.WaitFor ("\"People you follow\"", 60);
+				OpenStation (bob, "The Quiet Hours Radio");
+				Assert.Contains ("#preset_min \"Artist Only\" disabled", bob.Screen ());
+				bob.Send ("type preset_control 0");
+				bob.WaitFor ("Upgrade to fully tune this station.");
+				Assert.DoesNotContain ("steerStation", bob.ServerLog);
+			}
+		}
+	}
+}
