@@ -517,7 +517,7 @@ namespace Device {
 			return Describe (compound);
 		}
 
-		// type TARGET TEXT: the text replaces what the field holds; a TEXT that ends in \n then presses the
+		// type TARGET TEXT: the text replaces what the field holds (on a seek bar, NUMBER drags its thumb there); a TEXT that ends in \n then presses the
 		// keyboard's action key (the field's imeOptions: Search in a search box).
 		static string Type (string args)
 		{
