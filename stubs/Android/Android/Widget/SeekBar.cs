@@ -38,21 +38,6 @@ namespace Android.Widget {
 			listener = l;
 		}
 
-		// A person's drag of the thumb to a progress: the listener hears the touch, the change and the release.
-		internal void Drag (int progress)
-		{
-			if (listener != null)
-				listener.OnStartTrackingTouch (this);
-			var quiet = listener;
-			listener = null;
-			Progress = progress;
-			listener = quiet;
-			if (listener != null) {
-				listener.OnProgressChanged (this, Progress, true);
-				listener.OnStopTrackingTouch (this);
-			}
-		}
-
 		internal override void OnProgressRefresh (int progress)
 		{
 			if (listener != null)
