@@ -94,20 +94,48 @@ namespace Server {
 			return (Math.Max (0, limit - used.Count), seconds);
 		}
 
+		// The tracks a station can play for the caller: streamable, not excluded, not banned by them.
+		static IEnumerable<JsonObject> PlayableStationTracks (JsonObject station, int preset, IEnumerable<string> exclude)
+		{
+			var excluded = exclude.ToHashSet ();
+			excluded.UnionWith (Votes (me).Where (v => (string) v ["vote"] == "ban").Select (v => (string) v ["item"]));
+			return StationTracks (station, preset).Where (t => t != null && (bool?) t ["canStream"] != false
+				&& !excluded.Contains (Key (t)) && !excluded.Contains ((string) t ["artistKey"])).DistinctBy (Key);
+		}
+
+		// A station asked for with its track keys (a player loading it) starts with the first ones generated.
+		static JsonObject WithStationTrackKeys (JsonObject station, JsonObject expanded)
+		{
+			if (StationTypes.Contains (Type (station)) && Type (station) != "lrs" && expanded ["trackKeys"] == null && (Param ("extras") ?? "").Contains ("trackKeys"))
+				expanded ["trackKeys"] = Array (PlayableStationTracks (station, PresetOf (station), new string [0]).Take (10).Select (Key));
+			if (StationTypes.Contains (Type (station)) && Type (station) != "lrs" && (Param ("extras") ?? "").Contains ("availablePresets")) {
+				expanded ["availablePresets"] ??= Presets (station);
+				expanded ["presetIndex"] = PresetOf (station);
+			}
+			return expanded;
+		}
+
+		// The station's presets; for a free-radio caller those marked "freeRadio": false are disabled (DMCA).
+		static JsonNode Presets (JsonObject station)
+		{
+			var presets = (station ["availablePresets"] ?? data ["stationPresets"])?.DeepClone () as JsonArray;
+			foreach (var preset in presets ?? new JsonArray ())
+				if (IsFreeRadio (me) && (bool?) preset ["freeRadio"] == false)
+					preset ["disabledForDMCA"] = true;
+			return presets;
+		}
+
 		static (int, string) GenerateStation ()
 		{
 			var station = Find (Param ("station_key"));
 			if (station == null)
 				return NotFound ("station_key");
 			var preset = Int ("preset") ?? PresetOf (station);
-			var excluded = KeysParam ("exclude_tracks").ToHashSet ();
-			excluded.UnionWith (Votes (me).Where (v => (string) v ["vote"] == "ban").Select (v => (string) v ["item"]));
-			var tracks = StationTracks (station, preset).Where (t => t != null && (bool?) t ["canStream"] != false
-				&& !excluded.Contains (Key (t)) && !excluded.Contains ((string) t ["artistKey"])).DistinctBy (Key).Take (Int ("count") ?? 10);
+			var tracks = PlayableStationTracks (station, preset, KeysParam ("exclude_tracks")).Take (Int ("count") ?? 10);
 			var result = Expand (station);
 			result ["tracks"] = new JsonObject { ["type"] = "list", ["items"] = Array (tracks.Select (t => Expand (t, 1))) };
 			result ["presetIndex"] = preset;
-			result ["availablePresets"] ??= data ["stationPresets"]?.DeepClone ();
+			result ["availablePresets"] ??= Presets (station);
 			result ["allowVoting"] = true;
 			if (IsFreeRadio (me)) {
 				var (left, seconds) = Skips ();
@@ -124,7 +152,8 @@ namespace Server {
 			if (station == null || preset == null)
 				return NotFound ("station_key");
 			var presets = (station ["availablePresets"] ?? data ["stationPresets"]) as JsonArray;
-			if (presets != null && (preset < 0 || preset >= presets.Count || (bool?) presets [preset.Value]?["enabled"] == false))
+			if (presets != null && (preset < 0 || preset >= presets.Count || (bool?) presets [preset.Value]?["enabled"] == false
+				|| IsFreeRadio (me) && (bool?) presets [preset.Value]?["freeRadio"] == false))
 				return Failure (400, "steerStation: preset " + preset + " is not available");
 			var kept = me ["presets"] as JsonObject ?? (JsonObject) (me ["presets"] = new JsonObject ());
 			kept [Key (station)] = preset;
