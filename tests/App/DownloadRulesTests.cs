@@ -1,0 +1,55 @@
+using Xunit;
+
+namespace Selbevio.Tests
+{
+	/// <summary>
+	/// What the album screen's download button does for the accounts that may not download as
+	/// an Unlimited one does.
+	/// </summary>
+	public class DownloadRulesTests
+	{
+		static DeviceSession OnAlbumScreen (string email, string password)
+		{
+			var device = new DeviceSession (email: email, password: password);
+			device.WaitFor ("activity GeneralFragmentActivity", 60);
+			device.WaitFor ("\"Low Light\"");
+			device.Send ("tap Low Light");
+			device.WaitFor ("#download_button");
+			return device;
+		}
+
+		/// <summary>A free listener is offered an upgrade; nothing is added to any download set.</summary>
+		[Fact]
+		public void FreeListenerGetsTheUpsell ()
+		{
+			using (var device = OnAlbumScreen ("bob@example.org", "bob-secret")) {
+				device.Send ("tap download_button");
+				device.WaitFor ("\"Upgrade to download music.\"");
+				Assert.DoesNotContain ("addToSynced", device.ServerLog);
+				Assert.DoesNotContain ("addToLimitedDownloads", device.ServerLog);
+			}
+		}
+
+		/// <summary>
+		/// A Plus subscriber's download goes to the limited downloads; the auto-sync setting is
+		/// told first (Wi-Fi only, and the device is not on Wi-Fi); removing it again is refused
+		/// with an upgrade offer.
+		/// </summary>
+		[Fact]
+		public void PlusSubscriberDownloadsToLimitedDownloadsAndCannotRemove ()
+		{
+			using (var device = OnAlbumScreen ("carol@example.org", "carol-secret")) {
+				device.Send ("tap download_button");
+				device.WaitFor ("\"This album will be downloaded when you're connected to Wi-Fi, but you can listen to it now.\"");
+				Assert.Contains ("addToLimitedDownloads -> 200", device.ServerLog);
+				Assert.DoesNotContain ("addToSynced", device.ServerLog);
+				device.Send ("tap OK");
+
+				device.Send ("tap download_button");
+				device.WaitFor ("\"Downloads cannot be removed. New downloads automatically replace older ones. Upgrade to Selbevio Unlimited for more options.\"");
+				Assert.DoesNotContain ("removeFromSynced", device.ServerLog);
+				Assert.DoesNotContain ("removeFromLimitedDownloads", device.ServerLog);
+			}
+		}
+	}
+}
