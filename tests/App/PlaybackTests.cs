@@ -254,5 +254,20 @@ namespace Selbevio.Tests
 				WaitForSound (device, SoundSamples (device) + 10000);
 			}
 		}
+
+		[Fact]
+		public void AnAdPlaysBetweenAFreeListenersTracks ()
+		{
+			using (var device = new DeviceSession (email: "bob@example.org", password: "bob-secret")) {
+				PlayFromAlbum (device, "Low Light", "Morning");
+				WaitForSound (device, 44100 * 2 * 3);
+				device.Send ("back");
+				device.Send ("tap footer_button_next");
+				WaitForSound (device, 10000, "speaker-mediaplayer.wav");
+				device.WaitFor ("#footer_track_name \"Evening\"", 30);
+				Assert.Contains ("getAdInfo", device.ServerLog);
+				Assert.Contains ("GET /ads/ad1/impression", device.ServerLog);
+			}
+		}
 	}
 }
