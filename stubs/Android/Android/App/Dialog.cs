@@ -102,6 +102,7 @@ namespace Android.App {
 		public virtual void Show ()
 		{
 			Window.DecorView.Visibility = ViewStates.Visible;
+			Window.DecorView.DispatchAttachedToWindow (true);
 			if (IsShowing)
 				return;
 			if (!created) {
@@ -126,6 +127,7 @@ namespace Android.App {
 			Shown.Remove (this);
 			if (dismiss_listener != null)
 				dismiss_listener.OnDismiss (this);
+			Window.DecorView.DispatchAttachedToWindow (false);
 		}
 
 		public virtual void Cancel ()
