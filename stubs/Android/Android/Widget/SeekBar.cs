@@ -11,6 +11,7 @@ namespace Android.Widget {
 	public class SeekBar : AbsSeekBar {
 
 		IOnSeekBarChangeListener listener;
+		bool dragging;
 
 		public SeekBar (Context context)
 			: this (context, null, 0)
@@ -40,7 +41,21 @@ namespace Android.Widget {
 		internal override void OnProgressRefresh (int progress)
 		{
 			if (listener != null)
-				listener.OnProgressChanged (this, progress, false);
+				listener.OnProgressChanged (this, progress, dragging);
+		}
+
+		// A person drags the thumb to the progress: the listener hears the touch, the change as the
+		// user's, and the touch's end.
+		internal void Drag (int progress)
+		{
+			listener?.OnStartTrackingTouch (this);
+			dragging = true;
+			try {
+				Progress = progress;
+			} finally {
+				dragging = false;
+			}
+			listener?.OnStopTrackingTouch (this);
 		}
 
 		[Register ("android/widget/SeekBar$OnSeekBarChangeListener", "", "")]
