@@ -269,5 +269,21 @@ namespace Selbevio.Tests
 				Assert.Contains ("GET /ads/ad1/impression", device.ServerLog);
 			}
 		}
+
+		[Fact]
+		public void AnotherAppControlsThePlayerAndHearsItsChanges ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("tap Low Light");
+				device.WaitFor ("\"Morning\"");
+				device.Send ("tap play_button");
+				WaitForSound (device, 10000);
+				device.Send ("am broadcast -a selbevio.android.action.playercontrol -e com.selbevio.android.playercontrolkey selbevio.android.action.playercontrol.skipforward");
+				device.WaitFor ("#footer_track_name \"Evening\"");
+				Assert.Contains ("Broadcast Intent { act=com.selbevio.android.metachanged }", device.DeviceLog);
+				Assert.Contains ("Broadcast Intent { act=com.selbevio.android.playstatechanged }", device.DeviceLog);
+			}
+		}
 	}
 }
