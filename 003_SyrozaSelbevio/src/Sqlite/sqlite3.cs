@@ -391,9 +391,12 @@ namespace Sqlite
         
         private TimeSpan busy_timeout = TimeSpan.Zero;
 
-        public SqliteConnection( string databasePath, OpenFlags openFlags = OpenFlags.ReadWrite | OpenFlags.Create )
+        public SqliteConnection( string databasePath, OpenFlags openFlags = OpenFlags.ReadWrite | OpenFlags.Create, TimeSpan busyTimeout = default(TimeSpan) )
         {
             Handle = Platform.Native.Connection.Open(databasePath, openFlags);
+            // Another process may hold the file's lock while it sets up the database, so the wait
+            // for it is set before the first query.
+            BusyTimeout = busyTimeout;
             // Reading the journal mode runs a query, so the handle must already be open; an
             // in-memory database reports the Memory mode, which is used here to detect it.
             IsInMemoryDatabase = JournalMode == JournalMode.Memory;

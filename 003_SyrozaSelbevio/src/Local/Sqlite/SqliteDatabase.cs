@@ -135,9 +135,7 @@ namespace Syroza.Selbevio.Local.Sqlite
                               ? OpenFlags.ReadOnly
                               : OpenFlags.ReadWrite | OpenFlags.Create | OpenFlags.FullMutex;
 
-            connection = new SqliteConnection (DatabasePath, flags) {
-                BusyTimeout = TimeSpan.FromSeconds(4)
-            };
+            connection = new SqliteConnection (DatabasePath, flags, TimeSpan.FromSeconds(4));
 
             var lib = global::Sqlite.Platform.Native.Core;
             // 3007000 encodes 3.7.0, the first engine version with write-ahead journaling; older
