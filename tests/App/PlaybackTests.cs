@@ -285,5 +285,24 @@ namespace Selbevio.Tests
 				Assert.Contains ("Broadcast Intent { act=com.selbevio.android.playstatechanged }", device.DeviceLog);
 			}
 		}
+
+		[Fact]
+		public void TheSleepTimerIsSetInThePlayer ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("drawer");
+				device.Send ("tap Settings");
+				device.WaitFor ("#sleep_timer_status \"Disabled\"");
+				Assert.Contains ("Item \"15 minutes\"", device.Send ("long-tap sleep_timer_view"));
+				device.Send ("tap 15 minutes");
+				device.WaitFor ("#sleep_timer_status \"15 Minutes\"");
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!device.DeviceLog.Contains ("[:remote] I/SELBEVIO: [SleepTimer.BG] MainThread: SleepTimer set to 00:15:00")) {
+					Assert.True (DateTime.UtcNow < until, "the player process was not told");
+					Thread.Sleep (200);
+				}
+			}
+		}
 	}
 }
