@@ -28,8 +28,14 @@ namespace Selbevio.Android.UI
         {
         }
 
+        /// <summary>
+        /// The track adapter, also when the list wrapped it with its header and footer rows.
+        /// </summary>
         public EditableTrackListAdapter EditableAdapter {
-            get { return Adapter as EditableTrackListAdapter; }
+            get {
+                var wrapper = Adapter as HeaderViewListAdapter;
+                return (wrapper != null ? wrapper.WrappedAdapter : Adapter) as EditableTrackListAdapter;
+            }
         }
 
         /// <summary>

@@ -12,7 +12,8 @@ using Syroza.Selbevio.UI.Presenters;
 namespace Selbevio.Android.UI.Adapters {
 	/// <summary>
 	/// The Spotlight feed: one story card a row, its view chosen from the story's card type and
-	/// template. Card events are passed on with the story's card type and position.
+	/// template. Card events are passed on with the story's card type and position. It keeps a copy
+	/// of the list it is given: the presenter appends to its own list and hands the new page on too.
 	/// </summary>
 	public class SpotlightListAdapter : BaseListAdapter<SpotlightListItem, SpotlightListItemView>, IScrollStateAware {
 		List<SpotlightListItem> list_items;
@@ -29,7 +30,7 @@ namespace Selbevio.Android.UI.Adapters {
 		public SpotlightListAdapter (Activity activity, List<SpotlightListItem> items, Action<bool> isScrollingChanged)
 			: base (activity)
 		{
-			list_items = items ?? new List<SpotlightListItem> ();
+			list_items = new List<SpotlightListItem> (items ?? new List<SpotlightListItem> ());
 			is_scrolling_changed = isScrollingChanged;
 		}
 
@@ -51,7 +52,7 @@ namespace Selbevio.Android.UI.Adapters {
 
 		public void UpdateList (List<SpotlightListItem> items)
 		{
-			list_items = items ?? new List<SpotlightListItem> ();
+			list_items = new List<SpotlightListItem> (items ?? new List<SpotlightListItem> ());
 			NotifyDataSetChanged ();
 		}
 

@@ -62,8 +62,14 @@ namespace Syroza.Android.Collections
         public void Add (Uri key, SelfDisposingBitmapDrawable value)
         {
             lock (monitor) {
-                if (nodes.ContainsKey (key)) {
-                    throw new ArgumentException ("An item with the same key has already been added");
+                // Two requests for one address both deliver their image: the later one takes the
+                // place of the earlier.
+                SelfDisposingBitmapDrawable current;
+                if (TryGetValue (key, out current)) {
+                    if (current == value) {
+                        return;
+                    }
+                    Remove (key);
                 }
                 if (value == null || !CanHold (value)) {
                     return;
