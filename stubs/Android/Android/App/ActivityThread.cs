@@ -3,8 +3,8 @@
 // class, or by an action its [IntentFilter] names. A service declared in another process is started,
 // stopped and bound there (see Android.OS.ProcessChannel); a broadcast reaches the receivers of each
 // running process. In its process a service is made once and bound in place; activities live in the
-// main process and form one task, the last one started on top. The device has no other apps, so an
-// intent none of the app's activities takes goes nowhere.
+// main process and form one task, the last one started on top. An intent none of the app's activities
+// takes goes to the device's other apps (OtherApps).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -293,8 +293,10 @@ namespace Android.App {
 				return;
 			}
 			Type type = ResolveOne (intent, typeof (Activity));
-			if (type == null && intent.Component == null)
-				return;	// for the device's other apps (a browser, the store, a chooser): there are none here
+			if (type == null && intent.Component == null) {
+				OtherApps.Open (intent);	// for the device's other apps (a browser, the store, a chooser)
+				return;
+			}
 			if (type == null)
 				throw new ActivityNotFoundException ("Unable to find explicit activity class " + intent.Component.FlattenToString ());
 			Activity caller = context as Activity;
@@ -341,6 +343,19 @@ namespace Android.App {
 		}
 
 		// Takes the activity out of the task; the one below comes back when the top one goes.
+		// An activity another app started ends with a result: what that app, had it asked for one,
+		// gets back (the code and the extras).
+		static void LogResultToOtherApp (Activity activity)
+		{
+			var extras = new System.Text.StringBuilder ();
+			var bundle = activity.ResultData == null ? null : activity.ResultData.Extras;
+			if (bundle != null) {
+				foreach (string key in bundle.KeySet ())
+					extras.Append (' ').Append (key).Append ('=').Append ((object) bundle.GetString (key) ?? bundle.Get (key));
+			}
+			Android.Util.Log.Info ("ActivityManager", "Result of " + activity.GetType ().Name + " to the calling app: " + (int) activity.ResultCode + extras);
+		}
+
 		static void Finish (Activity activity, bool resumeNext)
 		{
 			int index = task.IndexOf (activity);
@@ -353,6 +368,8 @@ namespace Android.App {
 			Activity next = Top;
 			if (activity.ResultTo != null && task.Contains (activity.ResultTo))
 				activity.ResultTo.DispatchActivityResult (activity.RequestCode, activity.ResultCode, activity.ResultData);
+			else if (activity.ResultTo == null && (activity.ResultCode != Result.Canceled || activity.ResultData != null))
+				LogResultToOtherApp (activity);
 			if (resumeNext && was_top && next != null)
 				next.PerformResume ();
 			activity.PerformStop ();

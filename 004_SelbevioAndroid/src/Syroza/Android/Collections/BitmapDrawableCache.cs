@@ -62,16 +62,9 @@ namespace Syroza.Android.Collections
         public void Add (Uri key, SelfDisposingBitmapDrawable value)
         {
             lock (monitor) {
-                // Two requests for one address both deliver their image: the later one takes the
-                // place of the earlier.
-                SelfDisposingBitmapDrawable current;
-                if (TryGetValue (key, out current)) {
-                    if (current == value) {
-                        return;
-                    }
-                    Remove (key);
-                }
-                if (value == null || !CanHold (value)) {
+                // Two requests for one uri in flight at once both load it; the first one cached
+                // stays.
+                if (nodes.ContainsKey (key) || value == null || !CanHold (value)) {
                     return;
                 }
                 nodes [key] = order.AddFirst (new KeyValuePair<Uri, SelfDisposingBitmapDrawable> (key, value));

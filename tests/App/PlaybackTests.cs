@@ -1,0 +1,258 @@
+using System;
+using System.IO;
+using System.Threading;
+using Xunit;
+
+namespace Selbevio.Tests
+{
+	/// <summary>
+	/// Playback as a subscriber plays it: from a tap on a screen, through the player process, to
+	/// sound in the device's speaker (the WAV file the native audio stand-in plays into).
+	/// </summary>
+	public class PlaybackTests
+	{
+		/// <summary>
+		/// Non-silent samples the speaker has played so far (16-bit PCM after the WAV header).
+		/// </summary>
+		public static int SoundSamples (DeviceSession device, string speaker = "speaker.wav")
+		{
+			byte [] wav;
+			try {
+				using (var file = new FileStream (Path.Combine (device.DataFolder, speaker), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
+					wav = new byte [file.Length];
+					file.Read (wav, 0, wav.Length);
+				}
+			} catch (FileNotFoundException) {
+				return 0;
+			}
+			int count = 0;
+			for (int i = 44; i + 1 < wav.Length; i += 2) {
+				if (Math.Abs ((int) (short) (wav [i] | wav [i + 1] << 8)) > 100) {
+					count++;
+				}
+			}
+			return count;
+		}
+
+		public static void WaitForSound (DeviceSession device, int atLeast, string speaker = "speaker.wav")
+		{
+			var until = DateTime.UtcNow.AddSeconds (30);
+			while (SoundSamples (device, speaker) < atLeast) {
+				Assert.True (DateTime.UtcNow < until, "no sound in " + speaker + "; the device's log:\n" + device.DeviceLog);
+				Thread.Sleep (100);
+			}
+		}
+
+		/// <summary>Opens the album from the home screen and taps one of its tracks.</summary>
+		public static void PlayFromAlbum (DeviceSession device, string album, string track)
+		{
+			device.WaitFor (album, 60);
+			device.Send ("tap " + album);
+			device.WaitFor ("\"" + track + "\"");
+			device.Send ("tap " + track);
+		}
+
+		[Fact]
+		public void TappingATrackPlaysIt ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				PlayFromAlbum (device, "Low Light", "Morning");
+				device.WaitFor ("#footer_track_name \"Morning\"");
+				WaitForSound (device, 10000);
+				Assert.Contains ("getPlaybackInfo", device.ServerLog);
+			}
+		}
+
+		[Fact]
+		public void PauseStopsTheSoundNextAndPreviousChangeTheTrack ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				PlayFromAlbum (device, "Low Light", "Morning");
+				WaitForSound (device, 10000);
+
+				device.Send ("tap footer_button_play");
+				AssertSilent (device);
+				int paused = SoundSamples (device);
+
+				device.Send ("tap footer_button_next");
+				device.WaitFor ("#footer_track_name \"Evening\"");
+				WaitForSound (device, paused + 10000);
+				device.Send ("tap footer_button_prev");
+				device.WaitFor ("#footer_track_name \"Morning\"");
+			}
+		}
+
+		[Fact]
+		public void AFreeRadioListenersRequestBecomesAStation ()
+		{
+			using (var device = new DeviceSession (email: "bob@example.org", password: "bob-secret")) {
+				PlayFromAlbum (device, "Low Light", "Morning");
+				device.WaitFor ("#upgrade_title \"We've started a station.\"");
+				WaitForSound (device, 10000);
+				Assert.Contains ("Transforming a1 to rr1 because Free Radio", device.DeviceLog);
+			}
+		}
+
+		[Fact]
+		public void ALiveStationPlaysWithWhatIsOnAir ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("drawer");
+				device.Send ("tap Stations");
+				device.WaitFor ("New this spring");
+				device.Send ("tap Indie Radio, Northern Static Radio, Static 101");
+				device.WaitFor ("Static 101");
+				device.Send ("tap Static 101");
+				device.WaitFor ("\"Live Station\"");
+				device.Send ("tap play_button");
+				WaitForSound (device, 10000, "speaker-mediaplayer.wav");
+				// The footer turns from the station to the track on air, as its cue point tells.
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!System.Text.RegularExpressions.Regex.IsMatch (device.Screen (), "#footer_artist_name \"(The Quiet Hours|Northern Static|Mira Vale)\"")) {
+					Assert.True (DateTime.UtcNow < until, "no track on air in the footer");
+					Thread.Sleep (200);
+				}
+				Assert.Contains ("GET /live/STATIC101/cue", device.ServerLog);
+			}
+		}
+
+		[Fact]
+		public void TheNowPlayingNotificationSkipsAndPauses ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("tap Low Light");
+				device.WaitFor ("\"Morning\"");
+				device.Send ("tap play_button");
+				WaitForSound (device, 10000);
+				Assert.Contains ("\"Morning - The Quiet Hours\"", device.Send ("notifications"));
+
+				device.Send ("tap-notification notification_small_skip");
+				device.WaitFor ("#footer_track_name \"Evening\"");
+				WaitForSound (device, SoundSamples (device) + 10000);
+				device.Send ("tap-notification notification_small_play");
+				AssertSilent (device);
+			}
+		}
+
+		[Fact]
+		public void APlayIsReportedToTheServer ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				PlayFromAlbum (device, "Low Light", "Morning");
+				// A play counts once it has gone on for two seconds; skipping ends it.
+				WaitForSound (device, 44100 * 2 * 3);
+				device.Send ("tap footer_button_next");
+				device.WaitFor ("#footer_track_name \"Evening\"");
+				var until = DateTime.UtcNow.AddSeconds (30);
+				string events;
+				using (var http = new System.Net.Http.HttpClient ()) {
+					while (!(events = http.GetStringAsync ("http://" + device.ServerAddress + "/debug/events?user=s1").Result).Contains ("\"method\":\"uploadEvents\"")) {
+						Assert.True (DateTime.UtcNow < until, "no play reported: " + events);
+						Thread.Sleep (200);
+					}
+				}
+				Assert.Contains ("\"key\":\"t1\"", events);
+				Assert.Contains ("\"type\":\"skip\"", events);
+			}
+		}
+
+		static void AssertSilent (DeviceSession device)
+		{
+			Thread.Sleep (500);
+			int paused = SoundSamples (device);
+			Thread.Sleep (1000);
+			Assert.Equal (paused, SoundSamples (device));
+		}
+
+		[Fact]
+		public void AHeadsetUnplugAndACallPausePlayback ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("tap Low Light");
+				device.WaitFor ("\"Morning\"");
+				device.Send ("tap play_button");
+				WaitForSound (device, 10000);
+
+				device.Send ("unplug");
+				AssertSilent (device);
+				device.Send ("tap footer_button_play");
+				WaitForSound (device, SoundSamples (device) + 10000);
+
+				// A call takes the audio focus while it rings; playback goes on after it.
+				device.Send ("call ringing");
+				AssertSilent (device);
+				device.Send ("call idle");
+				WaitForSound (device, SoundSamples (device) + 10000);
+			}
+		}
+
+		[Fact]
+		public void AStationPlaysFromItsScreen ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("drawer");
+				device.Send ("tap Stations");
+				device.WaitFor ("New this spring");
+				device.Send ("tap Indie Radio, Northern Static Radio, Static 101");
+				device.WaitFor ("\"Indie Radio\"");
+				device.Send ("tap Indie Radio");
+				device.WaitFor ("\"Station\"");
+				device.Send ("tap play_button");
+				WaitForSound (device, 10000);
+				Assert.Contains ("generateStation", device.ServerLog);
+			}
+		}
+
+		static void CheckGapless (DeviceSession device)
+		{
+			device.WaitFor ("Low Light", 60);
+			device.Send ("drawer");
+			device.Send ("tap Settings");
+			device.WaitFor ("#gapless_switch unchecked");
+			device.Send ("check gapless_switch");
+		}
+
+		[Fact]
+		public void GaplessReachesThePlayerAndIsRefusedToAFreeListener ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				CheckGapless (device);
+				device.WaitFor ("#gapless_switch checked");
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!device.DeviceLog.Contains ("[:remote] I/SELBEVIO: [AndroidPlayerBackend.BG] MainThread: Recreating audio players in Gapless playback mode")) {
+					Assert.True (DateTime.UtcNow < until, "the player process was not told");
+					Thread.Sleep (200);
+				}
+			}
+			using (var device = new DeviceSession (email: "bob@example.org", password: "bob-secret")) {
+				CheckGapless (device);
+				device.WaitFor ("Upgrade to turn on gapless playback.");
+				Assert.Contains ("#gapless_switch unchecked", device.Screen ());
+			}
+		}
+
+		[Fact]
+		public void DraggingTheSeekBarSeeksInThePlayer ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("tap Low Light");
+				device.WaitFor ("\"Morning\"");
+				device.Send ("tap play_button");
+				WaitForSound (device, 10000);
+				// One hundredth of the track's 3:21.
+				device.Send ("type footer_player_seekbar 1");
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!device.DeviceLog.Contains ("[:remote] I/SELBEVIO: [AndroidPlayerBackend.BG] MainThread: Seeking to position 2010")) {
+					Assert.True (DateTime.UtcNow < until, "the player did not seek");
+					Thread.Sleep (200);
+				}
+				WaitForSound (device, SoundSamples (device) + 10000);
+			}
+		}
+	}
+}
