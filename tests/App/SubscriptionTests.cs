@@ -270,5 +270,38 @@ namespace Selbevio.Tests
 				Assert.DoesNotContain ("As a Select subscriber", device.Screen ());
 			}
 		}
+
+		/// <summary>
+		/// On a phone with a Telus SIM, signing in stores the carrier's details and subscribing
+		/// goes through the carrier (setCarrierSubscription) after a confirmation, which a first
+		/// Cancel declines; the server (unpaid) refuses and its answer is shown.
+		/// </summary>
+		[Fact]
+		public void CarrierPhoneSubscribesThroughTheCarrier ()
+		{
+			using (var device = new DeviceSession ()) {
+				device.Send ("sim 302220 TELUS");
+				device.WaitFor ("#signin_button");
+				device.Send ("type signin_email_input bob@example.org");
+				device.Send ("type password_input bob-secret");
+				device.Send ("tap signin_button");
+				device.WaitFor ("\"People you follow\"");
+				WaitForServer (device, "setCarrierSubscription -> 200");
+
+				device.Send ("drawer");
+				device.Send ("tap upgrade_button");
+				device.WaitFor ("\"Selbevio Unlimited\"");
+				device.Send ("tap Selbevio Unlimited");
+				device.WaitFor ("Subscription Confirmation");
+				device.Send ("tap Cancel");
+				device.Send ("tap Selbevio Unlimited");
+				device.WaitFor ("Subscription Confirmation");
+				Assert.Equal (1, Count (device.ServerLog, "setCarrierSubscription -> 200"));
+				device.Send ("tap OK");
+				WaitForServer (device, "setCarrierSubscription -> 200", 2);
+				device.WaitFor ("Only the account's own data gives it a subscription here.");
+				Assert.DoesNotContain ("generateMobileSubscribeLink", device.ServerLog);
+			}
+		}
 	}
 }

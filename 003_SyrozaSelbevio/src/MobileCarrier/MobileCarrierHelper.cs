@@ -38,7 +38,7 @@ namespace Syroza.Selbevio.MobileCarrier
 		/// Cached result; None means not yet matched, so the lookup runs again on every read until
 		/// something matches.
 		/// </summary>
-		MobileCarrierType mobile_carrier_type;
+		MobileCarrierType mobile_carrier_type = MobileCarrierType.None;
 
 		/// <summary>
 		/// Gets the carrier name of this device.

@@ -672,10 +672,10 @@ namespace Syroza.Selbevio.Net
 			System.Uri uri = ApiInvokeUri;
 			SubscriptionProvider carrier;
 			// The carrier entry chooses the endpoint: Syrafen subscriptions go to
-			// syrafen_base_uri, which the request hook above routes through the proxy. Any other
-			// carrier, or no carrier, uses ApiInvokeUri.
+			// syrafen_base_uri (the developer server's when one is chosen), which the request hook
+			// above routes through the proxy. Any other carrier, or no carrier, uses ApiInvokeUri.
 			if (info.TryGetValue("carrier", out carrier) && carrier == SubscriptionProvider.Syrafen)
-				uri = syrafen_base_uri;
+				uri = Secret.SelbevioOAuth2Service.ServerUri (syrafen_base_uri);
 
 			InvokeCore(
 				uri,
