@@ -7,7 +7,8 @@
 // a path in an answer ("/images/...") is given as a URL on the address the request reached. POST
 // /admin/set (field, value as JSON) sets a top-level field of the data: "maintenance" ({"mode":
 // "scheduled"|"unscheduled", "expectedCompletion":...}, or null) puts every API answer in maintenance,
-// "inviteAllowed" says whether sign-up is open where the caller is.
+// "inviteAllowed" says whether sign-up is open where the caller is. POST /admin/revoke (email) revokes
+// that account's tokens.
 // The log (standard error) names every call.
 //   Server PORT [DATA-FILE]
 using System;
@@ -95,6 +96,14 @@ namespace Server {
 						// Not 503: the app's HTTP client retries that after a blocking wait.
 						(status, body) = (400, Error (503, "down for maintenance"));
 					}
+				} else if (path == "/admin/revoke") {
+					// Every token of the account with this e-mail is revoked, as its owner or the
+					// service may do: its next call is unauthorized.
+					foreach (var grant in access_tokens.Where (g => (string) g.Value.User?["email"] == form ["email"]).ToList ())
+						access_tokens.TryRemove (grant.Key, out _);
+					foreach (var grant in refresh_tokens.Where (g => (string) g.Value ["email"] == form ["email"]).ToList ())
+						refresh_tokens.TryRemove (grant.Key, out _);
+					(status, body) = (200, Ok (JsonValue.Create (true)).Item2);
 				} else if (path == "/admin/set") {
 					lock (data)
 						data [form ["field"]] = JsonNode.Parse (form ["value"] ?? "null");

@@ -9,6 +9,12 @@ namespace Selbevio.Tests
 	/// </summary>
 	public class AccountTests
 	{
+		static bool SleepALittle ()
+		{
+			System.Threading.Thread.Sleep (100);
+			return true;
+		}
+
 		/// <summary>
 		/// A newer terms of service version on the server shows its dialog at the next start;
 		/// the full terms are a step away, and accepting sends the version to setUserTOSVersion.
@@ -98,6 +104,34 @@ namespace Selbevio.Tests
 				var opened = device.Send ("opened");
 				Assert.Contains ("opened android.intent.action.VIEW http://" + device.ServerAddress + "/help\n", opened);
 				Assert.Contains ("opened android.intent.action.VIEW http://" + device.ServerAddress + "/help/email\n", opened);
+			}
+		}
+
+		/// <summary>
+		/// When the account's tokens are revoked, the next call is refused: the player process
+		/// deauthenticates, tells the interface and ends, and the interface goes back to the
+		/// sign-in screen, from which signing in again works.
+		/// </summary>
+		[Fact]
+		public void RevokedTokenBringsTheSignInScreenInBothProcesses ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				using (var http = new System.Net.Http.HttpClient ()) {
+					var form = new System.Net.Http.FormUrlEncodedContent (new System.Collections.Generic.Dictionary<string, string> { { "email", "ann@example.org" } });
+					http.PostAsync ("http://" + device.ServerAddress + "/admin/revoke", form).Result.EnsureSuccessStatusCode ();
+				}
+				device.Send ("drawer");
+				device.Send ("tap New Releases");
+				device.WaitFor ("activity GeneralUnauthorizedUserFragmentActivity");
+				Assert.Contains ("Reason: UnauthorizedRequest", device.DeviceLog);
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!device.DeviceLog.Contains ("[:remote] E/SELBEVIO: [AndroidSession.BG] MainThread: Commiting Seppuku!"))
+					Assert.True (DateTime.UtcNow < until && SleepALittle (), "The player process never ended:\n" + device.DeviceLog);
+
+				device.Send ("type password_input ann-secret");
+				device.Send ("tap signin_button");
+				device.WaitFor ("\"People you follow\"");
 			}
 		}
 	}
