@@ -517,7 +517,7 @@ namespace Device {
 			return Describe (compound);
 		}
 
-		// type TARGET TEXT: the text replaces what the field holds; a TEXT that ends in \n then presses the
+		// type TARGET TEXT: the text replaces what the field holds (on a seek bar, NUMBER drags its thumb there); a TEXT that ends in \n then presses the
 		// keyboard's action key (the field's imeOptions: Search in a search box).
 		static string Type (string args)
 		{
@@ -529,6 +529,15 @@ namespace Device {
 			rest = rest.StartsWith ("\"") ? rest.Substring (rest.IndexOf ('"', 1) + 1) : rest.Substring (target.Length);
 			string text = Unquote (rest.Trim ());
 			return OnMain (() => {
+				// On a seek bar, the text is the progress its thumb is dragged to.
+				var seek_bar = Find (target).View as SeekBar;
+				if (seek_bar != null) {
+					int progress;
+					if (!int.TryParse (text, out progress))
+						throw new Failure ("usage: type SEEKBAR PROGRESS");
+					seek_bar.Drag (progress);
+					return Describe (seek_bar);
+				}
 				var field = Find (target).View as EditText;
 				if (field == null)
 					throw new Failure ("\"" + target + "\" is no text field");
