@@ -134,5 +134,36 @@ namespace Selbevio.Tests
 				device.WaitFor ("\"People you follow\"");
 			}
 		}
+
+		/// <summary>
+		/// A listener whose data lets a taste-profile station be unlocked (StationUnlockCount) gets
+		/// its unlock screen from the station button of their page; one with nothing to unlock is
+		/// refused it ("Error navigating to station").
+		/// </summary>
+		[Fact]
+		public void TasteProfileUnlockIsGatedByTheUnlockCount ()
+		{
+			using (var device = new DeviceSession (email: "erin@example.org", password: "erin-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				device.Send ("drawer");
+				device.Send ("tap user_view");
+				device.WaitFor ("\"Erin's Radio\"");
+				device.Send ("tap user_header_station_text");
+				device.WaitFor ("Tell us 2 of your favorite artists to unlock and start personalizing your station.");
+				Assert.Contains ("#searchView1", device.Screen ());
+			}
+			using (var device = new DeviceSession (email: "hal@example.org", password: "hal-secret")) {
+				device.WaitFor ("\"Dismiss\"");
+				device.Send ("tap Dismiss");
+				device.Send ("drawer");
+				device.Send ("tap user_view");
+				device.WaitFor ("#user_header_station_text");
+				device.Send ("tap user_header_station_text");
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!device.DeviceLog.Contains ("I/Toast: Error navigating to station"))
+					Assert.True (DateTime.UtcNow < until && SleepALittle (), "No refusal:\n" + device.DeviceLog);
+				Assert.DoesNotContain ("#searchView1", device.Screen ());
+			}
+		}
 	}
 }
