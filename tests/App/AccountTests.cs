@@ -165,5 +165,31 @@ namespace Selbevio.Tests
 				Assert.DoesNotContain ("#searchView1", device.Screen ());
 			}
 		}
+
+		/// <summary>
+		/// The collection poll's alarm, fired by the device's alarm manager as its clock moves on,
+		/// refreshes the signed-in account's collection keys from the server; while nobody is
+		/// signed in it does nothing.
+		/// </summary>
+		[Fact]
+		public void CollectionKeysAreRefreshedOnTheirAlarm ()
+		{
+			using (var device = new DeviceSession ()) {
+				device.WaitFor ("#signin_button");
+				device.Send ("clock +1");
+				device.Send ("wait 1");
+				Assert.DoesNotContain ("Refreshing Collection", device.DeviceLog);
+
+				device.Send ("type signin_email_input ann@example.org");
+				device.Send ("type password_input ann-secret");
+				device.Send ("tap signin_button");
+				device.WaitFor ("\"People you follow\"");
+				SubscriptionTests.WaitForServer (device, "getKeysInFavoritesAndSynced -> 200");
+				int refreshed = SubscriptionTests.Count (device.ServerLog, "getKeysInFavoritesAndSynced -> 200");
+				device.Send ("clock +2");
+				SubscriptionTests.WaitForServer (device, "getKeysInFavoritesAndSynced -> 200", refreshed + 1);
+				Assert.Contains ("[CollectionPollService] MainThread: Refreshing Collection if needed.", device.DeviceLog);
+			}
+		}
 	}
 }
