@@ -6,13 +6,16 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Android.App;
 using Android.OS;
 using Android.Util;
 using Android.Views;
+using Android.Webkit;
 using Android.Widget;
 
 namespace Device {
@@ -51,7 +54,7 @@ namespace Device {
 			answers = Console.Out;
 			Console.SetOut (Console.Error);
 			Add ("screen", a => OnMain (Screen));
-			Add ("tap", a => OnMain (() => TapContextItem (a) ?? TapActionBar (a) ?? Tap (Find (a))));
+			Add ("tap", a => OnMain (() => TapContextItem (a) ?? TapActionBar (a) ?? TapLink (a) ?? Tap (Find (a))));
 			Add ("long-tap", a => OnMain (() => LongTap (Find (a))));
 			Add ("type", Type);
 			Add ("check", a => OnMain (() => Check (Find (a))));
@@ -391,6 +394,11 @@ namespace Device {
 				else if (!(v is EditText) && name == null && !v.Clickable)
 					worth = false;
 			}
+			var web = v as WebView;
+			if (web != null && web.Url != null)
+				line.Append (" url=").Append (Quote (web.Url));
+			if (web != null && web.Data != null)
+				line.Append (' ').Append (Quote (WebText (web.Data)));
 			var compound = v as CompoundButton;
 			if (compound != null)
 				line.Append (compound.Checked ? " checked" : " unchecked");
@@ -403,6 +411,38 @@ namespace Device {
 			if (!v.Enabled)
 				line.Append (" disabled");
 			return worth || v.Clickable ? line.ToString () : null;
+		}
+
+		// A web view's page as text: what its body shows, tags left out.
+		static string WebText (string html)
+		{
+			html = Regex.Replace (html, "<(head|style|script)\\b.*?</\\1>", " ", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+			return Regex.Replace (WebUtility.HtmlDecode (Regex.Replace (html, "<[^>]*>", " ")), "\\s+", " ").Trim ();
+		}
+
+		// A link shown in a web view, by its text: the page's client may take the address, else the view loads it.
+		static string TapLink (string target)
+		{
+			target = Unquote (target.Trim ());
+			var windows = Windows ();
+			for (int i = windows.Count - 1; i >= 0; i--) {
+				foreach (var node in Nodes (windows [i].Value)) {
+					var web = node.View as WebView;
+					if (web == null || web.Data == null)
+						continue;
+					foreach (Match link in Regex.Matches (web.Data, "<a\\s[^>]*href=[\"']([^\"']*)[\"'][^>]*>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase)) {
+						if (!string.Equals (WebText (link.Groups [2].Value), target, StringComparison.OrdinalIgnoreCase))
+							continue;
+						string url = WebUtility.HtmlDecode (link.Groups [1].Value);
+						if (web.Client == null || !web.Client.ShouldOverrideUrlLoading (web, url))
+							web.LoadUrl (url);
+						return "tapped link " + Quote (url);
+					}
+				}
+				if (windows [i].Key.StartsWith ("dialog "))
+					break;
+			}
+			return null;
 		}
 
 		static string Quote (string text)

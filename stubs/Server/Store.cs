@@ -119,6 +119,7 @@ namespace Server {
 				var following = List (stored, "following");
 				var followed = List (me, "following").Contains (key);
 				result ["name"] = Name (stored);
+				result ["displayName"] = Name (stored);
 				result ["followingCount"] = following.Count;
 				result ["followerCount"] = Objects ("s").Count (u => List (u, "following").Contains (key));
 				result ["playlistCount"] = Objects ("p").Count (p => (string) p ["ownerKey"] == key);
@@ -146,6 +147,10 @@ namespace Server {
 				var albums = Objects ("a").Where (a => (string) a ["artistKey"] == key).ToList ();
 				result ["albumKeys"] = Array (albums.Select (Key));
 				result ["albumCount"] = albums.Count;
+				var top = ByPlayCount (Objects ("t").Where (t => (string) t ["artistKey"] == key)).ToList ();
+				result ["trackKeys"] = Array (top.Select (Key));
+				result ["length"] = top.Count;
+				result ["radioKey"] = Objects ("rr").Where (rr => (string) rr ["artistKey"] == key).Select (Key).FirstOrDefault ();
 				break;
 			case "p":
 				var owner = Find ((string) stored ["ownerKey"]);

@@ -418,7 +418,7 @@ namespace Syroza.Selbevio.Local
             // even when the request was cancelled, so later requests get it from memory.
             if (!ReferenceEquals (image, null)) {
                 mainThreadImage = ProcessImageOnMainThread (image);
-                cache.Add (request.Uri, mainThreadImage);
+                cache [request.Uri] = mainThreadImage;
             }
             
             if (request.IsCancelled) {

@@ -134,8 +134,8 @@ namespace Selbevio.Android.Fragments
 
         void header_ScopeChanged(ScopeAction scope)
         {
-            // Child 1 of the flipper is the radio page; every other scope shows child 0.
-            artist_flipper.DisplayedChild = scope == ScopeAction.Radio ? 1 : 0;
+            // Child 1 of the flipper is the bio page; every other scope shows child 0.
+            artist_flipper.DisplayedChild = scope == ScopeAction.ArtistBio ? 1 : 0;
         }
 
         public event Action<object, ArtistViewCategory> MoreActivated;
