@@ -139,6 +139,9 @@ namespace Server {
 				if (depth == 0 && Wants ("tracks"))
 					result ["tracks"] = new JsonObject { ["type"] = "list", ["items"] = Array (tracks.Select (t => Expand (t, 1))) };
 			}
+			// The colour a source's art is shown on; its art is the blank placeholder, so one light grey.
+			if (!CommentTypes.Contains (type))
+				result ["dominantColor"] = new JsonObject { ["a"] = 255, ["r"] = 224, ["g"] = 224, ["b"] = 224 };
 			switch (type) {
 			case "a":
 				result ["playlistCount"] = Objects ("p").Count (p => List (p, "trackKeys").Intersect (List (stored, "trackKeys")).Any ());

@@ -1,0 +1,72 @@
+using Xunit;
+
+namespace Selbevio.Tests
+{
+	/// <summary>
+	/// People: a listener's profile reached from an album's recent listeners, whom they follow,
+	/// unfollowing (asked first) and their activity.
+	/// </summary>
+	public class PeopleTests : IClassFixture<SignedInDevice>
+	{
+		readonly SignedInDevice app;
+		readonly DeviceSession device;
+
+		public PeopleTests (SignedInDevice app)
+		{
+			this.app = app;
+			device = app.Device;
+		}
+
+		void OpenBob ()
+		{
+			app.OpenAlbum ();
+			device.Send ("tap plays_container");
+			device.WaitFor ("Bob Ray");
+			device.Send ("tap Bob Ray");
+			device.WaitFor ("user_header_follows_text");
+		}
+
+		[Fact]
+		public void ProfileShowsTheUserAndWhomTheyFollow ()
+		{
+			OpenBob ();
+			var profile = device.Screen ();
+			Assert.Contains ("\"Bob follows you\"", profile);
+			Assert.Contains ("#user_header_station_text \"Bob's Radio\"", profile);
+			Assert.Contains ("#user_header_playlists_text \"1\"", profile);
+
+			device.Send ("tap user_header_following_text");
+			device.WaitFor ("ActionBar \"Bob Ray Follows\"");
+			Assert.Contains ("\"Ann Lee\"", device.WaitFor ("Ann Lee"));
+		}
+
+		[Fact]
+		public void UnfollowIsAskedFirstAndThenDone ()
+		{
+			OpenBob ();
+			device.Send ("tap user_header_follow_button");
+			Assert.Contains ("Are you sure you want to unfollow Bob Ray?", device.Screen ());
+			device.Send ("tap Cancel");
+			Assert.Contains ("#user_header_follow_button \"Unfollow\"", device.Screen ());
+
+			device.Send ("tap user_header_follow_button");
+			device.Send ("tap Unfollow");
+			device.WaitFor ("#user_header_follow_button \"Follow\"");
+			Assert.Contains ("#user_header_followers_text \"0\"", device.Screen ());
+
+			device.Send ("tap user_header_follow_button");
+			device.WaitFor ("#user_header_follow_button \"Unfollow\"");
+		}
+
+		[Fact]
+		public void ActivityShowsTheUsersUpdates ()
+		{
+			OpenBob ();
+			device.Send ("tap Recent Activity");
+			device.WaitFor ("ActionBar \"Bob's Recent Activity\"");
+			var activity = device.WaitFor ("commented on an album");
+			Assert.Contains ("Bob Ray commented on an album.", activity);
+			Assert.Contains ("\"Static Bloom\"", device.Screen ());
+		}
+	}
+}

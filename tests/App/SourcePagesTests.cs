@@ -1,0 +1,98 @@
+using System;
+
+using Xunit;
+
+namespace Selbevio.Tests
+{
+	/// <summary>The signed-in app on one device: ann, against the server stand-in.</summary>
+	public sealed class SignedInDevice : IDisposable
+	{
+		public readonly DeviceSession Device = new DeviceSession (email: "ann@example.org", password: "ann-secret");
+
+		public SignedInDevice ()
+		{
+			Device.WaitFor ("activity GeneralFragmentActivity", 90);
+		}
+
+		/// <summary>The home feed from the drawer, then the album Low Light from it.</summary>
+		public void OpenAlbum ()
+		{
+			Device.Send ("drawer");
+			Device.Send ("tap Home");
+			Device.WaitFor ("Low Light");
+			Device.Send ("tap Low Light");
+			Device.WaitFor ("Night Ferry");
+		}
+
+		public void Dispose ()
+		{
+			Device.Dispose ();
+		}
+	}
+
+	/// <summary>
+	/// Source pages reached from the home feed: the album, its label, playlists and listeners, the
+	/// artist and the links of its bio.
+	/// </summary>
+	public class SourcePagesTests : IClassFixture<SignedInDevice>
+	{
+		readonly SignedInDevice app;
+		readonly DeviceSession device;
+
+		public SourcePagesTests (SignedInDevice app)
+		{
+			this.app = app;
+			device = app.Device;
+		}
+
+		[Fact]
+		public void AlbumPageLeadsToItsLabelPlaylistsAndListeners ()
+		{
+			app.OpenAlbum ();
+			var album = device.Screen ();
+			Assert.Contains ("\"Released March 1, 2014 on Lowlight Records\"", album);
+			Assert.Contains ("#plays_number \"4,200\"", album);
+			Assert.Contains ("#playlists_number \"2\"", album);
+
+			device.Send ("tap label_container");
+			device.WaitFor ("ActionBar \"Lowlight Records\"");
+			device.WaitFor ("Top Albums");
+			Assert.Contains ("\"Vale Songs\"", device.Screen ());
+			device.Send ("back");
+			device.WaitFor ("#playlists_number");
+
+			device.Send ("tap playlists_container");
+			device.WaitFor ("Carol's Picks");
+			Assert.Contains ("Ann's Quiet Mix", device.Screen ());
+			device.Send ("back");
+			device.WaitFor ("#plays_number");
+
+			device.Send ("tap plays_container");
+			device.WaitFor ("ActionBar \"Listeners\"");
+			Assert.Contains ("\"Bob Ray\"", device.WaitFor ("Bob Ray"));
+		}
+
+		/// <summary>The album's context menu offers shuffle; its artist's page shows the artist's
+		/// radio, top songs and tour dates, and the bio, whose link opens another artist.</summary>
+		[Fact]
+		public void ArtistPageShowsTopSongsAndItsBioLinksToAnotherArtist ()
+		{
+			app.OpenAlbum ();
+			device.Send ("tap more_button");
+			Assert.Contains ("Item \"Shuffle\"", device.Send ("menu"));
+			device.Send ("back");
+			device.Send ("tap More by The Quiet Hours");
+			device.WaitFor ("TOP SONGS");
+			var artist = device.Screen ();
+			Assert.Contains ("#action_text \"Start Artist Station\"", artist);
+			Assert.Contains ("\"Harbour Hall, Lisbon\"", artist);
+
+			device.Send ("tap Artist Bio");
+			Assert.Contains ("they toured with Northern Static", device.WaitFor ("#artist_bio"));
+			Assert.Contains ("/artist/Northern_Static", device.Send ("tap Northern Static"));
+			device.WaitFor ("Ferry Song");
+			Assert.Contains ("\"Northern Static\"", device.Screen ());
+			Assert.Contains ("getObjectFromUrl", device.DeviceLog);
+		}
+	}
+}
