@@ -211,10 +211,16 @@ namespace Server {
 			case "getPriceAndIapInfo":
 				return Ok (data ["prices"].DeepClone ());
 			case "getPlayerState":
-				return Ok (player_states.GetOrAdd ((string) user ["key"], k => new JsonObject {
+				var saved = player_states.GetOrAdd ((string) user ["key"], k => new JsonObject {
 					["playerState"] = new JsonObject { ["version"] = 0 },
 					["queue"] = new JsonObject { ["version"] = 0, ["data"] = new JsonArray () }
-				}).DeepClone ());
+				});
+				lock (saved) {
+					var answer = saved.DeepClone ().AsObject ();
+					ExpandSaved (answer ["playerState"] as JsonObject, "currentSource");
+					ExpandSaved (answer ["playerState"] as JsonObject, "station");
+					return Ok (answer);
+				}
 			case "savePlayerState":
 				// The next version of the user's player state and queue, as the app sends them.
 				var state = player_states.GetOrAdd ((string) user ["key"], k => new JsonObject ());

@@ -112,6 +112,10 @@ namespace Server {
 				expanded ["availablePresets"] ??= Presets (station);
 				expanded ["presetIndex"] = PresetOf (station);
 			}
+			if (StationTypes.Contains (Type (station)) && Type (station) != "lrs" && IsFreeRadio (me)) {
+				var (left, seconds) = Skips ();
+				expanded ["restrictions"] = new JsonObject { ["skips"] = left, ["secondsUntilSkipsReset"] = seconds };
+			}
 			return expanded;
 		}
 
@@ -123,6 +127,22 @@ namespace Server {
 				if (IsFreeRadio (me) && (bool?) preset ["freeRadio"] == false)
 					preset ["disabledForDMCA"] = true;
 			return presets;
+		}
+
+		// A saved player state names its sources by key (a station with its track keys): the answer gives
+		// them whole, with what the app saved of them.
+		static void ExpandSaved (JsonObject state, string name)
+		{
+			var saved = state? [name] as JsonObject;
+			var found = saved == null ? null : Find ((string) saved ["key"]);
+			if (found == null)
+				return;
+			var expanded = Expand (found);
+			foreach (var field in saved)
+				expanded [field.Key] = field.Value?.DeepClone ();
+			if (saved ["tracks"] is JsonArray keys)
+				expanded ["tracks"] = new JsonObject { ["type"] = "list", ["items"] = Array (keys.Select (k => Find ((string) k)).Where (t => t != null).Select (t => Expand (t, 1))) };
+			state [name] = expanded;
 		}
 
 		static (int, string) GenerateStation ()

@@ -25,11 +25,16 @@ namespace Selbevio.Tests
 		/// <param name="withServer">start the server stand-in and point the app at it</param>
 		/// <param name="email">with <paramref name="password"/>: an account of stubs/Server/data.json,
 		/// signed in through the signed-out screen (the device's --sign-in)</param>
-		public DeviceSession (bool withServer = true, string email = null, string password = null)
+		/// <param name="otherServer">"127.0.0.1:PORT" of another session's server, for a second device on it</param>
+		public DeviceSession (bool withServer = true, string email = null, string password = null, string otherServer = null)
 		{
 			DataFolder = Path.Combine (Path.GetTempPath (), "selbevio-device-" + Guid.NewGuid ().ToString ("N"));
 			var args = new System.Collections.Generic.List<string> ();
-			if (withServer) {
+			if (otherServer != null) {
+				ServerAddress = otherServer;
+				args.Add ("--server");
+				args.Add (otherServer);
+			} else if (withServer) {
 				var probe = new TcpListener (IPAddress.Loopback, 0);
 				probe.Start ();
 				int port = ((IPEndPoint) probe.LocalEndpoint).Port;

@@ -1,0 +1,44 @@
+using System;
+using System.Net.Http;
+using System.Threading;
+using Xunit;
+
+namespace Selbevio.Tests
+{
+	/// <summary>
+	/// Playback beyond one run of the app: its reports reach the server, and another start of the
+	/// app on a new device resumes where the account left off (a free-radio listener's station).
+	/// </summary>
+	public class RemotePlaybackTests
+	{
+		[Fact]
+		public void PlaybackIsReportedAndResumedOnTheNextStart ()
+		{
+			string server;
+			using (var device = new DeviceSession (email: "bob@example.org", password: "bob-secret")) {
+				device.WaitFor ("\"People you follow\"", 60);
+				StationTests.OpenStation (device, "Ambient Radio");
+				device.Send ("tap play_button");
+				device.WaitFor ("#footer_track_name \"Morning\"");
+				device.Send ("tap player_button_next");
+				var playing = device.WaitFor ("#footer_track_name \"");
+				server = device.ServerAddress;
+				var events = "";
+				var until = DateTime.UtcNow.AddSeconds (60);
+				using (var http = new HttpClient ()) {
+					while (!events.Contains ("\"uploadEvents\"")) {
+						Assert.True (DateTime.UtcNow < until, "no play report reached uploadEvents: " + events);
+						Thread.Sleep (500);
+						events = http.GetStringAsync ("http://" + server + "/debug/events?user=s2").Result;
+					}
+				}
+				Assert.Contains ("\"type\":\"play\"", events);
+
+				// The same account on a second device picks up the saved state from the server.
+				using (var second = new DeviceSession (email: "bob@example.org", password: "bob-secret", otherServer: server)) {
+					second.WaitFor (playing.Trim (), 60);
+				}
+			}
+		}
+	}
+}
