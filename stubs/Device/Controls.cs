@@ -63,6 +63,9 @@ namespace Device {
 			AddHome ();
 			AddIntents ();
 			AddConditions ();
+			AddCar ();
+			AddCast ();
+			AddKeys ();
 			new Thread (Read) { IsBackground = true, Name = "controls" }.Start ();
 		}
 
@@ -355,6 +358,8 @@ namespace Device {
 				for (int c = 0; c < children; c++)
 					CollectRow (list, c, g, "child " + g + "." + c, () => adapter.GetChildView (g, c, c == children - 1, null, list), depth + 1, nodes);
 			}
+			foreach (var footer in list.FooterViews)
+				Collect (footer.View, depth, null, -1, null, nodes);
 		}
 
 		static void CollectRow (AdapterView list, int row, int group, string label, Func<View> get_view, int depth, List<Node> nodes)
@@ -524,10 +529,14 @@ namespace Device {
 			rest = rest.StartsWith ("\"") ? rest.Substring (rest.IndexOf ('"', 1) + 1) : rest.Substring (target.Length);
 			string text = Unquote (rest.Trim ());
 			return OnMain (() => {
-				var bar = Find (target).View as SeekBar;
-				if (bar != null && bar.Enabled) {
-					bar.Drag (int.Parse (text, System.Globalization.CultureInfo.InvariantCulture));
-					return Describe (bar);
+				// On a seek bar, the text is the progress its thumb is dragged to.
+				var seek_bar = Find (target).View as SeekBar;
+				if (seek_bar != null) {
+					int progress;
+					if (!int.TryParse (text, out progress))
+						throw new Failure ("usage: type SEEKBAR PROGRESS");
+					seek_bar.Drag (progress);
+					return Describe (seek_bar);
 				}
 				var field = Find (target).View as EditText;
 				if (field == null)
