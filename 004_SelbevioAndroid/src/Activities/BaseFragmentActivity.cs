@@ -125,7 +125,7 @@ namespace Selbevio.Android.Activities
 		public Selbevio.Android.UI.ShelfSlider ShelfSlider;
 		public PlayerSlider PlayerSlider { get; private set; }
 		public SlidingMenu SlidingMenu { get { return SlideHelper != null ? SlideHelper.SlidingMenu : null; } }
-		public BaseFragment RootFragment { get { return SupportFragmentManager.FindFragmentById (Resource.Id.root_fragment_replaceable) as BaseFragment; } }
+		public BaseFragment RootFragment { get { return (SupportFragmentManager.FindFragmentById (Resource.Id.primary_content_view) ?? SupportFragmentManager.FindFragmentById (Resource.Id.root_fragment_replaceable)) as BaseFragment; } }
 
 		private Lazy<RemoteControlHelper> lazy_rc_helper;
 		private WebPrompt web_prompt = new WebPrompt();

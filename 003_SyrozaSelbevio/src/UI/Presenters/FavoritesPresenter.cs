@@ -385,14 +385,13 @@ namespace Syroza.Selbevio.UI.Presenters
 		
 		protected override void view_ScopeChanged (ScopeAction scope)
 		{
-			// Overview is never saved to the session or to current_scope, so the last non-overview
-			// scope is kept.
+			// Overview is never saved to the session, so the last non-overview scope is kept there.
 			if (scope != ScopeAction.Overview) {
 				if (user != null && (user.ObjectKey == Session.CurrentUser.ObjectKey)) {
 					Session.FavoritesScopeState = scope;
 				}
-				current_scope = scope;
 			}
+			current_scope = scope;
 			base.view_ScopeChanged(scope);
 		}
 		
