@@ -126,7 +126,7 @@ namespace Selbevio.Android.Activities
 		public PlayerSlider PlayerSlider { get; private set; }
 		public SlidingMenu SlidingMenu { get { return SlideHelper != null ? SlideHelper.SlidingMenu : null; } }
 		// A host that shows its screens through the navigation manager has them in primary_content_view.
-		public BaseFragment RootFragment { get { return (SupportFragmentManager.FindFragmentById (Resource.Id.root_fragment_replaceable) ?? SupportFragmentManager.FindFragmentById (Resource.Id.primary_content_view)) as BaseFragment; } }
+		public BaseFragment RootFragment { get { return (SupportFragmentManager.FindFragmentById (Resource.Id.primary_content_view) ?? SupportFragmentManager.FindFragmentById (Resource.Id.root_fragment_replaceable)) as BaseFragment; } }
 
 		private Lazy<RemoteControlHelper> lazy_rc_helper;
 		private WebPrompt web_prompt = new WebPrompt();
