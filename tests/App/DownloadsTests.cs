@@ -113,6 +113,28 @@ namespace Selbevio.Tests
 			device.WaitFor ("activity MainActivity");
 		}
 
+		/// <summary>
+		/// Settings' reset of all downloads asks first, then empties ann's download set on the
+		/// server (resetSetType).
+		/// </summary>
+		[Fact]
+		public void ResetDownloadsAsksThenEmptiesTheDownloads ()
+		{
+			var device = fixture.Device;
+			device.Send ("drawer");
+			device.Send ("tap Settings");
+			device.WaitFor ("#reset_downloads_container");
+			device.Send ("tap reset_downloads_container");
+			device.WaitFor ("\"Are you sure you want to reset your downloads?\"");
+			Assert.DoesNotContain ("resetSetType", device.ServerLog);
+			device.Send ("tap Yes, reset");
+			var until = DateTime.UtcNow.AddSeconds (30);
+			while (!device.ServerLog.Contains ("resetSetType -> 200") && DateTime.UtcNow < until) {
+				Thread.Sleep (200);
+			}
+			Assert.Contains ("resetSetType -> 200", device.ServerLog);
+		}
+
 		static void WaitForLog (DeviceSession device, string text, int seconds = 30)
 		{
 			var until = DateTime.UtcNow.AddSeconds (seconds);
