@@ -40,5 +40,37 @@ namespace Selbevio.Tests
 				}
 			}
 		}
+
+		/// <summary>
+		/// Another app's player-control broadcast skips and pauses; the player tells other apps of
+		/// each new track and state (metachanged, playstatechanged).
+		/// </summary>
+		[Fact]
+		public void TheExternalControlBroadcastSkipsAndPausesAndThePlayerBroadcastsItsState ()
+		{
+			const string control = "am broadcast -a selbevio.android.action.playercontrol -e com.selbevio.android.playercontrolkey selbevio.android.action.playercontrol.";
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("\"People you follow\"", 60);
+				StationTests.OpenStation (device, "Ambient Radio");
+				device.Send ("tap play_button");
+				device.WaitFor ("#footer_track_name \"Morning\"");
+				device.Send (control + "skipforward");
+				device.WaitFor ("#footer_track_name \"Evening\"");
+				StationTests.WaitForSound (device, StationTests.Played (device));
+
+				device.Send (control + "pause");
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!device.DeviceLog.Contains ("StatusChanged: Playing->Paused")) {
+					Assert.True (DateTime.UtcNow < until, "the broadcast did not pause; the device's log:\n" + device.DeviceLog);
+					Thread.Sleep (100);
+				}
+				Thread.Sleep (500);
+				long paused = StationTests.Played (device);
+				Thread.Sleep (1000);
+				Assert.Equal (paused, StationTests.Played (device));
+				Assert.Contains ("Broadcast Intent { act=com.selbevio.android.metachanged } from com.selbevio.android.ui:remote", device.DeviceLog);
+				Assert.Contains ("Broadcast Intent { act=com.selbevio.android.playstatechanged } from com.selbevio.android.ui:remote", device.DeviceLog);
+			}
+		}
 	}
 }
