@@ -9,6 +9,12 @@ namespace Selbevio.Tests
 	/// </summary>
 	public class AccountTests
 	{
+		static bool SleepALittle ()
+		{
+			System.Threading.Thread.Sleep (100);
+			return true;
+		}
+
 		/// <summary>
 		/// A newer terms of service version on the server shows its dialog at the next start;
 		/// the full terms are a step away, and accepting sends the version to setUserTOSVersion.
@@ -98,6 +104,91 @@ namespace Selbevio.Tests
 				var opened = device.Send ("opened");
 				Assert.Contains ("opened android.intent.action.VIEW http://" + device.ServerAddress + "/help\n", opened);
 				Assert.Contains ("opened android.intent.action.VIEW http://" + device.ServerAddress + "/help/email\n", opened);
+			}
+		}
+
+		/// <summary>
+		/// When the account's tokens are revoked, the next call is refused: the player process
+		/// deauthenticates, tells the interface and ends, and the interface goes back to the
+		/// sign-in screen, from which signing in again works.
+		/// </summary>
+		[Fact]
+		public void RevokedTokenBringsTheSignInScreenInBothProcesses ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				using (var http = new System.Net.Http.HttpClient ()) {
+					var form = new System.Net.Http.FormUrlEncodedContent (new System.Collections.Generic.Dictionary<string, string> { { "email", "ann@example.org" } });
+					http.PostAsync ("http://" + device.ServerAddress + "/admin/revoke", form).Result.EnsureSuccessStatusCode ();
+				}
+				device.Send ("drawer");
+				device.Send ("tap New Releases");
+				device.WaitFor ("activity GeneralUnauthorizedUserFragmentActivity");
+				Assert.Contains ("Reason: UnauthorizedRequest", device.DeviceLog);
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!device.DeviceLog.Contains ("[:remote] E/SELBEVIO: [AndroidSession.BG] MainThread: Commiting Seppuku!"))
+					Assert.True (DateTime.UtcNow < until && SleepALittle (), "The player process never ended:\n" + device.DeviceLog);
+
+				device.Send ("type password_input ann-secret");
+				device.Send ("tap signin_button");
+				device.WaitFor ("\"People you follow\"");
+			}
+		}
+
+		/// <summary>
+		/// A listener whose data lets a taste-profile station be unlocked (StationUnlockCount) gets
+		/// its unlock screen from the station button of their page; one with nothing to unlock is
+		/// refused it ("Error navigating to station").
+		/// </summary>
+		[Fact]
+		public void TasteProfileUnlockIsGatedByTheUnlockCount ()
+		{
+			using (var device = new DeviceSession (email: "erin@example.org", password: "erin-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				device.Send ("drawer");
+				device.Send ("tap user_view");
+				device.WaitFor ("\"Erin's Radio\"");
+				device.Send ("tap user_header_station_text");
+				device.WaitFor ("Tell us 2 of your favorite artists to unlock and start personalizing your station.");
+				Assert.Contains ("#searchView1", device.Screen ());
+			}
+			using (var device = new DeviceSession (email: "hal@example.org", password: "hal-secret")) {
+				device.WaitFor ("\"Dismiss\"");
+				device.Send ("tap Dismiss");
+				device.Send ("drawer");
+				device.Send ("tap user_view");
+				device.WaitFor ("#user_header_station_text");
+				device.Send ("tap user_header_station_text");
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!device.DeviceLog.Contains ("I/Toast: Error navigating to station"))
+					Assert.True (DateTime.UtcNow < until && SleepALittle (), "No refusal:\n" + device.DeviceLog);
+				Assert.DoesNotContain ("#searchView1", device.Screen ());
+			}
+		}
+
+		/// <summary>
+		/// The collection poll's alarm, fired by the device's alarm manager as its clock moves on,
+		/// refreshes the signed-in account's collection keys from the server; while nobody is
+		/// signed in it does nothing.
+		/// </summary>
+		[Fact]
+		public void CollectionKeysAreRefreshedOnTheirAlarm ()
+		{
+			using (var device = new DeviceSession ()) {
+				device.WaitFor ("#signin_button");
+				device.Send ("clock +1");
+				device.Send ("wait 1");
+				Assert.DoesNotContain ("Refreshing Collection", device.DeviceLog);
+
+				device.Send ("type signin_email_input ann@example.org");
+				device.Send ("type password_input ann-secret");
+				device.Send ("tap signin_button");
+				device.WaitFor ("\"People you follow\"");
+				SubscriptionTests.WaitForServer (device, "getKeysInFavoritesAndSynced -> 200");
+				int refreshed = SubscriptionTests.Count (device.ServerLog, "getKeysInFavoritesAndSynced -> 200");
+				device.Send ("clock +2");
+				SubscriptionTests.WaitForServer (device, "getKeysInFavoritesAndSynced -> 200", refreshed + 1);
+				Assert.Contains ("[CollectionPollService] MainThread: Refreshing Collection if needed.", device.DeviceLog);
 			}
 		}
 	}
