@@ -290,7 +290,9 @@ namespace Device {
 			target = Unquote (target.Trim ());
 			var activity = Foreground ();
 			var bar = activity == null || Dialog.Shown.Count > 0 ? null : Bar (activity);
-			if (bar == null)
+			// An open sliding menu lies over the action bar.
+			var sliding = activity == null ? null : SlidingMenu (activity);
+			if (bar == null || (sliding != null && sliding.IsMenuShowing))
 				return null;
 			foreach (var tab in bar.Tabs) {
 				if (string.Equals (tab.Text, target, StringComparison.OrdinalIgnoreCase) || string.Equals (tab.ContentDescription, target, StringComparison.OrdinalIgnoreCase)) {
