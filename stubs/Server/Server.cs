@@ -211,10 +211,23 @@ namespace Server {
 			case "getPriceAndIapInfo":
 				return Ok (data ["prices"].DeepClone ());
 			case "getPlayerState":
-				return Ok (player_states.GetOrAdd ((string) user ["key"], k => new JsonObject {
+				var saved = player_states.GetOrAdd ((string) user ["key"], k => new JsonObject {
 					["playerState"] = new JsonObject { ["version"] = 0 },
 					["queue"] = new JsonObject { ["version"] = 0, ["data"] = new JsonArray () }
-				}).DeepClone ());
+				});
+				lock (saved) {
+					// The saved current source and station are given as objects, with what the app saved of them.
+					var answer = saved.DeepClone ();
+					foreach (var field in new [] { "currentSource", "station" }) {
+						if (answer ["playerState"]? [field] is JsonObject source && Find ((string) source ["key"]) is JsonObject found) {
+							var full = Expand (found);
+							foreach (var kept in source.ToList ())
+								full [kept.Key] = kept.Value?.DeepClone ();
+							answer ["playerState"] [field] = full;
+						}
+					}
+					return Ok (answer);
+				}
 			case "savePlayerState":
 				// The next version of the user's player state and queue, as the app sends them.
 				var state = player_states.GetOrAdd ((string) user ["key"], k => new JsonObject ());
