@@ -75,6 +75,16 @@ namespace Selbevio.Tests
 			Assert.All (tracks, t => Assert.True (new FileInfo (t).Length > 0));
 			Assert.Contains ("addToSynced", device.ServerLog);
 			Assert.Contains ("Finished downloading audio for t5 from source a2", device.DeviceLog);
+
+			// The downloads screen lists the album, and by artist its artist; the sync manager
+			// tells the sync is done.
+			device.Send ("drawer");
+			device.Send ("tap Downloads");
+			device.WaitFor ("\"Harbour Lights\"");
+			device.Send ("tap Albums & Songs");
+			device.WaitFor ("#list_item_primary_textview \"The Quiet Hours\"");
+			device.Send ("tap Check Progress");
+			device.WaitFor ("#header_primary \"Download complete\"");
 		}
 
 		/// <summary>
@@ -101,6 +111,28 @@ namespace Selbevio.Tests
 
 			device.Send ("tap-widget widget_placeholder_overlay");
 			device.WaitFor ("activity MainActivity");
+		}
+
+		/// <summary>
+		/// Settings' reset of all downloads asks first, then empties ann's download set on the
+		/// server (resetSetType).
+		/// </summary>
+		[Fact]
+		public void ResetDownloadsAsksThenEmptiesTheDownloads ()
+		{
+			var device = fixture.Device;
+			device.Send ("drawer");
+			device.Send ("tap Settings");
+			device.WaitFor ("#reset_downloads_container");
+			device.Send ("tap reset_downloads_container");
+			device.WaitFor ("\"Are you sure you want to reset your downloads?\"");
+			Assert.DoesNotContain ("resetSetType", device.ServerLog);
+			device.Send ("tap Yes, reset");
+			var until = DateTime.UtcNow.AddSeconds (30);
+			while (!device.ServerLog.Contains ("resetSetType -> 200") && DateTime.UtcNow < until) {
+				Thread.Sleep (200);
+			}
+			Assert.Contains ("resetSetType -> 200", device.ServerLog);
 		}
 
 		static void WaitForLog (DeviceSession device, string text, int seconds = 30)
