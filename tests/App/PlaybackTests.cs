@@ -38,7 +38,7 @@ namespace Selbevio.Tests
 		{
 			var until = DateTime.UtcNow.AddSeconds (30);
 			while (SoundSamples (device, speaker) < atLeast) {
-				Assert.True (DateTime.UtcNow < until, "no sound in " + speaker + "; the device's log:\n" + device.DeviceLog);
+				Assert.True (DateTime.UtcNow < until, "no sound in " + speaker + "; the server's log:\n" + device.ServerLog + "\nthe device's log:\n" + device.DeviceLog);
 				Thread.Sleep (100);
 			}
 		}
