@@ -52,6 +52,16 @@ namespace Selbevio.Tests
 			}
 		}
 
+		/// <summary>Waits until the device's log holds the text (the station's tracks being played, after whatever played before).</summary>
+		public static void WaitForLog (DeviceSession device, string text)
+		{
+			var until = DateTime.UtcNow.AddSeconds (30);
+			while (!device.DeviceLog.Contains (text)) {
+				Assert.True (DateTime.UtcNow < until, "\"" + text + "\" not in the device's log:\n" + device.DeviceLog);
+				Thread.Sleep (100);
+			}
+		}
+
 		/// <summary>Opens a station of the Stations screen's "Stations for the end of the day".</summary>
 		public static void OpenStation (DeviceSession device, string station)
 		{
@@ -71,7 +81,7 @@ namespace Selbevio.Tests
 			long before = Played (device);
 			device.Send ("tap play_button");
 			WaitForSound (device, before);
-			Assert.Contains (":gr1:", device.DeviceLog);
+			WaitForLog (device, ":gr1:");
 		}
 
 		static void OpenAlbum (DeviceSession device)
@@ -92,7 +102,7 @@ namespace Selbevio.Tests
 			long before = Played (device);
 			device.Send ("tap Start Label Station");
 			WaitForSound (device, before);
-			Assert.Contains (":lr1:", device.DeviceLog);
+			WaitForLog (device, ":lr1:");
 
 			OpenAlbum (device);
 			device.Send ("tap More by The Quiet Hours");
@@ -102,7 +112,7 @@ namespace Selbevio.Tests
 			before = Played (device);
 			device.Send ("tap play_button");
 			WaitForSound (device, before);
-			Assert.Contains (":rr1:", device.DeviceLog);
+			WaitForLog (device, ":rr1:");
 		}
 
 		[Fact]
