@@ -17,7 +17,8 @@ namespace Selbevio.Tests
 
 		/// <summary>
 		/// A newer terms of service version on the server shows its dialog at the next start;
-		/// the full terms are a step away, and accepting sends the version to setUserTOSVersion.
+		/// backing out of it accepts nothing and it comes back at the start after, and accepting
+		/// sends the version to setUserTOSVersion.
 		/// </summary>
 		[Fact]
 		public void NewTermsOfServiceAreShownAndAcceptedAtStart ()
@@ -28,6 +29,11 @@ namespace Selbevio.Tests
 				var settings = System.Text.Json.Nodes.JsonNode.Parse (SubscriptionTests.ClientDefaultSettings (true));
 				settings ["tosVersion"] = 2;
 				SubscriptionTests.SetServerData (device, "clientDefaultSettings", settings.ToJsonString ());
+
+				device.Restart ();
+				device.WaitFor ("I accept the Selbevio terms of service.");
+				device.Send ("back");
+				Assert.DoesNotContain ("setUserTOSVersion", device.ServerLog);
 
 				device.Restart ();
 				device.WaitFor ("I accept the Selbevio terms of service.");
