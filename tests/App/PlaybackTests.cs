@@ -254,5 +254,55 @@ namespace Selbevio.Tests
 				WaitForSound (device, SoundSamples (device) + 10000);
 			}
 		}
+
+		[Fact]
+		public void AnAdPlaysBetweenAFreeListenersTracks ()
+		{
+			using (var device = new DeviceSession (email: "bob@example.org", password: "bob-secret")) {
+				PlayFromAlbum (device, "Low Light", "Morning");
+				WaitForSound (device, 44100 * 2 * 3);
+				device.Send ("back");
+				device.Send ("tap footer_button_next");
+				WaitForSound (device, 10000, "speaker-mediaplayer.wav");
+				device.WaitFor ("#footer_track_name \"Evening\"", 30);
+				Assert.Contains ("getAdInfo", device.ServerLog);
+				Assert.Contains ("GET /ads/ad1/impression", device.ServerLog);
+			}
+		}
+
+		[Fact]
+		public void AnotherAppControlsThePlayerAndHearsItsChanges ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("tap Low Light");
+				device.WaitFor ("\"Morning\"");
+				device.Send ("tap play_button");
+				WaitForSound (device, 10000);
+				device.Send ("am broadcast -a selbevio.android.action.playercontrol -e com.selbevio.android.playercontrolkey selbevio.android.action.playercontrol.skipforward");
+				device.WaitFor ("#footer_track_name \"Evening\"");
+				Assert.Contains ("Broadcast Intent { act=com.selbevio.android.metachanged }", device.DeviceLog);
+				Assert.Contains ("Broadcast Intent { act=com.selbevio.android.playstatechanged }", device.DeviceLog);
+			}
+		}
+
+		[Fact]
+		public void TheSleepTimerIsSetInThePlayer ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("drawer");
+				device.Send ("tap Settings");
+				device.WaitFor ("#sleep_timer_status \"Disabled\"");
+				Assert.Contains ("Item \"15 minutes\"", device.Send ("long-tap sleep_timer_view"));
+				device.Send ("tap 15 minutes");
+				device.WaitFor ("#sleep_timer_status \"15 Minutes\"");
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!device.DeviceLog.Contains ("[:remote] I/SELBEVIO: [SleepTimer.BG] MainThread: SleepTimer set to 00:15:00")) {
+					Assert.True (DateTime.UtcNow < until, "the player process was not told");
+					Thread.Sleep (200);
+				}
+			}
+		}
 	}
 }
