@@ -289,9 +289,7 @@ namespace Device {
 		{
 			target = Unquote (target.Trim ());
 			var activity = Foreground ();
-			// Under a dialog or the open sliding menu the bar can't be touched.
-			var sliding = activity == null ? null : SlidingMenu (activity);
-			var bar = activity == null || Dialog.Shown.Count > 0 || (sliding != null && sliding.IsMenuShowing) ? null : Bar (activity);
+			var bar = activity == null || Dialog.Shown.Count > 0 ? null : Bar (activity);
 			if (bar == null)
 				return null;
 			foreach (var tab in bar.Tabs) {
