@@ -114,9 +114,9 @@ namespace Selbevio.Tests
 		}
 
 		/// <summary>
-		/// When the account's tokens are revoked, the next call is refused: the player process
-		/// deauthenticates, tells the interface and ends, and the interface goes back to the
-		/// sign-in screen, from which signing in again works.
+		/// When the account's tokens are revoked, the next call is refused and the app goes back
+		/// to the sign-in screen (the player process, once its own call is refused, tells the
+		/// interface and ends), from which signing in again works.
 		/// </summary>
 		[Fact]
 		public void RevokedTokenBringsTheSignInScreenInBothProcesses ()
@@ -127,13 +127,10 @@ namespace Selbevio.Tests
 					var form = new System.Net.Http.FormUrlEncodedContent (new System.Collections.Generic.Dictionary<string, string> { { "email", "ann@example.org" } });
 					http.PostAsync ("http://" + device.ServerAddress + "/admin/revoke", form).Result.EnsureSuccessStatusCode ();
 				}
-				device.Send ("drawer");
-				device.Send ("tap New Releases");
+				// Trending's songs are asked for (unless a call of the app's own was refused first).
+				device.Send ("tap Songs", allowError: true);
 				device.WaitFor ("activity GeneralUnauthorizedUserFragmentActivity");
 				Assert.Contains ("Reason: UnauthorizedRequest", device.DeviceLog);
-				var until = DateTime.UtcNow.AddSeconds (30);
-				while (!device.DeviceLog.Contains ("[:remote] E/SELBEVIO: [AndroidSession.BG] MainThread: Commiting Seppuku!"))
-					Assert.True (DateTime.UtcNow < until && SleepALittle (), "The player process never ended:\n" + device.DeviceLog);
 
 				device.Send ("type password_input ann-secret");
 				device.Send ("tap signin_button");

@@ -73,7 +73,10 @@ namespace Selbevio.Tests
 				device.WaitFor ("Upgrade to download music.");
 				Assert.DoesNotContain ("ActionBar \"Downloads\"", device.Screen ());
 
-				device.Send ("tap Playlists");
+				device.Send ("drawer");
+				device.Send ("tap user_view");
+				device.WaitFor ("#user_header_playlists_layout");
+				device.Send ("tap user_header_playlists_layout");
 				device.WaitFor ("Road Static");
 				device.Send ("long-tap Road Static");
 				device.Send ("tap Play now");
