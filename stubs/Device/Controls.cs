@@ -290,9 +290,11 @@ namespace Device {
 			target = Unquote (target.Trim ());
 			var activity = Foreground ();
 			var bar = activity == null || Dialog.Shown.Count > 0 ? null : Bar (activity);
-			// An open sliding menu lies over the action bar.
-			var sliding = activity == null ? null : SlidingMenu (activity);
-			if (bar == null || (sliding != null && sliding.IsMenuShowing))
+			// The open sliding menu lies over the action bar: what it shows is tapped there.
+			var sliding = bar == null ? null : SlidingMenu (activity);
+			if (sliding != null && sliding.IsMenuShowing && sliding.Menu != null && Nodes (sliding.Menu).Exists (n => n.View != null && Matches (n.View, target, 1)))
+				return null;
+			if (bar == null)
 				return null;
 			foreach (var tab in bar.Tabs) {
 				if (string.Equals (tab.Text, target, StringComparison.OrdinalIgnoreCase) || string.Equals (tab.ContentDescription, target, StringComparison.OrdinalIgnoreCase)) {
