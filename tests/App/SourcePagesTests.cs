@@ -20,6 +20,8 @@ namespace Selbevio.Tests
 			Device.Send ("drawer");
 			Device.Send ("tap Home");
 			Device.WaitFor ("Low Light");
+			if (Device.Screen ().Contains ("\ndrawer\n"))
+				Device.Send ("back");
 			Device.Send ("tap Low Light");
 			Device.WaitFor ("Night Ferry");
 		}

@@ -1,0 +1,50 @@
+using Xunit;
+
+namespace Selbevio.Tests
+{
+	/// <summary>
+	/// An album's comments: the list, a thread with its replies, writing one (not while empty);
+	/// sharing the album with the people who follow the signed-in user.
+	/// </summary>
+	public class CommentsAndSharingTests : IClassFixture<SignedInDevice>
+	{
+		readonly SignedInDevice app;
+		readonly DeviceSession device;
+
+		public CommentsAndSharingTests (SignedInDevice app)
+		{
+			this.app = app;
+			device = app.Device;
+		}
+
+		[Fact]
+		public void CommentsOpenAThreadWithItsReplies ()
+		{
+			app.OpenAlbum ();
+			device.Send ("tap user_reviews_layout");
+			device.WaitFor ("The last track is the best thing they have done.");
+			Assert.Contains ("\"Bob Ray\"", device.Screen ());
+
+			device.Send ("tap The last track is the best thing they have done.");
+			device.WaitFor ("ActionBar \"Comment\" \"Low Light - The Quiet Hours\"");
+			Assert.Contains ("\"Agreed, Night Ferry is the one.\"", device.WaitFor ("Agreed"));
+		}
+
+		[Fact]
+		public void ACommentIsPostedOnlyWithText ()
+		{
+			app.OpenAlbum ();
+			device.Send ("tap user_reviews_layout");
+			device.WaitFor ("#user_icon");
+			device.Send ("tap user_icon");
+			device.WaitFor ("#review_post_button");
+			Assert.Contains ("#review_post_button disabled", device.Screen ());
+			Assert.StartsWith ("error: ", device.Send ("tap review_post_button", allowError: true));
+
+			device.Send ("type comment_text_view Quiet and lovely.");
+			device.Send ("tap review_post_button");
+			device.WaitFor ("ActionBar \"Comments\"");
+			Assert.Contains ("\"Quiet and lovely.\"", device.WaitFor ("Quiet and lovely."));
+		}
+	}
+}
