@@ -202,6 +202,7 @@ namespace Android.App {
 			if (state == Started) {
 				OnResume ();
 				state = ResumedState;
+				Window.DecorView.DispatchAttachedToWindow (true);
 			}
 		}
 
@@ -229,6 +230,7 @@ namespace Android.App {
 				return;
 			OnDestroy ();
 			state = 0;
+			Window.DecorView.DispatchAttachedToWindow (false);
 		}
 
 		protected virtual void OnCreate (Bundle savedInstanceState)
