@@ -46,5 +46,28 @@ namespace Selbevio.Tests
 			device.WaitFor ("ActionBar \"Comments\"");
 			Assert.Contains ("\"Quiet and lovely.\"", device.WaitFor ("Quiet and lovely."));
 		}
+
+		[Fact]
+		public void AnAlbumIsSharedWithAFollowerAndByItsLink ()
+		{
+			app.OpenAlbum ();
+			device.Send ("tap share_button");
+			device.WaitFor ("ActionBar \"Share this Album\"");
+			device.WaitFor ("Carol Diaz");
+			device.Send ("tap Bob Ray");
+			device.WaitFor ("#share_selbevio_header_subtitle \"Low Light - The Quiet Hours\"");
+			device.Send ("tap share_selbevio_cancel");
+			device.WaitFor ("Carol Diaz");
+			Assert.DoesNotContain ("shareItem", device.DeviceLog);
+
+			device.Send ("tap Bob Ray");
+			device.WaitFor ("#share_selbevio_post");
+			device.Send ("tap share_selbevio_post");
+			device.WaitFor ("Carol Diaz");
+			Assert.Contains ("api/1/shareItem", device.DeviceLog);
+
+			device.Send ("tap Link");
+			Assert.Contains ("/x/a1", device.WaitFor ("#share_link_text"));
+		}
 	}
 }
