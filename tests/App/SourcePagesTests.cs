@@ -14,16 +14,17 @@ namespace Selbevio.Tests
 			Device.WaitFor ("activity GeneralFragmentActivity", 90);
 		}
 
-		/// <summary>The home feed from the drawer, then the album Low Light from it.</summary>
-		public void OpenAlbum ()
+		/// <summary>Trending from the drawer, then an album from it (Low Light, by its last track).</summary>
+		public void OpenAlbum (string album = "Low Light", string track = "Night Ferry")
 		{
 			Device.Send ("drawer");
-			Device.Send ("tap Home");
-			Device.WaitFor ("Low Light");
+			Device.Send ("tap Trending");
+			Device.WaitFor ("\"People you follow\"");
 			if (Device.Screen ().Contains ("\ndrawer\n"))
 				Device.Send ("back");
-			Device.Send ("tap Low Light");
-			Device.WaitFor ("Night Ferry");
+			Device.WaitFor (album);
+			Device.Send ("tap " + album);
+			Device.WaitFor (track);
 		}
 
 		public void Dispose ()
@@ -72,6 +73,16 @@ namespace Selbevio.Tests
 			device.Send ("tap plays_container");
 			device.WaitFor ("ActionBar \"Listeners\"");
 			Assert.Contains ("\"Bob Ray\"", device.WaitFor ("Bob Ray"));
+		}
+
+		[Fact]
+		public void ATrackThatCantStreamIsGreyedOut ()
+		{
+			app.OpenAlbum ("Vale Songs", "Letter (Demo)");
+			var album = device.Screen ();
+			Assert.Contains ("#list_item_primary_textview \"Letter (Demo)\" disabled", album);
+			Assert.Contains ("#list_item_primary_textview \"South Coast\"\n", album);
+			Assert.StartsWith ("error: ", device.Send ("tap Letter (Demo)", allowError: true));
 		}
 
 		/// <summary>The album's context menu offers shuffle; its artist's page shows the artist's
