@@ -289,7 +289,8 @@ namespace Device {
 		{
 			target = Unquote (target.Trim ());
 			var activity = Foreground ();
-			var bar = activity == null || Dialog.Shown.Count > 0 ? null : Bar (activity);
+			var sliding = activity == null ? null : SlidingMenu (activity);
+			var bar = activity == null || Dialog.Shown.Count > 0 || (sliding != null && sliding.IsMenuShowing) ? null : Bar (activity);
 			if (bar == null)
 				return null;
 			foreach (var tab in bar.Tabs) {

@@ -85,6 +85,18 @@ namespace Selbevio.Tests
 			Assert.StartsWith ("error: ", device.Send ("tap Letter (Demo)", allowError: true));
 		}
 
+		[Fact]
+		public void ALiveEventsPurchaseLinkOpensInTheWebView ()
+		{
+			app.OpenAlbum ();
+			device.Send ("tap More by The Quiet Hours");
+			device.WaitFor ("TOUR DATES");
+			device.Send ("tap Harbour Hall, Lisbon");
+			Assert.Contains ("/tickets/le1", device.WaitFor ("/tickets/le1"));
+			Assert.Contains ("\"The Quiet Hours: Harbour Lights tour\"", device.Screen ());
+			device.Send ("back");
+		}
+
 		/// <summary>The album's context menu offers shuffle; its artist's page shows the artist's
 		/// radio, top songs and tour dates, and the bio, whose link opens another artist.</summary>
 		[Fact]
