@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -217,10 +218,31 @@ namespace Device {
 				if (sliding != null && sliding.IsMenuShowing && sliding.Menu != null)
 					windows.Add (new KeyValuePair<string, View> ("drawer", sliding.Menu));
 			}
+			foreach (var search in SearchViews (windows))
+				windows.Add (new KeyValuePair<string, View> ("suggestions", search.DropDown));
 			foreach (var dialog in Dialog.Shown.ToArray ())
 				if (dialog.Window.DecorView.Visibility == ViewStates.Visible)
 					windows.Add (new KeyValuePair<string, View> ("dialog " + dialog.GetType ().Name, dialog.Window.DecorView));
 			return windows;
+		}
+
+		// The search boxes shown in these windows whose suggestions drop down.
+		static List<Android.Support.V7.Widget.SearchView> SearchViews (List<KeyValuePair<string, View>> windows)
+		{
+			var found = new List<Android.Support.V7.Widget.SearchView> ();
+			var views = new Stack<View> (windows.Select (w => w.Value));
+			while (views.Count > 0) {
+				var v = views.Pop ();
+				if (v == null || v.Visibility != ViewStates.Visible)
+					continue;
+				var search = v as Android.Support.V7.Widget.SearchView;
+				if (search != null && search.IsShowingSuggestions)
+					found.Add (search);
+				var group = v as ViewGroup;
+				for (int i = 0; group != null && i < group.ChildCount; i++)
+					views.Push (group.GetChildAt (i));
+			}
+			return found;
 		}
 
 		static string Screen ()

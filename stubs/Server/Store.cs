@@ -119,6 +119,7 @@ namespace Server {
 				var following = List (stored, "following");
 				var followed = List (me, "following").Contains (key);
 				result ["name"] = Name (stored);
+				result ["displayName"] ??= Name (stored);
 				result ["followingCount"] = following.Count;
 				result ["followerCount"] = Objects ("s").Count (u => List (u, "following").Contains (key));
 				result ["playlistCount"] = Objects ("p").Count (p => (string) p ["ownerKey"] == key);

@@ -1,5 +1,5 @@
 // Stand-in of the Android support library v7 (appcompat): android.support.v7.widget.SearchView. It
-// keeps the query, hint, suggestions adapter and searchable info; a new query text raises
+// keeps the query, hint, suggestions adapter (its rows a drop-down list) and searchable info; a new query text raises
 // QueryTextChange and a submitted one (the query field's search key) QueryTextSubmit.
 using System;
 using Android.App;
@@ -59,6 +59,59 @@ namespace Android.Support.V7.Widget {
 		}
 
 		public virtual CursorAdapter SuggestionsAdapter { get; set; }
+
+		ListView drop_down;
+
+		// The suggestions' drop-down under the query field: a list over the suggestions adapter, shown
+		// (the device's screen) while that adapter has rows for a query.
+		internal ListView DropDown {
+			get {
+				if (drop_down == null)
+					drop_down = new ListView (Context);
+				var rows = drop_down.Adapter as DropDownRows;
+				if (rows == null || rows.Suggestions != SuggestionsAdapter)
+					drop_down.Adapter = new DropDownRows (SuggestionsAdapter);
+				return drop_down;
+			}
+		}
+
+		// The drop-down's rows: each position keeps its view, which the adapter binds again, as a
+		// list recycles them (a row the adapter fills later is still the one shown).
+		class DropDownRows : BaseAdapter {
+
+			internal readonly CursorAdapter Suggestions;
+			readonly System.Collections.Generic.Dictionary<int, Android.Views.View> views = new System.Collections.Generic.Dictionary<int, Android.Views.View> ();
+
+			public DropDownRows (CursorAdapter suggestions)
+			{
+				Suggestions = suggestions;
+			}
+
+			public override int Count {
+				get { return Suggestions.Count; }
+			}
+
+			public override Java.Lang.Object GetItem (int position)
+			{
+				return Suggestions.GetItem (position);
+			}
+
+			public override long GetItemId (int position)
+			{
+				return Suggestions.GetItemId (position);
+			}
+
+			public override Android.Views.View GetView (int position, Android.Views.View convertView, Android.Views.ViewGroup parent)
+			{
+				Android.Views.View view;
+				views.TryGetValue (position, out view);
+				return views [position] = Suggestions.GetView (position, view, parent);
+			}
+		}
+
+		internal bool IsShowingSuggestions {
+			get { return SuggestionsAdapter != null && query.Length > 0 && SuggestionsAdapter.Count > 0; }
+		}
 
 		public virtual void SetIconifiedByDefault (bool iconified)
 		{
