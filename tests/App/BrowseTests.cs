@@ -1,0 +1,112 @@
+using Xunit;
+
+namespace Selbevio.Tests
+{
+	/// <summary>
+	/// Browsing with ann signed in: the drawer's screens, search, a source page, settings; each
+	/// shows the server stand-in's data.
+	/// </summary>
+	public class BrowseTests : IClassFixture<AnnsDevice>
+	{
+		readonly DeviceSession device;
+
+		public BrowseTests (AnnsDevice fixture)
+		{
+			device = fixture.Device;
+		}
+
+		// The menu closes itself a moment after a page opens, so it is opened once that is done.
+		void Open (string row)
+		{
+			device.Send ("wait 1");
+			device.Send ("drawer");
+			device.Send ("tap " + row);
+		}
+
+		/// <summary>
+		/// Each screen of the drawer shows the data file's items; a topic opens its stations.
+		/// </summary>
+		[Fact]
+		public void DrawerScreensShowTheServersItems ()
+		{
+			Open ("Trending");
+			device.WaitFor ("\"Vale Songs\"");
+			Open ("Recommendations");
+			device.WaitFor ("\"Road Static\"");
+			Open ("Favorites");
+			device.WaitFor ("\"Harbour FM\"");
+			Open ("Playlists");
+			device.WaitFor ("\"Drafts\"");
+			Open ("Find People");
+			device.WaitFor ("\"Dave Okoro\"");
+			Open ("Stations");
+			device.WaitFor ("\"Stations for the end of the day\"");
+			device.Send ("tap Stations for the end of the day");
+			device.WaitFor ("\"Ambient Radio\"");
+		}
+
+		static int Count (string text, string part)
+		{
+			return text.Split (part).Length - 1;
+		}
+
+		/// <summary>
+		/// The drawer's search box suggests as one types (nothing for a query under three letters), a suggestion
+		/// opens its page, and the keyboard's search key gives the full results.
+		/// </summary>
+		[Fact]
+		public void SearchSuggestsAsYouTypeAndOpensTheSuggestion ()
+		{
+			device.Send ("drawer");
+			int asked = Count (device.ServerLog, "searchSuggestions -> ");
+			device.Send ("type search_src_text qu");
+			device.Send ("wait 1");
+			Assert.Equal (asked, Count (device.ServerLog, "searchSuggestions -> "));
+			device.Send ("type search_src_text quiet");
+			device.WaitFor ("\"Ann's Quiet Mix\"");
+			Assert.Contains ("\"Artist\"", device.Screen ());
+			device.Send ("tap The Quiet Hours");
+			device.WaitFor ("\"TOP ALBUMS\"");
+
+			device.Send ("wait 1");
+			device.Send ("drawer");
+			device.Send ("type search_src_text harbour\\n");
+			device.WaitFor ("\"Harbour Lights\"");
+			Assert.Contains ("searchSuggestions", device.ServerLog);
+			Assert.Contains ("/api/1/search search", device.ServerLog);
+		}
+
+		/// <summary>
+		/// An album opened from a list shows its tracks, its label line and its comment count.
+		/// </summary>
+		[Fact]
+		public void AlbumPageShowsItsTracksAndComments ()
+		{
+			Open ("Trending");
+			device.WaitFor ("\"Low Light\"");
+			device.Send ("tap Low Light");
+			device.WaitFor ("\"Night Ferry\"");
+			var screen = device.Screen ();
+			Assert.Contains ("\"Morning\"", screen);
+			Assert.Contains ("Lowlight Records", screen);
+			Assert.Contains ("\"1 comment\"", screen);
+		}
+
+		/// <summary>
+		/// A stream quality chosen in Settings is what Settings shows after the app restarts.
+		/// </summary>
+		[Fact]
+		public void SettingsAreReadBackAfterARestart ()
+		{
+			Open ("Settings");
+			device.WaitFor ("#wifi_quality_status");
+			device.Send ("tap wifi_quality_container");
+			device.Send ("tap 320 kbps");
+			device.WaitFor ("#wifi_quality_status \"320 kbps\"");
+			device.Restart ();
+			device.WaitFor ("\"People you follow\"", 60);
+			Open ("Settings");
+			device.WaitFor ("#wifi_quality_status \"320 kbps\"");
+		}
+	}
+}
