@@ -254,9 +254,13 @@ namespace Device {
 			return bar != null && bar.IsShowing ? bar : null;
 		}
 
-		// The action bar: its title, then its tabs or its navigation list's rows.
+		// The action bar: its title, then its tabs or its navigation list's rows; or the action mode over it.
 		static void ActionBar (Activity activity, StringBuilder text)
 		{
+			if (activity.ShownActionMode != null) {
+				text.Append ("  ").Append (MenuText ("ActionMode " + Quote (activity.ShownActionMode.Title ?? ""), activity.ShownActionMode.Menu).Replace ("\n  ", "\n    "));
+				return;
+			}
 			var bar = Bar (activity);
 			if (bar == null || (bar.Title == null && bar.Subtitle == null && bar.Tabs.Count == 0 && bar.List == null))
 				return;
@@ -284,12 +288,14 @@ namespace Device {
 			}
 		}
 
-		// A tap on one of the action bar's tabs (by its text) or on a row of its navigation list selects it.
+		// A tap on one of the action bar's tabs (by its text) or on a row of its navigation list selects it,
+		// unless the open sliding menu covers the bar.
 		static string TapActionBar (string target)
 		{
 			target = Unquote (target.Trim ());
 			var activity = Foreground ();
-			var bar = activity == null || Dialog.Shown.Count > 0 ? null : Bar (activity);
+			var sliding = activity == null ? null : SlidingMenu (activity);
+			var bar = activity == null || Dialog.Shown.Count > 0 || (sliding != null && sliding.IsMenuShowing) || activity.ShownActionMode != null ? null : Bar (activity);
 			if (bar == null)
 				return null;
 			foreach (var tab in bar.Tabs) {
@@ -594,7 +600,7 @@ namespace Device {
 
 		// Keys
 
-		// Back goes to the topmost dialog, else to the activity as the key's press and release.
+		// Back goes to the topmost dialog, else ends the action mode, else to the activity as the key's press and release.
 		static string Back ()
 		{
 			if (ContextMenu () != null) {
@@ -611,6 +617,10 @@ namespace Device {
 			var activity = Foreground ();
 			if (activity == null)
 				throw new Failure ("no activity is shown");
+			if (activity.ShownActionMode != null) {
+				activity.ShownActionMode.Finish ();
+				return "";
+			}
 			if (activity.OnKeyDown (Keycode.Back, new KeyEvent (KeyEventActions.Down, Keycode.Back)))
 				activity.OnKeyUp (Keycode.Back, new KeyEvent (KeyEventActions.Up, Keycode.Back));
 			return "";

@@ -40,6 +40,8 @@ namespace Device {
 			if (context != null)
 				return MenuText ("context menu", context);
 			var activity = Foreground ();
+			if (activity != null && activity.ShownActionMode != null)
+				return MenuText ("action mode " + Quote (activity.ShownActionMode.Title ?? ""), activity.ShownActionMode.Menu);
 			var menu = activity == null ? null : OptionsMenu (activity);
 			if (menu == null || menu.Count == 0)
 				throw new Failure ("no options menu on this screen");
@@ -84,19 +86,22 @@ namespace Device {
 			return null;
 		}
 
-		// The item goes to the activity as the options panel's or the context menu's choice.
+		// The item goes to the activity as the options panel's or the context menu's choice, or to the action mode's callback.
 		static string PickMenuItem (string target)
 		{
 			var activity = Foreground ();
 			if (activity == null)
 				throw new Failure ("no activity is shown");
 			var context = ContextMenu ();
-			var item = FindItem (context ?? OptionsMenu (activity), target);
+			var mode = context == null ? activity.ShownActionMode : null;
+			var item = FindItem (context ?? (mode != null ? mode.Menu : OptionsMenu (activity)), target);
 			if (item == null)
 				throw new Failure ("no menu item \"" + target + "\"");
 			if (!item.IsEnabled)
 				throw new Failure (Describe (item) + " is disabled");
-			if (context != null) {
+			if (mode != null) {
+				mode.Callback.OnActionItemClicked (mode, item);
+			} else if (context != null) {
 				View.Shown = null;
 				activity.OnContextItemSelected (item);
 			} else {

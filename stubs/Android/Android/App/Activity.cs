@@ -129,16 +129,22 @@ namespace Android.App {
 			view.ShowContextMenu ();
 		}
 
-		// The callback fills the mode's menu; a callback that declines leaves no mode.
+		// The callback fills the mode's menu; a callback that declines leaves no mode. A new mode ends the one shown.
 		public virtual ActionMode StartActionMode (ActionMode.ICallback callback)
 		{
-			var mode = new ActionMode ();
+			if (ShownActionMode != null)
+				ShownActionMode.Finish ();
 			var menu = new MenuBuilder ();
+			var mode = new ActionMode { Activity = this, Callback = callback, Menu = menu };
 			if (!callback.OnCreateActionMode (mode, menu))
 				return null;
 			callback.OnPrepareActionMode (mode, menu);
+			ShownActionMode = mode;
 			return mode;
 		}
+
+		// The contextual action bar shown over the action bar, if any.
+		internal ActionMode ShownActionMode;
 
 		// The options menu is made afresh each time the device shows it, so there is nothing to redo.
 		public virtual void InvalidateOptionsMenu ()
