@@ -288,14 +288,12 @@ namespace Device {
 			}
 		}
 
-		// A tap on one of the action bar's tabs (by its text) or on a row of its navigation list selects it,
-		// unless the open sliding menu covers the bar.
+		// A tap on one of the action bar's tabs (by its text) or on a row of its navigation list selects it.
 		static string TapActionBar (string target)
 		{
 			target = Unquote (target.Trim ());
 			var activity = Foreground ();
-			var sliding = activity == null ? null : SlidingMenu (activity);
-			var bar = activity == null || Dialog.Shown.Count > 0 || (sliding != null && sliding.IsMenuShowing) || activity.ShownActionMode != null ? null : Bar (activity);
+			var bar = activity == null || Dialog.Shown.Count > 0 || activity.ShownActionMode != null ? null : Bar (activity);
 			if (bar == null)
 				return null;
 			foreach (var tab in bar.Tabs) {
