@@ -276,9 +276,13 @@ namespace Device {
 			return bar != null && bar.IsShowing ? bar : null;
 		}
 
-		// The action bar: its title, then its tabs or its navigation list's rows.
+		// The action bar: its title, then its tabs or its navigation list's rows; or the action mode over it.
 		static void ActionBar (Activity activity, StringBuilder text)
 		{
+			if (activity.ShownActionMode != null) {
+				text.Append ("  ").Append (MenuText ("ActionMode " + Quote (activity.ShownActionMode.Title ?? ""), activity.ShownActionMode.Menu).Replace ("\n  ", "\n    "));
+				return;
+			}
 			var bar = Bar (activity);
 			if (bar == null || (bar.Title == null && bar.Subtitle == null && bar.Tabs.Count == 0 && bar.List == null))
 				return;
@@ -311,7 +315,7 @@ namespace Device {
 		{
 			target = Unquote (target.Trim ());
 			var activity = Foreground ();
-			var bar = activity == null || Dialog.Shown.Count > 0 ? null : Bar (activity);
+			var bar = activity == null || Dialog.Shown.Count > 0 || activity.ShownActionMode != null ? null : Bar (activity);
 			// The open sliding menu lies over the action bar: what it shows is tapped there.
 			var sliding = bar == null ? null : SlidingMenu (activity);
 			if (sliding != null && sliding.IsMenuShowing && sliding.Menu != null && Nodes (sliding.Menu).Exists (n => n.View != null && Matches (n.View, target, 1)))
@@ -620,7 +624,7 @@ namespace Device {
 
 		// Keys
 
-		// Back goes to the topmost dialog, else to the activity as the key's press and release.
+		// Back goes to the topmost dialog, else ends the action mode, else to the activity as the key's press and release.
 		static string Back ()
 		{
 			if (ContextMenu () != null) {
@@ -637,6 +641,10 @@ namespace Device {
 			var activity = Foreground ();
 			if (activity == null)
 				throw new Failure ("no activity is shown");
+			if (activity.ShownActionMode != null) {
+				activity.ShownActionMode.Finish ();
+				return "";
+			}
 			if (activity.OnKeyDown (Keycode.Back, new KeyEvent (KeyEventActions.Down, Keycode.Back)))
 				activity.OnKeyUp (Keycode.Back, new KeyEvent (KeyEventActions.Up, Keycode.Back));
 			return "";
