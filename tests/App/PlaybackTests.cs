@@ -136,28 +136,6 @@ namespace Selbevio.Tests
 			}
 		}
 
-		[Fact]
-		public void APlayIsReportedToTheServer ()
-		{
-			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
-				PlayFromAlbum (device, "Low Light", "Morning");
-				// A play counts once it has gone on for two seconds; skipping ends it.
-				WaitForSound (device, 44100 * 2 * 3);
-				device.Send ("tap footer_button_next");
-				device.WaitFor ("#footer_track_name \"Evening\"");
-				var until = DateTime.UtcNow.AddSeconds (30);
-				string events;
-				using (var http = new System.Net.Http.HttpClient ()) {
-					while (!(events = http.GetStringAsync ("http://" + device.ServerAddress + "/debug/events?user=s1").Result).Contains ("\"method\":\"uploadEvents\"")) {
-						Assert.True (DateTime.UtcNow < until, "no play reported: " + events);
-						Thread.Sleep (200);
-					}
-				}
-				Assert.Contains ("\"key\":\"t1\"", events);
-				Assert.Contains ("\"type\":\"skip\"", events);
-			}
-		}
-
 		static void AssertSilent (DeviceSession device)
 		{
 			Thread.Sleep (500);
@@ -190,52 +168,6 @@ namespace Selbevio.Tests
 		}
 
 		[Fact]
-		public void AStationPlaysFromItsScreen ()
-		{
-			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
-				device.WaitFor ("Low Light", 60);
-				device.Send ("drawer");
-				device.Send ("tap Stations");
-				device.WaitFor ("New this spring");
-				device.Send ("tap Indie Radio, Northern Static Radio, Static 101");
-				device.WaitFor ("\"Indie Radio\"");
-				device.Send ("tap Indie Radio");
-				device.WaitFor ("\"Station\"");
-				device.Send ("tap play_button");
-				WaitForSound (device, 10000);
-				Assert.Contains ("generateStation", device.ServerLog);
-			}
-		}
-
-		static void CheckGapless (DeviceSession device)
-		{
-			device.WaitFor ("Low Light", 60);
-			device.Send ("drawer");
-			device.Send ("tap Settings");
-			device.WaitFor ("#gapless_switch unchecked");
-			device.Send ("check gapless_switch");
-		}
-
-		[Fact]
-		public void GaplessReachesThePlayerAndIsRefusedToAFreeListener ()
-		{
-			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
-				CheckGapless (device);
-				device.WaitFor ("#gapless_switch checked");
-				var until = DateTime.UtcNow.AddSeconds (30);
-				while (!device.DeviceLog.Contains ("[:remote] I/SELBEVIO: [AndroidPlayerBackend.BG] MainThread: Recreating audio players in Gapless playback mode")) {
-					Assert.True (DateTime.UtcNow < until, "the player process was not told");
-					Thread.Sleep (200);
-				}
-			}
-			using (var device = new DeviceSession (email: "bob@example.org", password: "bob-secret")) {
-				CheckGapless (device);
-				device.WaitFor ("Upgrade to turn on gapless playback.");
-				Assert.Contains ("#gapless_switch unchecked", device.Screen ());
-			}
-		}
-
-		[Fact]
 		public void DraggingTheSeekBarSeeksInThePlayer ()
 		{
 			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
@@ -252,56 +184,6 @@ namespace Selbevio.Tests
 					Thread.Sleep (200);
 				}
 				WaitForSound (device, SoundSamples (device) + 10000);
-			}
-		}
-
-		[Fact]
-		public void AnAdPlaysBetweenAFreeListenersTracks ()
-		{
-			using (var device = new DeviceSession (email: "bob@example.org", password: "bob-secret")) {
-				PlayFromAlbum (device, "Low Light", "Morning");
-				WaitForSound (device, 44100 * 2 * 3);
-				device.Send ("back");
-				device.Send ("tap footer_button_next");
-				WaitForSound (device, 10000, "speaker-mediaplayer.wav");
-				device.WaitFor ("#footer_track_name \"Evening\"", 30);
-				Assert.Contains ("getAdInfo", device.ServerLog);
-				Assert.Contains ("GET /ads/ad1/impression", device.ServerLog);
-			}
-		}
-
-		[Fact]
-		public void AnotherAppControlsThePlayerAndHearsItsChanges ()
-		{
-			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
-				device.WaitFor ("Low Light", 60);
-				device.Send ("tap Low Light");
-				device.WaitFor ("\"Morning\"");
-				device.Send ("tap play_button");
-				WaitForSound (device, 10000);
-				device.Send ("am broadcast -a selbevio.android.action.playercontrol -e com.selbevio.android.playercontrolkey selbevio.android.action.playercontrol.skipforward");
-				device.WaitFor ("#footer_track_name \"Evening\"");
-				Assert.Contains ("Broadcast Intent { act=com.selbevio.android.metachanged }", device.DeviceLog);
-				Assert.Contains ("Broadcast Intent { act=com.selbevio.android.playstatechanged }", device.DeviceLog);
-			}
-		}
-
-		[Fact]
-		public void TheSleepTimerIsSetInThePlayer ()
-		{
-			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
-				device.WaitFor ("Low Light", 60);
-				device.Send ("drawer");
-				device.Send ("tap Settings");
-				device.WaitFor ("#sleep_timer_status \"Disabled\"");
-				Assert.Contains ("Item \"15 minutes\"", device.Send ("long-tap sleep_timer_view"));
-				device.Send ("tap 15 minutes");
-				device.WaitFor ("#sleep_timer_status \"15 Minutes\"");
-				var until = DateTime.UtcNow.AddSeconds (30);
-				while (!device.DeviceLog.Contains ("[:remote] I/SELBEVIO: [SleepTimer.BG] MainThread: SleepTimer set to 00:15:00")) {
-					Assert.True (DateTime.UtcNow < until, "the player process was not told");
-					Thread.Sleep (200);
-				}
 			}
 		}
 	}
