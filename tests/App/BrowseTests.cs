@@ -108,5 +108,32 @@ namespace Selbevio.Tests
 			Open ("Settings");
 			device.WaitFor ("#wifi_quality_status \"320 kbps\"");
 		}
+
+		/// <summary>The home feed shows the server's cards, and a card opens its page.</summary>
+		[Fact]
+		public void HomeFeedShowsCardsThatOpenTheirPages ()
+		{
+			Open ("Home");
+			device.WaitFor ("\"Carol's Picks\"");
+			Assert.Contains ("\"The Quiet Hours Radio\"", device.Screen ());
+			device.Send ("tap Carol's Picks");
+			device.WaitFor ("ActionBar \"Carol's Picks\" \"by Carol Diaz\"");
+			device.WaitFor ("\"2. Ferry Song\"");
+		}
+
+		/// <summary>New releases show the weeks' albums; an earlier week shows only its own.</summary>
+		[Fact]
+		public void NewReleasesShowEachWeeksAlbums ()
+		{
+			Open ("New Releases");
+			device.WaitFor ("\"Low Light\"");
+			device.Send ("tap Two Weeks Ago");
+			var until = System.DateTime.UtcNow.AddSeconds (30);
+			while (device.Screen ().Contains ("\"Low Light\"")) {
+				Assert.True (System.DateTime.UtcNow < until, "the earlier week still shows this week's album");
+				System.Threading.Thread.Sleep (200);
+			}
+			Assert.Contains ("\"Harbour Lights\"", device.Screen ());
+		}
 	}
 }

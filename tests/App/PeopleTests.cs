@@ -68,5 +68,54 @@ namespace Selbevio.Tests
 			Assert.Contains ("Bob Ray commented on an album.", activity);
 			Assert.Contains ("\"Static Bloom\"", device.Screen ());
 		}
+
+		[Fact]
+		public void FollowersListShowsWhoFollowsTheUser ()
+		{
+			OpenBob ();
+			device.Send ("tap user_header_followers_text");
+			device.WaitFor ("ActionBar \"Following Bob Ray\"");
+			device.WaitFor ("Ann Lee");
+			Assert.Contains ("\"Lisbon\"", device.Screen ());
+			Assert.Contains ("userFollowers -> 200", device.ServerLog);
+		}
+
+		[Fact]
+		public void HeavyRotationShowsTheUsersTopAlbums ()
+		{
+			OpenBob ();
+			device.Send ("tap Top Albums");
+			device.WaitFor ("ActionBar \"Bob Ray's Top Albums\"");
+			device.WaitFor ("Static Bloom");
+			Assert.Contains ("\"Low Light\"", device.Screen ());
+			Assert.Contains ("getHeavyRotation -> 200", device.ServerLog);
+		}
+
+		[Fact]
+		public void HistoryShowsWhatTheUserPlayed ()
+		{
+			OpenBob ();
+			device.Send ("tap History");
+			device.WaitFor ("ActionBar \"Bob Ray's History\"");
+			device.WaitFor ("Broken Keys");
+			var history = device.Screen ();
+			Assert.Contains ("\"Morning\"", history);
+			Assert.Contains ("\"Ambient Radio\"", history);
+		}
+
+		[Fact]
+		public void ASuggestedPersonIsFollowedFromFindPeople ()
+		{
+			device.Send ("wait 1");
+			device.Send ("drawer");
+			device.Send ("tap Find People");
+			device.WaitFor ("\"Dave Okoro\"");
+			device.Send ("tap list_item_action_button");
+			var until = System.DateTime.UtcNow.AddSeconds (30);
+			while (!device.ServerLog.Contains ("addFriend -> 200")) {
+				Assert.True (System.DateTime.UtcNow < until, "no addFriend; the device's log:\n" + device.DeviceLog);
+				System.Threading.Thread.Sleep (100);
+			}
+		}
 	}
 }

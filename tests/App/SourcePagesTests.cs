@@ -119,5 +119,30 @@ namespace Selbevio.Tests
 			Assert.Contains ("\"Northern Static\"", device.Screen ());
 			Assert.Contains ("getObjectFromUrl", device.DeviceLog);
 		}
+
+		/// <summary>A station's page shows its presets and sections; its favourite button adds it and takes it off again.</summary>
+		[Fact]
+		public void StationPageFavouritesTheStationAndTakesItOff ()
+		{
+			device.Send ("wait 1");
+			StationTests.OpenStation (device, "Ambient Radio");
+			device.WaitFor ("RELATED STATIONS");
+			var station = device.Screen ();
+			Assert.Contains ("ActionBar \"Ambient Radio\" \"Station\"", station);
+			Assert.Contains ("#preset_max \"Discovery\"", station);
+			device.Send ("tap favorite_button");
+			WaitForServer ("addToFavorites -> 200");
+			device.Send ("tap favorite_button");
+			WaitForServer ("removeFromFavorites -> 200");
+		}
+
+		void WaitForServer (string text)
+		{
+			var until = DateTime.UtcNow.AddSeconds (30);
+			while (!device.ServerLog.Contains (text)) {
+				Assert.True (DateTime.UtcNow < until, "\"" + text + "\" not in the server's log:\n" + device.ServerLog);
+				System.Threading.Thread.Sleep (100);
+			}
+		}
 	}
 }
