@@ -6,12 +6,12 @@ namespace Selbevio.Tests
 	/// An album's comments: the list, a thread with its replies, writing one (not while empty);
 	/// sharing the album with the people who follow the signed-in user.
 	/// </summary>
-	public class CommentsAndSharingTests : IClassFixture<SignedInDevice>
+	public class CommentsAndSharingTests : IClassFixture<AnnsDevice>
 	{
-		readonly SignedInDevice app;
+		readonly AnnsDevice app;
 		readonly DeviceSession device;
 
-		public CommentsAndSharingTests (SignedInDevice app)
+		public CommentsAndSharingTests (AnnsDevice app)
 		{
 			this.app = app;
 			device = app.Device;

@@ -16,12 +16,25 @@ namespace Selbevio.Tests
 
 		public AnnsDevice ()
 		{
-			Device.WaitFor ("activity GeneralFragmentActivity", 60);
+			Device.WaitFor ("activity GeneralFragmentActivity", 90);
 		}
 
 		/// <summary>The folder of the files the app keeps for ann on the storage the settings chose.</summary>
 		public string AudioFolder {
 			get { return Path.Combine (Device.DataFolder, "media", "Android", "data", "com.selbevio.android.ui", "files", "s1", "audio"); }
+		}
+
+		/// <summary>Trending from the drawer, then an album from it (Low Light, by its last track).</summary>
+		public void OpenAlbum (string album = "Low Light", string track = "Night Ferry")
+		{
+			Device.Send ("drawer");
+			Device.Send ("tap Trending");
+			Device.WaitFor ("\"People you follow\"");
+			if (Device.Screen ().Contains ("\ndrawer\n"))
+				Device.Send ("back");
+			Device.WaitFor (album);
+			Device.Send ("tap " + album);
+			Device.WaitFor (track);
 		}
 
 		public void Dispose ()

@@ -6,12 +6,12 @@ namespace Selbevio.Tests
 	/// People: a listener's profile reached from an album's recent listeners, whom they follow,
 	/// unfollowing (asked first) and their activity.
 	/// </summary>
-	public class PeopleTests : IClassFixture<SignedInDevice>
+	public class PeopleTests : IClassFixture<AnnsDevice>
 	{
-		readonly SignedInDevice app;
+		readonly AnnsDevice app;
 		readonly DeviceSession device;
 
-		public PeopleTests (SignedInDevice app)
+		public PeopleTests (AnnsDevice app)
 		{
 			this.app = app;
 			device = app.Device;

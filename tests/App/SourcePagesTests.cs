@@ -4,45 +4,16 @@ using Xunit;
 
 namespace Selbevio.Tests
 {
-	/// <summary>The signed-in app on one device: ann, against the server stand-in.</summary>
-	public sealed class SignedInDevice : IDisposable
-	{
-		public readonly DeviceSession Device = new DeviceSession (email: "ann@example.org", password: "ann-secret");
-
-		public SignedInDevice ()
-		{
-			Device.WaitFor ("activity GeneralFragmentActivity", 90);
-		}
-
-		/// <summary>Trending from the drawer, then an album from it (Low Light, by its last track).</summary>
-		public void OpenAlbum (string album = "Low Light", string track = "Night Ferry")
-		{
-			Device.Send ("drawer");
-			Device.Send ("tap Trending");
-			Device.WaitFor ("\"People you follow\"");
-			if (Device.Screen ().Contains ("\ndrawer\n"))
-				Device.Send ("back");
-			Device.WaitFor (album);
-			Device.Send ("tap " + album);
-			Device.WaitFor (track);
-		}
-
-		public void Dispose ()
-		{
-			Device.Dispose ();
-		}
-	}
-
 	/// <summary>
 	/// Source pages reached from the home feed: the album, its label, playlists and listeners, the
 	/// artist and the links of its bio.
 	/// </summary>
-	public class SourcePagesTests : IClassFixture<SignedInDevice>
+	public class SourcePagesTests : IClassFixture<AnnsDevice>
 	{
-		readonly SignedInDevice app;
+		readonly AnnsDevice app;
 		readonly DeviceSession device;
 
-		public SourcePagesTests (SignedInDevice app)
+		public SourcePagesTests (AnnsDevice app)
 		{
 			this.app = app;
 			device = app.Device;
