@@ -13,7 +13,7 @@ namespace Selbevio.Tests
 		/// <summary>
 		/// With Unlimited, connecting shows the car shell (Home, Collection, Stations, Now Playing)
 		/// and its first screen, and disconnecting brings the phone's screen back; without it, the
-		/// car shows the roadblock.
+		/// car shows the roadblock, and signed out, the sign-in roadblock.
 		/// </summary>
 		[Fact]
 		public void CarShowsTheShellWithUnlimitedAndTheRoadblockWithout ()
@@ -41,6 +41,12 @@ namespace Selbevio.Tests
 				device.Send ("car connect");
 				device.WaitFor ("Selbevio Unlimited is required");
 				Assert.DoesNotContain ("\"Now Playing\"", device.Screen ());
+			}
+			using (var device = new DeviceSession ()) {
+				device.WaitFor ("activity GeneralUnauthorizedUserFragmentActivity");
+				device.Send (Automotive);
+				device.Send ("car connect");
+				device.WaitFor ("sign into your Selbevio account on your phone");
 			}
 		}
 	}
