@@ -23,6 +23,8 @@ namespace Server {
 
 		// Client secrets the token endpoint has seen; registerDevice's payload decrypts under one of them.
 		static readonly ConcurrentDictionary<string, bool> client_secrets = new ConcurrentDictionary<string, bool> ();
+		// The tracks each ad account was given since its last ad.
+		static readonly ConcurrentDictionary<string, int> tracks_since_ad = new ConcurrentDictionary<string, int> ();
 		// The key each device registered, by user key and device id ("s1/GUID").
 		static readonly ConcurrentDictionary<string, byte []> device_keys = new ConcurrentDictionary<string, byte []> ();
 		// What updateDevice last said of each device.
@@ -109,7 +111,11 @@ namespace Server {
 			result ["surl"] = Convert.ToBase64String (Encrypt (key, Encoding.UTF8.GetBytes (url)));
 			result ["keyVersion"] = PlaybackKeyVersion;
 			result ["playbackKey"] = Convert.ToBase64String (Encrypt (key, TrackPlaybackKey ((string) track ["key"])));
-			result ["shouldGetAd"] = access == "freeRadio" || access == "adSupported";
+			// An ad account gets an ad every few tracks ("freeRadioTracksPerAd" in the data), not after each.
+			var played = access == "freeRadio" || access == "adSupported" ? tracks_since_ad.AddOrUpdate ((string) user ["key"], 1, (k, n) => n + 1) : 0;
+			result ["shouldGetAd"] = played >= ((int?) data ["freeRadioTracksPerAd"] ?? 3);
+			if ((bool) result ["shouldGetAd"])
+				tracks_since_ad [(string) user ["key"]] = 0;
 			return Ok (result);
 		}
 

@@ -1,6 +1,7 @@
 // Stand-in of the Selbevio web service (see Server.cs): stations. Their lists, and the tracks a station
 // plays, drawn from the catalogue by the station's kind and the caller's preset and bans; a
-// free-radio account has a number of skips an hour ("freeRadioSkipsPerHour" in the data).
+// free-radio account has a number of skips an hour ("freeRadioSkipsPerHour" in the data), counted from
+// the plays the app reports.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -83,12 +84,15 @@ namespace Server {
 			return (user ["votes"] as JsonArray)?.Select (v => v.AsObject ()) ?? new JsonObject [0];
 		}
 
-		// The skips a free-radio account has left this hour, and the seconds until the oldest comes back.
+		// The skips a free-radio account has left this hour, and the seconds until the oldest comes back: the
+		// skips are those the app reported in its plays of a station (a play's "skip" event).
 		static (int left, int seconds) Skips ()
 		{
 			var limit = (int?) data ["freeRadioSkipsPerHour"] ?? 6;
 			var hour_ago = DateTime.UtcNow.AddHours (-1);
-			var used = Votes (me).Where (v => (string) v ["vote"] == "skip").Select (v => DateTime.Parse ((string) v ["date"]).ToUniversalTime ())
+			var used = events.Where (e => (string) e ["user"] == Key (me) && e ["event"] is JsonObject play && StationTypes.Contains (Type (Find ((string) play ["sourceKey"]))))
+				.SelectMany (e => e ["event"]["events"] as JsonArray ?? new JsonArray ()).Where (s => (string) s? ["type"] == "skip")
+				.Select (s => DateTimeOffset.FromUnixTimeSeconds ((long) s ["timestamp"]).UtcDateTime)
 				.Where (d => d > hour_ago).OrderBy (d => d).ToList ();
 			var seconds = used.Count == 0 ? 0 : (int) (used [0] - hour_ago).TotalSeconds;
 			return (Math.Max (0, limit - used.Count), seconds);

@@ -36,5 +36,27 @@ namespace Selbevio.Tests
 				}
 			}
 		}
+
+		/// <summary>
+		/// A free-radio listener's skips run out (six an hour, as the server counts the skips the app
+		/// reports): the player then offers the upgrade instead of skipping. Ads come every few
+		/// tracks, not after each skip.
+		/// </summary>
+		[Fact]
+		public void SkipsRunOutWithTheUpgradeOffer ()
+		{
+			using (var device = new DeviceSession (email: "bob@example.org", password: "bob-secret")) {
+				device.WaitFor ("\"People you follow\"", 60);
+				StationTests.OpenStation (device, "Ambient Radio");
+				device.Send ("tap play_button");
+				device.WaitFor ("#footer_track_name \"");
+				for (int i = 0; i < 12 && !device.Screen ().Contains ("\"You have no skips left.\""); i++) {
+					device.Send ("tap player_button_next");
+					Thread.Sleep (1500);
+				}
+				device.WaitFor ("#SecondaryText \"Upgrade to skip all you want.\"");
+				Assert.InRange (System.Text.RegularExpressions.Regex.Matches (device.ServerLog, "GET /ads/ad1/impression").Count, 1, 4);
+			}
+		}
 	}
 }

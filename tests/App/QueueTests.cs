@@ -1,0 +1,71 @@
+using System;
+
+using Xunit;
+
+namespace Selbevio.Tests
+{
+	/// <summary>
+	/// Ann's playlists played from their page, and the player's queue (the now-playing list under
+	/// the player) with its repeat control. Each test starts its own playlist.
+	/// </summary>
+	public class QueueTests : IClassFixture<AnnsDevice>
+	{
+		readonly DeviceSession device;
+
+		public QueueTests (AnnsDevice fixture)
+		{
+			device = fixture.Device;
+		}
+
+		void PlayPlaylist (string kind, string playlist, string firstTrack)
+		{
+			device.Send ("wait 1");
+			device.Send ("drawer");
+			device.Send ("tap Playlists");
+			device.WaitFor ("\"Collaborations\"");
+			// The sliding menu stays open over the action bar's kinds until it is closed.
+			if (device.Screen ().Contains ("\ndrawer\n"))
+				device.Send ("back");
+			device.Send ("tap " + kind);
+			device.WaitFor ("\"" + playlist + "\"");
+			device.Send ("tap " + playlist);
+			device.WaitFor ("ActionBar \"" + playlist + "\"");
+			device.Send ("tap play_button");
+			device.WaitFor ("#footer_track_name \"" + firstTrack + "\"");
+		}
+
+		[Fact]
+		public void PlayingAPlaylistFromItsPagePlaysItsFirstTrack ()
+		{
+			int before = PlaybackTests.SoundSamples (device);
+			PlayPlaylist ("Yours", "Ann's Quiet Mix", "Evening");
+			PlaybackTests.WaitForSound (device, before + 10000);
+		}
+
+		[Fact]
+		public void ATapOnATrackInTheQueuePlaysIt ()
+		{
+			PlayPlaylist ("Collaborations", "Road Static", "Ferry Song");
+			device.WaitFor ("#list_item_primary_textview \"Harbour Lights\"");
+			device.Send ("tap Harbour Lights");
+			device.WaitFor ("#footer_track_name \"Harbour Lights\"");
+		}
+
+		/// <summary>Repeat all, from the player screen: next on the last track starts the first
+		/// again (without it the playlist ends there).</summary>
+		[Fact]
+		public void RepeatAllGoesFromTheLastTrackToTheFirst ()
+		{
+			PlayPlaylist ("Collaborations", "Road Static", "Ferry Song");
+			device.WaitFor ("#list_item_primary_textview \"Harbour Lights\"");
+			device.Send ("tap Harbour Lights");
+			device.WaitFor ("#footer_track_name \"Harbour Lights\"");
+			device.Send ("tap player_button_repeat");
+			device.Send ("tap footer_button_next");
+			device.WaitFor ("#footer_track_name \"Ferry Song\"");
+			// All, one, none: the next test starts without repeat.
+			device.Send ("tap player_button_repeat");
+			device.Send ("tap player_button_repeat");
+		}
+	}
+}
