@@ -535,10 +535,11 @@ namespace Device {
 		// Touch
 
 		// The touch goes to the view and up through its parents to the first that takes a click; in a
-		// list row nobody takes, the list's item click has it.
+		// list row nobody takes, the list's item click has it. A disabled view swallows the touch only
+		// when it is clickable (a greyed-out row's texts pass it on to the row).
 		static string Tap (Node node)
 		{
-			if (!node.View.Enabled)
+			if (!node.View.Enabled && node.View.Clickable)
 				throw new Failure (node.Line + " is disabled");
 			// A spinner's rows are its drop-down: a tap picks one.
 			var spinner = node.List as AbsSpinner;
@@ -547,9 +548,9 @@ namespace Device {
 				return "selected row " + node.Row;
 			}
 			for (View v = node.View; v != null; v = v.Parent as View) {
-				if (!v.Enabled)
+				if (!v.Enabled && v.Clickable)
 					break;
-				if (v is CompoundButton || v.PerformClick ())
+				if (v.Enabled && (v is CompoundButton || v.PerformClick ()))
 					return "tapped " + Describe (v);
 				if (v == node.RowView)
 					break;

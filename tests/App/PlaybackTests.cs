@@ -136,6 +136,23 @@ namespace Selbevio.Tests
 			}
 		}
 
+		/// <summary>A headset's media buttons reach the player through RemoteControlReceiver.</summary>
+		[Fact]
+		public void MediaButtonsPauseAndSkip ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("tap Low Light");
+				device.WaitFor ("\"Morning\"");
+				device.Send ("tap play_button");
+				WaitForSound (device, 10000);
+				device.Send ("am broadcast -a android.intent.action.MEDIA_BUTTON --key KEYCODE_MEDIA_PLAY_PAUSE");
+				AssertSilent (device);
+				device.Send ("am broadcast -a android.intent.action.MEDIA_BUTTON --key KEYCODE_MEDIA_NEXT");
+				device.WaitFor ("#footer_track_name \"Evening\"");
+			}
+		}
+
 		static void AssertSilent (DeviceSession device)
 		{
 			Thread.Sleep (500);

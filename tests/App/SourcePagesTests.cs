@@ -46,14 +46,18 @@ namespace Selbevio.Tests
 			Assert.Contains ("\"Bob Ray\"", device.WaitFor ("Bob Ray"));
 		}
 
+		/// <summary>Greyed out on its album; a tap on it on its artist's page tells it can't stream.</summary>
 		[Fact]
-		public void ATrackThatCantStreamIsGreyedOut ()
+		public void ATrackThatCantStreamIsGreyedOutAndUnavailable ()
 		{
 			app.OpenAlbum ("Vale Songs", "Letter (Demo)");
 			var album = device.Screen ();
 			Assert.Contains ("#list_item_primary_textview \"Letter (Demo)\" disabled", album);
 			Assert.Contains ("#list_item_primary_textview \"South Coast\"\n", album);
-			Assert.StartsWith ("error: ", device.Send ("tap Letter (Demo)", allowError: true));
+			device.Send ("tap More by Mira Vale");
+			device.WaitFor ("\"TOP SONGS\"");
+			device.Send ("tap Letter (Demo)");
+			device.WaitFor ("toast \"Unavailable for streaming\"");
 		}
 
 		[Fact]

@@ -87,7 +87,7 @@ namespace Android.Content {
 			return chooser;
 		}
 
-		Bundle Extra {
+		internal Bundle Extra {
 			get { return extras ?? (extras = new Bundle ()); }
 		}
 
