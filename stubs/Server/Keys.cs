@@ -111,9 +111,11 @@ namespace Server {
 			result ["surl"] = Convert.ToBase64String (Encrypt (key, Encoding.UTF8.GetBytes (url)));
 			result ["keyVersion"] = PlaybackKeyVersion;
 			result ["playbackKey"] = Convert.ToBase64String (Encrypt (key, TrackPlaybackKey ((string) track ["key"])));
-			// An ad account gets an ad every few tracks ("freeRadioTracksPerAd" in the data), not after each.
-			var played = access == "freeRadio" || access == "adSupported" ? tracks_since_ad.AddOrUpdate ((string) user ["key"], 1, (k, n) => n + 1) : 0;
-			result ["shouldGetAd"] = played >= ((int?) data ["freeRadioTracksPerAd"] ?? 3);
+			// An ad account gets an ad with its first track, then every few tracks ("freeRadioTracksPerAd" in
+			// the data), not after each.
+			var per_ad = (int?) data ["freeRadioTracksPerAd"] ?? 3;
+			var played = access == "freeRadio" || access == "adSupported" ? tracks_since_ad.AddOrUpdate ((string) user ["key"], per_ad, (k, n) => n + 1) : 0;
+			result ["shouldGetAd"] = played >= per_ad;
 			if ((bool) result ["shouldGetAd"])
 				tracks_since_ad [(string) user ["key"]] = 0;
 			return Ok (result);

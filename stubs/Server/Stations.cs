@@ -84,8 +84,8 @@ namespace Server {
 			return (user ["votes"] as JsonArray)?.Select (v => v.AsObject ()) ?? new JsonObject [0];
 		}
 
-		// The skips a free-radio account has left this hour, and the seconds until the oldest comes back: the
-		// skips are those the app reported in its plays of a station (a play's "skip" event).
+		// The skips a free-radio account has left this hour, and the seconds until the oldest comes back (the
+		// whole hour while none is used): the skips are those the app reported in its plays of a station.
 		static (int left, int seconds) Skips ()
 		{
 			var limit = (int?) data ["freeRadioSkipsPerHour"] ?? 6;
@@ -94,7 +94,7 @@ namespace Server {
 				.SelectMany (e => e ["event"]["events"] as JsonArray ?? new JsonArray ()).Where (s => (string) s? ["type"] == "skip")
 				.Select (s => DateTimeOffset.FromUnixTimeSeconds ((long) s ["timestamp"]).UtcDateTime)
 				.Where (d => d > hour_ago).OrderBy (d => d).ToList ();
-			var seconds = used.Count == 0 ? 0 : (int) (used [0] - hour_ago).TotalSeconds;
+			var seconds = used.Count == 0 ? 3600 : (int) (used [0] - hour_ago).TotalSeconds;
 			return (Math.Max (0, limit - used.Count), seconds);
 		}
 

@@ -55,7 +55,7 @@ namespace Selbevio.Tests
 					Thread.Sleep (1500);
 				}
 				device.WaitFor ("#SecondaryText \"Upgrade to skip all you want.\"");
-				Assert.InRange (System.Text.RegularExpressions.Regex.Matches (device.ServerLog, "GET /ads/ad1/impression").Count, 1, 4);
+				Assert.InRange (System.Text.RegularExpressions.Regex.Matches (device.ServerLog, "GET /ads/ad1/impression").Count, 1, 5);
 			}
 		}
 	}

@@ -42,6 +42,38 @@ namespace Selbevio.Tests
 		}
 
 		/// <summary>
+		/// Two devices of one account: the second shows the first's playback as playing elsewhere and
+		/// pauses it over pub/sub; "play here instead" moves the player to the second.
+		/// </summary>
+		[Fact]
+		public void AnotherDeviceControlsThePlayerAndPlaysHereInstead ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("tap Low Light");
+				device.WaitFor ("\"Morning\"");
+				device.Send ("tap play_button");
+				PlaybackTests.WaitForSound (device, 10000);
+				using (var second = new DeviceSession (email: "ann@example.org", password: "ann-secret", otherServer: device.ServerAddress)) {
+					second.WaitFor ("#footer_playing_elsewhere \"Selbevio is playing elsewhere\"", 60);
+					second.Send ("tap footer_button_play");
+					var until = DateTime.UtcNow.AddSeconds (30);
+					for (int heard = -1; heard != PlaybackTests.SoundSamples (device); Thread.Sleep (1000)) {
+						Assert.True (DateTime.UtcNow < until, "the first device did not pause");
+						heard = PlaybackTests.SoundSamples (device);
+					}
+					// Here, the player takes the state as it was left (paused); play goes on here.
+					int paused = PlaybackTests.SoundSamples (device);
+					second.Send ("tap player_remote_become_master_button");
+					second.WaitFor ("#footer_track_name \"Morning\"");
+					second.Send ("tap footer_button_play");
+					PlaybackTests.WaitForSound (second, 10000);
+					Assert.True (PlaybackTests.SoundSamples (device) < paused + 1000, "the first device played on");
+				}
+			}
+		}
+
+		/// <summary>
 		/// Another app's player-control broadcast skips and pauses; the player tells other apps of
 		/// each new track and state (metachanged, playstatechanged).
 		/// </summary>
