@@ -173,6 +173,14 @@ namespace Server {
 			if (tracks.Count == 0)
 				return new JsonObject { ["cue_type"] = "unknown" };
 			var (track, audio, start) = OnAir (tracks, DateTime.UtcNow);
+			// A stream with an ad cue ("adCue": its VAST) has an ad break over the first half of every third
+			// track; the VAST's paths become addresses on this server.
+			if (stream ["adCue"] is JsonObject ad && tracks.FindIndex (t => t.track == track) % 3 == 0
+				&& DateTime.UtcNow - start < TimeSpan.FromSeconds (audio.Length / 2.0 / LiveBytesPerSecond)) {
+				var cue = ad.DeepClone ().AsObject ();
+				cue ["ad_vast"] = ((string) ad ["ad_vast"])?.Replace (">/", ">" + BaseUrl + "/");
+				return cue;
+			}
 			return new JsonObject {
 				["cue_type"] = "track",
 				["cue_title"] = (string) track ["name"],

@@ -94,7 +94,7 @@ namespace Selbevio.Tests
 		}
 
 		[Fact]
-		public void ALiveStationPlaysWithWhatIsOnAir ()
+		public void ALiveStationPlaysWithWhatIsOnAirAndItsAds ()
 		{
 			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
 				device.WaitFor ("Low Light", 60);
@@ -114,6 +114,14 @@ namespace Selbevio.Tests
 					Thread.Sleep (200);
 				}
 				Assert.Contains ("GET /live/STATIC101/cue", device.ServerLog);
+				// The station's ad break comes as an ad cue point: the player reports the ad heard.
+				until = DateTime.UtcNow.AddSeconds (40);
+				using (var http = new System.Net.Http.HttpClient ()) {
+					while (!http.GetStringAsync ("http://" + device.ServerAddress + "/debug/events?user=s1").Result.Contains ("\"LiveStationListenAd\"")) {
+						Assert.True (DateTime.UtcNow < until, "no live ad reported");
+						Thread.Sleep (500);
+					}
+				}
 			}
 		}
 
