@@ -44,6 +44,41 @@ namespace Selbevio.Tests
 			}
 		}
 
+		/// <summary>
+		/// On Wi-Fi, the Wi-Fi quality chosen in Settings is the next track's stream quality in the
+		/// player process; a bass boost set in Audio Effects is applied there, which Settings then
+		/// shows as enabled.
+		/// </summary>
+		[Fact]
+		public void StreamingQualityAndAudioEffectsReachThePlayerProcess ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.Send ("network wifi");
+				device.WaitFor ("Low Light", 60);
+				device.Send ("tap Low Light");
+				device.WaitFor ("\"Morning\"");
+				device.Send ("tap play_button");
+				device.Send ("drawer");
+				device.Send ("tap Settings");
+				device.WaitFor ("#gapless_switch");
+				device.Send ("tap wifi_quality_container");
+				device.Send ("menu 320 kbps");
+				device.Send ("tap footer_button_next");
+				WaitForLog (device, "[:remote] I/SELBEVIO: [AudioStream.BG]");
+				WaitForLog (device, ", Quality=VeryHigh, ");
+
+				Assert.Contains ("#audio_effects_status \"Disabled\"", device.Screen ());
+				device.Send ("tap audio_effects");
+				device.WaitFor ("#bass_boost_seekbar");
+				device.Send ("type bass_boost_seekbar 600");
+				device.Send ("wait 1");
+				if (device.Screen ().Contains ("\ndrawer\n"))
+					device.Send ("back");
+				device.Send ("back");
+				device.WaitFor ("#audio_effects_status \"Bass Boost Enabled\"");
+			}
+		}
+
 		[Fact]
 		public void GaplessPlaybackIsRefusedToAFreeRadioListener ()
 		{

@@ -1,6 +1,8 @@
 // Stand-in of the Android platform: android.net.ConnectivityManager, the "connectivity" service. The
-// active network is the one a run set (the device's network command: Wi-Fi, mobile or none), else the
-// host's first working interface: a wireless one is Wi-Fi (while Wi-Fi is enabled), a wired one Ethernet.
+// active network is the one a run set (the device's network command: Wi-Fi, mobile or none; kept in
+// $ANDROID_DATA/system/network, so that every process of the app is on it), else the host's first
+// working interface: a wireless one is Wi-Fi (while Wi-Fi is enabled), a wired one Ethernet.
+using System.IO;
 using System.Net.NetworkInformation;
 using Android.Net.Wifi;
 using Android.Runtime;
@@ -16,20 +18,22 @@ namespace Android.Net {
 		{
 		}
 
-		static bool network_set;
-		static ConnectivityType? network;
+		static string NetworkFile {
+			get { return Path.Combine (Android.Content.Context.DataRoot, "system", "network"); }
+		}
 
 		// The network the device is on from now: a type, or none (null).
 		internal static void SetNetwork (ConnectivityType? type)
 		{
-			network = type;
-			network_set = true;
+			Directory.CreateDirectory (Path.GetDirectoryName (NetworkFile));
+			File.WriteAllText (NetworkFile, type == null ? "none" : ((int) type.Value).ToString ());
 		}
 
 		public virtual NetworkInfo ActiveNetworkInfo {
 			get {
-				if (network_set)
-					return network == null ? null : new NetworkInfo (network.Value);
+				string network = File.Exists (NetworkFile) ? File.ReadAllText (NetworkFile).Trim () : null;
+				if (network != null)
+					return network == "none" ? null : new NetworkInfo ((ConnectivityType) int.Parse (network));
 				foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces ()) {
 					if (nic.OperationalStatus != OperationalStatus.Up || nic.NetworkInterfaceType == NetworkInterfaceType.Loopback)
 						continue;
