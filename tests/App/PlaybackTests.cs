@@ -94,7 +94,7 @@ namespace Selbevio.Tests
 		}
 
 		[Fact]
-		public void ALiveStationPlaysWithWhatIsOnAir ()
+		public void ALiveStationPlaysWithWhatIsOnAirAndItsAds ()
 		{
 			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
 				device.WaitFor ("Low Light", 60);
@@ -114,6 +114,14 @@ namespace Selbevio.Tests
 					Thread.Sleep (200);
 				}
 				Assert.Contains ("GET /live/STATIC101/cue", device.ServerLog);
+				// The station's ad break comes as an ad cue point: the player reports the ad heard.
+				until = DateTime.UtcNow.AddSeconds (40);
+				using (var http = new System.Net.Http.HttpClient ()) {
+					while (!http.GetStringAsync ("http://" + device.ServerAddress + "/debug/events?user=s1").Result.Contains ("\"LiveStationListenAd\"")) {
+						Assert.True (DateTime.UtcNow < until, "no live ad reported");
+						Thread.Sleep (500);
+					}
+				}
 			}
 		}
 
@@ -133,6 +141,23 @@ namespace Selbevio.Tests
 				WaitForSound (device, SoundSamples (device) + 10000);
 				device.Send ("tap-notification notification_small_play");
 				AssertSilent (device);
+			}
+		}
+
+		/// <summary>A headset's media buttons reach the player through RemoteControlReceiver.</summary>
+		[Fact]
+		public void MediaButtonsPauseAndSkip ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("tap Low Light");
+				device.WaitFor ("\"Morning\"");
+				device.Send ("tap play_button");
+				WaitForSound (device, 10000);
+				device.Send ("am broadcast -a android.intent.action.MEDIA_BUTTON --key KEYCODE_MEDIA_PLAY_PAUSE");
+				AssertSilent (device);
+				device.Send ("am broadcast -a android.intent.action.MEDIA_BUTTON --key KEYCODE_MEDIA_NEXT");
+				device.WaitFor ("#footer_track_name \"Evening\"");
 			}
 		}
 
