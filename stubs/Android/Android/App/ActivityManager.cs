@@ -18,9 +18,10 @@ namespace Android.App {
 			this.context = context;
 		}
 
-		// The heap the app may use, in megabytes: the GC's limit (a heap hard limit when one is set, else the host's memory).
+		// The heap the app may use, in megabytes: the GC's limit (a heap hard limit when one is set, else the host's memory),
+		// at most a large phone's 256.
 		public virtual int MemoryClass {
-			get { return (int) (GC.GetGCMemoryInfo ().TotalAvailableMemoryBytes / (1024 * 1024)); }
+			get { return (int) Math.Min (256, GC.GetGCMemoryInfo ().TotalAvailableMemoryBytes / (1024 * 1024)); }
 		}
 
 		public virtual void GetMemoryInfo (MemoryInfo outInfo)
