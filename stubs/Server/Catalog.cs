@@ -170,14 +170,16 @@ namespace Server {
 
 		static readonly string [] Modules = { "ListenedToAlbum", "Stations", "Playlists" };
 
-		// The data's music feed cards, a page at a time; the cursor is where the next page starts.
+		// The data's music feed cards, a page at a time; the cursor is where the next page starts
+		// (past the end after the last page, which then gives an empty page: the app starts again
+		// from the first card on a null cursor).
 		static (int, string) GetMusicFeed ()
 		{
 			var cards = data ["musicFeed"]?.AsArray () ?? new JsonArray ();
 			var start = int.TryParse (Param ("cursor"), out int at) ? at : 0;
 			var count = Int ("count") ?? 10;
 			return Ok (new JsonObject {
-				["cursor"] = start + count < cards.Count ? (start + count).ToString () : null,
+				["cursor"] = Math.Min (start + count, cards.Count).ToString (),
 				["items"] = Array (cards.Skip (start).Take (count).Select (c => Resolve (c, 0)))
 			});
 		}

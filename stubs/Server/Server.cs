@@ -256,7 +256,8 @@ namespace Server {
 			case "getKeepListening": return GetKeepListening ();
 			case "getRecommendations": return GetRecommendations ();
 			case "getMusicFeed": return GetMusicFeed ();
-			case "getInitialMusicFeed": return GetMusicFeed ();
+			// The data holds no cards of the first start; the app asks getMusicFeed from its first card next.
+			case "getInitialMusicFeed": return Ok (new JsonObject { ["items"] = new JsonArray () });
 			case "getTopics": return Ok (Page (Objects ("tpc")));
 			case "getPlaylistsContainingAlbum": return GetPlaylistsContainingAlbum ();
 			case "getOnboardingArtistSuggestions": return Ok (Page (ByPlayCount (Objects ("r"))));

@@ -187,6 +187,8 @@ namespace Server {
 				result ["canEdit"] = own;
 				result ["canDelete"] = own;
 				result ["replyCount"] = CommentsOn (key).Count ();
+				// A comment not edited since it was posted was last edited when posted.
+				result ["dateLastEdited"] ??= stored ["datePosted"]?.DeepClone ();
 			}
 			var comments = CommentsOn (key).ToList ();
 			result ["comments"] = depth > 0 ? new JsonObject { ["total"] = comments.Count }

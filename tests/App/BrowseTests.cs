@@ -113,9 +113,19 @@ namespace Selbevio.Tests
 		[Fact]
 		public void HomeFeedShowsCardsThatOpenTheirPages ()
 		{
+			int pages = Count (device.ServerLog, "getMusicFeed -> ");
 			Open ("Home");
 			device.WaitFor ("\"Carol's Picks\"");
 			Assert.Contains ("\"The Quiet Hours Radio\"", device.Screen ());
+			// Scrolled to its end, the feed asks for the next page and shows no card twice.
+			device.Send ("scroll Carol's Picks");
+			var until = System.DateTime.UtcNow.AddSeconds (30);
+			while (Count (device.ServerLog, "getMusicFeed -> ") < pages + 2) {
+				Assert.True (System.DateTime.UtcNow < until, "no next page of the feed:\n" + device.ServerLog);
+				System.Threading.Thread.Sleep (100);
+			}
+			device.Send ("wait 1");
+			Assert.Equal (1, Count (device.Screen (), "\"Carol's Picks\""));
 			device.Send ("tap Carol's Picks");
 			device.WaitFor ("ActionBar \"Carol's Picks\" \"by Carol Diaz\"");
 			device.WaitFor ("\"2. Ferry Song\"");

@@ -45,6 +45,20 @@ namespace Selbevio.Tests
 			device.Send ("tap review_post_button");
 			device.WaitFor ("ActionBar \"Comments\"");
 			Assert.Contains ("\"Quiet and lovely.\"", device.WaitFor ("Quiet and lovely."));
+			Assert.Matches ("#date_text_view \"(Just now|\\d\\d? seconds? ago)\"", device.Screen ());
+		}
+
+		[Fact]
+		public void WhoLikedACommentIsListed ()
+		{
+			app.OpenAlbum ();
+			device.Send ("tap user_reviews_layout");
+			device.WaitFor ("The last track is the best thing they have done.");
+			device.Send ("tap The last track is the best thing they have done.");
+			device.WaitFor ("#comment_like_count \"You and Carol Diaz like this.\"");
+			device.Send ("tap comment_like_count");
+			device.WaitFor ("ActionBar \"Likes\" \"Bob Ray comment\"");
+			Assert.Contains ("\"Carol Diaz\"", device.WaitFor ("Carol Diaz"));
 		}
 
 		[Fact]

@@ -107,6 +107,28 @@ namespace Selbevio.Tests
 			WaitForServer ("removeFromFavorites -> 200");
 		}
 
+		/// <summary>A listener's station says what it is and leads to its owner; its other rows lead nowhere.</summary>
+		[Fact]
+		public void AUsersStationShowsItsDescriptionAndLeadsToItsOwner ()
+		{
+			app.OpenAlbum ();
+			device.Send ("tap plays_container");
+			device.WaitFor ("Bob Ray");
+			device.Send ("tap Bob Ray");
+			device.WaitFor ("user_header_station_text");
+			device.Send ("tap user_header_station_text");
+			device.WaitFor ("RELATED STATIONS");
+			var station = device.Screen ();
+			Assert.Contains ("ActionBar \"Bob's Radio\" \"Station by Bob Ray\"", station);
+			Assert.Contains ("\"Bob's favourites, and songs like them.\"", station);
+
+			device.Send ("tap TUNE STATION");
+			device.Send ("wait 1");
+			Assert.Contains ("ActionBar \"Bob's Radio\"", device.Screen ());
+			device.Send ("tap View Profile Bob Ray");
+			device.WaitFor ("#user_header_station_text \"Bob's Radio\"");
+		}
+
 		void WaitForServer (string text)
 		{
 			var until = DateTime.UtcNow.AddSeconds (30);

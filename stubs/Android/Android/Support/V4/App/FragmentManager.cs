@@ -72,9 +72,19 @@ namespace Android.Support.V4.App {
 				if (!inclusive)
 					index++;
 			}
-			while (back_stack.Count > Math.Max (index, 0))
-				PopBackStackImmediate ();
+			// As on Android, only the fragments left at the end come up again, not those the pop passes.
+			popping = true;
+			try {
+				while (back_stack.Count > Math.Max (index, 0))
+					PopBackStackImmediate ();
+			} finally {
+				popping = false;
+			}
+			foreach (var fragment in added.ToArray ())
+				fragment.MoveToState (state);
 		}
+
+		bool popping;
 
 		internal bool PopBackStackImmediate ()
 		{
@@ -120,7 +130,8 @@ namespace Android.Support.V4.App {
 				fragment.tag = tag;
 			fragment.added = true;
 			added.Add (fragment);
-			fragment.MoveToState (state);
+			if (!popping)
+				fragment.MoveToState (state);
 		}
 
 		internal void RemoveFragment (Fragment fragment)
