@@ -48,6 +48,22 @@ namespace Selbevio.Tests
 			Assert.Matches ("#date_text_view \"(Just now|\\d\\d? seconds? ago)\"", device.Screen ());
 		}
 
+		/// <summary>A page of the drawer opened from a thread pops the comments page under it on the way; the app goes on.</summary>
+		[Fact]
+		public void LeavingAThreadForAPageOfTheDrawerKeepsTheAppRunning ()
+		{
+			app.OpenAlbum ();
+			device.Send ("tap user_reviews_layout");
+			device.WaitFor ("The last track is the best thing they have done.");
+			device.Send ("tap The last track is the best thing they have done.");
+			device.WaitFor ("Agreed");
+			device.Send ("wait 1");
+			device.Send ("drawer");
+			device.Send ("tap Home");
+			device.Send ("wait 1");
+			device.WaitFor ("\"Carol's Picks\"");
+		}
+
 		[Fact]
 		public void WhoLikedACommentIsListed ()
 		{
