@@ -48,6 +48,35 @@ namespace Selbevio.Tests
 			Assert.Matches ("#date_text_view \"(Just now|\\d\\d? seconds? ago)\"", device.Screen ());
 		}
 
+		/// <summary>Facebook's connect path (its login stand-in, then the link on the server), then the album posted there.</summary>
+		[Fact]
+		public void AnAlbumIsPostedToFacebookOnceItIsConnected ()
+		{
+			app.OpenAlbum ();
+			device.Send ("tap share_button");
+			device.WaitFor ("ActionBar \"Share this Album\"");
+			device.Send ("tap Facebook");
+			device.Send ("tap share_facebook_connect");
+			device.WaitFor ("Log in to Facebook");
+			device.Send ("type \"Email or Phone\" ann@example.org");
+			device.Send ("tap Log In");
+			device.WaitFor ("Allow");
+			device.Send ("tap OK");
+			device.WaitFor ("#share_facebook_post");
+			Assert.Contains ("connectFacebook -> 200", device.ServerLog);
+
+			int shared = device.ServerLog.Split ("shareItem -> 200").Length;
+			device.Send ("tap Link");
+			device.Send ("tap Facebook");
+			device.Send ("type share_facebook_text Lovely record");
+			device.Send ("tap share_facebook_post");
+			var until = System.DateTime.UtcNow.AddSeconds (30);
+			while (device.ServerLog.Split ("shareItem -> 200").Length == shared) {
+				Assert.True (System.DateTime.UtcNow < until, "nothing shared:\n" + device.ServerLog);
+				System.Threading.Thread.Sleep (100);
+			}
+		}
+
 		/// <summary>A page of the drawer opened from a thread pops the comments page under it on the way; the app goes on.</summary>
 		[Fact]
 		public void LeavingAThreadForAPageOfTheDrawerKeepsTheAppRunning ()
@@ -80,6 +109,7 @@ namespace Selbevio.Tests
 		[Fact]
 		public void AnAlbumIsSharedWithAFollowerAndByItsLink ()
 		{
+			int shared = device.DeviceLog.Split ("api/1/shareItem").Length;
 			app.OpenAlbum ();
 			device.Send ("tap share_button");
 			device.WaitFor ("ActionBar \"Share this Album\"");
@@ -88,13 +118,13 @@ namespace Selbevio.Tests
 			device.WaitFor ("#share_selbevio_header_subtitle \"Low Light - The Quiet Hours\"");
 			device.Send ("tap share_selbevio_cancel");
 			device.WaitFor ("Carol Diaz");
-			Assert.DoesNotContain ("shareItem", device.DeviceLog);
+			Assert.Equal (shared, device.DeviceLog.Split ("api/1/shareItem").Length);
 
 			device.Send ("tap Bob Ray");
 			device.WaitFor ("#share_selbevio_post");
 			device.Send ("tap share_selbevio_post");
 			device.WaitFor ("Carol Diaz");
-			Assert.Contains ("api/1/shareItem", device.DeviceLog);
+			Assert.True (device.DeviceLog.Split ("api/1/shareItem").Length > shared);
 
 			device.Send ("tap Link");
 			Assert.Contains ("/x/a1", device.WaitFor ("#share_link_text"));
