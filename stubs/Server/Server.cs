@@ -260,7 +260,8 @@ namespace Server {
 			case "getInitialMusicFeed": return Ok (new JsonObject { ["items"] = new JsonArray () });
 			case "getTopics": return Ok (Page (Objects ("tpc")));
 			case "getPlaylistsContainingAlbum": return GetPlaylistsContainingAlbum ();
-			case "getOnboardingArtistSuggestions": return Ok (Page (ByPlayCount (Objects ("r"))));
+			// The artists' stations: the app starts the one picked.
+			case "getOnboardingArtistSuggestions": return Ok (Page (Objects ("rr")));
 			case "getOnboardingStationSuggestions": return Ok (Page (Objects ("gr")));
 			case "search": return Search ();
 			case "searchSuggestions": return Search ();

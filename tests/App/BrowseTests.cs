@@ -131,6 +131,24 @@ namespace Selbevio.Tests
 			device.WaitFor ("\"2. Ferry Song\"");
 		}
 
+		/// <summary>A listener the server asks to pick a first artist (dave) gets the choice on Home; the
+		/// picked artist's station starts, the choice is saved and the feed follows.</summary>
+		[Fact]
+		public void ANewListenerPicksAFirstArtistOnHome ()
+		{
+			using (var dave = new DeviceSession (email: "dave@example.org", password: "dave-secret")) {
+				dave.WaitFor ("activity GeneralFragmentActivity", 90);
+				dave.Send ("wait 1");
+				dave.Send ("drawer");
+				dave.Send ("tap Home");
+				dave.WaitFor ("\"Stumped? Pick a popular artist.\"", 30);
+				dave.Send ("tap The Quiet Hours Radio");
+				dave.WaitFor ("\"Carol's Picks\"", 30);
+				Assert.Contains ("savePref -> 200", dave.ServerLog);
+				Assert.Contains ("getPlaybackInfo -> 200", dave.ServerLog);
+			}
+		}
+
 		/// <summary>New releases show the weeks' albums; an earlier week shows only its own.</summary>
 		[Fact]
 		public void NewReleasesShowEachWeeksAlbums ()
