@@ -149,6 +149,35 @@ namespace Selbevio.Tests
 			}
 		}
 
+		/// <summary>Offline, search looks in the downloaded library: a query it lacks finds nothing, ann's
+		/// downloaded album is found, and the server is not asked.</summary>
+		[Fact]
+		public void OfflineSearchLooksInTheDownloadedLibrary ()
+		{
+			device.Send ("network wifi");
+			var until = System.DateTime.UtcNow.AddSeconds (60);
+			while (!device.DeviceLog.Contains ("Finished syncing a1")) {
+				Assert.True (System.DateTime.UtcNow < until, "ann's album was not downloaded");
+				System.Threading.Thread.Sleep (200);
+			}
+			int asked = Count (device.ServerLog, "/api/1/search ");
+			device.Send ("network none");
+			try {
+				device.Send ("wait 1");
+				device.Send ("drawer");
+				device.Send ("type search_src_text zzz\\n");
+				device.WaitFor ("\"Your search had no results.\"");
+				device.Send ("wait 1");
+				device.Send ("drawer");
+				device.Send ("type search_src_text low\\n");
+				device.WaitFor ("\"Mar 1, 2014 - 3 songs\"");
+				Assert.DoesNotContain ("Lowlight Records", device.Screen ());
+				Assert.Equal (asked, Count (device.ServerLog, "/api/1/search "));
+			} finally {
+				device.Send ("network wifi");
+			}
+		}
+
 		/// <summary>New releases show the weeks' albums; an earlier week shows only its own.</summary>
 		[Fact]
 		public void NewReleasesShowEachWeeksAlbums ()
