@@ -256,10 +256,12 @@ namespace Server {
 			case "getKeepListening": return GetKeepListening ();
 			case "getRecommendations": return GetRecommendations ();
 			case "getMusicFeed": return GetMusicFeed ();
-			case "getInitialMusicFeed": return GetMusicFeed ();
+			// The data holds no cards of the first start; the app asks getMusicFeed from its first card next.
+			case "getInitialMusicFeed": return Ok (new JsonObject { ["items"] = new JsonArray () });
 			case "getTopics": return Ok (Page (Objects ("tpc")));
 			case "getPlaylistsContainingAlbum": return GetPlaylistsContainingAlbum ();
-			case "getOnboardingArtistSuggestions": return Ok (Page (ByPlayCount (Objects ("r"))));
+			// The artists' stations: the app starts the one picked.
+			case "getOnboardingArtistSuggestions": return Ok (Page (Objects ("rr")));
 			case "getOnboardingStationSuggestions": return Ok (Page (Objects ("gr")));
 			case "search": return Search ();
 			case "searchSuggestions": return Search ();

@@ -113,12 +113,69 @@ namespace Selbevio.Tests
 		[Fact]
 		public void HomeFeedShowsCardsThatOpenTheirPages ()
 		{
+			int pages = Count (device.ServerLog, "getMusicFeed -> ");
 			Open ("Home");
 			device.WaitFor ("\"Carol's Picks\"");
 			Assert.Contains ("\"The Quiet Hours Radio\"", device.Screen ());
+			// Scrolled to its end, the feed asks for the next page and shows no card twice.
+			device.Send ("scroll Carol's Picks");
+			var until = System.DateTime.UtcNow.AddSeconds (30);
+			while (Count (device.ServerLog, "getMusicFeed -> ") < pages + 2) {
+				Assert.True (System.DateTime.UtcNow < until, "no next page of the feed:\n" + device.ServerLog);
+				System.Threading.Thread.Sleep (100);
+			}
+			device.Send ("wait 1");
+			Assert.Equal (1, Count (device.Screen (), "\"Carol's Picks\""));
 			device.Send ("tap Carol's Picks");
 			device.WaitFor ("ActionBar \"Carol's Picks\" \"by Carol Diaz\"");
 			device.WaitFor ("\"2. Ferry Song\"");
+		}
+
+		/// <summary>A listener the server asks to pick a first artist (dave) gets the choice on Home; the
+		/// picked artist's station starts, the choice is saved and the feed follows.</summary>
+		[Fact]
+		public void ANewListenerPicksAFirstArtistOnHome ()
+		{
+			using (var dave = new DeviceSession (email: "dave@example.org", password: "dave-secret")) {
+				dave.WaitFor ("activity GeneralFragmentActivity", 90);
+				dave.Send ("wait 1");
+				dave.Send ("drawer");
+				dave.Send ("tap Home");
+				dave.WaitFor ("\"Stumped? Pick a popular artist.\"", 30);
+				dave.Send ("tap The Quiet Hours Radio");
+				dave.WaitFor ("\"Carol's Picks\"", 30);
+				Assert.Contains ("savePref -> 200", dave.ServerLog);
+				Assert.Contains ("getPlaybackInfo -> 200", dave.ServerLog);
+			}
+		}
+
+		/// <summary>Offline, search looks in the downloaded library: a query it lacks finds nothing, ann's
+		/// downloaded album is found, and the server is not asked.</summary>
+		[Fact]
+		public void OfflineSearchLooksInTheDownloadedLibrary ()
+		{
+			device.Send ("network wifi");
+			var until = System.DateTime.UtcNow.AddSeconds (60);
+			while (!device.DeviceLog.Contains ("Finished syncing a1")) {
+				Assert.True (System.DateTime.UtcNow < until, "ann's album was not downloaded");
+				System.Threading.Thread.Sleep (200);
+			}
+			int asked = Count (device.ServerLog, "/api/1/search ");
+			device.Send ("network none");
+			try {
+				device.Send ("wait 1");
+				device.Send ("drawer");
+				device.Send ("type search_src_text zzz\\n");
+				device.WaitFor ("\"Your search had no results.\"");
+				device.Send ("wait 1");
+				device.Send ("drawer");
+				device.Send ("type search_src_text low\\n");
+				device.WaitFor ("\"Mar 1, 2014 - 3 songs\"");
+				Assert.DoesNotContain ("Lowlight Records", device.Screen ());
+				Assert.Equal (asked, Count (device.ServerLog, "/api/1/search "));
+			} finally {
+				device.Send ("network wifi");
+			}
 		}
 
 		/// <summary>New releases show the weeks' albums; an earlier week shows only its own.</summary>
