@@ -194,5 +194,46 @@ namespace Selbevio.Tests
 				Assert.Contains ("[CollectionPollService] MainThread: Refreshing Collection if needed.", device.DeviceLog);
 			}
 		}
+
+		/// <summary>
+		/// Sign Out in Settings asks first (Cancel keeps the account); OK clears the account's
+		/// files, ends the app's processes, and the next start is signed out on the same device
+		/// id, which signing in again registers.
+		/// </summary>
+		[Fact]
+		public void SignOutFromSettingsClearsTheAccount ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				var objects = System.IO.Path.Combine (device.DataFolder, "data", "com.selbevio.android.ui", "files", "s1", "objects.sqlite");
+				Assert.True (System.IO.File.Exists (objects));
+				device.Send ("drawer");
+				device.Send ("tap Settings");
+				device.WaitFor ("#sign_out");
+				device.Send ("tap sign_out");
+				device.WaitFor ("\"Sign out?\"");
+				device.Send ("tap Cancel");
+				device.Send ("wait 1");
+				Assert.Contains ("ActionBar \"Settings\"", device.Screen ());
+
+				device.Send ("tap sign_out");
+				device.WaitFor ("\"Sign out?\"");
+				device.Send ("tap OK");
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!device.HasExited)
+					Assert.True (DateTime.UtcNow < until && SleepALittle (), "The app still runs:\n" + device.DeviceLog);
+				Assert.False (System.IO.File.Exists (objects));
+
+				device.Restart ();
+				device.WaitFor ("#signin_button");
+				device.Send ("type signin_email_input ann@example.org");
+				device.Send ("type password_input ann-secret");
+				device.Send ("tap signin_button");
+				SubscriptionTests.WaitForServer (device, "registerDevice -> 200", 2);
+				var registered = System.Text.RegularExpressions.Regex.Matches (device.ServerLog, "device (\\S+) of s1 registered");
+				Assert.Equal (2, registered.Count);
+				Assert.Equal (registered [0].Groups [1].Value, registered [1].Groups [1].Value);
+			}
+		}
 	}
 }

@@ -82,8 +82,10 @@ namespace Selbevio.Tests
 		/// </summary>
 		public void Restart ()
 		{
-			device.StandardInput.WriteLine ("quit");
-			device.StandardInput.Flush ();
+			if (!device.HasExited) {
+				device.StandardInput.WriteLine ("quit");
+				device.StandardInput.Flush ();
+			}
 			if (!device.WaitForExit (30000))
 				device.Kill (true);
 			device.WaitForExit ();
@@ -120,6 +122,11 @@ namespace Selbevio.Tests
 				process.StandardOutput.ReadToEndAsync ();
 			}
 			return process;
+		}
+
+		/// <summary>Whether the app's main process (the device) has ended, as after a sign-out.</summary>
+		public bool HasExited {
+			get { return device.HasExited; }
 		}
 
 		/// <summary>"127.0.0.1:PORT" of the server stand-in, or null without one.</summary>
