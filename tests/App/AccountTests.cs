@@ -235,5 +235,25 @@ namespace Selbevio.Tests
 				Assert.Equal (registered [0].Groups [1].Value, registered [1].Groups [1].Value);
 			}
 		}
+
+		/// <summary>
+		/// After a wrong password, "forgot password" on the sign-in screen hands its page to the
+		/// browser.
+		/// </summary>
+		[Fact]
+		public void ForgotPasswordOpensItsPage ()
+		{
+			using (var device = new DeviceSession ()) {
+				device.WaitFor ("#signin_button");
+				device.Send ("type signin_email_input ann@example.org");
+				device.Send ("type password_input not-her-password");
+				device.Send ("tap signin_button");
+				device.WaitFor ("Login Error");
+				device.Send ("tap OK");
+				Assert.Equal ("", device.Send ("opened"));
+				device.Send ("tap forgot_password_button");
+				Assert.Equal ("opened android.intent.action.VIEW http://www.selbevio.example/forgot-password/\n", device.Send ("opened"));
+			}
+		}
 	}
 }
