@@ -55,7 +55,8 @@ namespace Device {
 			answers = Console.Out;
 			Console.SetOut (Console.Error);
 			Add ("screen", a => OnMain (Screen));
-			Add ("tap", a => OnMain (() => TapContextItem (a) ?? TapActionBar (a) ?? TapLink (a) ?? Tap (Find (a))));
+			Add ("tap", a => OnMain (() => TapContextItem (a) ?? TapActionBar (a) ?? TapLink (a) ?? Tap (Attached (Find (a)))));
+			Add ("drag", Drag);
 			Add ("long-tap", a => OnMain (() => LongTap (Find (a))));
 			Add ("type", Type);
 			Add ("check", a => OnMain (() => Check (Find (a))));
@@ -562,6 +563,59 @@ namespace Device {
 			if (expandable == null && node.List != null && node.List.PerformItemClick (node.RowView, node.Row, node.List.RawAdapter.GetItemId (node.Row)))
 				return "tapped row " + node.Row;
 			throw new Failure ("nothing takes a tap on " + node.Line);
+		}
+
+		// A touch on a list's row lands on the row as the list lays it out, one of its children, as on a device.
+		static Node Attached (Node node)
+		{
+			var list = node.List as AbsListView;
+			if (list == null || list is ExpandableListView || node.Row < list.FirstVisiblePosition || node.Row >= list.FirstVisiblePosition + Screenful)
+				return node;
+			var path = new List<int> ();
+			for (View v = node.View; v != node.RowView; v = (View) v.Parent)
+				path.Insert (0, ((ViewGroup) v.Parent).IndexOfChild (v));
+			list.LayOutRows (Screenful, RowHeight);
+			View row = list.GetChildAt (node.Row - list.FirstVisiblePosition), view = row;
+			foreach (int i in path)
+				view = view is ViewGroup ? ((ViewGroup) view).GetChildAt (i) : null;
+			return view == null ? node : new Node { View = view, Depth = node.Depth, Line = node.Line, List = list, Row = node.Row, Group = node.Group, RowView = row };
+		}
+
+		// drag TARGET TO: a finger goes down on the target (a row's handle), moves over the row that shows TO
+		// in the same list and is lifted there.
+		static string Drag (string args)
+		{
+			var words = Words (args);
+			if (words.Count != 2)
+				throw new Failure ("usage: drag TARGET TO");
+			return OnMain (() => {
+				var node = Attached (Find (words [0]));
+				var to = Find (words [1]);
+				var list = node.List as AbsListView;
+				if (list == null || to.List != list || list.GetChildAt (to.Row - list.FirstVisiblePosition) == null)
+					throw new Failure ("a drag moves within the rows a list shows");
+				var chain = new List<View> ();
+				for (View v = node.View; v != null; v = v.Parent as View)
+					chain.Add (v);
+				// The down goes to the view and up through its parents to the first that takes it.
+				var down = new MotionEvent (MotionEventActions.Down, 1, node.RowView.Top + 1);
+				int taker = chain.FindIndex (v => v.DispatchTouch (down));
+				if (taker < 0)
+					throw new Failure ("nothing takes a touch on " + node.Line);
+				var row = list.GetChildAt (to.Row - list.FirstVisiblePosition);
+				foreach (var action in new [] { MotionEventActions.Move, MotionEventActions.Move, MotionEventActions.Up }) {
+					var e = new MotionEvent (action, 1, (row.Top + row.Bottom) / 2);
+					// A parent that intercepts the touch takes it over; the view it had gets a cancel.
+					int parent = chain.FindLastIndex (v => chain.IndexOf (v) > taker && v is ViewGroup && ((ViewGroup) v).OnInterceptTouchEvent (e));
+					if (parent < 0) {
+						chain [taker].DispatchTouch (e);
+					} else {
+						chain [taker].DispatchTouch (new MotionEvent (MotionEventActions.Cancel, 1, e.GetY ()));
+						taker = parent;
+					}
+				}
+				return "dragged " + node.Line + " to row " + to.Row;
+			});
 		}
 
 		static string LongTap (Node node)

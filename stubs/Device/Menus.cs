@@ -13,7 +13,7 @@ namespace Device {
 	static partial class Controls {
 
 		// Rows a screen shows at once (480 pixels of rows about 60 high).
-		const int Screenful = 8;
+		const int Screenful = 8, RowHeight = 60;
 
 		static void AddMenus ()
 		{

@@ -100,5 +100,119 @@ namespace Selbevio.Tests
 				WaitForServer (device, "setPlaylistPublished -> 200");
 			}
 		}
+
+		/// <summary>Edit: a track's handle dropped on its own row changes nothing; dropped on the
+		/// next row it swaps the two and saves the order; a track's delete button removes it.</summary>
+		[Fact]
+		public void ReorderAndRemoveTracks ()
+		{
+			using (var device = OpenPlaylists ()) {
+				device.Send ("tap Ann's Quiet Mix");
+				device.WaitFor ("\"2. Morning\"");
+				device.Send ("menu Edit");
+				device.WaitFor ("#track_reorder");
+				device.Send ("drag track_reorder \"1. Evening\"");
+				device.Send ("wait 1");
+				Assert.DoesNotContain ("setPlaylistOrder", device.ServerLog);
+				device.Send ("drag track_reorder \"2. Morning\"");
+				device.WaitFor ("\"2. Evening\"");
+				WaitForServer (device, "setPlaylistOrder -> 200");
+
+				device.Send ("tap delete_button");
+				WaitForServer (device, "removeFromPlaylist -> 200");
+				device.WaitFor ("\"1. Evening\"");
+				Assert.DoesNotContain ("Morning", device.Screen ());
+			}
+		}
+
+		/// <summary>A song added to a playlist that holds it already brings the duplicate
+		/// prompt; Cancel adds nothing.</summary>
+		[Fact]
+		public void AddingASongTwicePrompts ()
+		{
+			using (var device = OpenPlaylists ()) {
+				device.Send ("tap Ann's Quiet Mix");
+				device.WaitFor ("\"1. Evening\"");
+				device.Send ("long-tap 1. Evening");
+				device.Send ("menu Add to playlist");
+				device.WaitFor ("\"New Playlist...\"");
+				device.Send ("tap Ann's Quiet Mix");
+				device.WaitFor ("The song you are adding is already in this playlist.");
+				device.Send ("tap Cancel");
+				device.Send ("wait 1");
+				Assert.DoesNotContain ("addToPlaylist", device.ServerLog);
+			}
+		}
+
+		/// <summary>A playlist ann collaborates on can be edited; one she only follows can't.</summary>
+		[Fact]
+		public void CollaboratorsEditOthersPlaylists ()
+		{
+			using (var device = OpenPlaylists ()) {
+				device.Send ("tap Favorites");
+				device.Send ("tap Carol's Picks");
+				device.WaitFor ("\"3. Night Ferry\"");
+				Assert.DoesNotContain ("Edit", device.Send ("menu", allowError: true));
+				device.Send ("back");
+				device.Send ("tap Collaborations");
+				device.Send ("tap Road Static");
+				device.WaitFor ("\"3. Harbour Lights\"");
+				device.Send ("menu Edit");
+				device.Send ("tap delete_button");
+				WaitForServer (device, "removeFromPlaylist -> 200");
+			}
+		}
+
+		/// <summary>Delete playlist asks first: Cancel keeps it, Delete removes it.</summary>
+		[Fact]
+		public void DeleteAPlaylist ()
+		{
+			using (var device = OpenPlaylists ()) {
+				// The list drops a deleted playlist when the server says so over pub/sub.
+				WaitForServer (device, "subscribe /user/s1/playlists");
+				device.Send ("long-tap Drafts");
+				device.Send ("menu Delete playlist");
+				device.Send ("tap Cancel");
+				device.Send ("long-tap Drafts");
+				device.Send ("menu Delete playlist");
+				device.Send ("tap Delete");
+				WaitForServer (device, "deletePlaylist -> 200");
+				for (var until = DateTime.UtcNow.AddSeconds (30); device.Screen ().Contains ("\"Drafts\""); Thread.Sleep (200))
+					Assert.True (DateTime.UtcNow < until, "Drafts still shown");
+				Assert.Contains ("\"Ann's Quiet Mix\"", device.Screen ());
+			}
+		}
+
+		/// <summary>A playlist made or deleted elsewhere (here, through the server's API as ann)
+		/// comes and goes on the shown list over pub/sub; a create without a name makes
+		/// nothing.</summary>
+		[Fact]
+		public void PlaylistsChangedElsewhereUpdateLive ()
+		{
+			using (var device = OpenPlaylists ())
+			using (var http = new System.Net.Http.HttpClient ()) {
+				WaitForServer (device, "subscribe /user/s1/playlists");
+				var address = "http://" + device.ServerAddress;
+				var token = System.Text.Json.Nodes.JsonNode.Parse (Post (http, address + "/oauth2/token", null, "grant_type", "password", "username", "ann@example.org", "password", "ann-secret")) ["access_token"].ToString ();
+				Assert.Contains ("\"status\":\"error\"", Post (http, address + "/api/1/createPlaylist", token));
+				var created = Post (http, address + "/api/1/createPlaylist", token, "name", "From the Web");
+				device.WaitFor ("\"From the Web\"");
+				var key = System.Text.Json.Nodes.JsonNode.Parse (created) ["result"] ["key"].ToString ();
+				Post (http, address + "/api/1/deletePlaylist", token, "playlist", key);
+				for (var until = DateTime.UtcNow.AddSeconds (30); device.Screen ().Contains ("\"From the Web\""); Thread.Sleep (200))
+					Assert.True (DateTime.UtcNow < until, "From the Web still shown");
+			}
+		}
+
+		static string Post (System.Net.Http.HttpClient http, string url, string token, params string [] fields)
+		{
+			var form = new System.Collections.Generic.Dictionary<string, string> ();
+			for (int i = 0; i < fields.Length; i += 2)
+				form [fields [i]] = fields [i + 1];
+			var request = new System.Net.Http.HttpRequestMessage (System.Net.Http.HttpMethod.Post, url) { Content = new System.Net.Http.FormUrlEncodedContent (form) };
+			if (token != null)
+				request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue ("Bearer", token);
+			return http.SendAsync (request).Result.Content.ReadAsStringAsync ().Result;
+		}
 	}
 }

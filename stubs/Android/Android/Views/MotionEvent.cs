@@ -8,6 +8,15 @@ namespace Android.Views {
 
 		float x, y;
 
+		// A touch the device's screen gives, at a point of the view it goes to.
+		internal MotionEvent (MotionEventActions action, float x, float y)
+		{
+			Action = action;
+			this.x = x;
+			this.y = y;
+			EventTime = Android.OS.SystemClock.UptimeMillis ();
+		}
+
 		public MotionEventActions Action { get; set; }
 
 		// In milliseconds of uptime, as SystemClock.UptimeMillis gives.

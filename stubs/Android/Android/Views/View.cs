@@ -271,6 +271,20 @@ namespace Android.Views {
 			return handled;
 		}
 
+		// A touch as the window hands it to this view: its touch listener and handlers first, then OnTouchEvent.
+		internal bool DispatchTouch (MotionEvent e)
+		{
+			if (Enabled && touch_listener != null && touch_listener.OnTouch (this, e))
+				return true;
+			if (Enabled && Touch != null) {
+				var args = new TouchEventArgs (true, e);
+				Touch (this, args);
+				if (args.Handled)
+					return true;
+			}
+			return OnTouchEvent (e);
+		}
+
 		// A clickable view clicks when the finger goes up on it.
 		public virtual bool OnTouchEvent (MotionEvent e)
 		{

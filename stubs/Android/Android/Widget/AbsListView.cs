@@ -45,6 +45,26 @@ namespace Android.Widget {
 		{
 		}
 
+		// A layout pass, as the device makes before a touch lands on a row: the rows shown from the first
+		// visible one become the list's children, one under another, each the given height.
+		internal void LayOutRows (int rows, int height)
+		{
+			RemoveAllViews ();
+			var adapter = RawAdapter;
+			int first = FirstVisiblePosition;
+			for (int i = first; adapter != null && i < Math.Min (Count, first + rows); i++) {
+				var row = adapter.GetView (i, null, this);
+				AddView (row);
+				row.Layout (0, (i - first) * height, 480, (i - first + 1) * height);
+			}
+		}
+
+		// A finger that moves over the rows scrolls the list: it takes the touch from the row it went down on.
+		public override bool OnInterceptTouchEvent (MotionEvent ev)
+		{
+			return ev.ActionMasked == MotionEventActions.Move;
+		}
+
 		// Drawing only.
 		// The position of the child whose bounds hold the point, or InvalidPosition.
 		public virtual int PointToPosition (int x, int y)
