@@ -142,6 +142,9 @@ namespace Server {
 			if (Param ("accessToken") == null && Param ("tokenKey") == null)
 				return NotFound ("accessToken");
 			me [field] = true;
+			// Connecting Facebook joins the account to the Facebook login the token names.
+			if (field == "hasFacebook" && FacebookAccount (Param ("accessToken")) != null)
+				me ["facebookId"] = FacebookAccount (Param ("accessToken"));
 			return Ok (new JsonObject { ["result"] = true });
 		}
 

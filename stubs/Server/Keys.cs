@@ -131,10 +131,28 @@ namespace Server {
 			return Ok (JsonValue.Create (true));
 		}
 
-		// The facebook_token grant's account: the user whose facebookToken (or facebookId) the login gave.
+		// The facebook_token grant's account: the user whose facebookToken the login gave, or whose facebookId
+		// is the Facebook account the token names.
 		static JsonObject FacebookUser (string token)
 		{
-			return String.IsNullOrEmpty (token) ? null : Users ().FirstOrDefault (u => (string) u ["facebookToken"] == token || (string) u ["facebookId"] == token);
+			var account = FacebookAccount (token);
+			return String.IsNullOrEmpty (token) ? null : Users ().FirstOrDefault (u => (string) u ["facebookToken"] == token || (string) u ["facebookId"] == token
+				|| (account != null && String.Equals ((string) u ["facebookId"], account, StringComparison.OrdinalIgnoreCase)));
+		}
+
+		// The Facebook account (its e-mail) a token of Facebook's login screen names ("fb." + the e-mail in
+		// base64url + "." + hex), as Facebook's servers would tell for a real token; null for another token.
+		internal static string FacebookAccount (string token)
+		{
+			var parts = (token ?? "").Split ('.');
+			if (parts.Length != 3 || parts [0] != "fb")
+				return null;
+			try {
+				var name = parts [1].Replace ('-', '+').Replace ('_', '/');
+				return Encoding.UTF8.GetString (Convert.FromBase64String (name.PadRight (name.Length + (4 - name.Length % 4) % 4, '=')));
+			} catch (FormatException) {
+				return null;
+			}
 		}
 
 		// OAuth 1.0a for a third-party app: /oauth/request_token, /oauth/authorize_token (the user's email

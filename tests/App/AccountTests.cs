@@ -255,5 +255,33 @@ namespace Selbevio.Tests
 				Assert.Equal ("opened android.intent.action.VIEW http://www.selbevio.example/forgot-password/\n", device.Send ("opened"));
 			}
 		}
+
+		/// <summary>
+		/// "Log In with Facebook" goes through Facebook's login screen: a Facebook account joined
+		/// to no account leaves the app signed out; Carol's joined one signs her in.
+		/// </summary>
+		[Fact]
+		public void FacebookSignInNeedsAJoinedAccount ()
+		{
+			using (var device = new DeviceSession ()) {
+				var accounts = new [] { "nobody@example.net", "carol.diaz@example.net" };
+				for (int i = 0; i < accounts.Length; i++) {
+					device.WaitFor ("#facebook_signin \"Log In with Facebook\"");
+					// The button stays disabled until the last attempt has ended.
+					var until = DateTime.UtcNow.AddSeconds (30);
+					while (device.Send ("tap facebook_signin", allowError: true).StartsWith ("error: "))
+						Assert.True (DateTime.UtcNow < until && SleepALittle (), "Log In with Facebook stays disabled");
+					device.WaitFor ("activity LoginActivity");
+					device.Send ("type \"Email or Phone\" " + accounts [i]);
+					device.Send ("tap Log In");
+					device.WaitFor ("\"Allow: publish_actions\"");
+					device.Send ("tap OK");
+					SubscriptionTests.WaitForServer (device, "facebook_token -> ", i + 1);
+				}
+				Assert.Contains ("/oauth2/token facebook_token -> 400", device.ServerLog);
+				device.WaitFor ("\"People you follow\"", 60);
+				Assert.Contains ("Loaded CurrentUser: Carol Diaz (s3)", device.DeviceLog);
+			}
+		}
 	}
 }
