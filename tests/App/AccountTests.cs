@@ -283,5 +283,31 @@ namespace Selbevio.Tests
 				Assert.Contains ("Loaded CurrentUser: Carol Diaz (s3)", device.DeviceLog);
 			}
 		}
+
+		/// <summary>
+		/// Another device of the same account finds the account playing elsewhere and leaves it
+		/// so until told to play there; then the first device stops and says the account is
+		/// playing elsewhere (the taking player's activePlayer, relayed over pub/sub).
+		/// </summary>
+		[Fact]
+		public void AnotherDeviceTakingTheAccountStopsThisOne ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				StationTests.OpenStation (device, "Ambient Radio");
+				device.Send ("tap play_button");
+				device.WaitFor ("#footer_track_name \"Morning\"");
+				using (var second = new DeviceSession (email: "ann@example.org", password: "ann-secret", otherServer: device.ServerAddress)) {
+					second.WaitFor ("\"People you follow\"");
+					second.WaitFor ("#footer_playing_elsewhere \"Selbevio is playing elsewhere\"", 60);
+					Assert.Contains ("#footer_track_name \"Morning\"", device.Screen ());
+
+					second.Send ("tap player_remote_become_master_button");
+					second.WaitFor ("#footer_track_name \"Morning\"");
+					device.WaitFor ("#footer_playing_elsewhere \"Selbevio is playing elsewhere\"");
+					Assert.Contains ("PubSub says we are no longer the master player, pausing now", device.DeviceLog);
+				}
+			}
+		}
 	}
 }
