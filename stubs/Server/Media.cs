@@ -53,7 +53,7 @@ namespace Server {
 				var key = Uri.UnescapeDataString (path.Substring (7, path.Length - 11));
 				var audio = Audio (key);
 				if (audio == null)
-					Reply (context, 404, "application/json", Encoding.UTF8.GetBytes (Error (404, "no audio for " + key)));
+					Reply (context, 404, "text/html", Encoding.UTF8.GetBytes ("<html><body>404 Not Found: no audio for " + WebUtility.HtmlEncode (key) + "</body></html>"));
 				else
 					ReplyRange (context, context.Request.QueryString ["enc"] == "1" ? Ctr (TrackPlaybackKey (key), new byte [16], audio, 0) : audio);
 			} else if (path.StartsWith ("/images/") || path.StartsWith ("/_is/")) {
@@ -123,6 +123,9 @@ namespace Server {
 
 		static byte [] Audio (string key)
 		{
+			// The tracks whose file the server has lost (the data's missingAudio, set by /admin/set).
+			if ((data ["missingAudio"] as JsonArray)?.Any (k => (string) k == key) == true)
+				return null;
 			var file = Path.Combine (AppContext.BaseDirectory, "audio", key + ".mp3");
 			if (!key.Contains ('/') && !key.Contains ('\\') && File.Exists (file))
 				return File.ReadAllBytes (file);

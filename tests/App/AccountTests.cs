@@ -309,5 +309,31 @@ namespace Selbevio.Tests
 				}
 			}
 		}
+
+		/// <summary>
+		/// A track whose file the server has lost answers its stream with an error page: the
+		/// player logs it as a WTF, which is stored and sent to submitAppLog; the same failure
+		/// again within five minutes sends no second log.
+		/// </summary>
+		[Fact]
+		public void AWtfLogIsSentToTheServer ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				SubscriptionTests.SetServerData (device, "missingAudio", "[\"t1\"]");
+				StationTests.OpenStation (device, "Ambient Radio");
+				device.Send ("tap play_button");
+				SubscriptionTests.WaitForServer (device, "app log from s1 (android)");
+				Assert.Contains ("404 for track t1", device.DeviceLog);
+				Assert.Contains ("Log submission succeeded", device.DeviceLog);
+
+				device.Send ("tap footer_button_prev");
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (SubscriptionTests.Count (device.DeviceLog, "404 for track t1") < 2)
+					Assert.True (DateTime.UtcNow < until && SleepALittle (), "No second failure:\n" + device.DeviceLog);
+				device.Send ("wait 2");
+				Assert.Equal (1, SubscriptionTests.Count (device.ServerLog, "app log from s1"));
+			}
+		}
 	}
 }
