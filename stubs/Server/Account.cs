@@ -134,6 +134,9 @@ namespace Server {
 			var version = ((int?) owner ["iconVersion"] ?? 0) + 1;
 			owner ["iconVersion"] = version;
 			owner ["icon"] = "/images/" + Key (owner) + ".png?v=" + version;
+			// A playlist's new artwork comes back as its icon field, which the app reads.
+			if (Type (owner) == "p")
+				return Ok (new JsonObject { ["icon"] = "http://" + host + owner ["icon"] });
 			return Ok (JsonValue.Create ("http://" + host + owner ["icon"]));
 		}
 

@@ -214,5 +214,36 @@ namespace Selbevio.Tests
 				request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue ("Bearer", token);
 			return http.SendAsync (request).Result.Content.ReadAsStringAsync ().Result;
 		}
+
+		/// <summary>Edit, then the artwork: backing out of the gallery changes nothing, a picture
+		/// over 5 MB is refused, a small one is uploaded as the playlist's artwork.</summary>
+		[Fact]
+		public void ArtworkUpload ()
+		{
+			using (var device = OpenPlaylists ()) {
+				var big = System.IO.Path.Combine (device.DataFolder, "big.png");
+				var small = System.IO.Path.Combine (device.DataFolder, "small.png");
+				System.IO.File.WriteAllBytes (big, new byte [6 * 1024 * 1024]);
+				System.IO.File.WriteAllBytes (small, new byte [2048]);
+				device.Send ("tap Ann's Quiet Mix");
+				device.WaitFor ("\"2. Morning\"");
+				device.Send ("menu Edit");
+				device.WaitFor ("#track_reorder");
+				device.Send ("tap list_item_image_view");
+				Assert.Contains ("opened chooser \"Edit Playlist Artwork\" android.intent.action.GET_CONTENT type=image/*", device.Send ("opened"));
+				device.Send ("pick");
+				device.Send ("tap list_item_image_view");
+				device.Send ("pick " + big);
+				for (var until = DateTime.UtcNow.AddSeconds (30); !device.DeviceLog.Contains ("I/Toast: Please select an image smaller than 5 MB"); Thread.Sleep (200))
+					Assert.True (DateTime.UtcNow < until, "No refusal:\n" + device.DeviceLog);
+				Assert.DoesNotContain ("setPlaylistArtwork", device.ServerLog);
+
+				device.Send ("tap list_item_image_view");
+				device.Send ("pick " + small);
+				WaitForServer (device, "setPlaylistArtwork -> 200");
+				device.Send ("wait 1");
+				Assert.Contains ("ActionMode", device.Screen ());
+			}
+		}
 	}
 }

@@ -294,7 +294,7 @@ namespace Android.App {
 			}
 			Type type = ResolveOne (intent, typeof (Activity));
 			if (type == null && intent.Component == null) {
-				OtherApps.Open (intent);	// for the device's other apps (a browser, the store, a chooser)
+				OtherApps.Open (intent, context as Activity, requestCode);	// for the device's other apps (a browser, the store, a chooser)
 				return;
 			}
 			if (type == null)

@@ -17,6 +17,28 @@ namespace Android.App {
 				opened.Add (new Intent (intent));
 		}
 
+		// An intent opened for a result: the activity waits for the other app's answer (the device's pick).
+		internal static void Open (Intent intent, Activity requester, int requestCode)
+		{
+			Open (intent);
+			if (requester != null && requestCode >= 0)
+				lock (opened)
+					waiting = new KeyValuePair<Activity, int> (requester, requestCode);
+		}
+
+		static KeyValuePair<Activity, int> waiting;
+
+		// The activity waiting for an answer and its request code, once.
+		internal static Activity TakeRequester (out int requestCode)
+		{
+			lock (opened) {
+				var requester = waiting.Key;
+				requestCode = waiting.Value;
+				waiting = default (KeyValuePair<Activity, int>);
+				return requester;
+			}
+		}
+
 		internal static List<Intent> Opened {
 			get {
 				lock (opened)
