@@ -194,5 +194,146 @@ namespace Selbevio.Tests
 				Assert.Contains ("[CollectionPollService] MainThread: Refreshing Collection if needed.", device.DeviceLog);
 			}
 		}
+
+		/// <summary>
+		/// Sign Out in Settings asks first (Cancel keeps the account); OK clears the account's
+		/// files, ends the app's processes, and the next start is signed out on the same device
+		/// id, which signing in again registers.
+		/// </summary>
+		[Fact]
+		public void SignOutFromSettingsClearsTheAccount ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				var objects = System.IO.Path.Combine (device.DataFolder, "data", "com.selbevio.android.ui", "files", "s1", "objects.sqlite");
+				Assert.True (System.IO.File.Exists (objects));
+				device.Send ("drawer");
+				device.Send ("tap Settings");
+				device.WaitFor ("#sign_out");
+				device.Send ("tap sign_out");
+				device.WaitFor ("\"Sign out?\"");
+				device.Send ("tap Cancel");
+				device.Send ("wait 1");
+				Assert.Contains ("ActionBar \"Settings\"", device.Screen ());
+
+				device.Send ("tap sign_out");
+				device.WaitFor ("\"Sign out?\"");
+				device.Send ("tap OK");
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!device.HasExited)
+					Assert.True (DateTime.UtcNow < until && SleepALittle (), "The app still runs:\n" + device.DeviceLog);
+				Assert.False (System.IO.File.Exists (objects));
+
+				device.Restart ();
+				device.WaitFor ("#signin_button");
+				device.Send ("type signin_email_input ann@example.org");
+				device.Send ("type password_input ann-secret");
+				device.Send ("tap signin_button");
+				SubscriptionTests.WaitForServer (device, "registerDevice -> 200", 2);
+				var registered = System.Text.RegularExpressions.Regex.Matches (device.ServerLog, "device (\\S+) of s1 registered");
+				Assert.Equal (2, registered.Count);
+				Assert.Equal (registered [0].Groups [1].Value, registered [1].Groups [1].Value);
+			}
+		}
+
+		/// <summary>
+		/// After a wrong password, "forgot password" on the sign-in screen hands its page to the
+		/// browser.
+		/// </summary>
+		[Fact]
+		public void ForgotPasswordOpensItsPage ()
+		{
+			using (var device = new DeviceSession ()) {
+				device.WaitFor ("#signin_button");
+				device.Send ("type signin_email_input ann@example.org");
+				device.Send ("type password_input not-her-password");
+				device.Send ("tap signin_button");
+				device.WaitFor ("Login Error");
+				device.Send ("tap OK");
+				Assert.Equal ("", device.Send ("opened"));
+				device.Send ("tap forgot_password_button");
+				Assert.Equal ("opened android.intent.action.VIEW http://www.selbevio.example/forgot-password/\n", device.Send ("opened"));
+			}
+		}
+
+		/// <summary>
+		/// "Log In with Facebook" goes through Facebook's login screen: a Facebook account joined
+		/// to no account leaves the app signed out; Carol's joined one signs her in.
+		/// </summary>
+		[Fact]
+		public void FacebookSignInNeedsAJoinedAccount ()
+		{
+			using (var device = new DeviceSession ()) {
+				var accounts = new [] { "nobody@example.net", "carol.diaz@example.net" };
+				for (int i = 0; i < accounts.Length; i++) {
+					device.WaitFor ("#facebook_signin \"Log In with Facebook\"");
+					// The button stays disabled until the last attempt has ended.
+					var until = DateTime.UtcNow.AddSeconds (30);
+					while (device.Send ("tap facebook_signin", allowError: true).StartsWith ("error: "))
+						Assert.True (DateTime.UtcNow < until && SleepALittle (), "Log In with Facebook stays disabled");
+					device.WaitFor ("activity LoginActivity");
+					device.Send ("type \"Email or Phone\" " + accounts [i]);
+					device.Send ("tap Log In");
+					device.WaitFor ("\"Allow: publish_actions\"");
+					device.Send ("tap OK");
+					SubscriptionTests.WaitForServer (device, "facebook_token -> ", i + 1);
+				}
+				Assert.Contains ("/oauth2/token facebook_token -> 400", device.ServerLog);
+				device.WaitFor ("\"People you follow\"", 60);
+				Assert.Contains ("Loaded CurrentUser: Carol Diaz (s3)", device.DeviceLog);
+			}
+		}
+
+		/// <summary>
+		/// Another device of the same account finds the account playing elsewhere and leaves it
+		/// so until told to play there; then the first device stops and says the account is
+		/// playing elsewhere (the taking player's activePlayer, relayed over pub/sub).
+		/// </summary>
+		[Fact]
+		public void AnotherDeviceTakingTheAccountStopsThisOne ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				StationTests.OpenStation (device, "Ambient Radio");
+				device.Send ("tap play_button");
+				device.WaitFor ("#footer_track_name \"Morning\"");
+				using (var second = new DeviceSession (email: "ann@example.org", password: "ann-secret", otherServer: device.ServerAddress)) {
+					second.WaitFor ("\"People you follow\"");
+					second.WaitFor ("#footer_playing_elsewhere \"Selbevio is playing elsewhere\"", 60);
+					Assert.Contains ("#footer_track_name \"Morning\"", device.Screen ());
+
+					second.Send ("tap player_remote_become_master_button");
+					second.WaitFor ("#footer_track_name \"Morning\"");
+					device.WaitFor ("#footer_playing_elsewhere \"Selbevio is playing elsewhere\"");
+					Assert.Contains ("PubSub says we are no longer the master player, pausing now", device.DeviceLog);
+				}
+			}
+		}
+
+		/// <summary>
+		/// A track whose file the server has lost answers its stream with an error page: the
+		/// player logs it as a WTF, which is stored and sent to submitAppLog; the same failure
+		/// again within five minutes sends no second log.
+		/// </summary>
+		[Fact]
+		public void AWtfLogIsSentToTheServer ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				SubscriptionTests.SetServerData (device, "missingAudio", "[\"t1\"]");
+				StationTests.OpenStation (device, "Ambient Radio");
+				device.Send ("tap play_button");
+				SubscriptionTests.WaitForServer (device, "app log from s1 (android)");
+				Assert.Contains ("404 for track t1", device.DeviceLog);
+				Assert.Contains ("Log submission succeeded", device.DeviceLog);
+
+				device.Send ("tap footer_button_prev");
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (SubscriptionTests.Count (device.DeviceLog, "404 for track t1") < 2)
+					Assert.True (DateTime.UtcNow < until && SleepALittle (), "No second failure:\n" + device.DeviceLog);
+				device.Send ("wait 2");
+				Assert.Equal (1, SubscriptionTests.Count (device.ServerLog, "app log from s1"));
+			}
+		}
 	}
 }
