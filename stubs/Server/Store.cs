@@ -265,10 +265,11 @@ namespace Server {
 
 		static (int, string) NotFound (string parameter) => Failure (400, "no such object: " + parameter + "=" + Param (parameter));
 
-		// A path in an answer becomes a URL on the address the call reached (icons, pages, images).
+		// A path in an answer becomes a URL on the address the call reached (icons, pages, images);
+		// not getPlaybackInfo's "surl", base64 ciphertext that may start with "/".
 		static JsonNode OnThisServer (JsonNode node, string name = "")
 		{
-			if (node is JsonValue value && value.TryGetValue (out string s) && s.StartsWith ("/") && Regex.IsMatch (name, "icon|url|image", RegexOptions.IgnoreCase))
+			if (node is JsonValue value && value.TryGetValue (out string s) && s.StartsWith ("/") && Regex.IsMatch (name, "icon|url|image", RegexOptions.IgnoreCase) && name != "surl")
 				return JsonValue.Create ("http://" + host + s);
 			if (node is JsonObject o) {
 				foreach (var field in o.Select (f => f.Key).ToList ()) {
