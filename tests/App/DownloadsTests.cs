@@ -98,6 +98,29 @@ namespace Selbevio.Tests
 			device.WaitFor ("#list_item_primary_textview \"The Quiet Hours\"");
 			device.Send ("tap Check Progress");
 			device.WaitFor ("#header_primary \"Download complete\"");
+
+			// With the network cut, a track of the album plays from the downloads screen, from
+			// its file, with no call to the server.
+			var calls = device.ServerLog.Length;
+			device.Send ("network none");
+			try {
+				device.Send ("drawer");
+				device.Send ("tap Downloads");
+				device.WaitFor ("#list_item_primary_textview \"The Quiet Hours\"");
+				if (device.Screen ().Contains ("\ndrawer\n"))
+					device.Send ("back");
+				device.Send ("tap The Quiet Hours");
+				device.WaitFor ("\"Harbour Lights\"");
+				device.Send ("tap Harbour Lights");
+				device.WaitFor ("\"Low Tide\"");
+				device.Send ("tap Low Tide");
+				WaitForLog (device, "StreamOffline: streaming");
+				Assert.Matches ("StreamOffline: streaming [0-9]+ bytes for Stream:t5:", device.DeviceLog);
+				device.WaitFor ("#footer_track_name \"Low Tide\"");
+				Assert.DoesNotContain ("/api/", device.ServerLog.Substring (calls));
+			} finally {
+				device.Send ("network wifi");
+			}
 		}
 
 		/// <summary>

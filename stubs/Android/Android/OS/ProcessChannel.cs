@@ -352,6 +352,7 @@ namespace Android.OS {
 			case Call.Broadcast: {
 				var intent = (Intent) ReadValue (r);
 				Log.WriteLine (LogPriority.Debug, "Binder", "Broadcast " + intent + " from " + FullName (null, name));
+				Android.Net.ConnectivityManager.Follow (intent);
 				ActivityThread.DeliverBroadcast (App, intent);
 				break;
 			}
