@@ -52,6 +52,8 @@ namespace Server {
 			} else if (path.StartsWith ("/audio/") && path.EndsWith (".mp3")) {
 				var key = Uri.UnescapeDataString (path.Substring (7, path.Length - 11));
 				var audio = Audio (key);
+				// "audioDelay" in the data: milliseconds each audio answer waits first, as on a slow network.
+				Thread.Sleep ((int?) data ["audioDelay"] ?? 0);
 				if (audio == null)
 					Reply (context, 404, "application/json", Encoding.UTF8.GetBytes (Error (404, "no audio for " + key)));
 				else

@@ -7,7 +7,7 @@
 // a path in an answer ("/images/...") is given as a URL on the address the request reached. POST
 // /admin/set (field, value as JSON) sets a top-level field of the data: "maintenance" ({"mode":
 // "scheduled"|"unscheduled", "expectedCompletion":...}, or null) puts every API answer in maintenance,
-// "inviteAllowed" says whether sign-up is open where the caller is. POST /admin/revoke (email) revokes
+// "inviteAllowed" says whether sign-up is open where the caller is, "audioDelay" (ms) slows each audio answer. POST /admin/revoke (email) revokes
 // that account's tokens.
 // The log (standard error) names every call.
 //   Server PORT [DATA-FILE]
@@ -113,6 +113,10 @@ namespace Server {
 				}
 				Echo (form, context.Request.Headers ["Authorization"], status, body);
 				Console.Error.WriteLine ("Server: {0} {1} -> {2}", path, form ["method"] ?? form ["grant_type"], status);
+			} catch (HttpListenerException e) {
+				// The caller went away while it was answered (a download cancelled): no one to tell.
+				Console.Error.WriteLine ("Server: " + context.Request.Url.AbsolutePath + ": " + e.Message);
+				return;
 			} catch (Exception e) {
 				Console.Error.WriteLine ("Server: " + e);
 				(status, body) = (500, Error (500, e.Message));
