@@ -60,7 +60,7 @@ namespace Server {
 		static JsonObject Find (string key)
 		{
 			if (key != null && key.StartsWith ("ld-") && Find (key.Substring (3)) is JsonObject owner)
-				return new JsonObject { ["key"] = key, ["type"] = "ld", ["name"] = "Downloads",
+				return new JsonObject { ["key"] = key, ["type"] = "ld", ["name"] = "Downloads", ["icon"] = "/images/ld/" + key + ".png",
 					["trackKeys"] = Array (SetObjects (owner, "limitedDownloads").SelectMany (TracksOf).Select (Key).Distinct ()) };
 			return key == null ? null : Objects (null).FirstOrDefault (o => Key (o) == key);
 		}

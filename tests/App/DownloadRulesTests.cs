@@ -18,6 +18,33 @@ namespace Selbevio.Tests
 			return device;
 		}
 
+		/// <summary>
+		/// A Plus subscriber's downloads screen is the Select downloads list: her downloaded songs
+		/// numbered, then empty places up to her 25. Past the day's limit (her first day's, here
+		/// set to 2) a download is refused with the daily limit's notice.
+		/// </summary>
+		[Fact]
+		public void PlusSubscriberHasSelectDownloadsAndADailyLimit ()
+		{
+			using (var device = OnAlbumScreen ("carol@example.org", "carol-secret")) {
+				var settings = System.Text.Json.Nodes.JsonNode.Parse (SubscriptionTests.ClientDefaultSettings (true));
+				settings ["dailyDownloadLimits"] ["Plus"] ["firstDay"] = 2;
+				SubscriptionTests.SetServerData (device, "clientDefaultSettings", settings.ToJsonString ());
+				device.Send ("tap download_button");
+				device.WaitFor ("\"This song can't be downloaded\"");
+				Assert.Contains ("You've reached your 25 song download limit for the day.", device.Screen ());
+				device.Send ("tap OK");
+
+				device.Send ("drawer");
+				device.Send ("tap Downloads");
+				device.WaitFor ("\"1. Letter (Demo)\"");
+				var screen = device.Screen ();
+				Assert.Contains ("#list_item_primary_textview \"2. South Coast\"", screen);
+				Assert.Contains ("#list_item_placeholder_text \"25\"", screen);
+				Assert.DoesNotContain ("Night Ferry", screen);
+			}
+		}
+
 		/// <summary>A free listener is offered an upgrade; nothing is added to any download set.</summary>
 		[Fact]
 		public void FreeListenerGetsTheUpsell ()
