@@ -2,8 +2,8 @@
 // device on Wi-Fi, a mobile network or none and sends CONNECTIVITY_ACTION; sim puts in a SIM of an operator
 // (MCC and MNC, and a name); call makes the phone ring, be answered or hang up (the call-state listeners
 // and the PHONE_STATE broadcast); unplug pulls the headset out (AUDIO_BECOMING_NOISY); clock moves the
-// device's wall clock ahead (what Java.Lang.JavaSystem.CurrentTimeMillis and alarms read) and sends
-// TIME_SET. The app's own reads of the host's clock (DateTime.Now) stay on the host's time.
+// device's wall clock ahead (DeviceClock: what DateTime.Now, Java.Lang.JavaSystem.CurrentTimeMillis and
+// alarms read, in each of the app's processes) and sends TIME_SET.
 using System;
 using System.Globalization;
 using Android.App;
@@ -97,7 +97,8 @@ namespace Device {
 			double days;
 			if (!ahead.StartsWith ("+") || !double.TryParse (ahead.Substring (1), NumberStyles.Float, CultureInfo.InvariantCulture, out days) || days < 0)
 				throw new Failure ("usage: clock +DAYS");
-			Java.Lang.JavaSystem.ClockOffset += (long) (days * 24 * 3600 * 1000);
+			if (!DeviceClock.MoveAhead ((long) (days * 24 * 3600 * 1000)))
+				Java.Lang.JavaSystem.ClockOffset += (long) (days * 24 * 3600 * 1000);
 			AlarmManager.ClockMoved ();
 			App.SendBroadcast (new Intent ("android.intent.action.TIME_SET"));
 			return DateTimeOffset.FromUnixTimeMilliseconds (Java.Lang.JavaSystem.CurrentTimeMillis ()).ToString ("yyyy-MM-dd HH:mm 'UTC'", CultureInfo.InvariantCulture);

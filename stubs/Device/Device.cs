@@ -52,6 +52,9 @@ namespace Device {
 			}
 			data = Path.GetFullPath (data ?? Path.Combine (Path.GetTempPath (), "selbevio-device"));
 			Directory.CreateDirectory (data);
+			var with_clock = DeviceClock.RunWithClock (args, data);
+			if (with_clock != null)
+				return with_clock.Value;
 			Environment.SetEnvironmentVariable ("ANDROID_DATA", data);
 
 			AppDomain.CurrentDomain.UnhandledException += (o, e) =>
