@@ -1,7 +1,8 @@
 // Stand-in of an Android device: its home screen and notification shade. The first time a person goes
 // home, the app's declared widget providers (receivers of APPWIDGET_UPDATE with widget metadata) each get a
 // widget placed and are sent APPWIDGET_UPDATE with its id; the home screen shows each widget's views as
-// sent to AppWidgetManager. The shade shows what NotificationManager keeps. A tap runs the view's click,
+// sent to AppWidgetManager, a collection widget's list with the rows its RemoteViewsService's factory makes.
+// The shade shows what NotificationManager keeps. A tap runs the view's click,
 // which for RemoteViews fires its PendingIntent; a tap on a notification elsewhere fires its content intent.
 using System;
 using System.Collections.Generic;
@@ -24,9 +25,13 @@ namespace Device {
 			Add ("home", a => {
 				OnMain (PlaceWidgets);
 				Settle ();
+				BindLists ();
 				return OnMain (HomeScreen);
 			});
-			Add ("tap-widget", a => OnMain (() => TapWidget (Unquote (a.Trim ()))));
+			Add ("tap-widget", a => {
+				BindLists ();
+				return OnMain (() => TapWidget (Unquote (a.Trim ())));
+			});
 			Add ("notifications", a => OnMain (Shade));
 			Add ("tap-notification", a => OnMain (() => TapNotification (Unquote (a.Trim ()))));
 		}
@@ -69,9 +74,104 @@ namespace Device {
 		static List<KeyValuePair<string, View>> Widgets ()
 		{
 			var widgets = new List<KeyValuePair<string, View>> ();
-			foreach (var widget in AppWidgetManager.Placed)
-				widgets.Add (new KeyValuePair<string, View> ("widget " + widget.Item1 + " " + widget.Item2.Name, widget.Item3 == null ? null : widget.Item3.Apply (App, null)));
+			foreach (var widget in AppWidgetManager.Placed) {
+				var view = widget.Item3 == null ? null : widget.Item3.Apply (App, null);
+				if (view != null)
+					FillLists (widget.Item3, view);
+				widgets.Add (new KeyValuePair<string, View> ("widget " + widget.Item1 + " " + widget.Item2.Name, view));
+			}
 			return widgets;
+		}
+
+		// The launcher's part of a collection widget: its list is filled by the factory of the
+		// RemoteViewsService its adapter intent names, bound once (the factory makes its data then, and
+		// again after the app says it changed); a tap on a row's view sends the list's template with the
+		// row's fill-in intent.
+		static readonly Dictionary<int, RemoteViewsService.IRemoteViewsFactory> factories = new Dictionary<int, RemoteViewsService.IRemoteViewsFactory> ();
+
+		static void BindLists ()
+		{
+			var wanted = new List<Tuple<int, Intent>> ();
+			OnMain (() => {
+				foreach (var widget in AppWidgetManager.Placed)
+					foreach (var call in widget.Item3 == null ? new List<object []> () : widget.Item3.Calls)
+						if ((string) call [0] == "SetRemoteAdapter" && !factories.ContainsKey ((int) call [1]))
+							wanted.Add (Tuple.Create ((int) call [1], (Intent) call [3]));
+				return null;
+			});
+			foreach (var list in wanted) {
+				var connection = new Connection ();
+				OnMain (() => {
+					App.BindService (list.Item2, connection, Android.Content.Bind.AutoCreate);
+					return null;
+				});
+				if (!connection.Connected.Wait (30000))
+					throw new Failure ("the list of widget " + list.Item1 + " did not connect");
+				var factory = ((RemoteViewsService.FactoryBinder) connection.Binder).Factory;
+				factory.OnCreate ();
+				factory.OnDataSetChanged ();
+				factories [list.Item1] = factory;
+			}
+			foreach (var entry in factories)
+				if (AppWidgetManager.TakeDataChanged (entry.Key))
+					entry.Value.OnDataSetChanged ();
+		}
+
+		static void FillLists (RemoteViews views, View root)
+		{
+			PendingIntent template = null;
+			foreach (var call in views.Calls)
+				if ((string) call [0] == "SetPendingIntentTemplate")
+					template = (PendingIntent) call [2];
+			foreach (var call in views.Calls) {
+				RemoteViewsService.IRemoteViewsFactory factory;
+				if ((string) call [0] != "SetRemoteAdapter" || !factories.TryGetValue ((int) call [1], out factory))
+					continue;
+				var rows = new List<View> ();
+				for (int i = 0; i < factory.Count; i++) {
+					var row_views = factory.GetViewAt (i);
+					if (row_views == null)
+						continue;
+					var row = row_views.Apply (App, null);
+					foreach (var fill in row_views.Calls) {
+						var fill_in = (string) fill [0] == "SetOnClickFillInIntent" ? (Intent) fill [2] : null;
+						if (fill_in != null && template != null)
+							row.FindViewById<View> ((int) fill [1]).Click += (o, e) => template.Send (fill_in);
+					}
+					rows.Add (row);
+				}
+				var list = root.FindViewById<ListView> ((int) call [2]);
+				if (list != null)
+					list.Adapter = new Rows (rows);
+			}
+		}
+
+		class Rows : BaseAdapter {
+			readonly List<View> rows;
+
+			public Rows (List<View> rows)
+			{
+				this.rows = rows;
+			}
+
+			public override int Count {
+				get { return rows.Count; }
+			}
+
+			public override Java.Lang.Object GetItem (int position)
+			{
+				return null;
+			}
+
+			public override long GetItemId (int position)
+			{
+				return position;
+			}
+
+			public override View GetView (int position, View convertView, ViewGroup parent)
+			{
+				return rows [position];
+			}
 		}
 
 		static string HomeScreen ()

@@ -93,21 +93,30 @@ namespace Android.App {
 		// Sends the intent the way it was asked for; a cancelled one is no longer sent.
 		public void Send ()
 		{
+			Send (null);
+		}
+
+		// With a fill-in intent's extras added (a row of a collection widget filling in its list's template).
+		internal void Send (Intent fillIn)
+		{
 			lock (active) {
 				if (!active.Contains (this))
 					throw new CanceledException ();
 			}
 			if (intent == null)
 				return;
+			var sent = new Intent (intent);
+			if (fillIn != null && fillIn.Extras != null)
+				sent.PutExtras (fillIn.Extras);
 			switch (kind) {
 			case Kind.Activity:
-				context.StartActivity (new Intent (intent).AddFlags (ActivityFlags.NewTask));
+				context.StartActivity (sent.AddFlags (ActivityFlags.NewTask));
 				break;
 			case Kind.Broadcast:
-				context.SendBroadcast (new Intent (intent));
+				context.SendBroadcast (sent);
 				break;
 			case Kind.Service:
-				context.StartService (new Intent (intent));
+				context.StartService (sent);
 				break;
 			}
 		}

@@ -115,9 +115,25 @@ namespace Android.Appwidget {
 				AppWidgetManager.views [appWidgetId] = views;
 		}
 
-		// Lists of widgets are filled by the launcher from their factories; the home screen shows none.
+		static readonly HashSet<int> changed = new HashSet<int> ();
+
+		// Lists of widgets are filled by the launcher from their factories: these widgets' factories
+		// make their data again before their lists are next shown.
 		public virtual void NotifyAppWidgetViewDataChanged (int[] appWidgetIds, int viewId)
 		{
+			if (ProcessChannel.Main != null) {
+				ProcessChannel.Main.Widgets ("NotifyAppWidgetViewDataChanged", appWidgetIds);
+				return;
+			}
+			lock (changed)
+				changed.UnionWith (appWidgetIds);
+		}
+
+		// For the launcher: whether the widget's data changed since it last asked.
+		internal static bool TakeDataChanged (int appWidgetId)
+		{
+			lock (changed)
+				return changed.Remove (appWidgetId);
 		}
 	}
 }

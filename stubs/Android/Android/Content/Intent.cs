@@ -155,6 +155,14 @@ namespace Android.Content {
 			return extras == null ? null : extras.GetString (name);
 		}
 
+		// Adds the bundle's values to the extras.
+		public virtual Intent PutExtras (Bundle extras)
+		{
+			foreach (var key in extras.KeySet ())
+				Extra.Put (key, extras.GetValue (key));
+			return this;
+		}
+
 		public virtual Intent PutExtra (string name, Bundle value)
 		{
 			Extra.PutBundle (name, value);

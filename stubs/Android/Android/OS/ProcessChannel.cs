@@ -424,6 +424,10 @@ namespace Android.OS {
 						WriteValue (w, widgets.GetAppWidgetIds ((ComponentName) arg));
 					else if (method == "GetAppWidgetOptions")
 						WriteValue (w, widgets.GetAppWidgetOptions ((int) arg));
+					else if (method == "NotifyAppWidgetViewDataChanged") {
+						widgets.NotifyAppWidgetViewDataChanged ((int []) arg, 0);
+						WriteValue (w, null);
+					}
 					else {
 						var info = widgets.GetAppWidgetInfo ((int) arg);
 						WriteValue (w, info == null ? null : new [] { info.InitialLayout, info.MinHeight });
