@@ -45,6 +45,33 @@ namespace Selbevio.Tests
 			}
 		}
 
+		/// <summary>
+		/// A Plus subscriber may download only promoted playlists: her own new playlist is refused,
+		/// with nothing added to her downloads.
+		/// </summary>
+		[Fact]
+		public void PlusSubscriberCannotDownloadAPlaylistThatIsNotPromoted ()
+		{
+			using (var device = OnAlbumScreen ("carol@example.org", "carol-secret")) {
+				device.WaitFor ("\"Night Ferry\"");
+				device.Send ("long-tap Night Ferry");
+				device.Send ("menu Add to playlist");
+				device.WaitFor ("\"New Playlist...\"");
+				device.Send ("tap New Playlist...");
+				device.WaitFor ("\"New Playlist\"");
+				device.Send ("type Title Night Drive");
+				device.Send ("tap OK");
+				device.Send ("drawer");
+				device.Send ("tap Playlists");
+				device.WaitFor ("\"Night Drive\"");
+				device.Send ("tap Night Drive");
+				device.WaitFor ("\"1. Night Ferry\"");
+				device.Send ("tap download_button");
+				device.WaitFor ("\"Only promoted playlists can be downloaded.\"");
+				Assert.DoesNotContain ("addToLimitedDownloads", device.ServerLog);
+			}
+		}
+
 		/// <summary>A free listener is offered an upgrade; nothing is added to any download set.</summary>
 		[Fact]
 		public void FreeListenerGetsTheUpsell ()
