@@ -52,6 +52,8 @@ namespace Server {
 			} else if (path.StartsWith ("/audio/") && path.EndsWith (".mp3")) {
 				var key = Uri.UnescapeDataString (path.Substring (7, path.Length - 11));
 				var audio = Audio (key);
+				// "audioDelay" in the data: milliseconds each audio answer waits first, as on a slow network.
+				Thread.Sleep ((int?) data ["audioDelay"] ?? 0);
 				if (audio == null)
 					Reply (context, 404, "text/html", Encoding.UTF8.GetBytes ("<html><body>404 Not Found: no audio for " + WebUtility.HtmlEncode (key) + "</body></html>"));
 				else
