@@ -144,6 +144,27 @@ namespace Selbevio.Tests
 			}
 		}
 
+		/// <summary>Edit, then its search: a query that finds nothing shows a No Results row that
+		/// takes no tap; a song's suggestion is added to the playlist as its last row.</summary>
+		[Fact]
+		public void SearchToAddWhileEditing ()
+		{
+			using (var device = OpenPlaylists ()) {
+				device.Send ("tap Ann's Quiet Mix");
+				device.WaitFor ("\"2. Morning\"");
+				device.Send ("menu Edit");
+				device.WaitFor ("#track_reorder");
+				device.Send ("type search_src_text zzz");
+				device.WaitFor ("\"No Results\"");
+				Assert.StartsWith ("error: ", device.Send ("tap No Results", allowError: true));
+				device.Send ("type search_src_text tide");
+				device.WaitFor ("\"Low Tide\"");
+				device.Send ("tap Low Tide");
+				WaitForServer (device, "addToPlaylist -> 200");
+				device.WaitFor ("\"3. Low Tide\"");
+			}
+		}
+
 		/// <summary>A playlist ann collaborates on can be edited; one she only follows can't.</summary>
 		[Fact]
 		public void CollaboratorsEditOthersPlaylists ()

@@ -1,7 +1,8 @@
 // Stand-in of the Android platform: android.widget.AbsListView. A scroll to a position makes it the first
-// visible one and tells the scroll listener.
+// visible one and tells the scroll listener. A change of its adapter's data lays the rows out again.
 using System;
 using Android.Content;
+using Android.Database;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
@@ -12,6 +13,9 @@ namespace Android.Widget {
 	public abstract class AbsListView : AdapterView<IListAdapter>, ViewTreeObserver.IOnGlobalLayoutListener {
 
 		IOnScrollListener scroll_listener;
+		DataSetObserver data_observer;
+		// A phone's screenful of rows, until the device lays the list out.
+		int shown_rows = 8, row_height = 60;
 
 		protected AbsListView (Context context)
 			: base (context)
@@ -49,6 +53,8 @@ namespace Android.Widget {
 		// visible one become the list's children, one under another, each the given height.
 		internal void LayOutRows (int rows, int height)
 		{
+			shown_rows = rows;
+			row_height = height;
 			RemoveAllViews ();
 			var adapter = RawAdapter;
 			int first = FirstVisiblePosition;
@@ -56,6 +62,45 @@ namespace Android.Widget {
 				var row = adapter.GetView (i, null, this);
 				AddView (row);
 				row.Layout (0, (i - first) * height, 480, (i - first + 1) * height);
+			}
+		}
+
+		// Follows the data of the list's adapter.
+		internal void WatchAdapter (IAdapter old_adapter, IAdapter adapter)
+		{
+			if (data_observer == null)
+				data_observer = new DataObserver (this);
+			if (old_adapter != null)
+				old_adapter.UnregisterDataSetObserver (data_observer);
+			if (adapter != null)
+				adapter.RegisterDataSetObserver (data_observer);
+		}
+
+		// As on a device, the layout pass a data change asks for comes before what the app posts after it:
+		// a list whose rows were laid out shows the new rows; one that always scrolls shows its last rows.
+		void OnDataChanged ()
+		{
+			if (ChildCount == 0 && TranscriptMode != TranscriptMode.AlwaysScroll)
+				return;
+			Post (() => {
+				if (TranscriptMode == TranscriptMode.AlwaysScroll)
+					FirstVisiblePosition = Math.Max (0, Count - shown_rows);
+				LayOutRows (shown_rows, row_height);
+			});
+		}
+
+		sealed class DataObserver : DataSetObserver {
+
+			readonly AbsListView list;
+
+			public DataObserver (AbsListView list)
+			{
+				this.list = list;
+			}
+
+			public override void OnChanged ()
+			{
+				list.OnDataChanged ();
 			}
 		}
 

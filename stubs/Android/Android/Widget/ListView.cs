@@ -40,8 +40,10 @@ namespace Android.Widget {
 		public override IListAdapter Adapter {
 			get { return adapter; }
 			set {
+				var old_adapter = adapter;
 				adapter = value;
 				WrapAdapter ();
+				WatchAdapter (old_adapter, adapter);
 			}
 		}
 
