@@ -3,7 +3,8 @@
 // (MCC and MNC, and a name); call makes the phone ring, be answered or hang up (the call-state listeners
 // and the PHONE_STATE broadcast); unplug pulls the headset out (AUDIO_BECOMING_NOISY); clock moves the
 // device's wall clock ahead (DeviceClock: what DateTime.Now, Java.Lang.JavaSystem.CurrentTimeMillis and
-// alarms read, in each of the app's processes) and sends TIME_SET.
+// alarms read, in each of the app's processes) and sends TIME_SET; low-memory has the system call
+// OnLowMemory in each of the app's processes, as when memory runs short.
 using System;
 using System.Globalization;
 using Android.App;
@@ -26,6 +27,10 @@ namespace Device {
 				return "";
 			}));
 			Add ("clock", a => OnMain (() => Clock (a.Trim ())));
+			Add ("low-memory", a => OnMain (() => {
+				Android.OS.ProcessChannel.LowMemory ();
+				return "";
+			}));
 		}
 
 		static string Network (string kind)

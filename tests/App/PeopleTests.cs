@@ -92,6 +92,25 @@ namespace Selbevio.Tests
 		}
 
 		[Fact]
+		public void LowMemoryDropsTheCachedListsSoTheyAreFetchedAgain ()
+		{
+			OpenBob ();
+			device.Send ("tap Top Albums");
+			device.WaitFor ("Static Bloom");
+			device.Send ("back");
+			int fetched = SubscriptionTests.Count (device.ServerLog, "getHeavyRotation -> 200");
+			device.Send ("tap Top Albums");
+			device.WaitFor ("Static Bloom");
+			Assert.Equal (fetched, SubscriptionTests.Count (device.ServerLog, "getHeavyRotation -> 200"));
+
+			device.Send ("back");
+			device.Send ("low-memory");
+			device.Send ("tap Top Albums");
+			device.WaitFor ("Static Bloom");
+			Assert.Equal (fetched + 1, SubscriptionTests.Count (device.ServerLog, "getHeavyRotation -> 200"));
+		}
+
+		[Fact]
 		public void HistoryShowsWhatTheUserPlayed ()
 		{
 			OpenBob ();

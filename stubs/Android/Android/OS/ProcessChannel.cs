@@ -28,7 +28,7 @@ namespace Android.OS {
 
 		enum Call : byte {
 			StartService, StopService, Bind, Unbind, Connected, Disconnected, Broadcast, Message,
-			Query, OpenFile, Reply, Notify, Cancel, UpdateAppWidget, Widgets, StartActivity
+			Query, OpenFile, Reply, Notify, Cancel, UpdateAppWidget, Widgets, StartActivity, LowMemory
 		}
 
 		// The process this is: "" for the app's main one, else the name its components declare (":remote").
@@ -438,6 +438,9 @@ namespace Android.OS {
 				OnMain (() => App.StartActivity (intent));
 				break;
 			}
+			case Call.LowMemory:
+				OnMain (((Application) App).OnLowMemory);
+				break;
 			}
 		}
 
@@ -559,6 +562,14 @@ namespace Android.OS {
 		internal void StartActivity (Intent intent)
 		{
 			Send (Call.StartActivity, w => WriteValue (w, intent));
+		}
+
+		// Memory runs short: the system calls OnLowMemory in each of the app's processes.
+		internal static void LowMemory ()
+		{
+			((Application) App).OnLowMemory ();
+			foreach (var channel in All)
+				channel.Send (Call.LowMemory, w => { });
 		}
 
 		// The main process, from a process the device started; null in the main process.
