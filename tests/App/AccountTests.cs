@@ -1,4 +1,6 @@
 using System;
+using System.Text.RegularExpressions;
+using System.Threading;
 using Xunit;
 
 namespace Selbevio.Tests
@@ -131,6 +133,11 @@ namespace Selbevio.Tests
 				device.Send ("tap Songs", allowError: true);
 				device.WaitFor ("activity GeneralUnauthorizedUserFragmentActivity");
 				Assert.Contains ("Reason: UnauthorizedRequest", device.DeviceLog);
+				// The player process's own refused calls may sign the app out again a moment later: a
+				// person signs in once that has settled.
+				for (int seen = -1, now; (now = Regex.Matches (device.DeviceLog, "(?i)deauth").Count) != seen; seen = now) {
+					Thread.Sleep (3000);
+				}
 
 				device.Send ("type password_input ann-secret");
 				device.Send ("tap signin_button");
@@ -325,10 +332,12 @@ namespace Selbevio.Tests
 				device.Send ("tap play_button");
 				SubscriptionTests.WaitForServer (device, "app log from s1 (android)");
 				Assert.Contains ("404 for track t1", device.DeviceLog);
-				Assert.Contains ("Log submission succeeded", device.DeviceLog);
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!device.DeviceLog.Contains ("Log submission succeeded"))
+					Assert.True (DateTime.UtcNow < until && SleepALittle (), "No submission:\n" + device.DeviceLog);
 
 				device.Send ("tap footer_button_prev");
-				var until = DateTime.UtcNow.AddSeconds (30);
+				until = DateTime.UtcNow.AddSeconds (30);
 				while (SubscriptionTests.Count (device.DeviceLog, "404 for track t1") < 2)
 					Assert.True (DateTime.UtcNow < until && SleepALittle (), "No second failure:\n" + device.DeviceLog);
 				device.Send ("wait 2");

@@ -149,6 +149,22 @@ namespace Selbevio.Tests
 		/// </summary>
 		public string Send (string command, bool allowError = false, int timeoutSeconds = 60)
 		{
+			// A view or menu item that is not shown yet is waited for, as a person waits for it.
+			var shown = DateTime.UtcNow.AddSeconds (15);
+			string text = Answer (command, timeoutSeconds);
+			while (!allowError && DateTime.UtcNow < shown && (text.StartsWith ("error: no view ")
+				|| text.StartsWith ("error: no menu item ") || text.StartsWith ("error: no options menu "))) {
+				System.Threading.Thread.Sleep (250);
+				text = Answer (command, timeoutSeconds);
+			}
+			if (!allowError && text.StartsWith ("error: ")) {
+				throw new XunitException ("\"" + command + "\" failed: " + text + "the device's log:\n" + DeviceLog);
+			}
+			return text;
+		}
+
+		string Answer (string command, int timeoutSeconds)
+		{
 			device.StandardInput.WriteLine (command);
 			device.StandardInput.Flush ();
 			var answer = new StringBuilder ();
@@ -164,11 +180,7 @@ namespace Selbevio.Tests
 				}
 				answer.Append (line).Append ('\n');
 			}
-			var text = answer.ToString ();
-			if (!allowError && text.StartsWith ("error: ")) {
-				throw new XunitException ("\"" + command + "\" failed: " + text + "the device's log:\n" + DeviceLog);
-			}
-			return text;
+			return answer.ToString ();
 		}
 
 		/// <summary>The screen as text (the device's screen command).</summary>
