@@ -331,9 +331,9 @@ namespace Selbevio.Tests
 				StationTests.OpenStation (device, "Ambient Radio");
 				device.Send ("tap play_button");
 				SubscriptionTests.WaitForServer (device, "app log from s1 (android)");
-				Assert.Contains ("404 for track t1", device.DeviceLog);
+				// The player process's log reaches the device's a moment later.
 				var until = DateTime.UtcNow.AddSeconds (30);
-				while (!device.DeviceLog.Contains ("Log submission succeeded"))
+				while (!device.DeviceLog.Contains ("404 for track t1") || !device.DeviceLog.Contains ("Log submission succeeded"))
 					Assert.True (DateTime.UtcNow < until && SleepALittle (), "No submission:\n" + device.DeviceLog);
 
 				device.Send ("tap footer_button_prev");
