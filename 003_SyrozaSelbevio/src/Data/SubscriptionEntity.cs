@@ -70,6 +70,7 @@ namespace Syroza.Selbevio.Data
         [Syroza.Selbevio.Util.StringValueAttribute("subscription")]
         Subscription,
         [Syroza.Selbevio.Util.StringValueAttribute("comp")]
-        Comp
+        Comp,
+        None
     }
 }

@@ -749,10 +749,10 @@ namespace Syroza.Selbevio.Data
 		}
 
 		public bool IsUpcomingFreeRadio {
-		       // The upcoming access must be free radio and the upcoming type None. The field
+		       // Both the upcoming access and the upcoming type must be None. The field
 		       // initializer sets upcoming access to Trial, so this stays false until the payload
 		       // supplies an "upcoming" block.
-		       get { return UpcomingSubscriptionAccessType == SubscriptionAccessType.FreeRadio && UpcomingSubscriptionType == SubscriptionType.None; }
+		       get { return UpcomingSubscriptionAccessType == SubscriptionAccessType.None && UpcomingSubscriptionType == SubscriptionType.None; }
 		}
 
 		/// <summary>
