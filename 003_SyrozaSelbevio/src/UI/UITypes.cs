@@ -36,7 +36,8 @@ namespace Syroza.Selbevio.UI {
 	}
 
 	/// <summary>
-	/// Default, Secondary and Close name the Positive and Negative buttons by their role.
+	/// Default, Secondary and Close name the Positive and Negative buttons by their role; OK,
+	/// Cancel and Other are the Android dialog manager's names of the three.
 	/// </summary>
 	public enum DialogButtonType {
 		Positive,
@@ -44,13 +45,18 @@ namespace Syroza.Selbevio.UI {
 		Negative,
 		Default = Positive,
 		Secondary = Negative,
-		Close = Negative
+		Close = Negative,
+		OK = Positive,
+		Cancel = Neutral,
+		Other = Negative
 	}
 
 	public enum DialogType {
 		Normal,
 		Progress,
-		WebView
+		WebView,
+		Simple = Normal,
+		WebBrowser = WebView
 	}
 
 	public enum ExplicitState {

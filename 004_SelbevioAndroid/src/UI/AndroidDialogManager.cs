@@ -95,7 +95,7 @@ namespace Selbevio.Android.UI
                 if(current_activity == null) {
                     // Only the latest request is held. An earlier held dialog is overwritten, not
                     // queued.
-                    held_dialog = new DialogInfo (DialogType.Normal, title, message, buttons,
+                    held_dialog = new DialogInfo (DialogType.Simple, title, message, buttons,
                                                   input_fields, canCancel);
                     return;
                 }
@@ -106,7 +106,7 @@ namespace Selbevio.Android.UI
             builder.SetMessage(message);
             builder.SetCancelable(canCancel);
 
-            current_dialog_info = new DialogInfo (DialogType.Normal, title, message, buttons,
+            current_dialog_info = new DialogInfo (DialogType.Simple, title, message, buttons,
                                                   input_fields, canCancel);
             CreateAndShowDialog(builder, buttons, input_fields);
         }
@@ -168,13 +168,13 @@ namespace Selbevio.Android.UI
                 // The old dialog is dismissed first so the rebuilt one does not stack on top of
                 // it.
                 this.Hide ();
-                if (current_dialog_info.DialogType == DialogType.Normal) {
+                if (current_dialog_info.DialogType == DialogType.Simple) {
                     this.Show (current_dialog_info.Title, current_dialog_info.Message,
                                current_dialog_info.Buttons, current_dialog_info.InputFields,
                                current_dialog_info.CanCancel);
                 } else if (current_dialog_info.DialogType == DialogType.Progress) {
                     this.ShowProgress (current_dialog_info.Title);
-                } else if (current_dialog_info.DialogType == DialogType.WebView) {
+                } else if (current_dialog_info.DialogType == DialogType.WebBrowser) {
                     this.ShowWebAlert (current_dialog_info.Title, current_dialog_info.Message,
                                        current_dialog_info.Buttons, current_dialog_info.CanCancel);
                 }
@@ -237,26 +237,26 @@ namespace Selbevio.Android.UI
             // be closed.
             if(buttons == null) {
                 buttons = new Dictionary<DialogButtonType, DialogButtonAttributes> {
-                    { DialogButtonType.Positive, new DialogButtonAttributes {
+                    { DialogButtonType.OK, new DialogButtonAttributes {
                         Title = Catalog.GetString("OK") }
                     }
                 };
             }
 
             DialogButtonAttributes ok;
-            // Each button type goes to the dialog button of the same name.
+            // The mapping is OK to Positive, Cancel to Neutral and Other to Negative.
             // enable_buttons in ShowWebAlert relies on this same mapping.
-            if (buttons.TryGetValue (DialogButtonType.Positive, out ok)) {
+            if (buttons.TryGetValue (DialogButtonType.OK, out ok)) {
                 builder.SetPositiveButton (ok.Title, WrapButtonEventHandler (ok, edit_text_fields));
             }
 
             DialogButtonAttributes cancel;
-            if (buttons.TryGetValue (DialogButtonType.Neutral, out cancel)) {
+            if (buttons.TryGetValue (DialogButtonType.Cancel, out cancel)) {
                 builder.SetNeutralButton (cancel.Title, WrapButtonEventHandler (cancel, edit_text_fields));
             }
 
             DialogButtonAttributes other;
-            if (buttons.TryGetValue (DialogButtonType.Negative, out other)) {
+            if (buttons.TryGetValue (DialogButtonType.Other, out other)) {
                 builder.SetNegativeButton (other.Title, WrapButtonEventHandler (other, edit_text_fields));
             }
 
@@ -360,15 +360,15 @@ namespace Selbevio.Android.UI
             builder.SetCancelable (canCancel);
             // The URL is stored in the Message slot so that Redisplay can pass it back to
             // ShowWebAlert.
-            current_dialog_info = new DialogInfo (DialogType.WebView, title, url,
+            current_dialog_info = new DialogInfo (DialogType.WebBrowser, title, url,
                                                   buttons, null, canCancel);
 
             var dialog = CreateDialog (builder, buttons, null);
             Action<bool> enable_buttons = delegate (bool enabled) {
-                foreach (var b in new [] { DialogButtonType.Positive,
-                    DialogButtonType.Neutral, DialogButtonType.Negative }) {
-                    var which = b == DialogButtonType.Positive ? AlertDialog.ButtonPositive
-                        : b == DialogButtonType.Neutral ? AlertDialog.ButtonNeutral : AlertDialog.ButtonNegative;
+                foreach (var b in new [] { DialogButtonType.OK,
+                    DialogButtonType.Cancel, DialogButtonType.Other }) {
+                    var which = b == DialogButtonType.OK ? DialogButton.Positive
+                        : b == DialogButtonType.Cancel ? DialogButton.Neutral : DialogButton.Negative;
                     // GetButton returns null for a button type that was not configured, and those
                     // are skipped.
                     var button = dialog.GetButton ((int)which);
