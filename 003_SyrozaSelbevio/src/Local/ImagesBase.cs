@@ -418,7 +418,7 @@ namespace Syroza.Selbevio.Local
             // even when the request was cancelled, so later requests get it from memory.
             if (!ReferenceEquals (image, null)) {
                 mainThreadImage = ProcessImageOnMainThread (image);
-                cache [request.Uri] = mainThreadImage;
+                cache.Add (request.Uri, mainThreadImage);
             }
             
             if (request.IsCancelled) {
