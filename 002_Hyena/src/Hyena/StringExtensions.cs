@@ -18,5 +18,10 @@ namespace Hyena
 		{
 			return String.Format (CultureInfo.InvariantCulture, format, args);
 		}
+
+		public static bool IsNullOrWhiteSpace (this string value)
+		{
+			return String.IsNullOrWhiteSpace (value);
+		}
 	}
 }

@@ -5,6 +5,7 @@ using Android.Text;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
+using Hyena;
 using Syroza.Selbevio;
 using Syroza.Selbevio.Data;
 using Syroza.Selbevio.UI;
@@ -83,7 +84,7 @@ namespace Selbevio.Android.Fragments {
 		{
 			// The clear button is hidden when the field is empty or only whitespace.
 			var current_text = search_text_field.Text.ToString();
-			search_clear_button.Visibility = string.IsNullOrWhiteSpace (current_text) ? ViewStates.Invisible : ViewStates.Visible;
+			search_clear_button.Visibility = current_text.IsNullOrWhiteSpace () ? ViewStates.Invisible : ViewStates.Visible;
 		}
 
 		void HandleQueryTextSubmit (object sender, TextView.EditorActionEventArgs e)
@@ -91,7 +92,7 @@ namespace Selbevio.Android.Fragments {
 			// Defaults to unhandled so other editor actions keep their normal behaviour; only a
 			// non-blank Search action is consumed.
 			e.Handled = false;
-			if (e.ActionId == ImeAction.Search && !string.IsNullOrWhiteSpace (search_text_field.Text)) {
+			if (e.ActionId == ImeAction.Search && !search_text_field.Text.IsNullOrWhiteSpace ()) {
 				NavigateToSearchResults (search_text_field.Text);
 				e.Handled = true;
 			}

@@ -14,6 +14,7 @@ using Android.Util;
 using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
+using Hyena;
 using Hyena.Net;
 using Syroza.Data;
 using Syroza.Selbevio.Data;
@@ -630,11 +631,11 @@ namespace Selbevio.Android.Fragments
         private void HandleQueryTextChange(object sender, SearchView.QueryTextChangeEventArgs e)
         {
             Text = e.NewText.Trim();
-            bool clearText = string.IsNullOrWhiteSpace(Text);
+            bool clearText = Text.IsNullOrWhiteSpace();
 
             DisplayMainViewAndHeader(false, false);
 
-            if (string.IsNullOrWhiteSpace(Text) || Text.Length < 3)
+            if (Text.IsNullOrWhiteSpace() || Text.Length < 3)
             {
                 return;
             }
