@@ -174,10 +174,6 @@ namespace Selbevio.Android.Activities
                 this.StartActivity(new_intent);
                 this.Finish();
             }
-            else
-            {
-                Session.AlertAutomotiveConnectionStatusChanged(true);
-            }
         }
 
     }
