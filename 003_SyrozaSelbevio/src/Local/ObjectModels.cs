@@ -297,8 +297,7 @@ namespace Syroza.Selbevio.Local
 
             // Regardless of user's ModelLoadBehaviour, is we know we've been invalidated,
             // we don't have a choice but to attempt (or queue it up)
-            if ((modelInvalidated || behavior == ObjectModelLoadBehavior.Force || behavior == ObjectModelLoadBehavior.PreferNetwork)
-                && Session.IsSelbevioServiceAccessible) {
+            if (modelInvalidated && Session.IsSelbevioServiceAccessible) {
                 TryLoadFromOnline (key, callback);
             }
 
