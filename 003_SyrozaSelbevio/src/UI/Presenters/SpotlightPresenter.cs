@@ -428,7 +428,7 @@ namespace Syroza.Selbevio.UI.Presenters
 
             var source = ContentToSource[eventArgs.ContentItem];
             // A source that is not a Source is passed as null.
-            View.ShowSourceMenu(source as Source, 0, null);
+            View.ShowSourceMenu(source as Source);
         }
 
         protected void view_FollowActivated(object sender, SpotlightContentEventArgs args)
