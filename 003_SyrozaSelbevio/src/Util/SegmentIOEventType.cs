@@ -168,9 +168,9 @@ namespace Syroza.Selbevio.Util
 		SearchCardInteract,
 
 		[StringValueAttribute("Search Suggestion Closed")]
-		SearchSuggestionClose,
+		SEARCH_SUGGESTION_CLOSE,
 
 		[StringValueAttribute("Search Suggestion Show More")]
-		SearchSuggestionShowMore,
+		SEARCH_SUGGESTION_SHOW_MORE,
 	}
 }

@@ -500,7 +500,7 @@ namespace Selbevio.Android.Fragments
         {
             // The metric is sent before the field is cleared, so it records the text the user is
             // dismissing.
-            SearchSuggestionsPresenter.SendSegmentIOSearchSuggestionMetrics(SegmentIOEventType.SearchSuggestionClose, SEARCH_LOCATION, this.search_text_field.Text);
+            SearchSuggestionsPresenter.SendSegmentIOSearchSuggestionMetrics(SegmentIOEventType.SEARCH_SUGGESTION_CLOSE, SEARCH_LOCATION, this.search_text_field.Text);
             
             // Clear search
             search_text_field.Text = string.Empty;
@@ -511,7 +511,7 @@ namespace Selbevio.Android.Fragments
         
         private void NavigateToSearchResults(string query)
         {
-            SearchSuggestionsPresenter.SendSegmentIOSearchSuggestionMetrics(SegmentIOEventType.SearchSuggestionShowMore, SEARCH_LOCATION, query);
+            SearchSuggestionsPresenter.SendSegmentIOSearchSuggestionMetrics(SegmentIOEventType.SEARCH_SUGGESTION_SHOW_MORE, SEARCH_LOCATION, query);
             
             var data = new Dictionary<string, string>() { { NavigationManager.EXTRAS_QUERY, query } };
             
