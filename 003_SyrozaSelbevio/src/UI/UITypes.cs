@@ -193,7 +193,6 @@ namespace Syroza.Selbevio.UI {
 		AlbumsAndSongs,
 		StationsTopRadio,
 		AllNew,
-		Radio,
 		PopularNews,
 		PopularStationsGenre,
 		PopularSearchRecentSearches
