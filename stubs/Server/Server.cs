@@ -184,8 +184,9 @@ namespace Server {
 
 			var method = form ["method"];
 			var user = grant.User;
+			// The app's own token is good but is no user's: a user's method is forbidden to it.
 			if (user == null && !AppMethods.Contains (method))
-				return (401, Error (401, method + " needs a signed-in user"));
+				return (403, Error (403, method + " needs a signed-in user"));
 			// An account that owes more ads than the data allows gets no stream until it has heard them.
 			if (method == "getPlaybackInfo" && (int?) user ["adDebt"] > ((int?) data ["adDebtLimit"] ?? int.MaxValue))
 				return (484, Error (484, "high ad debt"));

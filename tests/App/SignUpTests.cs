@@ -31,5 +31,29 @@ namespace Selbevio.Tests
 				Assert.Contains ("checkEmailAddress", device.ServerLog);
 			}
 		}
+
+		/// <summary>
+		/// Where sign-up is not open, the address is taken to be told when it is, and the thanks
+		/// stay on the screen past the app's next signed-out call.
+		/// </summary>
+		[Fact]
+		public void ARegionWithoutSignUpTakesAnAddressToNotify ()
+		{
+			using (var device = new DeviceSession ()) {
+				SubscriptionTests.SetServerData (device, "inviteAllowed", "false");
+				device.WaitFor ("#signin_button");
+				device.Send ("tap show_signup_controls_container");
+				device.Send ("type signup_email_input yuki.mori@example.net");
+				device.Send ("tap signup_button");
+				device.WaitFor ("\"Selbevio Not Available Yet.\"");
+				device.Send ("tap OK");
+				device.Send ("tap submit_region_button");
+				device.WaitFor ("\"Thank You!\"");
+				Assert.Contains ("letMeKnowWhenSelbevioIsAvailable -> 200", device.ServerLog);
+				SubscriptionTests.WaitForServer (device, "pubsubInfo -> ", SubscriptionTests.Count (device.ServerLog, "pubsubInfo -> ") + 1);
+				device.Send ("wait 1");
+				Assert.Contains ("\"Thank You!\"", device.Screen ());
+			}
+		}
 	}
 }
