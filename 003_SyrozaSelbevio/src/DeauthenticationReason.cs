@@ -13,13 +13,13 @@ namespace Syroza.Selbevio
         UnauthorizedRequest,
         ForbiddenRequest,
         NewUserLogin,
-        // Reasons the Android app gives or maps to a message
-        UserMadePending,
-        UserDeauthorized,
-        RenewalFailure,
-        CouldntRenew,
+        // Reasons the Android app gives or maps to a message; the first four are the core's own
+        UserMadePending = PlayingElsewhere,
+        UserDeauthorized = UserDeauthenticated,
+        RenewalFailure = UnauthorizedRequest,
+        SessionExpired = ExpiredCredentials,
+        CouldntRenew = NewUserLogin + 1,
         MissingUser,
-        SessionExpired,
         PlaybackDenied,
         TestDeauth
     }

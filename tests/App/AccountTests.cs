@@ -117,8 +117,8 @@ namespace Selbevio.Tests
 
 		/// <summary>
 		/// When the account's tokens are revoked, the next call is refused and the app goes back
-		/// to the sign-in screen (the player process, once its own call is refused, tells the
-		/// interface and ends), from which signing in again works.
+		/// to the sign-in screen, which says why (the player process, once its own call is refused,
+		/// tells the interface and ends), from which signing in again works.
 		/// </summary>
 		[Fact]
 		public void RevokedTokenBringsTheSignInScreenInBothProcesses ()
@@ -138,6 +138,8 @@ namespace Selbevio.Tests
 				for (int seen = -1, now; (now = Regex.Matches (device.DeviceLog, "(?i)deauth").Count) != seen; seen = now) {
 					Thread.Sleep (3000);
 				}
+				device.WaitFor ("\"Your authentication has expired, please log in again.\"");
+				device.Send ("tap OK");
 
 				device.Send ("type password_input ann-secret");
 				device.Send ("tap signin_button");

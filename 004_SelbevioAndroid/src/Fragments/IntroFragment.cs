@@ -86,6 +86,10 @@ namespace Selbevio.Android.Fragments
 			signin_email_input.TextChanged += (sender, e) => LoginChanged.SafeRaise (this);
 			password_input.TextChanged += (sender, e) => PasswordChanged.SafeRaise (this);
 			signup_email_input.TextChanged += (sender, e) => EmailTextFieldChanged.SafeRaise (this);
+			// A forced sign-out hands the sign-in screen why.
+			var deauthed_message = Arguments == null ? null : Arguments.GetString ("showDeauthedMessage");
+			if (!string.IsNullOrEmpty (deauthed_message))
+				DialogManager.Show (deauthed_message);
 			return view;
 		}
 
