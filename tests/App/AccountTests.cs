@@ -20,7 +20,7 @@ namespace Selbevio.Tests
 		/// <summary>
 		/// A newer terms of service version on the server shows its dialog at the next start;
 		/// backing out of it accepts nothing and it comes back at the start after, and accepting
-		/// sends the version to setUserTOSVersion.
+		/// from its full terms (the Terms button's page) sends the version to setUserTOSVersion.
 		/// </summary>
 		[Fact]
 		public void NewTermsOfServiceAreShownAndAcceptedAtStart ()
@@ -39,6 +39,8 @@ namespace Selbevio.Tests
 
 				device.Restart ();
 				device.WaitFor ("I accept the Selbevio terms of service.");
+				device.Send ("tap Terms");
+				device.WaitFor ("#WebAlertFlipperWebView url=\"http://www.selbevio.example/mobile/termsOfService\"");
 				device.Send ("tap Accept");
 				SubscriptionTests.WaitForServer (device, "setUserTOSVersion -> 200");
 				Assert.DoesNotContain ("I accept the Selbevio terms of service.", device.Screen ());

@@ -4,6 +4,10 @@ namespace Android {
 
 	public sealed class Resource {
 
+		public sealed class Animation {
+			public const int FadeIn = 17432576;
+		}
+
 		public sealed class Attribute {
 			public const int ActionBarSize = 16843499;
 		}

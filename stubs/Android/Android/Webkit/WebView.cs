@@ -1,6 +1,6 @@
 // Stand-in of the Android platform: android.webkit.WebView. There is no browser engine here: the
-// view keeps what it is asked to load and its client and settings, but loads and shows nothing,
-// so its client hears no page events.
+// view keeps what it is asked to load and its client and settings, but loads and shows nothing;
+// its client hears an address's load start and finish.
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
@@ -44,10 +44,17 @@ namespace Android.Webkit {
 			Client = client;
 		}
 
+		// The load ends at once, blank, and the client hears it start and finish, as a device's does.
 		public virtual void LoadUrl (string url)
 		{
 			Url = url;
 			Data = null;
+			Post (() => {
+				if (Client != null && Url == url) {
+					Client.OnPageStarted (this, url, null);
+					Client.OnPageFinished (this, url);
+				}
+			});
 		}
 
 		public virtual void LoadData (string data, string mimeType, string encoding)

@@ -1,5 +1,6 @@
 // Stand-in of the Android platform: android.widget.ViewAnimator, a frame that shows one child at a time: the
-// displayed child is visible, the others are gone. Moving between children wraps around, as on a device.
+// displayed child is visible, the others are gone. Moving between children wraps around, as on a device; the
+// child shown runs the in-animation.
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -19,9 +20,14 @@ namespace Android.Widget {
 		{
 		}
 
+		// From a layout: the animation its android:inAnimation names.
 		public ViewAnimator (Context context, IAttributeSet attrs)
 			: base (context, attrs)
 		{
+			var a = attrs as LayoutInflater.AttributeSet;
+			int id = a == null ? 0 : a.GetAttributeResourceValue (LayoutInflater.AttributeSet.AndroidNamespace, "inAnimation", 0);
+			if (id != 0)
+				InAnimation = AnimationUtils.LoadAnimation (context, id);
 		}
 
 		protected ViewAnimator (IntPtr javaReference, JniHandleOwnership transfer)
@@ -37,6 +43,8 @@ namespace Android.Widget {
 				which = value >= ChildCount ? 0 : value < 0 ? Math.Max (0, ChildCount - 1) : value;
 				for (int i = 0; i < ChildCount; i++)
 					GetChildAt (i).Visibility = i == which ? ViewStates.Visible : ViewStates.Gone;
+				if (InAnimation != null && ChildCount > 0)
+					GetChildAt (which).StartAnimation (InAnimation);
 			}
 		}
 
