@@ -115,7 +115,8 @@ namespace Device {
 			}
 		}
 
-		// Runs the work on the main thread and gives its answer; what the app throws is the command's failure.
+		// Runs the work on the main thread and gives its answer; what the app throws is uncaught on its main thread,
+		// as on a phone: the app's handler hears it and the process ends.
 		static string OnMain (Func<string> work)
 		{
 			string answer = null;
@@ -124,7 +125,7 @@ namespace Device {
 			if (!main.Post (() => {
 				try {
 					answer = work ();
-				} catch (Exception e) {
+				} catch (Failure e) {
 					error = e;
 				}
 				done.Set ();
@@ -132,12 +133,8 @@ namespace Device {
 				throw new Failure ("the device is stopping");
 			if (!done.Wait (30000))
 				throw new Failure ("the app is not responding");
-			if (error is Failure)
+			if (error != null)
 				throw new Failure (error.Message);
-			if (error != null) {
-				Log.Error (TAG, "The command failed in the app: " + error);
-				throw new Failure (error.GetType ().Name + ": " + error.Message);
-			}
 			return answer;
 		}
 

@@ -296,6 +296,45 @@ namespace Selbevio.Tests
 		}
 
 		/// <summary>
+		/// A crash while the service is down stores its log, with the app's own log lines; the
+		/// next start sends it, once: the player process does not send it too.
+		/// </summary>
+		[Fact]
+		public void ACrashLogIsSentAtTheNextStart ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				SubscriptionTests.SetServerData (device, "maintenance", "{\"mode\":\"unscheduled\"}");
+				device.Send ("drawer");
+				device.Send ("tap New Releases");
+				device.WaitFor ("Temporarily Unavailable");
+				// Another app's media button broadcast without its key event ends the app, which
+				// may end before it answers.
+				try {
+					device.Send ("am broadcast -a android.intent.action.MEDIA_BUTTON");
+				} catch (Xunit.Sdk.XunitException) {
+				}
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!device.HasExited)
+					Assert.True (DateTime.UtcNow < until && SleepALittle (), "The app still runs:\n" + device.DeviceLog);
+				var logs = System.IO.Path.Combine (device.DataFolder, "data", "com.selbevio.android.ui", "files", "s1", "logs");
+				var stored = System.IO.File.ReadAllText (Assert.Single (System.IO.Directory.GetFiles (logs)));
+				Assert.Contains ("Exception: Object reference not set to an instance of an object.", stored);
+				Assert.Contains ("I/SELBEVIO: [Application] main: OnCreate", stored);
+
+				SubscriptionTests.SetServerData (device, "maintenance", "null");
+				device.Restart ();
+				SubscriptionTests.WaitForServer (device, "app log from s1 (android)");
+				device.WaitFor ("\"People you follow\"");
+				device.Send ("network none");
+				device.Send ("network wifi");
+				device.Send ("wait 2");
+				Assert.Equal (1, SubscriptionTests.Count (device.ServerLog, "app log from s1"));
+				Assert.Empty (System.IO.Directory.GetFiles (logs));
+			}
+		}
+
+		/// <summary>
 		/// Another device of the same account finds the account playing elsewhere and leaves it
 		/// so until told to play there; then the first device stops and says the account is
 		/// playing elsewhere (the taking player's activePlayer, relayed over pub/sub).

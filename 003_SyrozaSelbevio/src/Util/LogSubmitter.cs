@@ -89,7 +89,12 @@ namespace Syroza.Selbevio.Util
         }
         protected void Initialize()
         {
+            // Only the interface process sends the stored logs: at its start, and again whenever
+            // the service becomes reachable.
+            if (Session.IsInBackgroundProcess)
+                return;
             Session.ConnectionStatusChanged += OnConnectionStatusChanged;
+            OnConnectionStatusChanged(this, EventArgs.Empty);
         }
 
         /// <summary>

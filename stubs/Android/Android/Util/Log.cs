@@ -1,5 +1,5 @@
 // Stand-in of the Android platform: android.util.Log. The log is the process's standard error, one
-// "P/tag: message" line per entry as logcat prints them.
+// "P/tag: message" line per entry as logcat prints them; the last entries are kept for logcat.
 using System;
 using Android.Runtime;
 
@@ -9,13 +9,28 @@ namespace Android.Util {
 	public sealed class Log : Java.Lang.Object {
 
 		static readonly object sync = new object ();
+		static readonly System.Collections.Generic.Queue<string> kept = new System.Collections.Generic.Queue<string> ();
 
 		public static int WriteLine (LogPriority priority, string tag, string msg)
 		{
 			string line = string.Format ("{0}/{1}: {2}", "??VDIWEA" [(int) priority], tag, msg);
-			lock (sync)
+			lock (sync) {
 				Console.Error.WriteLine (line);
+				kept.Enqueue (line);
+				if (kept.Count > 4096)
+					kept.Dequeue ();
+			}
 			return line.Length;
+		}
+
+		// The process's last entries, as logcat -t COUNT prints them.
+		internal static string Last (int count)
+		{
+			lock (sync) {
+				var lines = kept.ToArray ();
+				int first = Math.Max (0, lines.Length - count);
+				return string.Join ("\n", lines, first, lines.Length - first) + "\n";
+			}
 		}
 
 		public static int Debug (string tag, Java.Lang.Throwable tr, string msg)

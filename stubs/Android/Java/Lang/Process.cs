@@ -17,13 +17,21 @@ namespace Java.Lang {
 			process = System.Diagnostics.Process.Start (info);
 		}
 
+		readonly System.IO.Stream output;
+
+		// One whose output is given whole.
+		internal Process (string output)
+		{
+			this.output = new System.IO.MemoryStream (System.Text.Encoding.UTF8.GetBytes (output));
+		}
+
 		public System.IO.Stream InputStream {
-			get { return process.StandardOutput.BaseStream; }
+			get { return output ?? process.StandardOutput.BaseStream; }
 		}
 
 		protected override void Dispose (bool disposing)
 		{
-			if (disposing)
+			if (disposing && process != null)
 				process.Dispose ();
 			base.Dispose (disposing);
 		}

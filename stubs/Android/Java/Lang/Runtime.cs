@@ -29,9 +29,14 @@ namespace Java.Lang {
 			return GC.GetGCMemoryInfo ().TotalAvailableMemoryBytes;
 		}
 
-		// Runs the program on the host; one that can't be started gives IOException, as in Java.
+		// Runs the program on the host; one that can't be started gives IOException, as in Java. logcat gives
+		// this process's own log, its last -t COUNT entries.
 		public virtual Process Exec (string [] cmdarray)
 		{
+			if (cmdarray [0] == "logcat") {
+				int t = Array.IndexOf (cmdarray, "-t");
+				return new Process (Android.Util.Log.Last (t < 0 ? int.MaxValue : int.Parse (cmdarray [t + 1])));
+			}
 			try {
 				return new Process (cmdarray);
 			} catch (Win32Exception e) {
