@@ -269,7 +269,7 @@ namespace Selbevio.Tests
 
 		/// <summary>
 		/// "Log In with Facebook" goes through Facebook's login screen: a Facebook account joined
-		/// to no account leaves the app signed out; Carol's joined one signs her in.
+		/// to no account leaves the app signed out and says why; Carol's joined one signs her in.
 		/// </summary>
 		[Fact]
 		public void FacebookSignInNeedsAJoinedAccount ()
@@ -288,6 +288,10 @@ namespace Selbevio.Tests
 					device.WaitFor ("\"Allow: publish_actions\"");
 					device.Send ("tap OK");
 					SubscriptionTests.WaitForServer (device, "facebook_token -> ", i + 1);
+					if (i == 0) {
+						device.WaitFor ("\"no account is joined to this Facebook login\"");
+						device.Send ("tap OK");
+					}
 				}
 				Assert.Contains ("/oauth2/token facebook_token -> 400", device.ServerLog);
 				device.WaitFor ("\"People you follow\"", 60);
