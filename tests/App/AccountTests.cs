@@ -77,7 +77,8 @@ namespace Selbevio.Tests
 
 		/// <summary>
 		/// When the server says it is down for maintenance the app says so and schedules its
-		/// retry; once the server is back the app is online again.
+		/// retry; once the server is back the app is online again. Scheduled maintenance with no
+		/// completion time is told without one.
 		/// </summary>
 		[Fact]
 		public void MaintenanceIsShownAndRetried ()
@@ -95,6 +96,11 @@ namespace Selbevio.Tests
 				device.Send ("drawer");
 				device.Send ("tap Go online");
 				device.WaitFor ("Go offline");
+
+				SubscriptionTests.SetServerData (device, "maintenance", "{\"mode\":\"scheduled\"}");
+				device.Send ("tap Stations");
+				device.WaitFor ("\"Scheduled Maintenance\"");
+				Assert.DoesNotContain ("will be unavailable", device.Screen ());
 			}
 		}
 

@@ -6,7 +6,7 @@ namespace Syroza.Selbevio.Net.Secret
 {
     /// <summary>
     /// Tells the user when the service goes into maintenance, and until when for scheduled
-    /// maintenance.
+    /// maintenance that has a completion time.
     /// </summary>
     public class MaintenanceModeMonitor
     {
@@ -20,7 +20,7 @@ namespace Syroza.Selbevio.Net.Secret
             var mode = SelbevioServices.WebService.MaintenanceMode;
             if (mode.Type == MaintenanceModeType.Scheduled) {
                 var until = mode.ExpectedCompletion.ToLocalTime ();
-                DialogManager.Show (Vernacular.Catalog.GetString ("Scheduled Maintenance"),
+                DialogManager.Show (Vernacular.Catalog.GetString ("Scheduled Maintenance"), mode.ExpectedCompletion == DateTime.MinValue ? null :
                     Vernacular.Catalog.Format (Vernacular.Catalog.GetString ("[product_name] will be unavailable until {0} at {1}."),
                         until.ToShortDateString (), until.ToShortTimeString ()));
             } else if (mode.Type == MaintenanceModeType.Unscheduled) {
