@@ -20,7 +20,7 @@ namespace Selbevio.Tests
 		/// <summary>
 		/// A newer terms of service version on the server shows its dialog at the next start;
 		/// backing out of it accepts nothing and it comes back at the start after, and accepting
-		/// sends the version to setUserTOSVersion.
+		/// from its full terms (the Terms button's page) sends the version to setUserTOSVersion.
 		/// </summary>
 		[Fact]
 		public void NewTermsOfServiceAreShownAndAcceptedAtStart ()
@@ -39,6 +39,8 @@ namespace Selbevio.Tests
 
 				device.Restart ();
 				device.WaitFor ("I accept the Selbevio terms of service.");
+				device.Send ("tap Terms");
+				device.WaitFor ("#WebAlertFlipperWebView url=\"http://www.selbevio.example/mobile/termsOfService\"");
 				device.Send ("tap Accept");
 				SubscriptionTests.WaitForServer (device, "setUserTOSVersion -> 200");
 				Assert.DoesNotContain ("I accept the Selbevio terms of service.", device.Screen ());
@@ -75,7 +77,8 @@ namespace Selbevio.Tests
 
 		/// <summary>
 		/// When the server says it is down for maintenance the app says so and schedules its
-		/// retry; once the server is back the app is online again.
+		/// retry; once the server is back the app is online again. Scheduled maintenance with no
+		/// completion time is told without one.
 		/// </summary>
 		[Fact]
 		public void MaintenanceIsShownAndRetried ()
@@ -93,6 +96,11 @@ namespace Selbevio.Tests
 				device.Send ("drawer");
 				device.Send ("tap Go online");
 				device.WaitFor ("Go offline");
+
+				SubscriptionTests.SetServerData (device, "maintenance", "{\"mode\":\"scheduled\"}");
+				device.Send ("tap Stations");
+				device.WaitFor ("\"Scheduled Maintenance\"");
+				Assert.DoesNotContain ("will be unavailable", device.Screen ());
 			}
 		}
 
@@ -117,8 +125,8 @@ namespace Selbevio.Tests
 
 		/// <summary>
 		/// When the account's tokens are revoked, the next call is refused and the app goes back
-		/// to the sign-in screen (the player process, once its own call is refused, tells the
-		/// interface and ends), from which signing in again works.
+		/// to the sign-in screen, which says why (the player process, once its own call is refused,
+		/// tells the interface and ends), from which signing in again works.
 		/// </summary>
 		[Fact]
 		public void RevokedTokenBringsTheSignInScreenInBothProcesses ()
@@ -138,6 +146,8 @@ namespace Selbevio.Tests
 				for (int seen = -1, now; (now = Regex.Matches (device.DeviceLog, "(?i)deauth").Count) != seen; seen = now) {
 					Thread.Sleep (3000);
 				}
+				device.WaitFor ("\"Your authentication has expired, please log in again.\"");
+				device.Send ("tap OK");
 
 				device.Send ("type password_input ann-secret");
 				device.Send ("tap signin_button");
@@ -265,7 +275,7 @@ namespace Selbevio.Tests
 
 		/// <summary>
 		/// "Log In with Facebook" goes through Facebook's login screen: a Facebook account joined
-		/// to no account leaves the app signed out; Carol's joined one signs her in.
+		/// to no account leaves the app signed out and says why; Carol's joined one signs her in.
 		/// </summary>
 		[Fact]
 		public void FacebookSignInNeedsAJoinedAccount ()
@@ -284,10 +294,53 @@ namespace Selbevio.Tests
 					device.WaitFor ("\"Allow: publish_actions\"");
 					device.Send ("tap OK");
 					SubscriptionTests.WaitForServer (device, "facebook_token -> ", i + 1);
+					if (i == 0) {
+						device.WaitFor ("\"no account is joined to this Facebook login\"");
+						device.Send ("tap OK");
+					}
 				}
 				Assert.Contains ("/oauth2/token facebook_token -> 400", device.ServerLog);
 				device.WaitFor ("\"People you follow\"", 60);
 				Assert.Contains ("Loaded CurrentUser: Carol Diaz (s3)", device.DeviceLog);
+			}
+		}
+
+		/// <summary>
+		/// A crash while the service is down stores its log, with the app's own log lines; the
+		/// next start sends it, once: the player process does not send it too.
+		/// </summary>
+		[Fact]
+		public void ACrashLogIsSentAtTheNextStart ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				SubscriptionTests.SetServerData (device, "maintenance", "{\"mode\":\"unscheduled\"}");
+				device.Send ("drawer");
+				device.Send ("tap New Releases");
+				device.WaitFor ("Temporarily Unavailable");
+				// Another app's media button broadcast without its key event ends the app, which
+				// may end before it answers.
+				try {
+					device.Send ("am broadcast -a android.intent.action.MEDIA_BUTTON");
+				} catch (Xunit.Sdk.XunitException) {
+				}
+				var until = DateTime.UtcNow.AddSeconds (30);
+				while (!device.HasExited)
+					Assert.True (DateTime.UtcNow < until && SleepALittle (), "The app still runs:\n" + device.DeviceLog);
+				var logs = System.IO.Path.Combine (device.DataFolder, "data", "com.selbevio.android.ui", "files", "s1", "logs");
+				var stored = System.IO.File.ReadAllText (Assert.Single (System.IO.Directory.GetFiles (logs)));
+				Assert.Contains ("Exception: Object reference not set to an instance of an object.", stored);
+				Assert.Contains ("I/SELBEVIO: [Application] main: OnCreate", stored);
+
+				SubscriptionTests.SetServerData (device, "maintenance", "null");
+				device.Restart ();
+				SubscriptionTests.WaitForServer (device, "app log from s1 (android)");
+				device.WaitFor ("\"People you follow\"");
+				device.Send ("network none");
+				device.Send ("network wifi");
+				device.Send ("wait 2");
+				Assert.Equal (1, SubscriptionTests.Count (device.ServerLog, "app log from s1"));
+				Assert.Empty (System.IO.Directory.GetFiles (logs));
 			}
 		}
 
