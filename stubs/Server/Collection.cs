@@ -72,12 +72,29 @@ namespace Server {
 			return Ok (Page (Sorted (artists.Where (r => r != null).DistinctBy (Key))));
 		}
 
-		// Which of the given albums (all, when none is given) are in the caller's collection.
+		// Which of the given albums (all, when none is given) are in the caller's collection, by their
+		// collection-album keys.
 		static (int, string) GetCollectionAlbumKeys ()
 		{
 			var keys = KeysParam ("keys");
-			var albums = CollectionAlbums (me).Select (Key).Where (k => keys.Count == 0 || keys.Contains (k));
-			return Ok (new JsonObject { ["items"] = Array (albums) });
+			var albums = CollectionAlbums (me).Where (a => keys.Count == 0 || keys.Contains (Key (a)));
+			return Ok (new JsonObject { ["items"] = Array (albums.Select (a => Key (CollectionAlbum (a, me)))) });
+		}
+
+		// An album as it is in a user's collection ("al"): the whole album when it is a favourite, else
+		// only its favourite tracks; null when none of it is.
+		static JsonObject CollectionAlbum (JsonObject album, JsonObject user)
+		{
+			var favorites = List (user ["sets"] as JsonObject, "favorites");
+			var tracks = favorites.Contains (Key (album)) ? List (album, "trackKeys") : List (album, "trackKeys").Where (favorites.Contains).ToList ();
+			if (tracks.Count == 0)
+				return null;
+			var result = (JsonObject) album.DeepClone ();
+			result ["key"] = "al" + Key (album).Substring (1) + "-" + Key (user);
+			result ["type"] = "al";
+			result ["albumKey"] = Key (album);
+			result ["trackKeys"] = Array (tracks);
+			return result;
 		}
 
 		// Adds keys to (or takes them from) one of the caller's sets; the library's version moves on.

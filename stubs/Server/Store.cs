@@ -56,9 +56,12 @@ namespace Server {
 		static JsonArray Array (IEnumerable<JsonNode> nodes) => new JsonArray (nodes.ToArray ());
 		static JsonArray Array (IEnumerable<string> keys) => new JsonArray (keys.Select (k => (JsonNode) k).ToArray ());
 
-		// The object with this key, or null; "ld-USER" is that user's limited-downloads set as a source.
+		// The object with this key, or null; "ld-USER" is that user's limited-downloads set as a source,
+		// "alN-USER" album aN in that user's collection (CollectionAlbum).
 		static JsonObject Find (string key)
 		{
+			if (key != null && key.StartsWith ("al") && key.Split ('-') is [var album, var user] && Find (user) is JsonObject collector)
+				return CollectionAlbum (Find ("a" + album.Substring (2)), collector);
 			if (key != null && key.StartsWith ("ld-") && Find (key.Substring (3)) is JsonObject owner)
 				return new JsonObject { ["key"] = key, ["type"] = "ld", ["name"] = "Downloads", ["icon"] = "/images/ld/" + key + ".png",
 					["trackKeys"] = Array (SetObjects (owner, "limitedDownloads").SelectMany (TracksOf).Select (Key).Distinct ()) };

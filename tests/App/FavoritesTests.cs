@@ -96,7 +96,7 @@ namespace Selbevio.Tests
 		}
 
 		/// <summary>Play favorite songs is offered for an album with favourite songs, not for one
-		/// without, and plays those songs.</summary>
+		/// without, and plays those songs only (the queue under the player).</summary>
 		[Fact]
 		public void PlayFavoriteSongsOfAnAlbum ()
 		{
@@ -113,6 +113,8 @@ namespace Selbevio.Tests
 				device.Send ("long-tap Static Bloom");
 				device.Send ("menu Play favorite songs");
 				device.WaitFor ("#footer_track_name \"Ferry Song\"");
+				device.WaitFor ("#list_item_primary_textview \"Ferry Song\"");
+				Assert.DoesNotContain ("\"Broken Keys\"", device.Screen ());
 			}
 		}
 	}
