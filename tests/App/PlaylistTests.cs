@@ -126,21 +126,25 @@ namespace Selbevio.Tests
 		}
 
 		/// <summary>A song added to a playlist that holds it already brings the duplicate
-		/// prompt; Cancel adds nothing.</summary>
+		/// prompt; Cancel adds nothing, Add adds it again.</summary>
 		[Fact]
 		public void AddingASongTwicePrompts ()
 		{
 			using (var device = OpenPlaylists ()) {
 				device.Send ("tap Ann's Quiet Mix");
-				device.WaitFor ("\"1. Evening\"");
-				device.Send ("long-tap 1. Evening");
-				device.Send ("menu Add to playlist");
-				device.WaitFor ("\"New Playlist...\"");
-				device.Send ("tap Ann's Quiet Mix");
-				device.WaitFor ("The song you are adding is already in this playlist.");
-				device.Send ("tap Cancel");
-				device.Send ("wait 1");
-				Assert.DoesNotContain ("addToPlaylist", device.ServerLog);
+				foreach (var answer in new [] { "Cancel", "Add" }) {
+					device.WaitFor ("\"1. Evening\"");
+					device.Send ("long-tap 1. Evening");
+					device.Send ("menu Add to playlist");
+					device.WaitFor ("\"New Playlist...\"");
+					device.Send ("tap Ann's Quiet Mix");
+					device.WaitFor ("The song you are adding is already in this playlist.");
+					device.Send ("tap " + answer);
+				}
+				// Cancel sent nothing: the one add is Add's.
+				WaitForServer (device, "addToPlaylist -> 200");
+				device.WaitFor ("\"3. Evening\"");
+				Assert.Single (System.Text.RegularExpressions.Regex.Matches (device.ServerLog, "addToPlaylist ->"));
 			}
 		}
 

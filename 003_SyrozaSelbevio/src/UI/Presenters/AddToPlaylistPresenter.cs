@@ -128,8 +128,7 @@ namespace Syroza.Selbevio.UI.Presenters
             }
             else {
                 DialogManager.ShowConfirmDialog (String.Empty, "The song you are adding is already in this playlist. Are you sure you want to add it again?", () => {
-                    if (!Disposed)
-                        AddTrackToPlaylist (item, trackKeys, Selbevio.Net.AddToPlaylist_DuplicateHandling.Allow);
+                    AddTrackToPlaylist (item, trackKeys, Selbevio.Net.AddToPlaylist_DuplicateHandling.Allow);
                 }, confirmTitle: Catalog.GetString("Add"));
             }
         }
