@@ -114,8 +114,23 @@ namespace Server {
 					set.Remove (old);
 				}
 			}
+			if (name == "favorites" && add)
+				UnlockTasteProfile (me);
 			me ["libraryVersion"] = ((int?) me ["libraryVersion"] ?? 0) + 1;
 			return Ok (JsonValue.Create (true));
+		}
+
+		// Once an account with a taste-profile unlock has among its favourites the artists it asks for, it
+		// has its taste-profile station, named by the unlock.
+		static void UnlockTasteProfile (JsonObject user)
+		{
+			var unlock = user ["tasteProfileRadioUnlock"];
+			if (unlock == null || user ["tasteProfileKey"] != null || SetObjects (user, "favorites").Count (o => Type (o) == "r") < ((int?) unlock ["unlockCount"] ?? 0))
+				return;
+			var station = new JsonObject { ["key"] = NewKey ("tp"), ["type"] = "tp", ["name"] = unlock ["name"]?.DeepClone (), ["ownerKey"] = Key (user),
+				["icon"] = (unlock ["iconUri"] ?? user ["icon"])?.DeepClone (), ["canStream"] = true };
+			data ["objects"].AsArray ().Add (station);
+			user ["tasteProfileKey"] = Key (station);
 		}
 
 		static (int, string) ResetSetType ()

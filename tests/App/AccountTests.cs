@@ -147,7 +147,8 @@ namespace Selbevio.Tests
 
 		/// <summary>
 		/// A listener whose data lets a taste-profile station be unlocked (StationUnlockCount) gets
-		/// its unlock screen from the station button of their page; one with nothing to unlock is
+		/// its unlock screen from the station button of their page, where a search with no results
+		/// lists no artist and the artists picked unlock the station; one with nothing to unlock is
 		/// refused it ("Error navigating to station").
 		/// </summary>
 		[Fact]
@@ -161,6 +162,19 @@ namespace Selbevio.Tests
 				device.Send ("tap user_header_station_text");
 				device.WaitFor ("Tell us 2 of your favorite artists to unlock and start personalizing your station.");
 				Assert.Contains ("#searchView1", device.Screen ());
+				if (device.Screen ().Contains ("\ndrawer\n"))
+					device.Send ("back");
+				device.Send ("type search_src_text Quiet");
+				device.WaitFor ("\"The Quiet Hours\"");
+				device.Send ("type search_src_text Zzz");
+				device.WaitFor ("#search_results_listview (0 rows)");
+				device.Send ("type search_src_text Quiet");
+				device.Send ("tap The Quiet Hours");
+				device.Send ("type search_src_text Northern");
+				device.Send ("tap Northern Static");
+				device.WaitFor ("\"Erin's Radio is ready for you.\"");
+				device.Send ("tap Check out your station");
+				device.WaitFor ("ActionBar \"Erin's Radio\" \"Station\"");
 			}
 			using (var device = new DeviceSession (email: "hal@example.org", password: "hal-secret")) {
 				device.WaitFor ("\"Dismiss\"");

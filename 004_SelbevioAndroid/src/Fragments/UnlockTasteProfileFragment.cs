@@ -43,7 +43,7 @@ namespace Selbevio.Android.Fragments
 		{
 			base.CreatePresenters (savedInstanceState);
 			AddPresenter (() => new UnlockTasteProfilePresenter (this));
-			AddPresenter (() => new SearchSuggestionsPresenter (this, new [] { "Artist" }));
+			AddPresenter (() => new SearchSuggestionsPresenter (this, new [] { "Artist" }, true));
 		}
 
 		protected override View CreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -158,33 +158,35 @@ namespace Selbevio.Android.Fragments
 			State = ListViewState.Loaded;
 		}
 
+		// The status area's texts in each state (its two texts and two buttons; null hides one).
+		readonly Dictionary<UnlockState, string []> status_texts = new Dictionary<UnlockState, string []> ();
+
 		public void SetUnlockState (UnlockState state)
 		{
 			unlock_state = state;
+			string [] texts;
+			if (!status_texts.TryGetValue (state, out texts))
+				texts = new string [4];
 			status_view.Visibility = state == UnlockState.Locked ? ViewStates.Gone : ViewStates.Visible;
-			status_button.Visibility = state == UnlockState.Unlocked || state == UnlockState.Error ? ViewStates.Visible : ViewStates.Gone;
-			status_secondary_button.Visibility = state == UnlockState.Unlocked ? ViewStates.Visible : ViewStates.Gone;
+			SetText (status_primary, texts [0]);
+			SetText (status_secondary, texts [1]);
+			SetText (status_button, texts [2]);
+			SetText (status_secondary_button, texts [3]);
 		}
 
 		public void SetCreatingStationText (string text)
 		{
-			SetText (status_primary, text);
-			SetText (status_secondary, null);
+			status_texts [UnlockState.Creating] = new [] { text, null, null, null };
 		}
 
 		public void SetStationReadyText (string primaryText, string secondaryText, string navigateText, string changeText)
 		{
-			SetText (status_primary, primaryText);
-			SetText (status_secondary, secondaryText);
-			status_button.Text = navigateText;
-			status_secondary_button.Text = changeText;
+			status_texts [UnlockState.Unlocked] = new [] { primaryText, secondaryText, navigateText, changeText };
 		}
 
 		public void SetErrorText (string errorText, string tryAgainTitle)
 		{
-			SetText (status_primary, errorText);
-			SetText (status_secondary, null);
-			status_button.Text = tryAgainTitle;
+			status_texts [UnlockState.Error] = new [] { errorText, null, tryAgainTitle, null };
 		}
 
 		public void StartSearch ()
