@@ -356,6 +356,9 @@ namespace Server {
 			result ["prefs"] ??= new JsonObject ();
 			result ["features"] ??= new JsonObject ();
 			result ["libraryVersion"] = (int?) user ["libraryVersion"] ?? 0;
+			// A takeover the app saved as seen (its takeoversSeen pref) is not offered again.
+			if (List (result ["prefs"] as JsonObject, "takeoversSeen").Contains ((string) user ["mobileTakeover"]))
+				result.Remove ("mobileTakeover");
 			if (IsPlus (user))
 				result ["limitedDownloadsKey"] = "ld-" + (string) user ["key"];
 			return result;

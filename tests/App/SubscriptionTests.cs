@@ -192,7 +192,8 @@ namespace Selbevio.Tests
 		/// <summary>
 		/// A Plus account whose billing failed and whose data names the Select takeover gets both at
 		/// start: the reminder, put off once ("Remind me later", which the server keeps), and the
-		/// takeover, whose button asks the server for the Select subscribe page.
+		/// takeover, whose button asks the server for the Select subscribe page; seen (the app's
+		/// takeoversSeen), the takeover is not offered at the next start.
 		/// </summary>
 		[Fact]
 		public void BillingReminderAndSelectTakeoverShowAtStart ()
@@ -209,8 +210,13 @@ namespace Selbevio.Tests
 				device.Send ("tap Remind me later");
 				WaitForServer (device, "savePref -> 200", saved + 1);
 
+				// The start's check runs on the prices fetched after the account.
+				int from = device.ServerLog.Length;
 				device.Restart ();
-				device.WaitFor ("Introducing Selbevio Select.");
+				for (var until = DateTime.UtcNow.AddSeconds (60); !System.Text.RegularExpressions.Regex.IsMatch (device.ServerLog.Substring (from), "currentUser -> 200[\\s\\S]*getPriceAndIapInfo -> 200"); System.Threading.Thread.Sleep (100))
+					Assert.True (DateTime.UtcNow < until, "No start check:\n" + device.ServerLog);
+				device.Send ("wait 1");
+				Assert.DoesNotContain ("Introducing Selbevio Select.", device.Screen ());
 				Assert.DoesNotContain ("Please update your payment information", device.Screen ());
 			}
 		}
