@@ -12,9 +12,9 @@ namespace Selbevio.Tests
 	/// </summary>
 	public class PlaylistTests
 	{
-		static DeviceSession OpenPlaylists ()
+		static DeviceSession OpenPlaylists (DeviceSession device = null)
 		{
-			var device = new DeviceSession (email: "ann@example.org", password: "ann-secret");
+			device = device ?? new DeviceSession (email: "ann@example.org", password: "ann-secret");
 			device.WaitFor ("activity GeneralFragmentActivity", 90);
 			device.Send ("wait 1");
 			device.Send ("drawer");
@@ -208,17 +208,28 @@ namespace Selbevio.Tests
 			}
 		}
 
-		/// <summary>A playlist made or deleted elsewhere (here, through the server's API as ann)
-		/// comes and goes on the shown list over pub/sub; a create without a name makes
-		/// nothing.</summary>
+		/// <summary>A playlist made elsewhere (here, through the server's API as ann) as the app
+		/// starts, once it has fetched ann's playlists, changes live on its page; one made or
+		/// deleted later comes and goes on the shown list over pub/sub; a create without a name
+		/// makes nothing.</summary>
 		[Fact]
 		public void PlaylistsChangedElsewhereUpdateLive ()
 		{
-			using (var device = OpenPlaylists ())
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret"))
 			using (var http = new System.Net.Http.HttpClient ()) {
-				WaitForServer (device, "subscribe /user/s1/playlists");
 				var address = "http://" + device.ServerAddress;
+				// The playlists fetched at sign-in and again as the account reloads.
+				SubscriptionTests.WaitForServer (device, "getPlaylists -> 200", 2);
 				var token = System.Text.Json.Nodes.JsonNode.Parse (Post (http, address + "/oauth2/token", null, "grant_type", "password", "username", "ann@example.org", "password", "ann-secret")) ["access_token"].ToString ();
+				var early = System.Text.Json.Nodes.JsonNode.Parse (Post (http, address + "/api/1/createPlaylist", token, "name", "Early Set", "tracks", "t1")) ["result"] ["key"].ToString ();
+				OpenPlaylists (device);
+				device.Send ("tap Early Set");
+				device.WaitFor ("\"1. Morning\"");
+				Post (http, address + "/api/1/addToPlaylist", token, "playlist", early, "tracks", "t2");
+				device.WaitFor ("\"2. Evening\"");
+				device.Send ("back");
+
+				WaitForServer (device, "subscribe /user/s1/playlists");
 				Assert.Contains ("\"status\":\"error\"", Post (http, address + "/api/1/createPlaylist", token));
 				var created = Post (http, address + "/api/1/createPlaylist", token, "name", "From the Web");
 				device.WaitFor ("\"From the Web\"");

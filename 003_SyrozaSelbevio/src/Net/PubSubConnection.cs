@@ -32,6 +32,8 @@ namespace Syroza.Selbevio.Net
         readonly object socket_lock = new object ();
         ClientWebSocket socket;
         PubSubInfo info;
+        // A failed connect waits to be retried, with no attempt running.
+        bool retry_pending;
 
         public event Action<PubSubState, PubSubState> PubSubStateChanged;
         public event Action<string, JsonObject> MessageReceived;
@@ -57,7 +59,9 @@ namespace Syroza.Selbevio.Net
         }
 
         /// <summary>
-        /// True when the listener set changed: the first listener starts the connection.
+        /// True when the listener set changed: the first listener starts the connection, and a new
+        /// one while a failed connect waits to be retried (one made before sign-in) tries again at
+        /// once, so it subscribes the topics it asks for (the playlists') as soon as it can.
         /// </summary>
         public bool RegisterListener (string tag, object listener)
         {
@@ -66,7 +70,7 @@ namespace Syroza.Selbevio.Net
                     return false;
                 }
                 listeners [tag] = listener;
-                if (listeners.Count == 1) {
+                if (listeners.Count == 1 || retry_pending) {
                     Connect ();
                 }
                 return true;
@@ -124,6 +128,7 @@ namespace Syroza.Selbevio.Net
 
         void Connect ()
         {
+            retry_pending = false;
             SetState (CurrentState == PubSubState.Disconnected ? PubSubState.Connecting : PubSubState.Reconnecting);
             SelbevioServices.WebService.GetPubSubInfo (result => {
                 if (!result.Success || result.Result.ServerList.Count == 0) {
@@ -182,11 +187,12 @@ namespace Syroza.Selbevio.Net
                 if (listeners.Count == 0) {
                     return;
                 }
+                retry_pending = true;
             }
             SetState (PubSubState.Reconnecting);
             Future.ScheduleOnce (ReconnectDelay, () => {
                 lock (listeners) {
-                    if (listeners.Count > 0 && CurrentState == PubSubState.Reconnecting) {
+                    if (listeners.Count > 0 && retry_pending) {
                         Connect ();
                     }
                 }
@@ -195,6 +201,7 @@ namespace Syroza.Selbevio.Net
 
         void Disconnect ()
         {
+            retry_pending = false;
             ClientWebSocket client;
             lock (socket_lock) {
                 client = socket;
