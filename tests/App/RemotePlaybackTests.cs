@@ -34,7 +34,11 @@ namespace Selbevio.Tests
 				}
 				Assert.Contains ("\"type\":\"play\"", events);
 
-				// The same account on a second device picks up the saved state from the server.
+				// The app ends (a device still playing would be the account's player, elsewhere); the same
+				// account on a second device picks up the saved state from the server.
+				device.Send ("quit");
+				for (until = DateTime.UtcNow.AddSeconds (30); !device.HasExited; Thread.Sleep (100))
+					Assert.True (DateTime.UtcNow < until, "the device did not end");
 				using (var second = new DeviceSession (email: "bob@example.org", password: "bob-secret", otherServer: server)) {
 					second.WaitFor (playing.Trim (), 60);
 				}
