@@ -551,6 +551,10 @@ namespace Device {
 			for (View v = node.View; v != null; v = v.Parent as View) {
 				if (!v.Enabled && v.Clickable)
 					break;
+				// A view that handles touches itself (the upsell shelf) has the finger's down and up, the
+				// up clicking a clickable one.
+				if (v.Enabled && v.GetType ().GetMethod ("OnTouchEvent", new [] { typeof (MotionEvent) }).DeclaringType != typeof (View) && Touch (node.View, v))
+					return "tapped " + (Describe (v) ?? v.GetType ().Name);
 				if (v.Enabled && (v is CompoundButton || v.PerformClick ()))
 					return "tapped " + Describe (v);
 				if (v == node.RowView)
@@ -564,6 +568,26 @@ namespace Device {
 			if (expandable == null && node.List != null && node.List.PerformItemClick (node.RowView, node.Row, node.List.RawAdapter.GetItemId (node.Row)))
 				return "tapped row " + node.Row;
 			throw new Failure ("nothing takes a tap on " + node.Line);
+		}
+
+		// The finger lands on the middle of the tapped view as laid out; one not laid out yet (from the
+		// taker down) is laid out a row high across the screen first.
+		static bool Touch (View tapped, View taker)
+		{
+			var chain = new List<View> { tapped };
+			while (chain [0] != taker)
+				chain.Insert (0, (View) chain [0].Parent);
+			foreach (var v in chain.Where (v => v.Width == 0 && v.Height == 0))
+				v.Layout (0, 0, 480, RowHeight);
+			float x = tapped.Width / 2, y = tapped.Height / 2;
+			foreach (var v in chain.Skip (1)) {
+				x += v.Left;
+				y += v.Top;
+			}
+			if (!taker.DispatchTouch (new MotionEvent (MotionEventActions.Down, x, y)))
+				return false;
+			taker.DispatchTouch (new MotionEvent (MotionEventActions.Up, x, y));
+			return true;
 		}
 
 		// A touch on a list's row lands on the row as the list lays it out, one of its children, as on a device.

@@ -153,6 +153,11 @@ namespace Selbevio.Tests
 				bob.Send ("type preset_control 0");
 				bob.WaitFor ("Upgrade to fully tune this station.");
 				Assert.DoesNotContain ("steerStation", bob.ServerLog);
+				// The upsell shelf takes the touch: the Unlimited upsell, whose button asks for the subscribe page.
+				bob.Send ("tap Upgrade to fully tune this station.");
+				bob.WaitFor ("Upgrade to Selbevio Unlimited");
+				bob.Send ("tap trial_button");
+				SubscriptionTests.WaitForSubscribePage (bob, "unlimited");
 			}
 		}
 	}
