@@ -22,7 +22,7 @@ namespace Server {
 
 		static bool HasUnlimited (JsonObject user)
 		{
-			var current = user? ["streamingAccess"]?["current"];
+			var current = CurrentAccess (user);
 			return new [] { "subscription", "trial", "comp" }.Contains ((string) current? ["subscriptionAccessType"])
 				&& new [] { 2, 3 }.Contains ((int?) current? ["subscriptionType"] ?? 0);
 		}

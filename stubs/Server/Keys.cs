@@ -100,7 +100,7 @@ namespace Server {
 				return Ok (result);
 			}
 			// Without streaming access only a station plays (the source is no album, playlist, artist or track).
-			var access = (string) user ["streamingAccess"]?["current"]?["subscriptionAccessType"];
+			var access = (string) CurrentAccess (user)?["subscriptionAccessType"];
 			var source = Find (form ["sourceKey"]);
 			if ((access == null || access == "freeRadio") && (form ["sourceKey"] == null || source != null && new [] { "t", "a", "al", "p", "r", "rl" }.Contains ((string) source ["type"]))) {
 				result ["serror"] = "On-demand listening needs a subscription";

@@ -293,7 +293,7 @@ namespace Server {
 		static (int, string) AdInfo (JsonObject user)
 		{
 			var ads = new JsonArray ();
-			var access = (string) user ["streamingAccess"]?["current"]?["subscriptionAccessType"];
+			var access = (string) CurrentAccess (user)?["subscriptionAccessType"];
 			if (access == "subscription" || access == "trial" || access == "comp")
 				return Ok (ads);
 			foreach (var node in media ["ads"].AsArray ()) {

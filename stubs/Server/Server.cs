@@ -356,12 +356,23 @@ namespace Server {
 			result ["prefs"] ??= new JsonObject ();
 			result ["features"] ??= new JsonObject ();
 			result ["libraryVersion"] = (int?) user ["libraryVersion"] ?? 0;
+			if (result ["streamingAccess"] is JsonObject access)
+				access ["current"] = CurrentAccess (user)?.DeepClone ();
 			// A takeover the app saved as seen (its takeoversSeen pref) is not offered again.
 			if (List (result ["prefs"] as JsonObject, "takeoversSeen").Contains ((string) user ["mobileTakeover"]))
 				result.Remove ("mobileTakeover");
 			if (IsPlus (user))
 				result ["limitedDownloadsKey"] = "ld-" + (string) user ["key"];
 			return result;
+		}
+
+		// The access an account has now: the data's, but a trial past its end date is over (free radio).
+		static JsonNode CurrentAccess (JsonObject user)
+		{
+			var current = user? ["streamingAccess"]?["current"];
+			if ((string) current? ["subscriptionAccessType"] == "trial" && current ["endDate"] != null && DateTime.Parse ((string) current ["endDate"]).ToUniversalTime () < DateTime.UtcNow)
+				return new JsonObject { ["subscriptionAccessType"] = "freeRadio", ["subscriptionType"] = 0 };
+			return current;
 		}
 
 		// The objects of one type code (all with null); accounts are objects of type "s".

@@ -13,7 +13,7 @@ namespace Server {
 
 		static bool IsFreeRadio (JsonObject user)
 		{
-			return (string) user? ["streamingAccess"]?["current"]?["subscriptionAccessType"] == "freeRadio";
+			return (string) CurrentAccess (user)?["subscriptionAccessType"] == "freeRadio";
 		}
 
 		// The caller's stations: favourites, those played (last first) and the taste-profile station.

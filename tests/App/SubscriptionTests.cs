@@ -167,7 +167,8 @@ namespace Selbevio.Tests
 		/// <summary>
 		/// An account whose trial has ended is shown the ended-trial offer at start: both
 		/// products where Plus is sold, Unlimited alone where it isn't. Choosing free stations
-		/// (declining) closes it; the offer's button asks the server for the subscribe page.
+		/// (declining) closes it; the offer's button asks the server for the subscribe page. The
+		/// account is a free one now (Settings).
 		/// </summary>
 		[Fact]
 		public void EndedTrialOffersOneOrBothProductsAtStart ()
@@ -186,6 +187,9 @@ namespace Selbevio.Tests
 				Assert.DoesNotContain ("\"Selbevio Select\"", screen);
 				device.Send ("back");
 				Assert.DoesNotContain ("#trial_ended_fragment_layout_subscribe_button", device.Screen ());
+				device.Send ("drawer");
+				device.Send ("tap Settings");
+				device.WaitFor ("#account_type \"Selbevio Free\"");
 			}
 		}
 
