@@ -29,6 +29,7 @@ namespace Selbevio.Tests
 				Assert.Contains ("\"Collection\"", screen);
 				Assert.Contains ("\"Stations\"", screen);
 				Assert.Contains ("#top_albums_button", screen);
+				Assert.Contains ("#you_fm_button_text \"Play Ann's Radio\"", screen);
 				device.Send ("tap Collection");
 				device.WaitFor ("\"Favorites\"");
 
