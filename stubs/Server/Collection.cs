@@ -22,7 +22,7 @@ namespace Server {
 
 		static bool HasUnlimited (JsonObject user)
 		{
-			var current = user? ["streamingAccess"]?["current"];
+			var current = CurrentAccess (user);
 			return new [] { "subscription", "trial", "comp" }.Contains ((string) current? ["subscriptionAccessType"])
 				&& new [] { 2, 3 }.Contains ((int?) current? ["subscriptionType"] ?? 0);
 		}
@@ -72,12 +72,29 @@ namespace Server {
 			return Ok (Page (Sorted (artists.Where (r => r != null).DistinctBy (Key))));
 		}
 
-		// Which of the given albums (all, when none is given) are in the caller's collection.
+		// Which of the given albums (all, when none is given) are in the caller's collection, by their
+		// collection-album keys.
 		static (int, string) GetCollectionAlbumKeys ()
 		{
 			var keys = KeysParam ("keys");
-			var albums = CollectionAlbums (me).Select (Key).Where (k => keys.Count == 0 || keys.Contains (k));
-			return Ok (new JsonObject { ["items"] = Array (albums) });
+			var albums = CollectionAlbums (me).Where (a => keys.Count == 0 || keys.Contains (Key (a)));
+			return Ok (new JsonObject { ["items"] = Array (albums.Select (a => Key (CollectionAlbum (a, me)))) });
+		}
+
+		// An album as it is in a user's collection ("al"): the whole album when it is a favourite, else
+		// only its favourite tracks; null when none of it is.
+		static JsonObject CollectionAlbum (JsonObject album, JsonObject user)
+		{
+			var favorites = List (user ["sets"] as JsonObject, "favorites");
+			var tracks = favorites.Contains (Key (album)) ? List (album, "trackKeys") : List (album, "trackKeys").Where (favorites.Contains).ToList ();
+			if (tracks.Count == 0)
+				return null;
+			var result = (JsonObject) album.DeepClone ();
+			result ["key"] = "al" + Key (album).Substring (1) + "-" + Key (user);
+			result ["type"] = "al";
+			result ["albumKey"] = Key (album);
+			result ["trackKeys"] = Array (tracks);
+			return result;
 		}
 
 		// Adds keys to (or takes them from) one of the caller's sets; the library's version moves on.
@@ -97,8 +114,23 @@ namespace Server {
 					set.Remove (old);
 				}
 			}
+			if (name == "favorites" && add)
+				UnlockTasteProfile (me);
 			me ["libraryVersion"] = ((int?) me ["libraryVersion"] ?? 0) + 1;
 			return Ok (JsonValue.Create (true));
+		}
+
+		// Once an account with a taste-profile unlock has among its favourites the artists it asks for, it
+		// has its taste-profile station, named by the unlock.
+		static void UnlockTasteProfile (JsonObject user)
+		{
+			var unlock = user ["tasteProfileRadioUnlock"];
+			if (unlock == null || user ["tasteProfileKey"] != null || SetObjects (user, "favorites").Count (o => Type (o) == "r") < ((int?) unlock ["unlockCount"] ?? 0))
+				return;
+			var station = new JsonObject { ["key"] = NewKey ("tp"), ["type"] = "tp", ["name"] = unlock ["name"]?.DeepClone (), ["ownerKey"] = Key (user),
+				["icon"] = (unlock ["iconUri"] ?? user ["icon"])?.DeepClone (), ["canStream"] = true };
+			data ["objects"].AsArray ().Add (station);
+			user ["tasteProfileKey"] = Key (station);
 		}
 
 		static (int, string) ResetSetType ()
