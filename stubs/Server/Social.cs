@@ -143,13 +143,20 @@ namespace Server {
 			return Ok (Expand (item));
 		}
 
-		// Sharing with Selbevio users reaches them as notifications.
+		// Sharing with Selbevio users reaches them as notifications; a service or user the call names
+		// must be one there is.
 		static (int, string) ShareItem ()
 		{
 			var item = Find (Param ("key"));
 			if (item == null)
 				return NotFound ("key");
-			foreach (var user in KeysParam ("users").Where (k => Type (Find (k)) == "s"))
+			var services = KeysParam ("services");
+			if (services.Count == 0 || services.Except (new [] { "selbevio", "facebook", "twitter" }).Any ())
+				return NotFound ("services");
+			var users = KeysParam ("users");
+			if (users.Any (k => Type (Find (k)) != "s") || (services.Contains ("selbevio") && users.Count == 0))
+				return NotFound ("users");
+			foreach (var user in users.Where (u => services.Contains ("selbevio")))
 				Notify (user, 2, new JsonObject { ["item"] = "@" + Key (item), ["message"] = Param ("message") });
 			return Ok (JsonValue.Create (true));
 		}

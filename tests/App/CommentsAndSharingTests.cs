@@ -122,12 +122,19 @@ namespace Selbevio.Tests
 
 			device.Send ("tap Bob Ray");
 			device.WaitFor ("#share_selbevio_post");
+			device.Send ("type share_selbevio_message Try the last track");
 			device.Send ("tap share_selbevio_post");
-			device.WaitFor ("Carol Diaz");
-			Assert.True (device.DeviceLog.Split ("api/1/shareItem").Length > shared);
+			device.WaitFor ("Shared album");
+			// Bob has it among his notifications on the server.
+			using (var http = new System.Net.Http.HttpClient ()) {
+				var address = "http://" + device.ServerAddress;
+				var token = System.Text.Json.Nodes.JsonNode.Parse (PlaylistTests.Post (http, address + "/oauth2/token", null, "grant_type", "password", "username", "bob@example.org", "password", "bob-secret")) ["access_token"].ToString ();
+				Assert.Matches ("\\{\"item\":\\{\"key\":\"a1\".*\"message\":\"Try the last track\"", PlaylistTests.Post (http, address + "/api/1/getNotifications", token));
+			}
 
 			device.Send ("tap Link");
 			Assert.Contains ("/x/a1", device.WaitFor ("#share_link_text"));
 		}
+
 	}
 }

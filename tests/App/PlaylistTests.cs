@@ -225,7 +225,7 @@ namespace Selbevio.Tests
 			}
 		}
 
-		static string Post (System.Net.Http.HttpClient http, string url, string token, params string [] fields)
+		internal static string Post (System.Net.Http.HttpClient http, string url, string token, params string [] fields)
 		{
 			var form = new System.Collections.Generic.Dictionary<string, string> ();
 			for (int i = 0; i < fields.Length; i += 2)

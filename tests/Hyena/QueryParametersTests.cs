@@ -18,6 +18,15 @@ namespace Selbevio.Tests
 		}
 
 		[Fact]
+		public void WritesAListAsItsItemsJoinedByCommas ()
+		{
+			var keys = new System.Collections.Generic.List<Syroza.Data.ObjectKey> { new Syroza.Data.ObjectKey ("s2"), new Syroza.Data.ObjectKey ("s3") };
+			var query = new QueryParameters ("users", keys, "services", new [] { "selbevio" }, "extras", new Hyena.Json.JsonArray { "BASE" });
+
+			Assert.Equal ("extras=%5B%22BASE%22%5D&services=selbevio&users=s2%2Cs3", query.BuildQueryString ());
+		}
+
+		[Fact]
 		public void OmitEmptyDropsNullAndEmptyValues ()
 		{
 			var query = new QueryParameters (true, "a", null, "b", "", "c", "x");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -61,6 +62,12 @@ namespace Hyena.Net
 				return (bool)value ? "true" : "false";
 			} else if (value is IFormattable) {
 				return ((IFormattable)value).ToString (null, CultureInfo.InvariantCulture);
+			} else if (value is IEnumerable && !(value is string) && !(value is Hyena.Json.IJsonCollection)) {
+				var items = new List<string> ();
+				foreach (var item in (IEnumerable)value) {
+					items.Add (ToString (item));
+				}
+				return String.Join (",", items);
 			}
 			return value.ToString ();
 		}
