@@ -109,7 +109,8 @@ namespace Selbevio.Tests
 			device.WaitFor ("#wifi_quality_status \"320 kbps\"");
 		}
 
-		/// <summary>The home feed shows the server's cards, and a card opens its page.</summary>
+		/// <summary>The home feed shows the server's cards under their titles, and a card (a
+		/// recommendation's artwork too) opens its page.</summary>
 		[Fact]
 		public void HomeFeedShowsCardsThatOpenTheirPages ()
 		{
@@ -117,6 +118,14 @@ namespace Selbevio.Tests
 			Open ("Home");
 			device.WaitFor ("\"Carol's Picks\"");
 			Assert.Contains ("\"The Quiet Hours Radio\"", device.Screen ());
+			Assert.Contains ("#header_title \"Stations for you\"", device.Screen ());
+			if (device.Screen ().Contains ("\ndrawer\n"))
+				device.Send ("back");
+			device.Send ("tap artwork_image");
+			device.WaitFor ("\"Mira Vale\"");
+			device.WaitFor ("\"Vale Songs\"");
+			device.Send ("back");
+			device.WaitFor ("\"Carol's Picks\"");
 			// Scrolled to its end, the feed asks for the next page and shows no card twice.
 			device.Send ("scroll Carol's Picks");
 			var until = System.DateTime.UtcNow.AddSeconds (30);
@@ -125,8 +134,8 @@ namespace Selbevio.Tests
 				System.Threading.Thread.Sleep (100);
 			}
 			device.Send ("wait 1");
-			Assert.Equal (1, Count (device.Screen (), "\"Carol's Picks\""));
-			device.Send ("tap Carol's Picks");
+			Assert.Equal (1, Count (device.Screen (), "#header_title \"Carol's Picks\""));
+			device.Send ("tap by Carol Diaz");
 			device.WaitFor ("ActionBar \"Carol's Picks\" \"by Carol Diaz\"");
 			device.WaitFor ("\"2. Ferry Song\"");
 		}

@@ -1,6 +1,7 @@
 // Stand-in of the Android platform: android.view.View.
 // It keeps what the code sets and reads back (visibility, tag, enabled, padding, bounds, listeners...);
-// drawing does nothing and measuring gives the plain default size.
+// drawing does nothing and measuring gives the plain default size; with no layout passes, a view in a
+// window is as wide as the screen and one given a fixed size has it.
 using System;
 using Android.Content;
 using Android.Content.Res;
@@ -79,7 +80,19 @@ namespace Android.Views {
 		public virtual float ScaleY { get; set; } = 1;
 		public virtual Android.Views.Animations.Animation Animation { get; set; }
 		public virtual Drawable Background { get; set; }
-		public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
+		ViewGroup.LayoutParams layout_params;
+
+		// No layout pass sizes a view here: one given a fixed size has it at once.
+		public virtual ViewGroup.LayoutParams LayoutParameters {
+			get { return layout_params; }
+			set {
+				layout_params = value;
+				if (value != null && value.Width > 0)
+					Right = Left + value.Width;
+				if (value != null && value.Height > 0)
+					Bottom = Top + value.Height;
+			}
+		}
 		public IViewParent Parent { get; internal set; }
 
 		// The token of the window the view's tree is shown in (the host sets it on the tree's root).
@@ -512,6 +525,9 @@ namespace Android.Views {
 			if (AttachedToWindow == attached)
 				return;
 			AttachedToWindow = attached;
+			// No layout pass measures it here: in a window, it is as wide as the screen.
+			if (attached && MeasuredWidth == 0 && Resources != null)
+				MeasuredWidth = Resources.DisplayMetrics.WidthPixels;
 			if (attached)
 				OnAttachedToWindow ();
 			var group = this as ViewGroup;
