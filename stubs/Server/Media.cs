@@ -10,6 +10,7 @@
 //                           carry StreamTitle='Artist - Title';
 //   /live/MOUNT/cue         the track now on air, as the live SDK's track cue point (cue_type, cue_title, ...).
 //   /ads/KEY/...            an ad's impression and click addresses: recorded.
+//   /tickets/...            the ticket page of the live event whose purchaseUrl it is (its name, venue, date).
 //   /debug/events[?user=K]  test hook: what the app reported (publishEvents, uploadEvents, ad pings), as JSON.
 // And the API methods getAdInfo (ads of media.json; none for a subscriber), getLiveRadioStreamHistory,
 // matchTrack and startLiveSession.
@@ -73,6 +74,14 @@ namespace Server {
 			} else if (path.StartsWith ("/ads/")) {
 				Record (null, "adPing", JsonValue.Create (path));
 				Reply (context, 200, "text/plain", new byte [0]);
+			} else if (path.StartsWith ("/tickets/")) {
+				JsonObject show;
+				lock (data)
+					show = Objects ("le").FirstOrDefault (e => (string) e ["purchaseUrl"] == path);
+				Reply (context, show == null ? 404 : 200, "text/html", Encoding.UTF8.GetBytes (show == null ? "<html><body>404 Not Found: no tickets here</body></html>"
+					: String.Format (System.Globalization.CultureInfo.InvariantCulture, "<html><head><title>{0}</title></head><body><h1>{0}</h1><p>{1}, {2}</p><p>{3:dddd d MMMM yyyy, HH:mm}</p></body></html>",
+						WebUtility.HtmlEncode ((string) show ["eventName"]), WebUtility.HtmlEncode ((string) show ["venue"]), WebUtility.HtmlEncode ((string) show ["location"]),
+						DateTime.Parse ((string) show ["startDate"], null, System.Globalization.DateTimeStyles.AdjustToUniversal))));
 			} else if (path == "/debug/events") {
 				var user = context.Request.QueryString ["user"];
 				var list = new JsonArray ();

@@ -69,6 +69,8 @@ namespace Selbevio.Tests
 			device.Send ("tap Harbour Hall, Lisbon");
 			Assert.Contains ("/tickets/le1", device.WaitFor ("/tickets/le1"));
 			Assert.Contains ("\"The Quiet Hours: Harbour Lights tour\"", device.Screen ());
+			// The page loads in place of its spinner.
+			Assert.Contains ("Harbour Hall, Lisbon Sunday 14 March 2027, 20:00\"", device.WaitFor ("#web_view url="));
 			device.Send ("back");
 		}
 

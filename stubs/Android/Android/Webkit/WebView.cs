@@ -1,6 +1,8 @@
 // Stand-in of the Android platform: android.webkit.WebView. There is no browser engine here: the
-// view keeps what it is asked to load and its client and settings, but loads and shows nothing,
-// so its client hears no page events.
+// view keeps its client and settings and what it is asked to load; an http(s) address it fetches
+// off the main thread and keeps as its page, its client hearing the page start, the request and the
+// page finish as on a device. It draws nothing and runs no script.
+using System.Threading.Tasks;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
@@ -44,10 +46,35 @@ namespace Android.Webkit {
 			Client = client;
 		}
 
+		static readonly System.Net.Http.HttpClient http = new System.Net.Http.HttpClient ();
+
 		public virtual void LoadUrl (string url)
 		{
 			Url = url;
 			Data = null;
+			var client = Client;
+			if (client != null)
+				client.OnPageStarted (this, url, null);
+			if (!url.StartsWith ("http://") && !url.StartsWith ("https://"))
+				return;
+			Task.Run (() => {
+				string page;
+				try {
+					if (client != null)
+						client.ShouldInterceptRequest (this, url);
+					page = http.GetStringAsync (url).Result;
+				} catch (System.Exception e) {
+					page = "<html><body>Webpage not available: " + System.Net.WebUtility.HtmlEncode (e.GetBaseException ().Message) + "</body></html>";
+				}
+				Post (() => {
+					// A later load replaces this one.
+					if (Url != url || Data != null)
+						return;
+					Data = page;
+					if (client != null)
+						client.OnPageFinished (this, url);
+				});
+			});
 		}
 
 		public virtual void LoadData (string data, string mimeType, string encoding)
