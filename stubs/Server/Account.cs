@@ -144,6 +144,9 @@ namespace Server {
 		{
 			if (Param ("accessToken") == null && Param ("tokenKey") == null)
 				return NotFound ("accessToken");
+			// A Twitter token is one Twitter's sign-in gave.
+			if (field == "hasTwitter" && !oauth1_tokens.ContainsKey (Param ("tokenKey") ?? ""))
+				return NotFound ("tokenKey");
 			me [field] = true;
 			// Connecting Facebook joins the account to the Facebook login the token names.
 			if (field == "hasFacebook" && FacebookAccount (Param ("accessToken")) != null)

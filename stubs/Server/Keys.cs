@@ -29,9 +29,10 @@ namespace Server {
 		static readonly ConcurrentDictionary<string, byte []> device_keys = new ConcurrentDictionary<string, byte []> ();
 		// What updateDevice last said of each device.
 		static readonly ConcurrentDictionary<string, JsonObject> device_info = new ConcurrentDictionary<string, JsonObject> ();
-		// OAuth 1.0a: request tokens (secret, consumer key, the user once authorized, verifier) and access tokens.
+		// OAuth 1.0a: request tokens (secret, consumer key, callback, the user once authorized, verifier) and access
+		// tokens (of a user, or with none of Twitter's sign-in, Twitter.cs).
 		class RequestToken {
-			public string Secret, Consumer, Verifier;
+			public string Secret, Consumer, Callback, Verifier;
 			public JsonObject User;
 		}
 		static readonly ConcurrentDictionary<string, RequestToken> request_tokens = new ConcurrentDictionary<string, RequestToken> ();
@@ -173,7 +174,7 @@ namespace Server {
 			case "/oauth/request_token":
 				if (String.IsNullOrEmpty (form ["oauth_consumer_key"]))
 					return (401, form_type, "oauth_problem=consumer_key_rejected");
-				var request = new RequestToken { Secret = NewToken (), Consumer = form ["oauth_consumer_key"] };
+				var request = new RequestToken { Secret = NewToken (), Consumer = form ["oauth_consumer_key"], Callback = form ["oauth_callback"] };
 				var token = NewToken ();
 				request_tokens [token] = request;
 				return (200, form_type, "oauth_token=" + token + "&oauth_token_secret=" + request.Secret + "&oauth_callback_confirmed=true");
@@ -193,7 +194,7 @@ namespace Server {
 				request_tokens.TryRemove (form ["oauth_token"], out _);
 				token = NewToken ();
 				oauth1_tokens [token] = request.User;
-				Console.Error.WriteLine ("Server: {0} granted {1} an access token", (string) request.User ["key"], request.Consumer);
+				Console.Error.WriteLine ("Server: {0} granted {1} an access token", (string) request.User? ["key"] ?? "Twitter", request.Consumer);
 				return (200, form_type, "oauth_token=" + token + "&oauth_token_secret=" + NewToken ());
 			default:
 				return (404, "application/json", Error (404, "no such address: " + path));

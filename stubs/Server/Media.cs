@@ -47,7 +47,9 @@ namespace Server {
 			var path = context.Request.Url.AbsolutePath;
 			if (path == "/oauth2/token" && form ["client_secret"] != null)
 				client_secrets [form ["client_secret"]] = true;
-			if (path.StartsWith ("/oauth/")) {
+			if (path == "/oauth/authorize") {
+				TwitterAuthorize (context);
+			} else if (path.StartsWith ("/oauth/")) {
 				var (status, type, body) = OAuth1 (path, form);
 				Reply (context, status, type, Encoding.UTF8.GetBytes (body));
 			} else if (path.StartsWith ("/audio/") && path.EndsWith (".mp3")) {

@@ -77,6 +77,27 @@ namespace Selbevio.Tests
 			}
 		}
 
+		/// <summary>Twitter's connect path (its sign-in page on the server stand-in, back to the app's
+		/// callback, then the link on the server), then the album posted there.</summary>
+		[Fact]
+		public void AnAlbumIsPostedToTwitterOnceItIsConnected ()
+		{
+			app.OpenAlbum ();
+			device.Send ("tap share_button");
+			device.WaitFor ("ActionBar \"Share this Album\"");
+			device.Send ("tap Twitter");
+			device.Send ("tap share_twitter_connect");
+			device.WaitFor ("Authorize app to use your account?");
+			device.Send ("tap Authorize app");
+			device.WaitFor ("#share_twitter_post");
+			Assert.Contains ("connectTwitter -> 200", device.ServerLog);
+
+			int shared = device.ServerLog.Split ("shareItem -> 200").Length;
+			device.Send ("tap share_twitter_post");
+			device.WaitFor ("Shared album");
+			Assert.True (device.ServerLog.Split ("shareItem -> 200").Length > shared);
+		}
+
 		/// <summary>A page of the drawer opened from a thread pops the comments page under it on the way; the app goes on.</summary>
 		[Fact]
 		public void LeavingAThreadForAPageOfTheDrawerKeepsTheAppRunning ()
