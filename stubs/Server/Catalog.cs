@@ -134,10 +134,26 @@ namespace Server {
 		}
 
 		// The sources the caller played last (a track stands for its album).
-		static (int, string) GetKeepListening ()
+		static IEnumerable<JsonObject> KeepListening ()
 		{
 			var played = List (me, "history").Select (Find).Where (o => o != null).Reverse ().Select (o => Type (o) == "t" ? AlbumOf (o) : o);
-			return Ok (Page (played.Where (o => o != null).DistinctBy (Key)));
+			return played.Where (o => o != null).DistinctBy (Key);
+		}
+
+		static (int, string) GetKeepListening ()
+		{
+			return Ok (Page (KeepListening ()));
+		}
+
+		// The feed's first card, from what the caller picked to start with (artistSeeds) and played last.
+		static (int, string) GetInitialMusicFeed ()
+		{
+			var sources = KeysParam ("artistSeeds").Select (Find).Where (o => o != null).Concat (KeepListening ()).DistinctBy (Key).ToList ();
+			var cards = new JsonArray ();
+			if (sources.Count > 0)
+				cards.Add (new JsonObject { ["cardType"] = "keep_listening", ["template"] = "carousel_large", ["name"] = "Keep listening",
+					["sources"] = Array (sources.Select (o => (JsonNode) Nested (o, 0))) });
+			return Ok (new JsonObject { ["items"] = cards });
 		}
 
 		// Rows of recommendations from what the caller played and likes: albums by artists related to

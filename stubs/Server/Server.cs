@@ -260,8 +260,7 @@ namespace Server {
 			case "getKeepListening": return GetKeepListening ();
 			case "getRecommendations": return GetRecommendations ();
 			case "getMusicFeed": return GetMusicFeed ();
-			// The data holds no cards of the first start; the app asks getMusicFeed from its first card next.
-			case "getInitialMusicFeed": return Ok (new JsonObject { ["items"] = new JsonArray () });
+			case "getInitialMusicFeed": return GetInitialMusicFeed ();
 			case "getTopics": return Ok (Page (Objects ("tpc")));
 			case "getPlaylistsContainingAlbum": return GetPlaylistsContainingAlbum ();
 			// The artists' stations: the app starts the one picked.

@@ -75,11 +75,14 @@ namespace Server {
 			return Ok (Page (Sorted (List (User (), "following").Select (Find))));
 		}
 
-		// People the caller doesn't follow yet, the most followed first.
+		// People the caller doesn't follow yet: first those they are joined to (who follow them, who are on
+		// Facebook or Twitter when the caller has connected it), then the most followed.
 		static (int, string) GetFollowSuggestions ()
 		{
 			var following = List (me, "following");
-			return Ok (Page (Objects ("s").Where (u => Key (u) != Key (me) && !following.Contains (Key (u))).OrderByDescending (u => Followers (u).Count ())));
+			int Joined (JsonObject u) => (List (u, "following").Contains (Key (me)) ? 1 : 0)
+				+ ((bool?) me ["hasFacebook"] == true && u ["facebookId"] != null ? 1 : 0) + ((bool?) me ["hasTwitter"] == true && (bool?) u ["hasTwitter"] == true ? 1 : 0);
+			return Ok (Page (Objects ("s").Where (u => Key (u) != Key (me) && !following.Contains (Key (u))).OrderByDescending (Joined).ThenByDescending (u => Followers (u).Count ())));
 		}
 
 		// The caller's followers (with "mutual", those they follow back) whose name holds the query.

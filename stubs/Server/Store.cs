@@ -123,6 +123,7 @@ namespace Server {
 				result ["followingCount"] = following.Count;
 				result ["followerCount"] = Objects ("s").Count (u => List (u, "following").Contains (key));
 				result ["playlistCount"] = Objects ("p").Count (p => (string) p ["ownerKey"] == key);
+				result ["trackCount"] = Favorites (stored, new [] { "tracksAndAlbums" }).SelectMany (TracksOf).Select (Key).Distinct ().Count ();
 				result ["followsYou"] = me != null && following.Contains (Key (me));
 				result ["followingState"] = followed ? "approved" : null;
 				result ["canUnfollow"] = followed;

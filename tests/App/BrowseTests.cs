@@ -119,6 +119,8 @@ namespace Selbevio.Tests
 			device.WaitFor ("\"Carol's Picks\"");
 			Assert.Contains ("\"The Quiet Hours Radio\"", device.Screen ());
 			Assert.Contains ("#header_title \"Stations for you\"", device.Screen ());
+			// The first card (getInitialMusicFeed) is what ann played last, by her own station.
+			Assert.Contains ("#button_youfm \"Ann FM\"", device.Screen ());
 			if (device.Screen ().Contains ("\ndrawer\n"))
 				device.Send ("back");
 			device.Send ("tap artwork_image");

@@ -34,6 +34,7 @@ namespace Selbevio.Tests
 			Assert.Contains ("\"Bob follows you\"", profile);
 			Assert.Contains ("#user_header_station_text \"Bob's Radio\"", profile);
 			Assert.Contains ("#user_header_playlists_text \"1\"", profile);
+			Assert.Contains ("#user_header_songs_text \"2\"", profile);
 
 			device.Send ("tap user_header_following_text");
 			device.WaitFor ("ActionBar \"Bob Ray Follows\"");
@@ -122,15 +123,28 @@ namespace Selbevio.Tests
 			Assert.Contains ("\"Ambient Radio\"", history);
 		}
 
+		/// <summary>Once ann connects Twitter (its sign-in page on the server stand-in), Ivy, who is
+		/// on Twitter, is suggested first; she is followed from the list.</summary>
 		[Fact]
 		public void ASuggestedPersonIsFollowedFromFindPeople ()
 		{
 			device.Send ("wait 1");
 			device.Send ("drawer");
 			device.Send ("tap Find People");
-			device.WaitFor ("\"Dave Okoro\"");
-			device.Send ("tap list_item_action_button");
+			device.WaitFor ("\"Ivy Cole\"");
+			device.Send ("tap twitter_connect");
+			device.WaitFor ("Authorize app to use your account?");
+			device.Send ("tap Authorize app");
 			var until = System.DateTime.UtcNow.AddSeconds (30);
+			for (;; System.Threading.Thread.Sleep (200)) {
+				var people = device.Screen ();
+				if (people.IndexOf ("\"Ivy Cole\"") < people.IndexOf ("\"Dave Okoro\""))
+					break;
+				Assert.True (System.DateTime.UtcNow < until, "Ivy is not suggested first:\n" + people);
+			}
+			Assert.Contains ("connectTwitter -> 200", device.ServerLog);
+			device.Send ("tap list_item_action_button");
+			until = System.DateTime.UtcNow.AddSeconds (30);
 			while (!device.ServerLog.Contains ("addFriend -> 200")) {
 				Assert.True (System.DateTime.UtcNow < until, "no addFriend; the device's log:\n" + device.DeviceLog);
 				System.Threading.Thread.Sleep (100);
