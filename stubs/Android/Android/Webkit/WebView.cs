@@ -1,7 +1,7 @@
 // Stand-in of the Android platform: android.webkit.WebView. There is no browser engine here: the
 // view keeps its client and settings and what it is asked to load; an http(s) address it fetches
-// off the main thread and keeps as its page, its client hearing the page start, the request and the
-// page finish as on a device. It draws nothing and runs no script.
+// off the main thread and keeps as its page, its client hearing the load start, the request and the
+// load finish, as on a device. It draws nothing and runs no script.
 using System.Threading.Tasks;
 using Android.Content;
 using Android.Runtime;
@@ -48,21 +48,24 @@ namespace Android.Webkit {
 
 		static readonly System.Net.Http.HttpClient http = new System.Net.Http.HttpClient ();
 
+		// The client hears the load start, and finish once the page is fetched (an http(s) address, off the
+		// main thread; any other loads blank), as a device's does.
 		public virtual void LoadUrl (string url)
 		{
 			Url = url;
 			Data = null;
+			Post (() => {
+				if (Client != null && Url == url)
+					Client.OnPageStarted (this, url, null);
+			});
 			var client = Client;
-			if (client != null)
-				client.OnPageStarted (this, url, null);
-			if (!url.StartsWith ("http://") && !url.StartsWith ("https://"))
-				return;
 			Task.Run (() => {
-				string page;
+				string page = null;
 				try {
 					if (client != null)
 						client.ShouldInterceptRequest (this, url);
-					page = http.GetStringAsync (url).Result;
+					if (url.StartsWith ("http://") || url.StartsWith ("https://"))
+						page = http.GetStringAsync (url).Result;
 				} catch (System.Exception e) {
 					page = "<html><body>Webpage not available: " + System.Net.WebUtility.HtmlEncode (e.GetBaseException ().Message) + "</body></html>";
 				}
@@ -71,8 +74,8 @@ namespace Android.Webkit {
 					if (Url != url || Data != null)
 						return;
 					Data = page;
-					if (client != null)
-						client.OnPageFinished (this, url);
+					if (Client != null)
+						Client.OnPageFinished (this, url);
 				});
 			});
 		}
