@@ -159,8 +159,9 @@ namespace Server {
 			var users = KeysParam ("users");
 			if (users.Any (k => Type (Find (k)) != "s") || (services.Contains ("selbevio") && users.Count == 0))
 				return NotFound ("users");
-			foreach (var user in users.Where (u => services.Contains ("selbevio")))
-				Notify (user, 2, new JsonObject { ["item"] = "@" + Key (item), ["message"] = Param ("message") });
+			if (services.Contains ("selbevio"))
+				foreach (var user in users)
+					Notify (user, 2, new JsonObject { ["item"] = "@" + Key (item), ["message"] = Param ("message") });
 			return Ok (JsonValue.Create (true));
 		}
 
