@@ -77,6 +77,27 @@ namespace Selbevio.Tests
 			}
 		}
 
+		/// <summary>Twitter's connect path (its sign-in page on the server stand-in, back to the app's
+		/// callback, then the link on the server), then the album posted there.</summary>
+		[Fact]
+		public void AnAlbumIsPostedToTwitterOnceItIsConnected ()
+		{
+			app.OpenAlbum ();
+			device.Send ("tap share_button");
+			device.WaitFor ("ActionBar \"Share this Album\"");
+			device.Send ("tap Twitter");
+			device.Send ("tap share_twitter_connect");
+			device.WaitFor ("Authorize app to use your account?");
+			device.Send ("tap Authorize app");
+			device.WaitFor ("#share_twitter_post");
+			Assert.Contains ("connectTwitter -> 200", device.ServerLog);
+
+			int shared = device.ServerLog.Split ("shareItem -> 200").Length;
+			device.Send ("tap share_twitter_post");
+			device.WaitFor ("Shared album");
+			Assert.True (device.ServerLog.Split ("shareItem -> 200").Length > shared);
+		}
+
 		/// <summary>A page of the drawer opened from a thread pops the comments page under it on the way; the app goes on.</summary>
 		[Fact]
 		public void LeavingAThreadForAPageOfTheDrawerKeepsTheAppRunning ()
@@ -122,12 +143,19 @@ namespace Selbevio.Tests
 
 			device.Send ("tap Bob Ray");
 			device.WaitFor ("#share_selbevio_post");
+			device.Send ("type share_selbevio_message Try the last track");
 			device.Send ("tap share_selbevio_post");
-			device.WaitFor ("Carol Diaz");
-			Assert.True (device.DeviceLog.Split ("api/1/shareItem").Length > shared);
+			device.WaitFor ("Shared album");
+			// Bob has it among his notifications on the server.
+			using (var http = new System.Net.Http.HttpClient ()) {
+				var address = "http://" + device.ServerAddress;
+				var token = System.Text.Json.Nodes.JsonNode.Parse (PlaylistTests.Post (http, address + "/oauth2/token", null, "grant_type", "password", "username", "bob@example.org", "password", "bob-secret")) ["access_token"].ToString ();
+				Assert.Matches ("\\{\"item\":\\{\"key\":\"a1\".*\"message\":\"Try the last track\"", PlaylistTests.Post (http, address + "/api/1/getNotifications", token));
+			}
 
 			device.Send ("tap Link");
 			Assert.Contains ("/x/a1", device.WaitFor ("#share_link_text"));
 		}
+
 	}
 }

@@ -1,6 +1,8 @@
 // Stand-in of the Android platform: android.webkit.WebView. There is no browser engine here: the
-// view keeps what it is asked to load and its client and settings, but loads and shows nothing;
-// its client hears an address's load start and finish.
+// view keeps its client and settings and what it is asked to load; an http(s) address it fetches
+// off the main thread and keeps as its page, its client hearing the load start, the request and the
+// load finish, as on a device. It draws nothing and runs no script.
+using System.Threading.Tasks;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
@@ -44,16 +46,37 @@ namespace Android.Webkit {
 			Client = client;
 		}
 
-		// The load ends at once, blank, and the client hears it start and finish, as a device's does.
+		static readonly System.Net.Http.HttpClient http = new System.Net.Http.HttpClient ();
+
+		// The client hears the load start, and finish once the page is fetched (an http(s) address, off the
+		// main thread; any other loads blank), as a device's does.
 		public virtual void LoadUrl (string url)
 		{
 			Url = url;
 			Data = null;
 			Post (() => {
-				if (Client != null && Url == url) {
+				if (Client != null && Url == url)
 					Client.OnPageStarted (this, url, null);
-					Client.OnPageFinished (this, url);
+			});
+			var client = Client;
+			Task.Run (() => {
+				string page = null;
+				try {
+					if (client != null)
+						client.ShouldInterceptRequest (this, url);
+					if (url.StartsWith ("http://") || url.StartsWith ("https://"))
+						page = http.GetStringAsync (url).Result;
+				} catch (System.Exception e) {
+					page = "<html><body>Webpage not available: " + System.Net.WebUtility.HtmlEncode (e.GetBaseException ().Message) + "</body></html>";
 				}
+				Post (() => {
+					// A later load replaces this one.
+					if (Url != url || Data != null)
+						return;
+					Data = page;
+					if (Client != null)
+						Client.OnPageFinished (this, url);
+				});
 			});
 		}
 
