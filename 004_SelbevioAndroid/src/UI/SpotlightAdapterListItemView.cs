@@ -79,7 +79,6 @@ namespace Selbevio.Android.UI
                                                
         public override void SetItem(SpotlightListItem item)
         {
-			base.SetItem (item);
 			// The adapter is built once; later items only replace its list, so the same adapter
 			// and list view are reused when this row is recycled.
 			displayed_item = item;

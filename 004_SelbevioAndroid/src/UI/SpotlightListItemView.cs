@@ -41,6 +41,15 @@ namespace Selbevio.Android.UI
 
         public virtual void SetItem (SpotlightListItem item)
         {
+            SetHeader (item);
+        }
+
+        /// <summary>
+        /// Shows the item in the header. The adapter calls it before SetItem, since some cards
+        /// override SetItem without calling this class's.
+        /// </summary>
+        public void SetHeader (SpotlightListItem item)
+        {
             list_item = item;
             header_title.Text = item.Title;
             header_subtitle.Text = item.PrimaryText;

@@ -172,6 +172,7 @@ namespace Selbevio.Android.UI.Adapters {
 
 		protected override void PopulateView (SpotlightListItem model, SpotlightListItemView view)
 		{
+			view.SetHeader (model);
 			view.SetItem (model);
 
 			// A story counts as seen the first time its card is shown.
