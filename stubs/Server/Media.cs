@@ -3,6 +3,7 @@
 //   /audio/KEY.mp3          a track's (or ad's) MP3 from audio/ (a track with no file of its own gets one by its
 //                           place among the tracks); ?enc=1 gives it encrypted with the track's playback key, as
 //                           an offline download is stored. GET and HEAD, with byte ranges (206, Content-Range).
+//                           A track's tone is repeated to last the track's duration.
 //   /images/..., /_is/...   a placeholder PNG, whatever the path.
 //   /live/MOUNT             a live radio stream (streamDetails.mountPointId or callSign): MP3 sent at its bitrate,
 //                           cycling through the stream's tracks (its trackKeys, else every streamable track) on a
@@ -51,7 +52,7 @@ namespace Server {
 				Reply (context, status, type, Encoding.UTF8.GetBytes (body));
 			} else if (path.StartsWith ("/audio/") && path.EndsWith (".mp3")) {
 				var key = Uri.UnescapeDataString (path.Substring (7, path.Length - 11));
-				var audio = Audio (key);
+				var audio = Lasting (Audio (key), Find (key));
 				// "audioDelay" in the data: milliseconds each audio answer waits first, as on a slow network.
 				Thread.Sleep ((int?) data ["audioDelay"] ?? 0);
 				if (audio == null)
@@ -137,6 +138,25 @@ namespace Server {
 				return null;
 			var files = Directory.GetFiles (Path.Combine (AppContext.BaseDirectory, "audio"), "t*.mp3").OrderBy (f => f, StringComparer.Ordinal).ToArray ();
 			return File.ReadAllBytes (files [index % files.Length]);
+		}
+
+		// A track's audio lasts as long as the track says: its tone's MPEG-1 layer III frames (1152 samples
+		// each) are repeated up to the track's duration, the tone whole each time (its first frame owes
+		// nothing to the frames before it).
+		static byte [] Lasting (byte [] tone, JsonObject track)
+		{
+			var seconds = (double?) track? ["duration"];
+			if (tone == null || seconds == null || Type (track) != "t")
+				return tone;
+			int rate = new [] { 44100, 48000, 32000 } [tone [2] >> 2 & 3];
+			var kbps = new [] { 0, 32, 40, 48, 56, 64, 80, 96, 112, 128, 160, 192, 224, 256, 320 };
+			var frames = new List<(int start, int length)> ();
+			for (int i = 0; i + 4 <= tone.Length; i += frames [^1].length)
+				frames.Add ((i, 144000 * kbps [tone [i + 2] >> 4] / rate + (tone [i + 2] >> 1 & 1)));
+			var audio = new MemoryStream ();
+			for (int k = 0; k < Math.Ceiling (seconds.Value * rate / 1152); k++)
+				audio.Write (tone, frames [k % frames.Count].start, frames [k % frames.Count].length);
+			return audio.ToArray ();
 		}
 
 		static JsonObject LiveStream (string mount)
