@@ -112,7 +112,7 @@ namespace Syroza.Selbevio.Net.Secret
             get { return TotalLength == BytesBuffered && TotalLength > 0; }
         }
 
-        public bool IsFullyConsumed {
+        public override bool IsFullyConsumed {
             get { return TotalLength == Position && TotalLength > 0; }
         }
 
