@@ -142,7 +142,8 @@ namespace Server {
 
 		// A track's audio lasts as long as the track says: its tone's MPEG-1 layer III frames (1152 samples
 		// each) are repeated up to the track's duration, the tone whole each time (its first frame owes
-		// nothing to the frames before it).
+		// nothing to the frames before it), and half a second more: the data gives a track's length in
+		// whole seconds, its audio runs into the next (the app ends a track at its duration, after a seek too).
 		static byte [] Lasting (byte [] tone, JsonObject track)
 		{
 			var seconds = (double?) track? ["duration"];
@@ -154,7 +155,7 @@ namespace Server {
 			for (int i = 0; i + 4 <= tone.Length; i += frames [^1].length)
 				frames.Add ((i, 144000 * kbps [tone [i + 2] >> 4] / rate + (tone [i + 2] >> 1 & 1)));
 			var audio = new MemoryStream ();
-			for (int k = 0; k < Math.Ceiling (seconds.Value * rate / 1152); k++)
+			for (int k = 0; k < Math.Ceiling ((seconds.Value + 0.5) * rate / 1152); k++)
 				audio.Write (tone, frames [k % frames.Count].start, frames [k % frames.Count].length);
 			return audio.ToArray ();
 		}

@@ -183,6 +183,12 @@ namespace Android.Media {
 				if (output_format == null)
 					output_format = MediaFormat.CreateAudioFormat ("audio/raw", frame.SampleRate, 2);
 				bool mono = frame.ChannelMode == NLayer.MpegChannelMode.Mono;
+				// A frame whose bit reservoir went with a flush (the first ones after a seek) decodes
+				// to nothing in NLayer; a device's decoder gives it as silence, so it keeps its time.
+				if (count == 0) {
+					count = frame.SampleCount * (mono ? 1 : 2);
+					System.Array.Clear (samples, 0, count);
+				}
 				for (int i = 0; i < count; i++) {
 					short value = (short) System.Math.Max (short.MinValue, System.Math.Min (short.MaxValue, samples [i] * 32767f));
 					for (int copies = mono ? 2 : 1; copies > 0; copies--) {
