@@ -7,7 +7,7 @@ namespace Hyena.Collections
 	/// A byte ring buffer between one producer and one consumer thread. Bytes already read stay
 	/// restorable (RestoreBytes steps back into them) until new writes overwrite them. With
 	/// Blocking set, Read waits for data and Write waits for room; disposing wakes both, which then
-	/// throw ObjectDisposedException ("RingBuffer").
+	/// throw ObjectDisposedException ("RingBuffer"). A Clear drops what a waiting Write has left.
 	/// </summary>
 	public class BlockingRingBuffer : IDisposable
 	{
@@ -18,6 +18,7 @@ namespace Hyena.Collections
 		long written;
 		long read;
 		long restore_floor;
+		long clears;
 		bool disposed;
 
 		public BlockingRingBuffer (int size)
@@ -47,14 +48,15 @@ namespace Hyena.Collections
 		}
 
 		/// <summary>
-		/// Returns the number of bytes written: all of them when blocking, otherwise as many as
-		/// there was room for.
+		/// Returns the number of bytes written: all of them when blocking (unless a Clear came
+		/// meanwhile: the rest belonged before it), otherwise as many as there was room for.
 		/// </summary>
 		public int Write (byte [] data, int offset, int count)
 		{
 			int total = 0;
 			lock (monitor) {
-				while (total < count) {
+				long cleared = clears;
+				while (total < count && clears == cleared) {
 					CheckDisposed ();
 					int room = (int)(buffer.Length - (written - read));
 					if (room == 0) {
@@ -136,6 +138,7 @@ namespace Hyena.Collections
 		{
 			lock (monitor) {
 				read = restore_floor = written;
+				clears++;
 				Monitor.PulseAll (monitor);
 			}
 		}
