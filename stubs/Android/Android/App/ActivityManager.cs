@@ -27,7 +27,9 @@ namespace Android.App {
 		public virtual void GetMemoryInfo (MemoryInfo outInfo)
 		{
 			GCMemoryInfo info = GC.GetGCMemoryInfo ();
-			outInfo.AvailMem = info.TotalAvailableMemoryBytes - info.MemoryLoadBytes;
+			// The memory the device has (the GC's limit, the heap hard limit here) less the heap in use; the
+			// memory load is the host's, which can exceed that limit.
+			outInfo.AvailMem = info.TotalAvailableMemoryBytes - info.HeapSizeBytes;
 			outInfo.Threshold = info.TotalAvailableMemoryBytes - info.HighMemoryLoadThresholdBytes;
 			outInfo.LowMemory = outInfo.AvailMem <= outInfo.Threshold;
 		}
