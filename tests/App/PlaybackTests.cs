@@ -192,6 +192,51 @@ namespace Selbevio.Tests
 			}
 		}
 
+		/// <summary>Gives tracks of the data a new duration on the session's server; their audio follows it.</summary>
+		internal static void SetDuration (DeviceSession device, int seconds, params string [] keys)
+		{
+			var data = System.Text.Json.Nodes.JsonNode.Parse (File.ReadAllText (Path.Combine (DeviceSession.Root, "stubs", "Server", "data.json")));
+			foreach (var o in data ["objects"].AsArray ()) {
+				if (Array.IndexOf (keys, (string) o ["key"]) >= 0)
+					o ["duration"] = seconds;
+			}
+			SubscriptionTests.SetServerData (device, "objects", data ["objects"].ToJsonString ());
+		}
+
+		/// <summary>
+		/// Morning and Evening, made 4 s long, end by themselves: Night Ferry follows with no silence
+		/// between (the player has the end of each stream at once, not after its 5 s wait).
+		/// </summary>
+		[Fact]
+		public void TracksEndByThemselvesIntoTheNextAtOnce ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				SetDuration (device, 4, "t1", "t2");
+				PlayFromAlbum (device, "Low Light", "Morning");
+				WaitForSound (device, 10000);
+				var started = DateTime.UtcNow;
+				device.WaitFor ("#footer_track_name \"Night Ferry\"", 30);
+				WaitForSound (device, SoundSamples (device) + 10000);
+				Assert.InRange ((DateTime.UtcNow - started).TotalSeconds, 7, 12);
+				Assert.DoesNotContain ("Timed out while waiting for audio processing", device.DeviceLog);
+				Assert.DoesNotContain ("Bad application process", device.DeviceLog);
+			}
+		}
+
+		/// <summary>A track ends by itself after a seek too: Morning, made 5 s long, dragged to 0:04.5.</summary>
+		[Fact]
+		public void ASeekedTrackEndsIntoTheNext ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				SetDuration (device, 5, "t1");
+				PlayFromAlbum (device, "Low Light", "Morning");
+				WaitForSound (device, 10000);
+				device.Send ("type footer_player_seekbar 90");
+				device.WaitFor ("#footer_track_name \"Evening\"", 15);
+				WaitForSound (device, SoundSamples (device) + 10000);
+			}
+		}
+
 		[Fact]
 		public void DraggingTheSeekBarSeeksInThePlayer ()
 		{
