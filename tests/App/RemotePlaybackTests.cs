@@ -74,6 +74,34 @@ namespace Selbevio.Tests
 		}
 
 		/// <summary>
+		/// A live station is paused from the account's other device: its stream stops (the player
+		/// process's live player hears the backend's stop on the bus).
+		/// </summary>
+		[Fact]
+		public void AnotherDevicePausesALiveStation ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("Low Light", 60);
+				device.Send ("drawer");
+				device.Send ("tap Favorites");
+				device.Send ("back");
+				device.Send ("tap Harbour FM");
+				device.WaitFor ("\"Live Station\"");
+				device.Send ("tap play_button");
+				PlaybackTests.WaitForSound (device, 10000, "speaker-mediaplayer.wav");
+				using (var second = new DeviceSession (email: "ann@example.org", password: "ann-secret", otherServer: device.ServerAddress)) {
+					second.WaitFor ("#footer_playing_elsewhere \"Selbevio is playing elsewhere\"", 60);
+					second.Send ("tap footer_button_play");
+					var until = DateTime.UtcNow.AddSeconds (30);
+					for (int heard = -1; heard != PlaybackTests.SoundSamples (device, "speaker-mediaplayer.wav"); Thread.Sleep (1000)) {
+						Assert.True (DateTime.UtcNow < until, "the live station played on");
+						heard = PlaybackTests.SoundSamples (device, "speaker-mediaplayer.wav");
+					}
+				}
+			}
+		}
+
+		/// <summary>
 		/// Another app's player-control broadcast skips and pauses; the player tells other apps of
 		/// each new track and state (metachanged, playstatechanged).
 		/// </summary>

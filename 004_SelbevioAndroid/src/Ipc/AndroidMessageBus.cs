@@ -14,7 +14,8 @@ namespace Selbevio.Android.Ipc
     /// Carries the IPC messages between the UI process and the player service through Messengers:
     /// the UI binds PlayerService (ConnectionManager) and gets the service's InboundMessenger; the
     /// service, listening to connections, answers to the ReplyTo of the messages it gets.
-    /// Messages sent while not connected wait until the connection is made.
+    /// Messages sent while not connected wait until the connection is made; in the service's
+    /// process its own handlers get them as well.
     /// </summary>
     public class AndroidMessageBus : IMessageBus
     {
@@ -51,6 +52,13 @@ namespace Selbevio.Android.Ipc
 
         public void Send (params IpcMessage [] messages)
         {
+            // In the player service's process (the side that listens to connections) its own
+            // handlers get what it sends too, on the main thread and at once from it, as on the
+            // in-process bus: the live player there obeys the player backend's commands.
+            if (ListenToConnections && messages.Length > 0) {
+                ThreadAssist.ProxyToMain (() => Deliver (Write (messages)));
+            }
+
             Messenger messenger;
             lock (pending_messages) {
                 pending_messages.AddRange (messages);
@@ -136,6 +144,11 @@ namespace Selbevio.Android.Ipc
                 return;
             }
 
+            Deliver (data);
+        }
+
+        private void Deliver (byte [] data)
+        {
             try {
                 var handler = MessagesAvailable;
                 if (handler != null) {
