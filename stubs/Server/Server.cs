@@ -242,7 +242,9 @@ namespace Server {
 					var queue = JsonNode.Parse (form ["queue"] ?? "[]");
 					player_state ["version"] = ((int?) state ["playerState"]?["version"] ?? 0) + 1;
 					state ["playerState"] = player_state;
-					state ["queue"] = new JsonObject { ["version"] = ((int?) state ["queue"]?["version"] ?? 0) + 1, ["data"] = queue is JsonArray ? queue : queue ["data"]?.DeepClone () };
+					// The app sends its queue only when it changed: without one the saved queue stays.
+					if (form ["queue"] != null || state ["queue"] == null)
+						state ["queue"] = new JsonObject { ["version"] = ((int?) state ["queue"]?["version"] ?? 0) + 1, ["data"] = queue is JsonArray ? queue : queue ["data"]?.DeepClone () };
 					return Ok (new JsonObject { ["playerStateVersion"] = player_state ["version"].DeepClone (), ["queueVersion"] = state ["queue"]["version"].DeepClone () });
 				}
 			case "get": return Get ();
