@@ -10,7 +10,8 @@
 //                           clock that started with the server; with "Icy-MetaData: 1" every icy-metaint bytes
 //                           carry StreamTitle='Artist - Title';
 //   /live/MOUNT/cue         the track now on air, as the live SDK's track cue point (cue_type, cue_title, ...).
-//   /ads/KEY/...            an ad's impression and click addresses: recorded.
+//   /ads/KEY/...            an ad's impression and click addresses: recorded; an impression lowers its listener's
+//                           adDebt by one.
 //   /debug/events[?user=K]  test hook: what the app reported (publishEvents, uploadEvents, ad pings), as JSON.
 // And the API methods getAdInfo (ads of media.json; none for a subscriber), getLiveRadioStreamHistory,
 // matchTrack and startLiveSession.
@@ -73,6 +74,12 @@ namespace Server {
 					new Thread (() => Live (context, stream)) { IsBackground = true }.Start ();
 			} else if (path.StartsWith ("/ads/")) {
 				Record (null, "adPing", JsonValue.Create (path));
+				// A heard ad (its impression, which names its listener) pays one off the listener's ad debt.
+				lock (data) {
+					var listener = Users ().FirstOrDefault (u => (string) u ["key"] == context.Request.QueryString ["user"]);
+					if (path.EndsWith ("/impression") && (int?) listener? ["adDebt"] > 0)
+						listener ["adDebt"] = (int) listener ["adDebt"] - 1;
+				}
 				Reply (context, 200, "text/plain", new byte [0]);
 			} else if (path == "/debug/events") {
 				var user = context.Request.QueryString ["user"];
@@ -321,7 +328,7 @@ namespace Server {
 				var ad = node.DeepClone ().AsObject ();
 				var key = (string) ad ["key"];
 				ad ["surl"] = BaseUrl + "/audio/" + key + ".mp3";
-				ad ["impressionUrls"] = new JsonArray (BaseUrl + "/ads/" + key + "/impression");
+				ad ["impressionUrls"] = new JsonArray (BaseUrl + "/ads/" + key + "/impression?user=" + (string) user ["key"]);
 				ad ["image"] = new JsonObject {
 					["url"] = BaseUrl + "/images/ads/" + key + ".png?i=1",
 					["width"] = 300,

@@ -38,6 +38,32 @@ namespace Selbevio.Tests
 		}
 
 		/// <summary>
+		/// An account over its ad debt (bob owing 5 ads, 3 allowed) hears ads before its station:
+		/// each ad's impression pays one off, and then the station streams.
+		/// </summary>
+		[Fact]
+		public void AdsHeardPayOffAnAdDebtAndTheStationPlays ()
+		{
+			using (var device = new DeviceSession ()) {
+				var data = System.Text.Json.Nodes.JsonNode.Parse (File.ReadAllText (Path.Combine (DeviceSession.Root, "stubs", "Server", "data.json")));
+				foreach (var user in data ["users"].AsArray ()) {
+					if ((string) user ["key"] == "s2")
+						user ["adDebt"] = 5;
+				}
+				SubscriptionTests.SetServerData (device, "users", data ["users"].ToJsonString ());
+				device.WaitFor ("#signin_button");
+				device.Send ("type signin_email_input bob@example.org");
+				device.Send ("type password_input bob-secret");
+				device.Send ("tap signin_button");
+				device.WaitFor ("\"People you follow\"", 60);
+				StationTests.OpenStation (device, "Ambient Radio");
+				device.Send ("tap play_button");
+				SubscriptionTests.WaitForServer (device, "getPlaybackInfo -> 200", 1, 60);
+				Assert.Equal (2, SubscriptionTests.Count (device.ServerLog, "getPlaybackInfo -> 484"));
+			}
+		}
+
+		/// <summary>
 		/// A free-radio listener's skips run out (six an hour, as the server counts the skips the app
 		/// reports): the player then offers the upgrade instead of skipping. Ads come every few
 		/// tracks, not after each skip.
