@@ -4,7 +4,7 @@ namespace Selbevio.Tests
 {
 	/// <summary>
 	/// An album's comments: the list, a thread with its replies, writing one (not while empty);
-	/// sharing the album with the people who follow the signed-in user.
+	/// sharing the album with the people who follow the signed-in user, and a live station by its link.
 	/// </summary>
 	public class CommentsAndSharingTests : IClassFixture<AnnsDevice>
 	{
@@ -128,6 +128,22 @@ namespace Selbevio.Tests
 
 			device.Send ("tap Link");
 			Assert.Contains ("/x/a1", device.WaitFor ("#share_link_text"));
+		}
+
+		/// <summary>A live station (a favourite) is shared by its short address, which it has.</summary>
+		[Fact]
+		public void ALiveStationIsSharedByItsLink ()
+		{
+			device.Send ("drawer");
+			device.Send ("tap Favorites");
+			if (device.Screen ().Contains ("\ndrawer\n"))
+				device.Send ("back");
+			device.Send ("tap Harbour FM");
+			device.WaitFor ("\"Live Station\"");
+			device.Send ("tap share_button");
+			device.WaitFor ("ActionBar \"Share this Live Station\"");
+			device.Send ("tap Link");
+			Assert.Contains ("/x/lrs1", device.WaitFor ("#share_link_text"));
 		}
 	}
 }
