@@ -3,13 +3,15 @@
 //   /audio/KEY.mp3          a track's (or ad's) MP3 from audio/ (a track with no file of its own gets one by its
 //                           place among the tracks); ?enc=1 gives it encrypted with the track's playback key, as
 //                           an offline download is stored. GET and HEAD, with byte ranges (206, Content-Range).
+//                           A track's tone is repeated to last the track's duration.
 //   /images/..., /_is/...   a placeholder PNG, whatever the path.
 //   /live/MOUNT             a live radio stream (streamDetails.mountPointId or callSign): MP3 sent at its bitrate,
 //                           cycling through the stream's tracks (its trackKeys, else every streamable track) on a
 //                           clock that started with the server; with "Icy-MetaData: 1" every icy-metaint bytes
 //                           carry StreamTitle='Artist - Title';
 //   /live/MOUNT/cue         the track now on air, as the live SDK's track cue point (cue_type, cue_title, ...).
-//   /ads/KEY/...            an ad's impression and click addresses: recorded.
+//   /ads/KEY/...            an ad's impression and click addresses: recorded; an impression lowers its listener's
+//                           adDebt by one.
 //   /tickets/...            the ticket page of the live event whose purchaseUrl it is (its name, venue, date).
 //   /debug/events[?user=K]  test hook: what the app reported (publishEvents, uploadEvents, ad pings), as JSON.
 // And the API methods getAdInfo (ads of media.json; none for a subscriber), getLiveRadioStreamHistory,
@@ -54,7 +56,7 @@ namespace Server {
 				Reply (context, status, type, Encoding.UTF8.GetBytes (body));
 			} else if (path.StartsWith ("/audio/") && path.EndsWith (".mp3")) {
 				var key = Uri.UnescapeDataString (path.Substring (7, path.Length - 11));
-				var audio = Audio (key);
+				var audio = Lasting (Audio (key), Find (key));
 				// "audioDelay" in the data: milliseconds each audio answer waits first, as on a slow network.
 				Thread.Sleep ((int?) data ["audioDelay"] ?? 0);
 				if (audio == null)
@@ -75,6 +77,12 @@ namespace Server {
 					new Thread (() => Live (context, stream)) { IsBackground = true }.Start ();
 			} else if (path.StartsWith ("/ads/")) {
 				Record (null, "adPing", JsonValue.Create (path));
+				// A heard ad (its impression, which names its listener) pays one off the listener's ad debt.
+				lock (data) {
+					var listener = Users ().FirstOrDefault (u => (string) u ["key"] == context.Request.QueryString ["user"]);
+					if (path.EndsWith ("/impression") && (int?) listener? ["adDebt"] > 0)
+						listener ["adDebt"] = (int) listener ["adDebt"] - 1;
+				}
 				Reply (context, 200, "text/plain", new byte [0]);
 			} else if (path.StartsWith ("/tickets/")) {
 				JsonObject show;
@@ -148,6 +156,26 @@ namespace Server {
 				return null;
 			var files = Directory.GetFiles (Path.Combine (AppContext.BaseDirectory, "audio"), "t*.mp3").OrderBy (f => f, StringComparer.Ordinal).ToArray ();
 			return File.ReadAllBytes (files [index % files.Length]);
+		}
+
+		// A track's audio lasts as long as the track says: its tone's MPEG-1 layer III frames (1152 samples
+		// each) are repeated up to the track's duration, the tone whole each time (its first frame owes
+		// nothing to the frames before it), and half a second more: the data gives a track's length in
+		// whole seconds, its audio runs into the next (the app ends a track at its duration, after a seek too).
+		static byte [] Lasting (byte [] tone, JsonObject track)
+		{
+			var seconds = (double?) track? ["duration"];
+			if (tone == null || seconds == null || Type (track) != "t")
+				return tone;
+			int rate = new [] { 44100, 48000, 32000 } [tone [2] >> 2 & 3];
+			var kbps = new [] { 0, 32, 40, 48, 56, 64, 80, 96, 112, 128, 160, 192, 224, 256, 320 };
+			var frames = new List<(int start, int length)> ();
+			for (int i = 0; i + 4 <= tone.Length; i += frames [^1].length)
+				frames.Add ((i, 144000 * kbps [tone [i + 2] >> 4] / rate + (tone [i + 2] >> 1 & 1)));
+			var audio = new MemoryStream ();
+			for (int k = 0; k < Math.Ceiling ((seconds.Value + 0.5) * rate / 1152); k++)
+				audio.Write (tone, frames [k % frames.Count].start, frames [k % frames.Count].length);
+			return audio.ToArray ();
 		}
 
 		static JsonObject LiveStream (string mount)
@@ -311,7 +339,7 @@ namespace Server {
 				var ad = node.DeepClone ().AsObject ();
 				var key = (string) ad ["key"];
 				ad ["surl"] = BaseUrl + "/audio/" + key + ".mp3";
-				ad ["impressionUrls"] = new JsonArray (BaseUrl + "/ads/" + key + "/impression");
+				ad ["impressionUrls"] = new JsonArray (BaseUrl + "/ads/" + key + "/impression?user=" + (string) user ["key"]);
 				ad ["image"] = new JsonObject {
 					["url"] = BaseUrl + "/images/ads/" + key + ".png?i=1",
 					["width"] = 300,
