@@ -124,6 +124,25 @@ namespace Selbevio.Tests
 		}
 
 		/// <summary>
+		/// A catalogue track the data lets tether offers Download to mobile, which adds it to ann's
+		/// downloads; a track without canTether does not offer it.
+		/// </summary>
+		[Fact]
+		public void CatalogueTrackOffersDownloadToMobileOnlyWhenItCanTether ()
+		{
+			var device = fixture.Device;
+			fixture.OpenAlbum ("Vale Songs", "Letter (Demo)");
+			device.Send ("long-tap Letter (Demo)");
+			Assert.DoesNotContain ("Download to mobile", device.Send ("menu"));
+			device.Send ("back");
+			device.Send ("long-tap South Coast");
+			device.Send ("menu Download to mobile");
+			device.WaitFor ("\"Added to Downloads\"");
+			Assert.Contains ("addToSynced -> 200", device.ServerLog);
+			device.Send ("tap OK");
+		}
+
+		/// <summary>
 		/// The launcher places the three player widgets and the synced-playlists widget; the play
 		/// button reaches PlayerService in the player process, and the artwork opens the app.
 		/// </summary>
