@@ -166,11 +166,14 @@ namespace Server {
 			return Ok (new JsonObject { ["keys"] = keys, ["timestamp"] = Timestamp () });
 		}
 
-		// What a download set keeps on the device: its albums, playlists and tracks, and the tracks
-		// those albums and playlists hold.
+		// What a download set keeps on the device: its albums, playlists and tracks, the tracks
+		// those albums and playlists hold, and each such track's album and artist (the app stores a
+		// downloaded track's album and artist as its parents).
 		static IEnumerable<JsonObject> OfflineObjects (JsonObject user, string name)
 		{
-			return SetObjects (user, name).SelectMany (o => new [] { o }.Concat (TracksOf (o))).GroupBy (Key).Select (g => g.First ());
+			var objects = SetObjects (user, name).SelectMany (o => new [] { o }.Concat (TracksOf (o))).ToList ();
+			var parents = objects.Where (o => Type (o) == "t").SelectMany (t => new [] { AlbumOf (t), ArtistOf (t) }).Where (o => o != null);
+			return objects.Concat (parents).GroupBy (Key).Select (g => g.First ());
 		}
 
 		// The downloads, and which of them changed since the timestamp the client sends back.

@@ -143,6 +143,32 @@ namespace Selbevio.Tests
 		}
 
 		/// <summary>
+		/// An album of an artist ann has nothing else of, downloaded on Wi-Fi, stays in the
+		/// downloads after the sync check that follows its download, and Albums &amp; Songs lists
+		/// its artist.
+		/// </summary>
+		[Fact]
+		public void NewlyDownloadedAlbumStaysAfterTheSyncCheckWithItsArtist ()
+		{
+			var device = fixture.Device;
+			device.Send ("network wifi");
+			fixture.OpenAlbum ("Static Bloom", "Broken Keys");
+			device.Send ("tap download_button");
+			WaitForLog (device, "Finished syncing a3", 60);
+			var until = DateTime.UtcNow.AddSeconds (60);
+			var log = device.DeviceLog;
+			while (!log.Substring (log.IndexOf ("Finished syncing a3")).Contains ("Should sync:") && DateTime.UtcNow < until) {
+				Thread.Sleep (200);
+				log = device.DeviceLog;
+			}
+			device.Send ("drawer");
+			device.Send ("tap Downloads");
+			device.WaitFor ("#list_item_primary_textview \"Static Bloom\"");
+			device.Send ("tap Albums & Songs");
+			device.WaitFor ("#list_item_primary_textview \"Northern Static\"");
+		}
+
+		/// <summary>
 		/// The launcher places the three player widgets and the synced-playlists widget; the play
 		/// button reaches PlayerService in the player process, and the artwork opens the app.
 		/// </summary>
