@@ -169,6 +169,24 @@ namespace Selbevio.Tests
 		}
 
 		/// <summary>
+		/// In the downloads, Albums &amp; Songs lists ann's downloaded album by its artist, and
+		/// choosing Overview again lists the album itself.
+		/// </summary>
+		[Fact]
+		public void DownloadsOverviewTabShowsTheOverviewAgain ()
+		{
+			var device = fixture.Device;
+			device.Send ("network wifi");
+			WaitForLog (device, "Finished syncing a1", 60);
+			device.Send ("drawer");
+			device.Send ("tap Downloads");
+			device.Send ("tap Albums & Songs");
+			device.WaitFor ("#list_item_primary_textview \"The Quiet Hours\"");
+			device.Send ("tap Overview");
+			device.WaitFor ("#list_item_primary_textview \"Low Light\"");
+		}
+
+		/// <summary>
 		/// The launcher places the three player widgets and the synced-playlists widget; the play
 		/// button reaches PlayerService in the player process, and the artwork opens the app.
 		/// </summary>

@@ -24,6 +24,7 @@ namespace Syroza.Selbevio.UI.Presenters
 
         readonly SyncEngine sync_engine;
         SyncState          current_sync_state;
+        ScopeAction        current_scope = Session.DownloadsScopeState;
 
         public DownloadsPresenter (IDownloadsView view, int count = 250, bool canNavigateToStationCatalog = true) : base (view, Session.CurrentUser)
         {
@@ -52,7 +53,7 @@ namespace Syroza.Selbevio.UI.Presenters
         }
 
         protected override ScopeAction CurrentScope {
-            get { return Session.DownloadsScopeState; }
+            get { return current_scope; }
         }
 
         protected override void collection_CollectionChanged (object sender, CollectionEventArgs e)
@@ -182,6 +183,7 @@ namespace Syroza.Selbevio.UI.Presenters
             // either albums-and-songs or playlists.
             if (scope != ScopeAction.Overview)
                 Session.DownloadsScopeState = scope;
+            current_scope = scope;
 
             base.view_ScopeChanged(scope);
         }
