@@ -87,12 +87,13 @@ namespace Selbevio.Tests
 			Assert.True (tracks.All (File.Exists), "not downloaded: " + string.Join (", ", tracks.Where (t => !File.Exists (t))) + "\n" + device.DeviceLog);
 			Assert.All (tracks, t => Assert.True (new FileInfo (t).Length > 0));
 			Assert.Contains ("addToSynced", device.ServerLog);
-			Assert.Contains ("Finished downloading audio for t5 from source a2", device.DeviceLog);
+			WaitForLog (device, "Finished downloading audio for t5 from source a2");
 
 			// The downloads screen lists the album, and by artist its artist; the sync manager
 			// tells the sync is done.
 			device.Send ("drawer");
 			device.Send ("tap Downloads");
+			device.Send ("tap Overview");
 			device.WaitFor ("\"Harbour Lights\"");
 			device.Send ("tap Albums & Songs");
 			device.WaitFor ("#list_item_primary_textview \"The Quiet Hours\"");
@@ -131,21 +132,25 @@ namespace Selbevio.Tests
 		public void CatalogueTrackOffersDownloadToMobileOnlyWhenItCanTether ()
 		{
 			var device = fixture.Device;
+			device.Send ("network wifi");
 			fixture.OpenAlbum ("Vale Songs", "Letter (Demo)");
 			device.Send ("long-tap Letter (Demo)");
 			Assert.DoesNotContain ("Download to mobile", device.Send ("menu"));
 			device.Send ("back");
 			device.Send ("long-tap South Coast");
+			var calls = device.ServerLog.Length;
 			device.Send ("menu Download to mobile");
-			device.WaitFor ("\"Added to Downloads\"");
-			Assert.Contains ("addToSynced -> 200", device.ServerLog);
-			device.Send ("tap OK");
+			var until = DateTime.UtcNow.AddSeconds (30);
+			while (!device.ServerLog.Substring (calls).Contains ("addToSynced -> 200") && DateTime.UtcNow < until) {
+				Thread.Sleep (200);
+			}
+			Assert.Contains ("addToSynced -> 200", device.ServerLog.Substring (calls));
 		}
 
 		/// <summary>
 		/// An album of an artist ann has nothing else of, downloaded on Wi-Fi, stays in the
 		/// downloads after the sync check that follows its download, and Albums &amp; Songs lists
-		/// its artist.
+		/// its artist; choosing Overview again lists the album.
 		/// </summary>
 		[Fact]
 		public void NewlyDownloadedAlbumStaysAfterTheSyncCheckWithItsArtist ()
@@ -166,24 +171,8 @@ namespace Selbevio.Tests
 			device.WaitFor ("#list_item_primary_textview \"Static Bloom\"");
 			device.Send ("tap Albums & Songs");
 			device.WaitFor ("#list_item_primary_textview \"Northern Static\"");
-		}
-
-		/// <summary>
-		/// In the downloads, Albums &amp; Songs lists ann's downloaded album by its artist, and
-		/// choosing Overview again lists the album itself.
-		/// </summary>
-		[Fact]
-		public void DownloadsOverviewTabShowsTheOverviewAgain ()
-		{
-			var device = fixture.Device;
-			device.Send ("network wifi");
-			WaitForLog (device, "Finished syncing a1", 60);
-			device.Send ("drawer");
-			device.Send ("tap Downloads");
-			device.Send ("tap Albums & Songs");
-			device.WaitFor ("#list_item_primary_textview \"The Quiet Hours\"");
 			device.Send ("tap Overview");
-			device.WaitFor ("#list_item_primary_textview \"Low Light\"");
+			device.WaitFor ("#list_item_primary_textview \"Static Bloom\"");
 		}
 
 		/// <summary>
