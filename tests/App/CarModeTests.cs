@@ -49,5 +49,31 @@ namespace Selbevio.Tests
 				device.WaitFor ("sign into your Selbevio account on your phone");
 			}
 		}
+
+		/// <summary>
+		/// The connection lost while the car shows Now Playing or Downloads: the car shows the
+		/// downloads headed Offline, and back online its home screen.
+		/// </summary>
+		[Fact]
+		public void CarFollowsConnectionChangesOnNowPlayingAndDownloads ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				device.WaitFor ("activity GeneralFragmentActivity");
+				device.Send (Automotive);
+				device.Send ("car connect");
+				device.WaitFor ("\"Now Playing\"");
+				device.Send ("tap Now Playing");
+				device.Send ("network none");
+				device.WaitFor ("#list_header_text \"Offline\"");
+				device.Send ("network wifi");
+				device.WaitFor ("#top_albums_button");
+
+				device.Send ("tap Collection");
+				device.Send ("tap Downloads");
+				device.WaitFor ("#list_header_text \"Downloads\"");
+				device.Send ("network none");
+				device.WaitFor ("#list_header_text \"Offline\"");
+			}
+		}
 	}
 }

@@ -1,8 +1,10 @@
 // Stand-in of the Android support library v4: android.support.v4.app.FragmentManager. It keeps the
 // added fragments and the back stack, and holds its fragments at the host's lifecycle state.
-// A committed transaction runs at once while the host is started, else when it starts.
+// A committed transaction runs on a later turn of the main looper while the host is started, else
+// when it starts; a back stack pop runs the pending ones first.
 using System;
 using System.Collections.Generic;
+using Android.OS;
 using Android.Runtime;
 using Android.Views;
 
@@ -61,6 +63,7 @@ namespace Android.Support.V4.App {
 		// entries above the last of that name, and that one too with PopBackStackInclusive.
 		public virtual void PopBackStack (string name, int flags)
 		{
+			ExecutePendingTransactions ();
 			bool inclusive = (flags & PopBackStackInclusive) != 0;
 			int index = back_stack.Count - 1;
 			if (name == null && inclusive) {
@@ -88,6 +91,7 @@ namespace Android.Support.V4.App {
 
 		internal bool PopBackStackImmediate ()
 		{
+			ExecutePendingTransactions ();
 			if (back_stack.Count == 0)
 				return false;
 			var transaction = back_stack [back_stack.Count - 1];
@@ -102,7 +106,10 @@ namespace Android.Support.V4.App {
 			int index = transaction.AddsToBackStack ? back_stack.Count + pending.FindAll (t => t.AddsToBackStack).Count : -1;
 			pending.Add (transaction);
 			if (state >= 2)
-				ExecutePendingTransactions ();
+				new Handler (Looper.MainLooper).Post (() => {
+					if (state >= 2)
+						ExecutePendingTransactions ();
+				});
 			return index;
 		}
 
