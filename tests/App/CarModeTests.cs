@@ -13,7 +13,8 @@ namespace Selbevio.Tests
 		/// <summary>
 		/// With Unlimited, connecting shows the car shell (Home, Collection, Stations, Now Playing)
 		/// and its first screen, and disconnecting brings the phone's screen back; without it, the
-		/// car shows the roadblock, and signed out, the sign-in roadblock.
+		/// car shows the roadblock, and signed out, the sign-in roadblock, after which the phone's
+		/// signed-out screen still signs in.
 		/// </summary>
 		[Fact]
 		public void CarShowsTheShellWithUnlimitedAndTheRoadblockWithout ()
@@ -47,6 +48,12 @@ namespace Selbevio.Tests
 				device.Send (Automotive);
 				device.Send ("car connect");
 				device.WaitFor ("sign into your Selbevio account on your phone");
+				device.Send ("car disconnect");
+				device.WaitFor ("#signin_button");
+				device.Send ("type signin_email_input ann@example.org");
+				device.Send ("type password_input ann-secret");
+				device.Send ("tap signin_button");
+				device.WaitFor ("activity GeneralFragmentActivity", 60);
 			}
 		}
 

@@ -235,6 +235,8 @@ namespace Android.App {
 			if (state != Created)
 				return;
 			OnDestroy ();
+			if (loader_manager != null)
+				loader_manager.Destroy ();
 			state = 0;
 			Window.DecorView.DispatchAttachedToWindow (false);
 		}

@@ -1,6 +1,6 @@
 // Stand-in of the Android platform: android.app.LoaderManager, an activity's loaders by id. A load
 // runs on a pool thread and its result reaches the callbacks on the main looper, unless the loader
-// was replaced meanwhile.
+// was replaced or its activity destroyed meanwhile.
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Android.Content;
@@ -59,6 +59,13 @@ namespace Android.App {
 				});
 			}
 			return record.Loader;
+		}
+
+		// The activity is destroyed: as on Android, its loaders' results are dropped.
+		internal void Destroy ()
+		{
+			lock (loaders)
+				loaders.Clear ();
 		}
 
 		void Deliver (int id, Record record)
