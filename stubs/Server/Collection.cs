@@ -167,13 +167,12 @@ namespace Server {
 		}
 
 		// What a download set keeps on the device: its albums, playlists and tracks, the tracks
-		// those albums and playlists hold, and each such track's album and artist (the app stores a
-		// downloaded track's album and artist as its parents).
+		// those albums and playlists hold, and the album and artist of each track in the set (the app
+		// downloads an album as its tracks and stores the album and artist as their parents).
 		static IEnumerable<JsonObject> OfflineObjects (JsonObject user, string name)
 		{
-			var objects = SetObjects (user, name).SelectMany (o => new [] { o }.Concat (TracksOf (o))).ToList ();
-			var parents = objects.Where (o => Type (o) == "t").SelectMany (t => new [] { AlbumOf (t), ArtistOf (t) }).Where (o => o != null);
-			return objects.Concat (parents).GroupBy (Key).Select (g => g.First ());
+			var parents = SetObjects (user, name).Where (o => Type (o) == "t").SelectMany (t => new [] { AlbumOf (t), ArtistOf (t) }).Where (o => o != null);
+			return SetObjects (user, name).SelectMany (o => new [] { o }.Concat (TracksOf (o))).Concat (parents).GroupBy (Key).Select (g => g.First ());
 		}
 
 		// The downloads, and which of them changed since the timestamp the client sends back.
