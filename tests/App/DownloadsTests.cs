@@ -87,12 +87,13 @@ namespace Selbevio.Tests
 			Assert.True (tracks.All (File.Exists), "not downloaded: " + string.Join (", ", tracks.Where (t => !File.Exists (t))) + "\n" + device.DeviceLog);
 			Assert.All (tracks, t => Assert.True (new FileInfo (t).Length > 0));
 			Assert.Contains ("addToSynced", device.ServerLog);
-			Assert.Contains ("Finished downloading audio for t5 from source a2", device.DeviceLog);
+			WaitForLog (device, "Finished downloading audio for t5 from source a2");
 
 			// The downloads screen lists the album, and by artist its artist; the sync manager
 			// tells the sync is done.
 			device.Send ("drawer");
 			device.Send ("tap Downloads");
+			device.Send ("tap Overview");
 			device.WaitFor ("\"Harbour Lights\"");
 			device.Send ("tap Albums & Songs");
 			device.WaitFor ("#list_item_primary_textview \"The Quiet Hours\"");
@@ -121,6 +122,57 @@ namespace Selbevio.Tests
 			} finally {
 				device.Send ("network wifi");
 			}
+		}
+
+		/// <summary>
+		/// A catalogue track the data lets tether offers Download to mobile, which adds it to ann's
+		/// downloads; a track without canTether does not offer it.
+		/// </summary>
+		[Fact]
+		public void CatalogueTrackOffersDownloadToMobileOnlyWhenItCanTether ()
+		{
+			var device = fixture.Device;
+			device.Send ("network wifi");
+			fixture.OpenAlbum ("Vale Songs", "Letter (Demo)");
+			device.Send ("long-tap Letter (Demo)");
+			Assert.DoesNotContain ("Download to mobile", device.Send ("menu"));
+			device.Send ("back");
+			device.Send ("long-tap South Coast");
+			var calls = device.ServerLog.Length;
+			device.Send ("menu Download to mobile");
+			var until = DateTime.UtcNow.AddSeconds (30);
+			while (!device.ServerLog.Substring (calls).Contains ("addToSynced -> 200") && DateTime.UtcNow < until) {
+				Thread.Sleep (200);
+			}
+			Assert.Contains ("addToSynced -> 200", device.ServerLog.Substring (calls));
+		}
+
+		/// <summary>
+		/// An album of an artist ann has nothing else of, downloaded on Wi-Fi, stays in the
+		/// downloads after the sync check that follows its download, and Albums &amp; Songs lists
+		/// its artist; choosing Overview again lists the album.
+		/// </summary>
+		[Fact]
+		public void NewlyDownloadedAlbumStaysAfterTheSyncCheckWithItsArtist ()
+		{
+			var device = fixture.Device;
+			device.Send ("network wifi");
+			fixture.OpenAlbum ("Static Bloom", "Broken Keys");
+			device.Send ("tap download_button");
+			WaitForLog (device, "Finished syncing a3", 60);
+			var until = DateTime.UtcNow.AddSeconds (60);
+			var log = device.DeviceLog;
+			while (!log.Substring (log.IndexOf ("Finished syncing a3")).Contains ("Should sync:") && DateTime.UtcNow < until) {
+				Thread.Sleep (200);
+				log = device.DeviceLog;
+			}
+			device.Send ("drawer");
+			device.Send ("tap Downloads");
+			device.WaitFor ("#list_item_primary_textview \"Static Bloom\"");
+			device.Send ("tap Albums & Songs");
+			device.WaitFor ("#list_item_primary_textview \"Northern Static\"");
+			device.Send ("tap Overview");
+			device.WaitFor ("#list_item_primary_textview \"Static Bloom\"");
 		}
 
 		/// <summary>
