@@ -16,7 +16,7 @@ namespace Selbevio.Tests
 
 				Assert.StartsWith ("activity GeneralUnauthorizedUserFragmentActivity", device.Screen ());
 				Assert.Contains ("Session is initialized.", device.DeviceLog);
-				Assert.Contains ("OnResume: MainActivity", device.DeviceLog);
+				Assert.Contains ("for activity Selbevio.Android.Activities.MainActivity", device.DeviceLog);
 			}
 		}
 

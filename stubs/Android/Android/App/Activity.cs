@@ -192,11 +192,13 @@ namespace Android.App {
 			OnNewIntent (intent);
 		}
 
+		// One that finishes in OnCreate is neither started nor resumed, only destroyed.
 		internal void PerformCreate ()
 		{
 			OnCreate (null);
 			state = Created;
-			PerformResume ();
+			if (!IsFinishing)
+				PerformResume ();
 		}
 
 		internal void PerformResume ()
