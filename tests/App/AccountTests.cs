@@ -375,6 +375,9 @@ namespace Selbevio.Tests
 					second.WaitFor ("\"People you follow\"");
 					second.WaitFor ("#footer_playing_elsewhere \"Selbevio is playing elsewhere\"", 60);
 					Assert.Contains ("#footer_track_name \"Morning\"", device.Screen ());
+					// The tap waits until the second's player process, slow to start on a busy machine,
+					// has taken the state its screen shows.
+					DownloadsTests.WaitForLog (second, "Becoming Elsewhere from IPC", 60);
 
 					second.Send ("tap player_remote_become_master_button");
 					second.WaitFor ("#footer_track_name \"Morning\"");

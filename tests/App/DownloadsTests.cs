@@ -223,7 +223,7 @@ namespace Selbevio.Tests
 			Assert.Contains ("resetSetType -> 200", device.ServerLog);
 		}
 
-		static void WaitForLog (DeviceSession device, string text, int seconds = 30)
+		internal static void WaitForLog (DeviceSession device, string text, int seconds = 30)
 		{
 			var until = DateTime.UtcNow.AddSeconds (seconds);
 			while (!device.DeviceLog.Contains (text) && DateTime.UtcNow < until) {
