@@ -575,7 +575,7 @@ namespace Device {
 			while (chain [0] != taker)
 				chain.Insert (0, (View) chain [0].Parent);
 			foreach (var v in chain.Where (v => v.Width == 0 && v.Height == 0))
-				v.Layout (0, 0, 480, RowHeight);
+				v.Layout (0, 0, v.Resources.DisplayMetrics.WidthPixels, RowHeight);
 			float x = tapped.Width / 2, y = tapped.Height / 2;
 			foreach (var v in chain.Skip (1)) {
 				x += v.Left;
