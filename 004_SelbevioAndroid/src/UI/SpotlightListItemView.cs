@@ -39,14 +39,16 @@ namespace Selbevio.Android.UI
         /// </summary>
         public event EventHandler<SpotlightListItemEventArgs> HeaderActivated;
 
+        /// <summary>
+        /// Shows the item in the card's content; the adapter has shown it in the header first
+        /// (SetHeader), since some cards override this without calling the base.
+        /// </summary>
         public virtual void SetItem (SpotlightListItem item)
         {
-            SetHeader (item);
         }
 
         /// <summary>
-        /// Shows the item in the header. The adapter calls it before SetItem, since some cards
-        /// override SetItem without calling this class's.
+        /// Shows the item in the header. The adapter calls it before SetItem.
         /// </summary>
         public void SetHeader (SpotlightListItem item)
         {
