@@ -145,15 +145,28 @@ namespace Server {
 			return Ok (Page (KeepListening ()));
 		}
 
-		// The feed's first card, from what the caller picked to start with (artistSeeds) and played last.
+		// The feed's first card, from what the caller picked to start with (artistSeeds) and played last;
+		// with neither, two generic cards: the chart (the most played songs) and the most played artist.
 		static (int, string) GetInitialMusicFeed ()
 		{
 			var sources = KeysParam ("artistSeeds").Select (Find).Where (o => o != null).Concat (KeepListening ()).DistinctBy (Key).ToList ();
 			var cards = new JsonArray ();
 			if (sources.Count > 0)
-				cards.Add (new JsonObject { ["cardType"] = "keep_listening", ["template"] = "carousel_large", ["name"] = "Keep listening",
-					["sources"] = Array (sources.Select (o => (JsonNode) Nested (o, 0))) });
+				cards.Add (Card ("keep_listening", "carousel_large", "Keep listening", sources));
+			else {
+				cards.Add (Card ("chart", "list", "Top Charts", ByPlayCount (Objects ("t")).Take (3)));
+				var artist = ByPlayCount (Objects ("r")).FirstOrDefault ();
+				if (artist != null)
+					cards.Add (Card ("recommended_artist", "singlet", "An artist for you", new [] { artist }, artist));
+			}
 			return Ok (new JsonObject { ["items"] = cards });
+		}
+
+		static JsonObject Card (string type, string template, string name, IEnumerable<JsonObject> sources, JsonObject seed = null)
+		{
+			return new JsonObject { ["cardType"] = type, ["template"] = template, ["name"] = name, ["seed"] = Nested (seed, 0),
+				["primaryText"] = seed == null ? null : Name (seed),
+				["sources"] = Array (sources.Select (o => (JsonNode) Nested (o, 0))) };
 		}
 
 		// Rows of recommendations from what the caller played and likes: albums by artists related to

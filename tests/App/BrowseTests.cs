@@ -160,6 +160,23 @@ namespace Selbevio.Tests
 			}
 		}
 
+		/// <summary>A listener with no plays and no picked artist (erin) gets the two generic first
+		/// cards on Home: the chart's most played songs and the most played artist.</summary>
+		[Fact]
+		public void ANewListenerGetsTheChartAndAnArtistOnHome ()
+		{
+			using (var erin = new DeviceSession (email: "erin@example.org", password: "erin-secret")) {
+				erin.WaitFor ("\"People you follow\"", 90);
+				erin.Send ("wait 1");
+				erin.Send ("drawer");
+				erin.Send ("tap Home");
+				erin.WaitFor ("#header_title \"Top Charts\"");
+				var chart = erin.Screen ();
+				Assert.InRange (chart.IndexOf ("\"Ferry Song\""), 0, chart.IndexOf ("\"Broken Keys\""));
+				erin.WaitFor ("#header_subtitle \"Northern Static\"");
+			}
+		}
+
 		/// <summary>Offline, search looks in the downloaded library: a query it lacks finds nothing, ann's
 		/// downloaded album is found, and the server is not asked.</summary>
 		[Fact]

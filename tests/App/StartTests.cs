@@ -17,13 +17,17 @@ namespace Selbevio.Tests
 				Assert.StartsWith ("activity GeneralUnauthorizedUserFragmentActivity", device.Screen ());
 				Assert.Contains ("Session is initialized.", device.DeviceLog);
 				Assert.Contains ("for activity Selbevio.Android.Activities.MainActivity", device.DeviceLog);
+
+				// The intro is the host's first screen: Back leaves the app.
+				device.Send ("back");
+				device.WaitFor ("home");
 			}
 		}
 
 		/// <summary>
 		/// With the app pointed at the server stand-in, signing in on the signed-out screen with the
-		/// data file's account reaches the signed-in host, its home screen and its sliding menu; a
-		/// wrong password leaves the app signed out with an error.
+		/// data file's account reaches the signed-in host, its home screen and its sliding menu, and
+		/// starts the player process; a wrong password leaves the app signed out with an error.
 		/// </summary>
 		[Fact]
 		public void SignInReachesTheSignedInHostOnlyWithTheRightPassword ()
@@ -43,6 +47,11 @@ namespace Selbevio.Tests
 				device.Send ("tap signin_button");
 				device.WaitFor ("activity GeneralFragmentActivity");
 				Assert.Contains ("Loaded CurrentUser: Ann Lee (s1)", device.DeviceLog);
+				// The player process's start has made its players when its own settings message
+				// reaches them.
+				DownloadsTests.WaitForLog (device, "[:remote] I/SELBEVIO: [SelbevioPlayerBackend.BG] MainThread: Stop Playback!", 60);
+				DownloadsTests.WaitForLog (device, "[:remote] I/SELBEVIO: [SelbevioNativePlayer.BG] MainThread: Creating native PCM");
+				Assert.DoesNotContain ("Unhandled exception for message", device.DeviceLog);
 				device.WaitFor ("\"People you follow\"");
 
 				var drawer = device.Send ("drawer");

@@ -49,8 +49,11 @@ namespace Selbevio.Android.Activities
 			if (type_name != null)
 				return AndroidNavigationManager.GetTypeFromString (type_name);
 
-			if (!Session.IsAuthenticated)
+			// The intro is the signed-out host's first screen: a top view, so Back leaves the app.
+			if (!Session.IsAuthenticated) {
+				extras [NavigationManager.EXTRAS_TOP_VIEW] = bool.TrueString;
 				return typeof (IIntroView);
+			}
 
 			var initial_extras = NavigationManager.GetInitialNavigationExtras ();
 			if (initial_extras != null) {

@@ -25,12 +25,16 @@ namespace Selbevio.Android.Ipc
 
         private readonly StreamMessageFactory message_factory = new SelbevioStreamMessageFactory ();
         private readonly List<IpcMessage> pending_messages = new List<IpcMessage> ();
+        private readonly Handler main_handler = new Handler (Looper.MainLooper);
         private Messenger outbound_messenger;
+        private bool started;
 
         public AndroidMessageBus ()
         {
             InboundMessenger = new Messenger (new InboundHandler (this));
             ConnectionManager = new Connection (this);
+            // The bus is made during the process's start; the looper's next turn comes after it.
+            main_handler.Post (() => started = true);
         }
 
         public event EventHandler<MessagesAvailableEventArgs> MessagesAvailable;
@@ -54,9 +58,16 @@ namespace Selbevio.Android.Ipc
         {
             // In the player service's process (the side that listens to connections) its own
             // handlers get what it sends too, on the main thread and at once from it, as on the
-            // in-process bus: the live player there obeys the player backend's commands.
+            // in-process bus: the live player there obeys the player backend's commands. What is
+            // sent during the process's start waits for the main looper's next turn, so that no
+            // handler runs in the middle of it (the player backend before its players exist).
             if (ListenToConnections && messages.Length > 0) {
-                ThreadAssist.ProxyToMain (() => Deliver (Write (messages)));
+                var data = Write (messages);
+                if (started) {
+                    ThreadAssist.ProxyToMain (() => Deliver (data));
+                } else {
+                    main_handler.Post (() => Deliver (data));
+                }
             }
 
             Messenger messenger;
