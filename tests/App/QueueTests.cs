@@ -30,6 +30,8 @@ namespace Selbevio.Tests
 			device.WaitFor ("\"" + playlist + "\"");
 			device.Send ("tap " + playlist);
 			device.WaitFor ("ActionBar \"" + playlist + "\"");
+			// Play does nothing until the playlist's tracks have come.
+			device.WaitFor ("\"1. " + firstTrack + "\"");
 			device.Send ("tap play_button");
 			device.WaitFor ("#footer_track_name \"" + firstTrack + "\"");
 		}

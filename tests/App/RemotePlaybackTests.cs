@@ -21,7 +21,7 @@ namespace Selbevio.Tests
 				device.Send ("tap play_button");
 				device.WaitFor ("#footer_track_name \"Morning\"");
 				device.Send ("tap player_button_next");
-				var playing = device.WaitFor ("#footer_track_name \"");
+				var playing = device.WaitFor ("#footer_track_name \"Evening\"");
 				server = device.ServerAddress;
 				var events = "";
 				var until = DateTime.UtcNow.AddSeconds (60);

@@ -62,11 +62,10 @@ namespace Selbevio.Android.Ipc
             // sent during the process's start waits for the main looper's next turn, so that no
             // handler runs in the middle of it (the player backend before its players exist).
             if (ListenToConnections && messages.Length > 0) {
-                var data = Write (messages);
                 if (started) {
-                    ThreadAssist.ProxyToMain (() => Deliver (data));
+                    ThreadAssist.ProxyToMain (() => Deliver (Write (messages)));
                 } else {
-                    main_handler.Post (() => Deliver (data));
+                    main_handler.Post (() => Deliver (Write (messages)));
                 }
             }
 
