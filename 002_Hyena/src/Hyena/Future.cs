@@ -185,6 +185,9 @@ namespace Hyena
             // finish; the cancelled check afterwards stops a reschedule once the handler has
             // cancelled.
             lock (monitor) {
+                if (cancelled) {
+                    return;
+                }
                 var next_due_time = handler (this);
                 // Rescheduling needs a non-null, non-negative result; for example, returning
                 // TimeSpan.FromSeconds(2) runs again two seconds later, while null or a negative
