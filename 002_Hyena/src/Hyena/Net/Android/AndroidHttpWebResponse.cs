@@ -27,6 +27,7 @@ namespace Hyena.Net.Android
 				var header_fields = connection.HeaderFields;
 				if(header_fields != null) {
 					foreach(string h in header_fields.Keys) {
+						if(h == null) continue;
 						headers.Add(h,connection.HeaderFields[h].Join(","));
 		    	    }
 				}
