@@ -69,6 +69,8 @@ namespace Hyena.Net.Http
 						// empty line signifies end of HTTP header, can be only \n
 						if (c == '\n') {
 							state = 5;
+							IsFinished = true;
+							used++;
 						} else if (c == ':') {
 							header_name = builder.ToString ();
 							builder.Clear ();
