@@ -201,6 +201,9 @@ namespace Hyena.Net
 		{
 			OnBeforePerformHttp (requestState);
 
+			requestState.ResponseTimedOut = false;
+			requestState.ResponseException = null;
+			requestState.ResponseExceptionStatus = WebExceptionStatus.Success;
 			requestState.Request = CreateHttpRequest (requestState);
 			// Set again on each retry, so RequestTime holds the start of the latest attempt.
 			requestState.RequestTime = DateTime.Now;
