@@ -116,7 +116,7 @@ namespace Hyena.Net.OAuth
 				listen_thread.IsBackground = true;
 				listen_thread.Start ();
 				
-				var t = new Thread (() => { Thread.Sleep(Timeout); Stop(); callback (false, null); });
+				var t = new Thread (() => { Thread.Sleep(Timeout); Stop(); if (!oauth_authentication_success) callback (false, null); });
 				t.Name = "Auth Timeout Watcher";
 				t.IsBackground = true;
 				t.Start ();
@@ -249,7 +249,13 @@ namespace Hyena.Net.OAuth
 		{
 			state.Socket.BeginReceive (state.Buffer, 0, state.Buffer.Length, SocketFlags.None,
 			result => {
-				int bytes = state.Socket.EndReceive (result);
+				int bytes;
+				try {
+					bytes = state.Socket.EndReceive (result);
+				} catch (SocketException) {
+					state.Socket.Close ();
+					return;
+				}
 				if (bytes > 0) {
 					state.Data.Append (Encoding.UTF8.GetString (state.Buffer, 0, bytes));
 				}
