@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Threading;
 
@@ -20,6 +21,7 @@ namespace Hyena.Net.OAuth
 
         bool is_refreshing;
         object refresh_monitor = new object ();
+        readonly HashSet<HttpRequestState> retried_requests = new HashSet<HttpRequestState> ();
 
         protected OAuthWebService ()
         {
@@ -79,13 +81,25 @@ namespace Hyena.Net.OAuth
 
         protected override void OnAfterPerformHttp (HttpRequestState requestState)
         {
+            bool was_retried;
+            lock (retried_requests) {
+                was_retried = retried_requests.Remove (requestState);
+            }
             if (requestState.ResponseStatusCode == HttpStatusCode.Unauthorized) {
                 Log.Error (TAG, "{0} {1} for endpoint {2}", requestState.RequestMethod, requestState.ResponseStatusCode, requestState.RequestUri.AbsoluteUri);
+                if (was_retried) {
+                    OnRequestNotAuthorized (requestState);
+                    base.OnAfterPerformHttp (requestState);
+                    return;
+                }
                 // On success the same request is sent again, so it is signed again with the new
                 // token. On failure the caller still gets its completion through
                 // OnRequestNotAuthorized.
                 RefreshToken (success => {
                     if (success) {
+                        lock (retried_requests) {
+                            retried_requests.Add (requestState);
+                        }
                         PerformHttp (requestState);
                     } else {
                         Log.Error (TAG, "RefreshToken failed, so user will be partially deauthed");
@@ -391,12 +405,11 @@ namespace Hyena.Net.OAuth
                     // result.
                     oauth2_creds.FinishAuthorization (response, false);
 
-                    // The flag is cleared and a waiter woken before the callback runs, so a
-                    // callback that triggers another refresh does not deadlock. Pulse wakes only
-                    // one waiter.
+                    // The flag is cleared and all waiters woken before the callback runs, so a
+                    // callback that triggers another refresh does not deadlock.
                     lock (refresh_monitor) {
                         is_refreshing = false;
-                        Monitor.Pulse (refresh_monitor);
+                        Monitor.PulseAll (refresh_monitor);
                     }
 
                     refreshAction (oauth2_creds.IsAuthorized);
