@@ -98,8 +98,10 @@ namespace Syroza.Settings
 
 		public bool Clear ()
 		{
-			settings_store.Clear ();
-			Save ();
+			lock (monitor) {
+				settings_store.Clear ();
+				Save ();
+			}
 			return true;
 
 		}
