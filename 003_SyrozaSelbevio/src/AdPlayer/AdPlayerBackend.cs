@@ -176,7 +176,7 @@ namespace Syroza.Selbevio.AdPlayer
                 return;
             }
 
-            if (downloaded_ads != null)
+            if (CurrentAd != null)
             {
                 IsAdSegmentInProgress = true;
 
@@ -191,7 +191,7 @@ namespace Syroza.Selbevio.AdPlayer
             }
             else
             {
-                // With no list, the request is only remembered while a fetch is running; otherwise
+                // With no ads, the request is only remembered while a fetch is running; otherwise
                 // it is dropped.
                 play_ads_when_prepared |= IsPreparingAds;
             }
