@@ -123,11 +123,10 @@ namespace Syroza.Selbevio.Data
 					return null;
 				}
 				var bitrates = new Dictionary<StreamQuality, int> ();
-				// Keys that map to Unknown all land on the same entry, so a second unrecognised
-				// key makes Add throw.
+				// Keys that map to Unknown all land on the same entry; the last one read wins.
 				foreach (var key in EncodingInfo.AacBitrates.Keys) {
 					var quality = JsonKeyToStreamQuality (key);
-					bitrates.Add (quality, EncodingInfo.AacBitrates.GetValueOrDefault<int> (key));
+					bitrates [quality] = EncodingInfo.AacBitrates.GetValueOrDefault<int> (key);
 				}
 				available_bitrates = bitrates;
 				return bitrates;
