@@ -120,7 +120,7 @@ namespace Syroza.Selbevio.Data
             // && binds tighter than ||, so a -1 sync version triggers a reload even while the
             // database is unavailable; a -1 favourite version alone reloads only when the database
             // is available.
-            if (key_database.IsAvailable && CurrentFavoriteVersion == -1 || CurrentSyncVersion == -1) {
+            if (IsCurrentUser && (key_database.IsAvailable && CurrentFavoriteVersion == -1 || CurrentSyncVersion == -1)) {
                 LoadCachedCollectionData ();
             }
         }
@@ -266,8 +266,9 @@ namespace Syroza.Selbevio.Data
                 var favorites_set = new JsonObject ();
                 data.TryGetValue<JsonObject> ("favorites", out favorites_set);
                 if (favorites_set == null) {
-                    // This early return leaves the active-call counter alone. The reissued request
-                    // goes through GetKeysCallback as well.
+                    // The reissued request goes through GetKeysCallback as well, so it takes its
+                    // own count on the active-call counter.
+                    System.Threading.Interlocked.Increment (ref active_get_keys_in_favorites_and_synced_calls);
                     SelbevioServices.WebService.GetKeysInSets (GetKeysCallback, new List<string> { "limitedDownloads", "favorites" }, CurrentKnownVersion);
                     return;
                 }
@@ -280,6 +281,7 @@ namespace Syroza.Selbevio.Data
                 var limited_downloads_set = new JsonObject ();
                 data.TryGetValue<JsonObject> ("limitedDownloads", out limited_downloads_set);
                 if (limited_downloads_set == null) {
+                    System.Threading.Interlocked.Increment (ref active_get_keys_in_favorites_and_synced_calls);
                     SelbevioServices.WebService.GetKeysInSets (GetKeysCallback, new List<string> { "limitedDownloads", "favorites" }, CurrentKnownVersion);
                     return;
                 }
@@ -487,7 +489,7 @@ namespace Syroza.Selbevio.Data
                 // The previous synced keys are read from the database, not from sync_keys, so the
                 // diff is against what was actually cached. Duplicate rows keep their first date
                 // and are logged.
-                IEnumerable<CollectionEntry> synced_entries = key_database.SelectAllSynced ();
+                IEnumerable<CollectionEntry> synced_entries = key_database != null ? key_database.SelectAllSynced () : Enumerable.Empty<CollectionEntry> ();
                 var oldKeys = new Dictionary<ObjectKey,DateTime> ();
                 bool has_duplicates = false;
                 foreach (var entry in synced_entries) {
@@ -819,7 +821,7 @@ namespace Syroza.Selbevio.Data
             SelbevioResultCallback<bool> synced_callback = response => {
                 if (response != null && response.Result) {
                     Log.Info (TAG, "Set {{{0}}} {1}available offline",
-                        keys.Aggregate ((i, j) => (ObjectKey)((string)i + ", " + (string)j)), offline ? string.Empty : "un");
+                        string.Join<ObjectKey> (", ", keys), offline ? string.Empty : "un");
                     callback (true);
 
                     if (!Session.CurrentUser.IsPlusSubscriber) {
@@ -855,7 +857,7 @@ namespace Syroza.Selbevio.Data
             SelbevioResultCallback<JsonObject> limited_downloads_callback = response => {
                 if (response != null && response.Result != null) {
                     Log.Info (TAG, "Set {{{0}}} {1}available offline",
-                        keys.Aggregate ((i, j) => (ObjectKey)((string)i + ", " + (string)j)), offline ? string.Empty : "un");
+                        string.Join<ObjectKey> (", ", keys), offline ? string.Empty : "un");
 
                     JsonObject result = response.Result;
                     bool is_first_day = false;
@@ -930,7 +932,7 @@ namespace Syroza.Selbevio.Data
             if (user != null) {
                 if (user.IsPlusSubscriber || user.HasUnlimited) {
                     SelbevioServices.WebService.ResetSet (result => {
-                        if (result.Result) {
+                        if (result != null && result.Result) {
                             var removed_keys = new List<ObjectKey> (sync_keys.Keys);
                             sync_keys.Clear ();
                             Session.OfflineSync.SyncEngine.Clear ();
