@@ -45,9 +45,9 @@ namespace Syroza.Selbevio.Data.Models {
 
         public static int GetGroupIndex (Artist artist)
         {
-            // SortableName must be non-empty, since it is read before the compilation check.
+            // An empty SortableName falls under '#' unless the artist is a compilation.
             // Letters are lowercased, so "Beck" maps to index 3.
-            char l = System.Char.ToLowerInvariant (artist.SortableName [0]);
+            char l = string.IsNullOrEmpty (artist.SortableName) ? '\0' : System.Char.ToLowerInvariant (artist.SortableName [0]);
 
             if (artist.IsCompilationArtist) {
                 return labels.IndexOf ((char) 0);
