@@ -683,7 +683,7 @@ namespace Syroza.Selbevio.Data.Models
             if (IsLoaded) {
                 filter (!HasErrors);
             } else {
-                Loaded += (s, e) => filter (e.Success);
+                NotifyOnLoaded ((s, e) => filter (e.Success));
             }
 
             return filtered;
