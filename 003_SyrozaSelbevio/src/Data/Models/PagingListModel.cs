@@ -66,7 +66,7 @@ namespace Syroza.Selbevio.Data.Models
         public override void RemoveAt(int index)
         {
             base.RemoveAt(index);
-            if (keys_to_page != null) {
+            if (keys_to_page != null && index < keys_to_page.Count) {
                 keys_to_page.RemoveAt (index);
             }
             // position counts loaded items, so removing one shifts the next page start back by one
@@ -138,7 +138,7 @@ namespace Syroza.Selbevio.Data.Models
                     // The generator fills the rest of the batch, e.g. batch 10 with 3 list keys
                     // left asks for 7 keys at offset 0.
                     IEnumerable<ObjectKey> generated_keys = key_generator(
-                        position + count_left - keys.Count (),
+                        position + count_left - keys_to_page.Count (),
                         batch_size - count_left);
 
                     if (generated_keys != null) {
