@@ -292,9 +292,11 @@ namespace Syroza.Selbevio.Data
 
             // Each field falls back to its current value, so a partial update leaves absent fields
             // untouched.
+            Name = data.GetValueOrFallback<string>(Name, "name");
             UriString = data.GetValueOrFallback<string>(UriString, "url");
             BaseIconUriString = data.GetValueOrFallback<string>(BaseIconUriString, "baseIcon");
             IconUriString = data.GetValueOrFallback<string>(IconUriString, "icon");
+            BigIconString = data.GetValueOrFallback<string>(BigIconString, "bigIcon");
         }
 
         #endregion
