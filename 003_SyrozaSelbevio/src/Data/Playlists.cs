@@ -276,12 +276,14 @@ namespace Syroza.Selbevio.Data {
                 if (result.Result != null) {
                     var newPlaylists = CreateTopicsDictionary (result.Result);
 
-                    // Both queries are lazy and read subscribed_topics. They are evaluated inside
-                    // UpdateSubscriptions, under its lock.
+                    // Both queries read subscribed_topics under its lock. The remove list is copied
+                    // first, because UpdateSubscriptions removes from that dictionary.
+                    lock (subscribed_topics) {
                     var subscribeTo = newPlaylists.Where (kvp=> !subscribed_topics.ContainsKey(kvp.Key)).Select(kvp=> kvp.Value);
-                    var removeItems = subscribed_topics.Where (kvp => !newPlaylists.ContainsKey(kvp.Key)).Select(kvp=> kvp.Value);
+                    var removeItems = subscribed_topics.Where (kvp => !newPlaylists.ContainsKey(kvp.Key)).Select(kvp=> kvp.Value).ToList ();
 
                     UpdateSubscriptions (subscribeTo, removeItems);
+                    }
                 }
             }, user: user_key, extras: "isPublished,collaborationMode");
         }
