@@ -665,7 +665,7 @@ namespace Syroza.Selbevio.Data
                             .OrderByDescending (offset => offset);
                         foreach (var offset in offsets) {
                             if (offset >= tracks.Count) {
-                                break;
+                                continue;
                             }
                             tracks.RemoveAt (offset);
                         }
