@@ -234,9 +234,10 @@ namespace Syroza.Selbevio.Data
             // station-specific ones.
             base.CopyData (data);
             ArtistName = data.GetValueOrFallback<string>(ArtistName, "artistName");
-            // The fallback passed here is ArtistName, not ArtistKey, so a payload without
-            // "artistKey" turns the artist name into the key.
-            ArtistKey = (ObjectKey) data.GetValueOrFallback<string>(ArtistName, "artistKey");
+            // A payload without "artistKey" keeps the existing key.
+            if (data.ContainsKey ("artistKey")) {
+                ArtistKey = (ObjectKey) data.GetValueOrFallback<string>(null, "artistKey");
+            }
             ArtistAvatarIconUriString = data.GetValueOrFallback<string> (ArtistAvatarIconUriString, "artistAvatarIcon");
             ReloadOnRepeat = data.GetValueOrFallback<bool> (ReloadOnRepeat, "reloadOnRepeat");
             AllowVoting = data.GetValueOrFallback<bool>(AllowVoting, "allowVoting");
