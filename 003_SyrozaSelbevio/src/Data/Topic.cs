@@ -141,7 +141,7 @@ namespace Syroza.Selbevio.Data
             get { return image_url ?? (image_url = GetUri (ImageUrlString, false)); }
             set {
                 if (image_url != value) {
-                    image_url_string = value.OriginalString;
+                    image_url_string = value == null ? null : value.OriginalString;
                     image_url = value;
                     NotifyPropertyChanged ("ImageUrl");
                 }
@@ -190,8 +190,8 @@ namespace Syroza.Selbevio.Data
 
             if(data.ContainsKey("imageUrl")) {
                 // This goes through the ImageUrl setter, which writes both the cached Uri and its
-                // string. A key present with a value GetUri cannot turn into a Uri would leave a
-                // null, and the setter would then throw on OriginalString.
+                // string. A key present with a value GetUri cannot turn into a Uri would pass a
+                // null, and the setter then clears both.
                 this.ImageUrl = (Uri) data.GetUri("imageUrl");
             }
 
