@@ -305,6 +305,7 @@ namespace Syroza.Selbevio.Data
             AlbumArtistKey = data.GetKey (AlbumArtistKey, "albumArtistKey");
             AlbumUriString = data.GetValueOrFallback (AlbumUriString, "albumUrl");
             TrackNumber = data.GetValueOrFallback (TrackNumber, "trackNum");
+            IsOnCompilation = data.GetValueOrFallback (IsOnCompilation, "isOnCompilation");
             // CanTetherForRegion and ArtistTwitterName are read here but have no entry in
             // ObjectModelProperties or a SelbevioFieldAttribute, so only this JSON path fills them.
             CanTetherForRegion = data.GetValueOrFallback (CanTetherForRegion, "canTetherForRegion");
