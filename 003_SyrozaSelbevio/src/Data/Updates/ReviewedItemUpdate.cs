@@ -44,8 +44,9 @@ namespace Syroza.Selbevio.Data.Updates
 					}
 
                 	// With no "comment" text the fallback is the current value, null in a new
-                	// object, so Trim would throw; the comment must be present.
-                	Comment = comment.GetValueOrFallback<string>(Comment, "comment").Trim();
+                	// object, so Comment stays null when the text is absent.
+                	var commentText = comment.GetValueOrFallback<string>(Comment, "comment");
+                	Comment = commentText != null ? commentText.Trim () : null;
 				}
             }
         }
