@@ -1300,9 +1300,9 @@ namespace Syroza.Selbevio.Data
 				MobileTrialLength = mobile_trial_length;
 			}
 
-			// The value is read with "as", so a non-object value gives null, and the TryGetValue
-			// calls below need an object.
-			if (data.ContainsKey ("tasteProfileRadioUnlock"))
+			// The value is read with "as", so only an object value is taken, since the
+			// TryGetValue calls below need an object.
+			if (data.ContainsKey ("tasteProfileRadioUnlock") && data ["tasteProfileRadioUnlock"] is JsonObject)
 			{
 				var json_station = data["tasteProfileRadioUnlock"] as JsonObject;
 
