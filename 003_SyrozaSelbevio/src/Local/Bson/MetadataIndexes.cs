@@ -337,6 +337,7 @@ namespace Syroza.Selbevio.Local.Bson {
 						wait.Set ();
 					});
 				} catch (Exception e) {
+					success = false;
 					Log.Error (TAG, e, "Unable to get stream for index '{0}'", index.Name);
 					// Without this Set the WaitOne below would never return.
 					wait.Set ();
