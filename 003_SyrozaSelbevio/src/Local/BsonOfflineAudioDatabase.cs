@@ -254,7 +254,9 @@ namespace Syroza.Selbevio.Local
 							}
 						}
 
-						tracks [track_key] = track;
+						lock (tracks) {
+							tracks [track_key] = track;
+						}
 					}
 				}
 			});
