@@ -596,6 +596,7 @@ namespace Syroza.Selbevio.Local
                 GetReadWriteStream (key, (k, stream) => {
                     using (stream) {
                         stream.Write (data, 0, data.Length);
+                        stream.SetLength (data.Length);
                     }
                     success = true;
                 });
