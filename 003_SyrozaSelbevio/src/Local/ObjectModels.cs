@@ -302,7 +302,7 @@ namespace Syroza.Selbevio.Local
             }
 
             // If the instance in memory is already loaded, use it and early out
-            else if (behavior == ObjectModelLoadBehavior.OnlineOnly || (cachedModelLoaded && behavior != ObjectModelLoadBehavior.OnlineOnly)) {
+            else if (cachedModelLoaded && behavior != ObjectModelLoadBehavior.OnlineOnly) {
                 ThreadAssist.ProxyToMain (() => {
                     if (hasInstance) {
                         model.DoneLoading (!model.HasErrors);
@@ -560,9 +560,11 @@ namespace Syroza.Selbevio.Local
 
             Dictionary<ObjectKey, Action<ErrorReason, ObjectModel>> callback_map = new Dictionary<ObjectKey,Action<ErrorReason,ObjectModel>> ();
             foreach (var request in batch) {
-                // Duplicate keys in one batch keep only the last callback, so an earlier caller
-                // asking for the same key in the same batch is never called back.
-                callback_map[request.ObjectKey] = request.CompleteCallback;
+                // Duplicate keys in one batch combine their callbacks, so every caller asking
+                // for the same key in the same batch is called back.
+                Action<ErrorReason, ObjectModel> existing_callback;
+                callback_map.TryGetValue (request.ObjectKey, out existing_callback);
+                callback_map[request.ObjectKey] = existing_callback + request.CompleteCallback;
             }
 
             // Make the request
