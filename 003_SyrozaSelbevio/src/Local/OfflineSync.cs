@@ -237,9 +237,9 @@ namespace Syroza.Selbevio.Local
 			for (var i = 0; i < getSyncMetaTasks.Length; i++) {
 
 				var batchTask = getSyncMetaTasks[i];
-				// Result on a faulted task throws; a DeserializeSyncMeta failure surfaces here and
-				// is not caught inside this loop.
-				if (batchTask != null && batchTask.IsCompleted) {
+				// Only batches that ran to completion are read; a faulted batch, such as a
+				// DeserializeSyncMeta failure, is skipped.
+				if (batchTask != null && batchTask.Status == TaskStatus.RanToCompletion) {
 
 					var syncMetas = batchTask.Result;
 
