@@ -100,12 +100,16 @@ namespace Syroza.Selbevio.Local.Sqlite {
         private void MigrateAsync ()
         {
             // The migration runs on a thread-pool thread, and exceptions are only logged here. The
-            // callback runs only when Migrate returns normally.
+            // callback still runs on the main thread when Migrate throws.
             ThreadAssist.SpawnThreadPool (() => {
                 try {
                     Migrate ();
                 } catch (Exception e) {
                     Log.Wtf (TAG, e, "Migrate() exploded", e.Message);
+                    ThreadAssist.ProxyToMain (() => {
+                        migration_finished_callback ();
+                        migration_finished_callback = null;
+                    });
                 }
             });
         }
@@ -255,6 +259,7 @@ namespace Syroza.Selbevio.Local.Sqlite {
             using (Log.InfoTimer (TAG, "BSON audio playback key migration")) {
                 var source_database = new BsonOfflineAudioDatabase ();
                 var result = source_database.BlockingLoad (audio_storage);
+                var insert_failed = false;
                 if (result != OfflineAudioDatabaseLoadResult.Success) {
                     Log.Info (TAG, "No BSON audio playback keys to migrate or error loading them ({0})", result);
                 } else {
@@ -267,12 +272,13 @@ namespace Syroza.Selbevio.Local.Sqlite {
                         // A failed insert reports zero migrated keys, even if some tracks were
                         // enumerated.
                         MigratedPlaybackKeysCount = 0;
+                        insert_failed = true;
                     }
                 }
 
                 // Any load result other than Error deletes the old audio data, including the case
-                // where there was nothing to load.
-                if (result != OfflineAudioDatabaseLoadResult.Error) {
+                // where there was nothing to load, unless the insert failed.
+                if (result != OfflineAudioDatabaseLoadResult.Error && !insert_failed) {
                     source_database.DeleteAll ();
                 }
             }
