@@ -67,10 +67,10 @@ namespace Syroza.Selbevio.Local.Sqlite
 
 			// Find the smallest trim interval compared to the time since last trim.
 			foreach (var interval in TRIM_INTERVALS) {
-				System.TimeSpan smallest = (smallest_interval - lastTrimmed), 
-					current_candidate = (interval - lastTrimmed);
+				System.TimeSpan smallest = (lastTrimmed - smallest_interval), 
+					current_candidate = (lastTrimmed - interval);
 
-				smallest_interval = current_candidate < smallest ?
+				smallest_interval = current_candidate >= System.TimeSpan.Zero && current_candidate < smallest ?
 					interval : smallest_interval;
 			}
 
@@ -92,7 +92,10 @@ namespace Syroza.Selbevio.Local.Sqlite
 				return;
 			}
 
-			// With no stored time, the default is now, so the elapsed time is about zero.
+			// With no stored time, now is stored, so the first trim comes one interval later.
+			if (Services.Settings.Get (DATABASE_LAST_TRIM_KEY, DateTime.MinValue) == DateTime.MinValue) {
+				Services.Settings [DATABASE_LAST_TRIM_KEY] = DateTime.Now;
+			}
 			var last_trimmed = 
 				DateTime.Now - Services.Settings.Get (DATABASE_LAST_TRIM_KEY, DateTime.Now);
 
