@@ -503,7 +503,7 @@ namespace Syroza.Selbevio.Local.Sqlite
 				return;
 			}
 
-			string tempTableSql = "CREATE TABLE {0}Temp (ObjectKey TEXT NOT NULL, DateTimeAdded INT NOT NULL, SortId INT, Version INT NOT NULL, UNIQUE(ObjectKey, Version) ON CONFLICT REPLACE);".FormatInvariant(baseTableName);
+			string tempTableSql = "CREATE TABLE {0}Temp (ObjectKey TEXT NOT NULL PRIMARY KEY, DateTimeAdded INT NOT NULL, SortId INT, Version INT NOT NULL, UNIQUE(ObjectKey, Version) ON CONFLICT REPLACE);".FormatInvariant(baseTableName);
 			connection.CreateCommand(tempTableSql).ExecuteNonQuery();
 
 			// When importData is false, the old table is still dropped below, so its rows are
