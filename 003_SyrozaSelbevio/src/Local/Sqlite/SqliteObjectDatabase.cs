@@ -237,11 +237,13 @@ namespace Syroza.Selbevio.Local.Sqlite
             var album = model as Album;
             var playlist = model as Playlist;
 
-            // An album is recorded as a child of its artist with ParentType "r". The artist's
-            // existing child rows are deleted first, so each insert replaces what that parent had
+            // An album is recorded as a child of its artist with ParentType "r". The album's
+            // existing artist row is deleted first, so each insert replaces that album's link
             // rather than adding to it.
             if (album != null) {
-                yield return parent_delete_command (album.ArtistKey);
+                yield return Connection.CreateCommand (
+                    "DELETE FROM ObjectKeys WHERE ObjectKey = :objectKey AND ParentType = :parentType",
+                    "objectKey", album.ObjectKey, "parentType", "r");
                 yield return parent_insert_command (album.ObjectKey, album.ArtistKey, "r", album.ArtistKey);
             }
 
