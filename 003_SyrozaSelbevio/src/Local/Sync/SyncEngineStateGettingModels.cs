@@ -118,6 +118,10 @@ namespace Syroza.Selbevio.Local.Sync
                     FetchComplete();
                 }
                 }, Audio.GetDownloadSetType(), keys_in_batch, Audio.GetCurrentUserKey(), GETTING_MODELS_EXTRAS);
+            } else {
+                Log.Warning (TAG, "No audio component or user key, cannot fetch objectmodels");
+                loading_batch = null;
+                Complete (false);
             }
         }
 
