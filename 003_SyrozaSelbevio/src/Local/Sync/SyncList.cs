@@ -124,16 +124,17 @@ namespace Syroza.Selbevio.Local.Sync
 				keys_to_sync.Add(source.ObjectKey);
 
 				// A source already queued is moved only if it is behind the current index; if it
-				// is current or ahead, Add stops and the remaining sources are dropped.
+				// is current or ahead, it stays where it is and Add goes on with the next source.
 				if(sources_to_sync_by_key.ContainsKey(source.ObjectKey)) {
 					int index = sources_to_sync.IndexOf(source);
 					if(index < current_source_index && index != -1) {
 						Remove(source.ObjectKey);
+						keys_to_sync.Add(source.ObjectKey);
 					} else if(index == -1) {
 						Log.Error(TAG, "Attempted to remove nonexistant source {0}", source);
 						return;
 					} else {
-						return;
+						continue;
 					}
 				}
 				if(source is Track) {
