@@ -107,9 +107,9 @@ namespace Syroza.Selbevio.MobileCarrier
 
 		private bool CompareCurrentCarrierNameTo(string carrierName)
 		{
-			// CarrierName is not upper-cased here, so the match depends on the name as the
-			// implementation reports it.
-			if (CarrierName.Contains(carrierName.ToUpper()))
+			// Both names are upper-cased here, so the match does not depend on the case the
+			// implementation reports.
+			if (CarrierName.ToUpper().Contains(carrierName.ToUpper()))
 				return true;
 			else if (carrierName.ToUpper() == ((string)MobileCarrierType.Telus.ToMappedValue()) && IsTelusMccMnc)
 			{
