@@ -140,6 +140,7 @@ namespace Syroza.Selbevio.Net.Secret
             }
 
             AudioStreamClient client;
+            Stream stream;
 
             // Unhooking and setting the wait handle happen under the lock. This stops in-flight
             // callbacks, and releases the offline worker so it can see the disposed state and
@@ -147,9 +148,11 @@ namespace Syroza.Selbevio.Net.Secret
             lock (monitor) {
                 client = http_client;
                 var reset = offline_wait;
+                stream = offline_stream;
 
                 http_client = null;
                 offline_wait = null;
+                offline_stream = null;
 
                 if (client != null) {
                     client.Unhook();
@@ -163,6 +166,10 @@ namespace Syroza.Selbevio.Net.Secret
             // Close runs outside the lock, since it may call back into this stream.
             if (client != null) {
                 client.Close();
+            }
+
+            if (stream != null) {
+                stream.Dispose();
             }
 
             base.Dispose(disposing);
@@ -257,9 +264,9 @@ namespace Syroza.Selbevio.Net.Secret
             switch (origin) {
                 case SeekOrigin.Begin: seek_to = offset; break;
                 case SeekOrigin.Current: seek_to = offset + Position; break;
-                // SeekOrigin.End subtracts the offset from TotalLength instead of adding it, so a
-                // positive offset moves backward from the end.
-                case SeekOrigin.End: seek_to = TotalLength - offset; break;
+                // SeekOrigin.End adds the offset to TotalLength, so a negative offset moves
+                // backward from the end.
+                case SeekOrigin.End: seek_to = TotalLength + offset; break;
                 default: throw new InvalidOperationException(String.Format("Unknown Seek Origin {0}", origin));
             }
 
@@ -635,13 +642,16 @@ namespace Syroza.Selbevio.Net.Secret
             Log.Info(TAG, "StreamOffline: streaming {0} bytes for {1}", TotalLength, this);
 
             var buffer = new byte[128 * 1024];
+            Stream stream = null;
 
             try {
                 while (!IsDisposed) {
                     int length;
-                    Stream stream;
 
                     lock (monitor) {
+                        if (stream != null && stream != offline_stream) {
+                            stream.Dispose();
+                        }
                         stream = offline_stream;
                     }
 
@@ -652,6 +662,7 @@ namespace Syroza.Selbevio.Net.Secret
                             // reading moves to the new stream.
                             if (stream != offline_stream) {
                                 Log.Info(TAG, "StreamOfflineWorkItem stream changed during loop");
+                                stream.Dispose();
                                 stream = offline_stream;
                                 continue;
                             }
