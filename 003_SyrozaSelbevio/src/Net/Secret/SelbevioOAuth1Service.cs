@@ -111,6 +111,12 @@ namespace Syroza.Selbevio.Net.Secret
                                 {
                                     Credentials.ResetAuthorization();
 
+                                    if (oauth_complete_callback != null) {
+                                        var callback = oauth_complete_callback;
+                                        oauth_complete_callback = null;
+                                        callback(false);
+                                    }
+
                                     OnAuthenticationStatusChanged(AuthenticationStatus.Authenticating,
                                                                   AuthenticationStatus.NotAuthenticated);
                                 }
