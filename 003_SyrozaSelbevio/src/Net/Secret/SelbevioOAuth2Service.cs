@@ -158,6 +158,11 @@ namespace Syroza.Selbevio.Net.Secret
 
             Credentials.ResetAuthorization();
 
+            lock (old_status_lock)
+            {
+                old_status = AuthenticationStatus.NotAuthenticated;
+            }
+
             OnAuthenticationStatusChanged(status, AuthenticationStatus.NotAuthenticated);
         }
 
