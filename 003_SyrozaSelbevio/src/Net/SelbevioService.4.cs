@@ -877,10 +877,9 @@ namespace Syroza.Selbevio.Net
         {
             string types__for_request_working = null;
             var types__for_request = new List<string>();
-            // types is enumerated with no null check, so callers must pass a sequence even though
-            // the default is null. The names are comma-joined into one parameter, and an empty
-            // sequence sends an empty string.
-            foreach (GetFavorites_Types type in types)
+            // A null types is read as an empty sequence. The names are comma-joined into one
+            // parameter, and an empty sequence sends an empty string.
+            foreach (GetFavorites_Types type in types ?? new GetFavorites_Types[0])
             {
                 switch (type)
                 {
