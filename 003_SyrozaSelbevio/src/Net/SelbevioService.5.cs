@@ -133,7 +133,7 @@ namespace Syroza.Selbevio.Net
                 resultRow.Recommendations = recommendations;
 
                 // "seed" is optional in a row; Seed stays unset when the key is absent.
-                if (((JsonObject)rowObj)["seed"] != null) {
+                if (((JsonObject)rowObj).ContainsKey("seed") && ((JsonObject)rowObj)["seed"] != null) {
                     var seedObj = ((JsonObject)rowObj)["seed"];
                     resultRow.Seed = ModelFactory.Load<Source> ((JsonObject)seedObj);
                 }
