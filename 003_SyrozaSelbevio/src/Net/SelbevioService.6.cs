@@ -726,9 +726,9 @@ namespace Syroza.Selbevio.Net
         {
             extras = GetExtras (extras, null);
 
-            // start and count are accepted but are not put in the query, so they have no effect on
-            // this request.
-            return Invoke<ObjectModel> ("getSetTypeContents", QP (true, "setType", setType, "extras", extras), callback: callback);
+            // start and count are put in the query to select the requested page; null values are
+            // left out.
+            return Invoke<ObjectModel> ("getSetTypeContents", QP (true, "setType", setType, "start", start, "count", count, "extras", extras), callback: callback);
         }
 
         public virtual void AddToLimitedDownloads (SelbevioResultCallback<JsonObject> callback, IEnumerable<ObjectKey> keys)
