@@ -401,9 +401,13 @@ namespace Syroza.Selbevio.Net
                 // and the catch turns that into a failed result.
                 if (response.ResponseDataRaw != null) {
                     using (Log.DebugTimer (TAG, "{0} json_parsing", method)) {
-                        // The cast assumes the top level of the body is a JSON object. A top-level
-                        // array or scalar throws here, outside the main-thread catch below.
-                        json = (JsonObject)new Deserializer (response.ResponseDataRaw).Deserialize ();
+                        // A body that is not JSON, or whose top level is not a JSON object, leaves
+                        // json null.
+                        try {
+                            json = new Deserializer (response.ResponseDataRaw).Deserialize () as JsonObject;
+                        } catch (Exception e) {
+                            Log.Error (TAG, e, "Could not parse response body");
+                        }
                     }
                 }
 
@@ -663,7 +667,7 @@ namespace Syroza.Selbevio.Net
                         Log.Error (TAG, "Could not load model", e);
                         err = true;
                     }
-                    model.DoneLoading (err);
+                    model.DoneLoading (!err);
                     result.Result = model;
                 },
                 invokeCallback: (invokeCoreSuccess) => {
