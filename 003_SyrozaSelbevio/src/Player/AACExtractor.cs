@@ -24,6 +24,8 @@ namespace Syroza.Selbevio.Player
 		private uint	frame_count = 0;
 		private uint[]	frame_size = null;
 		private ulong[]	frame_offset = null;
+		private uint[]	chunk_first = null;		// stsc first chunk (1 based) of each entry
+		private uint[]	chunk_samples = null;	// stsc samples per chunk of each entry
 		private uint	curr_frame = 0;
         private uint mv_tk_timescale = 0;       // used for calculating movie/track duration
 
@@ -213,7 +215,33 @@ namespace Syroza.Selbevio.Player
 			this.frame_count = 0;
 			this.frame_size = null;
 			this.frame_offset = null;
+			this.chunk_first = null;
+			this.chunk_samples = null;
 			this.presentation_time = 0;
+		}
+
+		// index of the first sample held in the given zero based chunk
+		private uint FirstSampleOfChunk(uint chunk)
+		{
+			if (this.chunk_first == null || this.chunk_samples == null)
+			{
+				return chunk;
+			}
+			ulong sample = 0;
+			for (int i = 0; i < this.chunk_first.Length; i++)
+			{
+				uint start = this.chunk_first[i] - 1;
+				if (start >= chunk)
+				{
+					break;
+				}
+				uint end = (i + 1 < this.chunk_first.Length) ? Math.Min(this.chunk_first[i + 1] - 1, chunk) : chunk;
+				if (end > start)
+				{
+					sample += (ulong)(end - start) * this.chunk_samples[i];
+				}
+			}
+			return (uint)Math.Min(sample, (ulong)this.frame_count);
 		}
 
 		private void ProcessStream()
@@ -724,6 +752,12 @@ namespace Syroza.Selbevio.Player
 		{
 			bool retval = false;
 
+			// only the audio track's tables are kept; another track's would overwrite them
+			if (this.media_handler != HandlerType.Audio)
+			{
+				return retval;
+			}
+
 			if (tag == AACTag.STSD)
 			{
 				retval = ProcessSampleDescBox(size);
@@ -796,7 +830,9 @@ namespace Syroza.Selbevio.Player
 					this.media_handler = (HandlerType)handler_type;
 					break;
 				default:
-					throw new AACParseException("Unknown media handler type in hdlr box!");
+					Log.Info(TAG, "Unsupported media handler type {0} in hdlr box", AACTag.ToString(handler_type));
+					this.media_handler = (HandlerType)handler_type;
+					break;
 				}
 
 				// skip 12 bytes reserved
@@ -1113,11 +1149,15 @@ namespace Syroza.Selbevio.Player
 				uint	first_chunk;
 				uint	samples_per_chunk;
 				uint	sample_desc_index;
+				this.chunk_first = new uint[entries];
+				this.chunk_samples = new uint[entries];
 				for (uint i=0;i<entries;i++)
 				{
 					first_chunk = MediaSource.ReadUInt (4);
 					samples_per_chunk = MediaSource.ReadUInt (4);
 					sample_desc_index = MediaSource.ReadUInt (4);
+					this.chunk_first[i] = first_chunk;
+					this.chunk_samples[i] = samples_per_chunk;
 					LogInspection(String.Format("[{0}] First chunk: {1}, Samples per chunk: {2}, Sample description index: {3}", i, first_chunk, samples_per_chunk, sample_desc_index));
 				}
 			}
@@ -1251,8 +1291,9 @@ namespace Syroza.Selbevio.Player
 				double seek_time = ((double)(msec)/(double)duration);
 				seek_time = Math.Min(seek_time, 1);
 				seek_time = Math.Max(seek_time, 0);
-				this.curr_frame = Math.Min(Convert.ToUInt32(seek_time * this.frame_offset.Length), (uint)(this.frame_offset.Length - 1));
-				ulong seek_to = this.frame_offset[this.curr_frame];
+				uint chunk = Math.Min(Convert.ToUInt32(seek_time * this.frame_offset.Length), (uint)(this.frame_offset.Length - 1));
+				ulong seek_to = this.frame_offset[chunk];
+				this.curr_frame = FirstSampleOfChunk(chunk);
 
 				Log.Info(TAG, "Requested seek for {0} msec, computed AAC frame is {1}, with byte offset {2}", msec, this.curr_frame, seek_to);
 				MediaSource.SeekBytes (seek_to, origin);
