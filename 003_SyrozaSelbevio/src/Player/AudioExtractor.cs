@@ -47,14 +47,20 @@ namespace Syroza.Selbevio.Player
         public void SetDataSource(IMediaSource source)
         {
             if (source != null && source.IsValid) {
-                // Releases the previous source first so its InUse flag is cleared before the new
-                // one is claimed.
+                // Claims a different new source before releasing the previous one, so the previous
+                // source stays set if the claim throws.
+                bool same_source = source == audio_source;
+                // Setting InUse throws AlreadyInUseException if another extractor already claimed
+                // this source; OnSetDataSource is then never reached.
+                if (!same_source) {
+                    source.InUse = true;
+                }
                 ReleaseDataSource();
 
                 audio_source = source;
-                // Setting InUse throws AlreadyInUseException if another extractor already claimed
-                // this source; OnSetDataSource is then never reached.
-                audio_source.InUse = true;
+                if (same_source) {
+                    audio_source.InUse = true;
+                }
 
                 OnSetDataSource(source);
             } else {
