@@ -374,9 +374,8 @@ namespace Syroza.Selbevio.Player {
 
             try {
                 int read = 0;
-                // Big-endian 64-bit value; a short read still decodes all 8 bytes, including
-                // leftover bytes from earlier reads.
-                if ((read = this.audio_stream.Read(this.byte_buffer, 0, 8)) > 0) {
+                // Big-endian 64-bit value; a short read throws instead of decoding partial bytes.
+                if ((read = this.audio_stream.Read(this.byte_buffer, 0, 8)) == 8) {
                     data = ((ulong)this.byte_buffer[0]) << 56 | // high bits
                            ((ulong)this.byte_buffer[1]) << 48 |
                            ((ulong)this.byte_buffer[2]) << 40 |
@@ -385,6 +384,8 @@ namespace Syroza.Selbevio.Player {
                            ((ulong)this.byte_buffer[5]) << 16 |
                            ((ulong)this.byte_buffer[6]) << 8  |
                            ((ulong)this.byte_buffer[7]) << 0; //  low bits
+                } else if (read > 0) {
+                    throw new InsufficientBytesException(string.Format("Expected to read {0} bytes but only read {1} bytes", 8, read));
                 }
 
                 this.BytesRead += Convert.ToUInt64(read);
