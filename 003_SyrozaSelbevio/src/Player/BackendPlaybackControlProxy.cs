@@ -44,7 +44,8 @@ namespace Syroza.Selbevio.Player
             get {
                 // The ad player only takes control while an ad segment is playing and the main
                 // player's MasterStatus is not Elsewhere.
-                bool player_is_elsewhere = ImplementationContainer<SelbevioPlayerBackend>.Implementation.MasterStatus == MasterStatus.Elsewhere;
+                var implementation = ImplementationContainer<SelbevioPlayerBackend>.Implementation;
+                bool player_is_elsewhere = implementation != null && implementation.MasterStatus == MasterStatus.Elsewhere;
                 return !player_is_elsewhere && this.ad_player.IsAdSegmentInProgress;
             }
         }
