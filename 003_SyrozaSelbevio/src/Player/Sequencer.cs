@@ -315,15 +315,15 @@ namespace Syroza.Selbevio.Player
 
 		/// <summary>
 		/// index is a SequencerIndex, a position in the unshuffled order. Online it is looked up in
-		/// PlaybackKeys, which is the shuffled list while shuffling; offline it is looked up in the
-		/// source's OfflinePlaybackKeys with no bounds check.
+		/// track_keys, the unshuffled list; offline it is looked up in the source's
+		/// OfflinePlaybackKeys with no bounds check.
 		/// </summary>
 		private bool CanStreamTrackAtIndex (int index)
 		{
 			if (Session.IsSelbevioServiceAccessible)
 			{
-				return PlaybackKeys != null && index >= 0
-					&& index < Count && PlaybackKeys[index].CanStream;
+				return track_keys != null && index >= 0
+					&& index < track_keys.Count && track_keys[index].CanStream;
 			}
 
 			if (CurrentSource != null && CurrentSource.HasLoadedTracks)
