@@ -548,9 +548,9 @@ namespace Syroza.Selbevio.Player.StateManagement
 			var modified = false;
 			lock (this.monitor)
 			{
-				foreach (int index in indices) {
-					// Indices are removed in the given order with no adjustment, so each removal
-					// shifts the items after it; indices at or past the current count are skipped.
+				foreach (int index in indices.OrderByDescending (i => i)) {
+					// Indices are removed from highest to lowest, so no removal shifts an item still
+					// to be removed; indices at or past the current count are skipped.
 					if(Queue.Count > index) {
 						modified = true;
 						Queue.RemoveAt (index);
@@ -1224,7 +1224,7 @@ namespace Syroza.Selbevio.Player.StateManagement
 						                    this.debounced_check_if_update_needed,
 						                    CHECK_IF_UPDATE_NEEDED_DEBOUNCE_WAIT,
 						                    delegate() {
-								CheckIfUpdateNeeded (serverStateVersion, serverQueueVersion);
+								CheckIfUpdateNeeded (serverStateVersion, serverQueueVersion, forceCheck);
 						},
 						ThreadAssist.ProxyToMain);
 					}
@@ -1367,8 +1367,8 @@ namespace Syroza.Selbevio.Player.StateManagement
 						this.is_busy = false;
 					}
 					callback (success);
-					// After a successful local-only save, a pending request is not rescheduled.
-					if (!success && this.update_pending) {
+					// A pending request is rescheduled after the local-only save ends.
+					if (this.update_pending) {
 						Log.Info (TAG, "Scheduling pending update call. CanSave={0}, Foreground={1}", CanSave, is_foreground);
 						this.ScheduleSaveState (callback);
 						this.update_pending = false;
