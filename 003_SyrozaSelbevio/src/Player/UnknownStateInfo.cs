@@ -23,8 +23,10 @@ namespace Syroza.Selbevio.Player
 
             TrackName = data.GetValueOrFallback(TrackName, "trackName");
             ArtistName = data.GetValueOrFallback(ArtistName, "artist");
-            // A missing "iconUri" gives new Uri(""), which throws UriFormatException.
-            IconUri = new Uri(data.GetValueOrFallback(string.Empty, "iconUri"));        // Already checks for null
+            // A missing "iconUri" leaves IconUri null.
+            string iconUri = data.GetValueOrFallback(string.Empty, "iconUri");        // Already checks for null
+            if (!string.IsNullOrEmpty(iconUri))
+                IconUri = new Uri(iconUri);
 
 
             SourceKey = (string)data.GetKey("key");
