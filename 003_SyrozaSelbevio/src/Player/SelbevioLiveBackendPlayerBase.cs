@@ -236,6 +236,7 @@ namespace Syroza.Selbevio.Player {
 		{
 			OnStatusChanged (PlayerStatus.Playing);
 			SendActivePlayer ();
+			LiveEventReporter.ResumeLiveSession ();
 		}
 
 		public void SetIsPaused ()  // players interface level calls these directly

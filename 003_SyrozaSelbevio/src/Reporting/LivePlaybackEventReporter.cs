@@ -36,6 +36,8 @@ namespace Syroza.Selbevio.Reporting
 
 		private string session_id;
 		private LiveRadioStream current_source;
+		// Whether pings were running when playback was stopped, so a resume starts them again.
+		private bool ping_on_resume;
 
 		public LivePlaybackEventReporter ()
 		{
@@ -47,6 +49,7 @@ namespace Syroza.Selbevio.Reporting
 	        // Pings stop while a new session is being requested, so none go out under the previous
 	        // session id.
 	        SessionTimer.Enabled = false;
+	        ping_on_resume = false;
 
             SelbevioResultCallback<JsonObject> loggerCallback = (response) => 
             {
@@ -106,16 +109,29 @@ namespace Syroza.Selbevio.Reporting
 		}
 
 		/// <summary>
-		/// This does not disable the session timer, so pings continue until the next
+		/// This disables the session timer, so pings stop until playback resumes or the next
 		/// StartLiveSession.
 		/// </summary>
 		public void SendLiveStationListenStopEvent ()
 		{
+            ping_on_resume |= SessionTimer.Enabled;
+            SessionTimer.Enabled = false;
             const string EVENT_NAME = "LiveStationListenStop";
             JsonObject liveEvent = CreateEventObject (EVENT_NAME);
             PublishLiveEvent (liveEvent);
 		}
         
+		/// <summary>
+		/// Playback resumed: pings stopped by SendLiveStationListenStopEvent start again.
+		/// </summary>
+		public void ResumeLiveSession ()
+		{
+			if (ping_on_resume) {
+				ping_on_resume = false;
+				SessionTimer.Enabled = true;
+			}
+		}
+
         private JsonObject CreateEventObject (string eventName)
         {
             JsonObject liveEvent = new JsonObject ();
