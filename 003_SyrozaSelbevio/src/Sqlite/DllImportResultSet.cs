@@ -71,7 +71,13 @@ namespace Sqlite
 			var ptr = sqlite3_column_text(statementHandle, columnIndex);
 			if (AmazonVerifier.IsAmazon)
 				return ptr == IntPtr.Zero ? null : Platform.Native.Marshal.PtrToString(ptr);
-			return ptr == IntPtr.Zero ? null : Marshal.PtrToStringAnsi(ptr);
+			if (ptr == IntPtr.Zero)
+				return null;
+			var count = sqlite3_column_bytes(statementHandle, columnIndex);
+			var b = new byte[count];
+			if (b.Length > 0)
+				Marshal.Copy(ptr, b, 0, b.Length);
+			return System.Text.Encoding.UTF8.GetString(b);
 		}
 
 
