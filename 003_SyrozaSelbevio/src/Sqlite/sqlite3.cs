@@ -602,7 +602,7 @@ namespace Sqlite
         {
             // The handle of this connection is passed as the source and the given connection as
             // the destination of the copy.
-            var backup = Platform.Native.Backup.Init(destinationBackupConnection.Handle, sourceName, this.Handle, destinationName);
+            var backup = Platform.Native.Backup.Init(destinationBackupConnection.Handle, destinationName, this.Handle, sourceName);
             
             // A zero handle means initialization failed; the error details live on the destination
             // connection, so the exception is built from it.
@@ -627,7 +627,7 @@ namespace Sqlite
     }
     
     /// <summary>
-    /// Owns the statement it was given and finalizes it on Dispose; the reader must be disposed for
+    /// Finalizes the statement of a one-shot command on Dispose; the reader must be disposed for
     /// one-shot commands because the command does not finalize it.
     /// </summary>
     public class SqliteDataReader : IDisposable
@@ -661,7 +661,9 @@ namespace Sqlite
             // time, and only then is the waiting thread released.
             if (statement != IntPtr.Zero) 
             {
-                Platform.Native.Statement.Finalize (statement);
+                // A prepared command keeps its statement for reuse and releases it in its own Dispose.
+                if (!Command.IsPrepared)
+                    Platform.Native.Statement.Finalize (statement);
                 statement = IntPtr.Zero;
                 if (dispose_wait != null)
                     dispose_wait.Set ();
@@ -873,6 +875,11 @@ namespace Sqlite
                     }
                     else
                     {                        
+                        var underlying = Nullable.GetUnderlyingType(clrType);
+                        if (underlying != null)
+                        {
+                            return type == ColumnType.Null ? null : ReadColumn(statement, index, underlying);
+                        }
                         SqliteTypeMap map;
                         // Only registered types with a FromSqliteText conversion are read back;
                         // the function gets the requested type and the column text.
