@@ -103,8 +103,8 @@ namespace Syroza.Selbevio.UI
 
 			buttons [DialogButtonType.Positive] = confirmButton;
 
-			// When canCancel is false there is no negative button. canCancel itself is not
-			// forwarded, so Show uses its default of true.
+			// When canCancel is false there is no negative button. canCancel is also
+			// forwarded to Show.
 			if (canCancel) {
 				DialogButtonAttributes cancelButton = new DialogButtonAttributes ();
 				cancelButton.Title = cancelTitle;
@@ -117,7 +117,7 @@ namespace Syroza.Selbevio.UI
 				buttons [DialogButtonType.Negative] = cancelButton;
 			}
 
-			DialogManager.Show (title, message, buttons);
+			DialogManager.Show (title, message, buttons, canCancel);
 		}
 
 		public static void Cancel ()
