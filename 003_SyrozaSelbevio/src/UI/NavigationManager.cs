@@ -470,7 +470,7 @@ namespace Syroza.Selbevio.UI
                 Services.Settings[LAST_NAVIGATION_TIMESTAMP] = DateTime.UtcNow.ToSecondsSinceEpoch();
             }
 
-            if (CurrentNavigationExtras != null)
+            if (CurrentNavigationExtras != null && CurrentNavigationRoot != null && !navigation_blacklist.Contains(CurrentNavigationRoot) && !show_as_modal)
             {
                 // Persist CurrentNavigationExtras
                 var jsonObject = new Hyena.Json.JsonObject();
