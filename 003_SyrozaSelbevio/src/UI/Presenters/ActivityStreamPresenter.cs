@@ -80,11 +80,15 @@ namespace Syroza.Selbevio.UI.Presenters
             SelbevioServices.WebService.GetActivityStream(response => {
                 if (!Disposed)
                 {
-                    // On failure the view state is left as Loading.
+                    // On failure the view shows the error state.
                     bool success = response != null && response.Success && response.Result != null;
                     if(success)
                     {
                         SetUpdateSet(response.Result);
+                    }
+                    else
+                    {
+                        View.State = ListViewState.Error;
                     }
                 } },this.user, ScopeString);
 
