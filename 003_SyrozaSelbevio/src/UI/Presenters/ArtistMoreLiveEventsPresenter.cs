@@ -51,34 +51,45 @@ namespace Syroza.Selbevio.UI.Presenters
 
         /// <summary>
         /// The result is set inside callbacks. It is returned only if the offline lookup calls back
-        /// synchronously; otherwise null is returned. index and useCache are ignored.
+        /// synchronously; otherwise null is returned and the later result is set on the view.
+        /// index and useCache are ignored.
         /// </summary>
         protected override Data.Models.ListModel<Data.LiveEvent> Load(SelbevioResultCallback<Data.Models.ListModel<Data.LiveEvent>> callback, int index = 0, bool useCache = false)
         {
             ListModel<LiveEvent> results = null;
+            bool returned = false;
+            // The base class only shows the returned list, so a result that comes after the
+            // return is set on the view here.
+            Action<ListModel<LiveEvent>> set_results = list =>
+                {
+                    results = list;
+                    if (returned && !Disposed)
+                    {
+                        SetList(list);
+                    }
+                };
             Session.ObjectModels.Get<Data.Artist>(artist_key, cached_artist =>
                 {
                     if (cached_artist != null)
                     {
-                        results = cached_artist.ConcertsNearby;
+                        set_results(cached_artist.ConcertsNearby);
                     }
                     else
                     {
                         // The artist is fetched again with the "concertsNearby" extra when it is
                         // not in the offline store.
                         var typedKey = new Data.TypedObjectKey { Type = (Data.ObjectType)"r", Key = artist_key };
-                        // The value set in this callback is lost if it runs after the method has
-                        // returned.
                         Session.ObjectModels.GetWithExtras<Data.Artist>(typedKey, ArtistInfoExtras, artist =>
                             {
                                 if (artist != null)
                                 {
-                                    results = artist.ConcertsNearby;
+                                    set_results(artist.ConcertsNearby);
                                 }
                             });
                     }
                 }, ObjectModelLoadBehavior.OfflineOnly);
 
+            returned = true;
             return results;
         }
 
