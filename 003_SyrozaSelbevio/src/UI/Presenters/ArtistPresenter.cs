@@ -193,9 +193,8 @@ namespace Syroza.Selbevio.UI.Presenters
                             return;
                         }
 
-                        // The result is not assigned to artist. UpdateResults reads the artist
-                        // already stored, so the extras are expected to arrive on that same
-                        // object.
+                        // The fetched artist is stored before UpdateResults, which reads it.
+                        artist = result;
                         UpdateResults ();
                     });
             }
@@ -440,18 +439,14 @@ namespace Syroza.Selbevio.UI.Presenters
                     // twice.
                     list.Loaded -= loaded;
                     if (list.Count > 0) {
-                        // processedCount counts down from the key count. If the server returns
-                        // fewer artists than requested, it never reaches zero and DoneLoading is
-                        // never called. For example, 5 keys and 5 returned gives 0 and success; 5
-                        // keys and 3 returned gives 2, and the model stays loading.
+                        // processedCount counts down from the key count; the server may return
+                        // fewer artists than requested.
                         processedCount -= list.Count;
                         modelsLoaded += list.Count;
                         model.AddRange (list);
-
-                        if (processedCount == 0) {
-                            ThreadAssist.ProxyToMainAlways (() => model.DoneLoading (modelsLoaded == keysTok.Length));
-                        }
                     }
+                    // The handler runs only once, so loading finishes here whatever was returned.
+                    ThreadAssist.ProxyToMainAlways (() => model.DoneLoading (modelsLoaded > 0));
                 };
                 list.Loaded += loaded;
             });
