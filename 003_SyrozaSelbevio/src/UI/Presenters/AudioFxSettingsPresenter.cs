@@ -43,10 +43,10 @@ namespace Syroza.Selbevio.UI.Presenters
                 view.BassBoostVisible = false;
             }
 
-            // Clear empties the stored JsonObject instance in Session.AvailableAudioFx, not a
-            // copy, before the variable is reused for the virtualizer.
+            // Only the local reference is dropped; the stored JsonObject instance in
+            // Session.AvailableAudioFx is left intact before the variable is reused for the virtualizer.
             if (object_holder != null) {
-                object_holder.Clear ();
+                object_holder = null;
             }
 
             // check virtualizer
