@@ -44,8 +44,8 @@ namespace Syroza.Selbevio.UI.Presenters {
 				// Detaches itself so later Loaded events do not run the filter and callback again.
 				data.Loaded -= favoritesLoaded;
 
-				// Removes artists from the list while the foreach is still enumerating it.
-				foreach (var item in data)
+				// Removes artists from the list while enumerating a copy of it.
+				foreach (var item in new List<ObjectModel> (data))
 				{
 					var artist = item as Artist;
 					if (artist != null)
