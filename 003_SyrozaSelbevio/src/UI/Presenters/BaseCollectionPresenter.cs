@@ -35,10 +35,10 @@ namespace Syroza.Selbevio.UI.Presenters
 			Session.ConnectionStatusChanged += session_ConnectionStatusChanged;
 
 			// Station text
-			var stationName = user.LockedStationName;
+			var stationName = user != null ? user.LockedStationName : string.Empty;
 			// With no locked station name, the label falls back to the user's first name, e.g.
 			// "Anna FM" for Anna.
-			if (string.IsNullOrEmpty (stationName)) {
+			if (string.IsNullOrEmpty (stationName) && user != null) {
 				stationName = Vernacular.Catalog.Format (Vernacular.Catalog.GetString ("{0} FM", "{0} is the user's first name"), user.FirstName);
 			}
 			
@@ -93,7 +93,7 @@ namespace Syroza.Selbevio.UI.Presenters
 		}
 
 		protected virtual void UpdatePersonalizedRadioEnabled () {
-			var show = !Session.IsSelbevioServiceAccessible;
+			var show = Session.IsSelbevioServiceAccessible;
 			View.SetPersonalizedRadioEnabled (show);
 		}
 
