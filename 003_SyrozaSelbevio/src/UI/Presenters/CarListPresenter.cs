@@ -152,6 +152,8 @@ namespace Syroza.Selbevio.UI.Presenters
               } else {
                 taste_profile_station_item.Title = title;
               }
+              taste_profile_station_item.Key = Session.CurrentUser.TasteProfileRadioKey.ToString ();
+              taste_profile_station_item.PlayableSource = Session.CurrentUser.TasteProfileRadioKey.ToString ();
               taste_profile_station_item.Subtitle = station != null ? secondaryText : string.Empty;
               taste_profile_station_item.Artwork = station != null ? station.IconUri : null;
             }
@@ -300,7 +302,7 @@ namespace Syroza.Selbevio.UI.Presenters
 
     /// <summary>
     /// Pages through favorites into the shared list. Each non-empty page triggers the next request,
-    /// starting at list.Count, until a page comes back empty. For example, pages of 50 and 12 items
+    /// starting after the last item received, until a page comes back empty. For example, pages of 50 and 12 items
     /// are followed by a request at 62. Offline data arrives in a single call and ends at once.
     /// </summary>
     public void GetFavorites (List<PlayableContentItem> list, List<uint> indexPath, GetFavorites_Types type, Action<bool, string> completionHandler, int start = 0)
@@ -354,7 +356,7 @@ namespace Syroza.Selbevio.UI.Presenters
         }
 
         // Recursion instead of a loop, because each page arrives in a callback.
-        GetFavorites (list, indexPath, type, completionHandler, list.Count);
+        GetFavorites (list, indexPath, type, completionHandler, start + response.Result.Count);
       };
 
       var user = Session.CurrentUser;
