@@ -108,9 +108,9 @@ namespace Syroza.Selbevio.UI.Presenters
 
             // The callback passed here does nothing; the first page is shown through the returned
             // model's Loaded event, which SetList subscribes to.
-            LoadingList = Load ((callback) => { });
+            var newList = Load ((callback) => { });
 
-            SetList (LoadingList);
+            SetList (newList);
         }
 
         /// <summary>
