@@ -209,7 +209,7 @@ namespace Syroza.Selbevio.UI.Presenters
                     "{0} is the album release year, {1} is the number of songs in the album");
                 // The year and song count fill the two placeholders, for example "2010 - 12
                 // songs".
-                text = Catalog.Format (text, album.ReleaseDate.Year, album.Length);
+                text = Catalog.Format (text, album.ReleaseDate.Year, album.Tracks.Count);
 
                 View.SetAlbumInfo (album.Name, text);
             }
