@@ -179,9 +179,8 @@ namespace Syroza.Selbevio.UI.Presenters
 
         protected override void view_ScopeChanged (ScopeAction scope)
         {
-            // Overview is never saved as the remembered scope, so the stored scope is always
-            // either albums-and-songs or playlists.
-            if (scope != ScopeAction.Overview)
+            // The selected scope, Overview included, is saved as the remembered scope.
+            if (scope != Session.DownloadsScopeState)
                 Session.DownloadsScopeState = scope;
             current_scope = scope;
 
