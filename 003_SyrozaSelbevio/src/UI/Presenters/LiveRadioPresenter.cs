@@ -134,7 +134,7 @@ namespace Syroza.Selbevio.UI.Presenters
         private void SetLiveRadio(TypedObjectKey typedKey)
         {
             // The callback can arrive after the page has closed, so it checks Disposed first; a
-            // null result leaves the view state unchanged.
+            // null result sets the view state to Error.
             Session.ObjectModels.GetWithExtras<LiveRadioStream>(typedKey, RequestExtras, liveRadio =>
             {
                 if(Disposed)
@@ -144,6 +144,10 @@ namespace Syroza.Selbevio.UI.Presenters
                 {
                     SetLiveRadio(liveRadio);
                     SendLiveRadioViewedEvent();
+                }
+                else
+                {
+                    SetLiveRadio(liveRadio);
                 }
             });
         }
