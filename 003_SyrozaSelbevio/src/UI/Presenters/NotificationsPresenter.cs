@@ -305,11 +305,15 @@ namespace Syroza.Selbevio.UI.Presenters
         {
             SelbevioServices.WebService.GetNotifications(response => {
                 if (!Disposed) {
-                    // The callback runs only for a usable result, but the view state is still
-                    // updated for a failed response that has a null result, which shows Error.
+                    // The callback runs only for a usable result, otherwise the loading indicators
+                    // are hidden; the view state is still updated for a failed response that has
+                    // a null result, which shows Error.
                     var success = response != null && response.Success && response.Result != null;
                     if (success) {
                         callback(response.Result);
+                    } else {
+                        View.ShowDragLoadingIndicator = false;
+                        View.ShowScrollLoadingIndicator = false;
                     }
                     if (response != null) {
                         View.State = GetState(response.Result);
