@@ -67,14 +67,14 @@ namespace Syroza.Selbevio.UI.Presenters
         
         /// <summary>
         /// The setter moves the PropertyChanged subscription from the old source to the new one.
-        /// Setting the same source again leaves the existing subscription in place, so the handler
+        /// Setting the same source again removes the handler before adding it, so the handler
         /// is never added twice.
         /// </summary>
         protected Source SavedSource
         {
 			private set
             {
-            	if(saved_source != value && saved_source != null) {
+            	if(saved_source != null) {
 					saved_source.PropertyChanged -= source_PropertyChanged;
                 }
 				saved_source = value;
@@ -379,9 +379,10 @@ namespace Syroza.Selbevio.UI.Presenters
         {
             // A queue or station that has errors or is only partly loaded is dropped before
             // handing off to the view, so the view only receives complete sections.
-            if (saved_queue != null && (saved_queue.HasErrors || !saved_queue.IsFullyInflated))
+            var displayQueue = saved_queue;
+            if (displayQueue != null && (displayQueue.HasErrors || !displayQueue.IsFullyInflated))
             {
-                this.saved_queue = null;
+                displayQueue = null;
             }
 
             if (saved_station != null)
@@ -403,7 +404,7 @@ namespace Syroza.Selbevio.UI.Presenters
                 }
             }
 
-            View.SetNowPlayingSections(SavedSource, saved_keys, DisplayTracks, saved_queue, saved_station, resetting);
+            View.SetNowPlayingSections(SavedSource, saved_keys, DisplayTracks, displayQueue, saved_station, resetting);
         }
         
         
