@@ -180,6 +180,7 @@ namespace Syroza.Selbevio.UI.Presenters
             SelbevioPlayerFrontend.SkipCountChanged -= OnSkipCountChanged;
             SelbevioPlayerFrontend.FreeRadioStationTakeover -= OnFreeRadioStationTakeover;
             SelbevioPlayerFrontend.StreamQualityChanged -= SelbevioPlayerFrontend_StreamQualityChanged;
+            SelbevioPlayerFrontend.SelbevioSelectStationTakeover -= OnSelbevioSelectStationTakeover;
             SelbevioPlayerFrontend.EncounteredUnknownLiveStreamState -= OnEncounteredUnknownLiveStreamState;
 
             ImplementationContainer<IConnectSession>.Implementation.SelectedDeviceNameChanged -= OnCastDeviceNameChanged;
