@@ -122,11 +122,18 @@ namespace Syroza.Selbevio.UI.Presenters
                                         typedObjectKey,
                                         offlineOnlySource,
                                         (partialSource) => {
+                                            if (Disposed) {
+                                                return;
+                                            }
                                             // Partial results are shown as they arrive, but the
                                             // queue is signalled only by the final callback.
                                             SetSource (partialSource, syncedOnly);
                                         },
                                         (loadedSource) => {
+                                            if (Disposed) {
+                                                refresh_serial_task_queue.SignalTaskEnd ();
+                                                return;
+                                            }
                                             if (loadedSource != null) {
                                                 SetSource (loadedSource, syncedOnly);
                                                 // A full offline load is followed by Load so the
@@ -145,9 +152,10 @@ namespace Syroza.Selbevio.UI.Presenters
                             } else {
                                 var extras_to_load = GetExtrasToLoad (typedObjectKey.Type,"duration", "trackKeys", "tracks");
                                 // With no extras to request there is nothing to fetch, so the list
-                                // is cleared. This path does not signal the queue.
+                                // is cleared and the queue is signalled.
                                 if (extras_to_load == null) {
                                     SetList (null,null);
+                                    refresh_serial_task_queue.SignalTaskEnd ();
                                 } else {
                                     
                                     Session.ObjectModels.GetWithExtras<Playlist> (
