@@ -34,7 +34,6 @@ namespace Syroza.Selbevio.UI.Presenters
             
             if(String.IsNullOrEmpty (user_key)) {
                 user = Session.CurrentUser;
-                UserLoaded(user);
             } else {
                 user = ModelFactory.Load<User>(new TypedObjectKey{Type = "s", Key = user_key }, u => UserLoaded(u));
             }
@@ -48,6 +47,10 @@ namespace Syroza.Selbevio.UI.Presenters
                 }
             }else{
                 current_scope = ScopeAction.Owned;
+            }
+            
+            if(String.IsNullOrEmpty (user_key)) {
+                UserLoaded(user);
             }
             
             InitScope(CurrentScope);
@@ -74,11 +77,12 @@ namespace Syroza.Selbevio.UI.Presenters
                 View.SetOwnedMenuTitle(SelbevioCatalog.GetOwnedPlaylistsTitle(user.FirstName, user == Session.CurrentUser, user.LanguageGender));
             }
             
-            // This call runs even when View is null, unlike the guarded block above.
-            View.SetOwnedMenuTitle(SelbevioCatalog.GetOwnedPlaylistsTitle(user.FirstName, user == Session.CurrentUser, user.LanguageGender));
+            // This call runs only when View is set, like the guarded block above.
+            if(View != null)
+                View.SetOwnedMenuTitle(SelbevioCatalog.GetOwnedPlaylistsTitle(user.FirstName, user == Session.CurrentUser, user.LanguageGender));
             
             // The scope button is registered only when starting in Owned scope.
-            if(current_scope == ScopeAction.Owned){
+            if(View != null && current_scope == ScopeAction.Owned){
                 View.HeaderView.ResetScopeButton();
                 View.HeaderView.RegisterScopeButton(Scopes, ScopeAction.Owned); 
             }
