@@ -105,12 +105,18 @@ namespace Syroza.Selbevio.UI.Presenters
 						// without a reload; with no current user, only the view is told.
 						user.HasFacebook = true;
 					}
-					View.FacebookConnected();
+					if (!Disposed)
+					{
+						View.FacebookConnected();
+					}
 				}
 				else
 				{
 					DialogManager.ShowToast(ToastType.Error, Catalog.GetString("Error connecting facebook"), true);
-					View.ErrorConnectingService("facebook");
+					if (!Disposed)
+					{
+						View.ErrorConnectingService("facebook");
+					}
 				}
 			}, token);
 		}
@@ -129,12 +135,18 @@ namespace Syroza.Selbevio.UI.Presenters
 					{
 						user.HasTwitter = true;
 					}
-					View.TwitterConnected();
+					if (!Disposed)
+					{
+						View.TwitterConnected();
+					}
 				}
 				else
 				{
 					DialogManager.ShowToast(ToastType.Error, Catalog.GetString("Error connecting twitter"), true);
-					View.ErrorConnectingService("twitter");
+					if (!Disposed)
+					{
+						View.ErrorConnectingService("twitter");
+					}
 				}
 			}, token, secret);
 		}
