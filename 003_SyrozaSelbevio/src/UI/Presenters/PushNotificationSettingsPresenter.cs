@@ -143,6 +143,11 @@ namespace Syroza.Selbevio.UI.Presenters
 			// therefore comes out empty, and it sends no notification types.
 			IEnumerable<NotificationType> enabledTypes = null;
 			
+			if (settings == null)
+			{
+				return;
+			}
+			
 			if (!settings.Any (setting => setting.Enabled))
 			{
 				List<PushNotificationSetting> newSettings = new List<PushNotificationSetting>(this.settings);
