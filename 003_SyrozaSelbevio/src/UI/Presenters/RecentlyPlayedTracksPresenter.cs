@@ -191,7 +191,7 @@ namespace Syroza.Selbevio.UI.Presenters
 
             // Matches by object key rather than by index, so taps resolve correctly even after the
             // list is refreshed; a stale key returns null and the tap is ignored.
-            return RecentlyPlayedTracks.FirstOrDefault(t => t.ObjectKey == key);
+            return RecentlyPlayedTracks.FirstOrDefault(t => t != null && t.ObjectKey == key);
         }
 
         #endregion // Load UI Handlers
