@@ -100,7 +100,8 @@ namespace Syroza.Selbevio.UI.Presenters
 				View.HeaderView.RegisterScopeButton (OfflineScopes, ScopeAction.All);
 
 			// Reruns the current query against whichever source is now reachable.
-			SetList (DoSearch ());
+			if (!string.IsNullOrEmpty (query))
+				SetList (DoSearch ());
 		}
 
 		private void UpdateQuery (string query, bool playOnLoad)
@@ -207,8 +208,13 @@ namespace Syroza.Selbevio.UI.Presenters
         // current_scope must be updated before searching so CurrentScope reflects the new scope
         // while the list is set.
         current_scope = scope;
-        SetList(DoSearch());
-        base.view_ScopeChanged(scope);
+        if (!string.IsNullOrEmpty(query))
+        {
+            SetList(DoSearch());
+            base.view_ScopeChanged(scope);
+        }
+        else
+            View.SetCurrentScope(scope);
     }
 
     protected override void view_ItemActivated(object sender, int index, int section, ObjectModel item)
