@@ -103,7 +103,7 @@ namespace Syroza.Selbevio.UI.Presenters
 					if (response.Result.Count > 0 || always_deliver_results) {
 					    // Drops stale responses: only the reply for the text currently in the box
 					    // is shown. Requests are never cancelled, so older replies still arrive.
-					    if (queryString == last_suggestion_query) {
+					    if (queryString == query) {
 							View.SetSuggestions (response.Result);
 						}
 					}
