@@ -239,8 +239,10 @@ namespace Syroza.Selbevio.UI.Presenters
             if(item.Type != SelectDownloadListItemType.Track)
                 return;
 
-            // index is used directly against select_download_items, which relies on list positions
-            // matching the loaded items.
+            // index is a row position; it is mapped back to its position in select_download_items.
+            index = GetSourceIndex (index);
+            if (index < 0)
+                return;
             var track = select_download_items[index] as Track;
             if(track != null) {
                 // Plays the whole downloads source starting at the tapped position rather than the
@@ -253,8 +255,29 @@ namespace Syroza.Selbevio.UI.Presenters
         protected void view_ItemActionActivated(object sender, int index, int section, SelectDownloadListItem item, Object userData)
         {
             if (item.Type == SelectDownloadListItemType.Track) {
+                index = GetSourceIndex (index);
+                if (index < 0)
+                    return;
                 View.ShowSourceMenu (select_download_items[index] as Source, index, userData);
             }
+        }
+
+        private int GetSourceIndex (int row)
+        {
+            if (select_download_items == null)
+                return -1;
+            int position = 0;
+            int shown = 0;
+            foreach (var item in select_download_items) {
+                var track = item as Track;
+                if (track != null && (Session.IsSelbevioServiceAccessible || track.IsOfflinePlayable)) {
+                    if (shown == row)
+                        return position;
+                    shown++;
+                }
+                position++;
+            }
+            return -1;
         }
 
         private void view_SearchActivated(object sender, EventArgs args)
