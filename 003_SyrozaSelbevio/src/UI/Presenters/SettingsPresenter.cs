@@ -478,7 +478,7 @@ namespace Syroza.Selbevio.UI.Presenters {
                   
             // Upsell isn't necessarily nil; it could be e.g. student upsell
             if (upsell != null) {
-                View.SetSubscribeButtonVisible(false);
+                View.SetSubscribeButtonVisible(true);
                 View.SetSubscribeButtonTitle(upsell.Action);
                 
                 // Show trial upsell and unlimited message, you get to come back and try again message for people who aren't eligible
