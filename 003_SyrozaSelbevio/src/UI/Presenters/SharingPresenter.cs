@@ -368,7 +368,7 @@ namespace Syroza.Selbevio.UI.Presenters {
                 } else {
                     // Final failure. Both reconnect markers are cleared so a later post may try
                     // reconnecting once again.
-                    ShowError (result.Result as JsonObject, service);
+                    ShowError (result != null ? result.Result as JsonObject : null, service);
                     posting_facebook = false;
                     posting_twitter = false;
                 }
@@ -677,7 +677,7 @@ namespace Syroza.Selbevio.UI.Presenters {
         /// </summary>
         private void view_UserChanged (object sender, Artist a)
         {
-            if (a != null) {
+            if (a != null && source != null) {
                 var callback = new SelbevioResultCallback<string> (response => {
                     // The response is ignored if the screen closed or the source is gone.
                     if (!Disposed && source != null && response.Success && response.Result != null) {
@@ -697,6 +697,9 @@ namespace Syroza.Selbevio.UI.Presenters {
         private void view_SendSMSActivated (object sender, EventArgs e) {
             // Checked again at tap time, because sending may have become unavailable since the
             // list was built.
+            if (source == null) {
+                return;
+            }
             if (View.CanSendSMS) {
                 string message = source.GetSmsString ();
                 View.SendSMS (message);
