@@ -136,6 +136,7 @@ namespace Syroza.Selbevio.UI.Presenters
 		{
 			// Subscribed before the connectivity and empty-field checks, so an early return still
 			// leaves the handler attached until a non-Connecting status arrives or Dispose runs.
+			session.SessionStatusChanged -= OnSessionStatusChanged;
 			session.SessionStatusChanged += OnSessionStatusChanged;
 
 			// Connectivity is re-evaluated here so the accessibility check below reflects the
