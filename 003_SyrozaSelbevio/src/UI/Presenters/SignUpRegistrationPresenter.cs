@@ -163,7 +163,7 @@ namespace Syroza.Selbevio.UI.Presenters
 				string redirectUrl = null;
 				// Success is either a true "success" flag or a non-empty "redirectUrl"; either one
 				// leads to signing in with the new account.
-				if (response.Result.TryGetValue <bool> ("success", out success) ||
+				if (response.Result.TryGetValue <bool> ("success", out success) |
 				    response.Result.TryGetValue <string> ("redirectUrl", out redirectUrl)) {
 					if (success || !string.IsNullOrEmpty (redirectUrl)) {
 						Session.Authenticate (Email, View.Password);
