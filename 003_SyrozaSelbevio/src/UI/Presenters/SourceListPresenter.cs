@@ -777,7 +777,7 @@ namespace Syroza.Selbevio.UI.Presenters {
 				if(shuffle_count > 1) {
 					break;
 				}
-				if(track.CanStream) {
+				if(track != null && track.CanStream) {
 					shuffle_count++;
 				}
 			}
