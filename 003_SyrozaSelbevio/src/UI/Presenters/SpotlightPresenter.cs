@@ -266,7 +266,7 @@ namespace Syroza.Selbevio.UI.Presenters
                         // while the reload is pending.
                         View.ShowScrollLoadingIndicator = false;
                         View.ShowDragLoadingIndicator = true;
-						Load();
+						GetInitialMusicFeed();
 					}
 					break;
 				case ListLoadType.ScrollLoad:
