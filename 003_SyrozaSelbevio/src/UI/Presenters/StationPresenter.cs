@@ -322,8 +322,8 @@ namespace Syroza.Selbevio.UI.Presenters
         /// </summary>
         void view_MoreRowActivated (object sender, EventArgs args)
         {
-            //If station has an owner then navigate to the owner
-            if (Station != null && Station.StationOwner != null) {
+            //If station shows its owner then navigate to the owner
+            if (Station != null && Station.ShowAttribution && Station.StationOwner != null) {
                 NavigationManager.Navigate<IUserView> (Station.StationOwner);
 
                 SendMoreByClickedEvent();
