@@ -81,7 +81,7 @@ namespace Syroza.Selbevio.UI.Presenters
         private bool ShouldHideUserDetails {
             get { return user != null && user.IsProtected
                     && GetUserFollowingState () != UserFollowingState.Accepted
-                    && user != Session.CurrentUser; }
+                    && !IsCurrentUser; }
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace Syroza.Selbevio.UI.Presenters
 
                 // Runs after PopulateView, so a follow requested on open is sent once the first
                 // load has finished.
-                if (auto_follow) {
+                if (auto_follow && user != null) {
                     FollowUser (user);
                 }
             });
@@ -177,8 +177,8 @@ namespace Syroza.Selbevio.UI.Presenters
         }
 
         /// <summary>
-        /// Shared completion for both extras paths in RefreshUser. The extras are applied only if
-        /// some user is already set. The callback runs either way, so a follow or unfollow toast
+        /// Shared completion for both extras paths in RefreshUser. The extras are applied whether
+        /// or not a user is already set. The callback runs either way, so a follow or unfollow toast
         /// still appears.
         /// </summary>
         void OnUserExtrasLoaded (Action fullyLoadedCallback, User userWithExtras)
@@ -191,7 +191,11 @@ namespace Syroza.Selbevio.UI.Presenters
 
             if (user != null) {
                 View.SetSponsoredProfile (user.HasSponsoredProfile);
-                OnUserExtrasLoaded (userWithExtras);
+            }
+            OnUserExtrasLoaded (userWithExtras);
+
+            if (user != null) {
+                user.PropertyChanged += user_PropertyChanged;
             }
 
             if (fullyLoadedCallback != null) {
@@ -737,7 +741,9 @@ namespace Syroza.Selbevio.UI.Presenters
         protected void GenerateErrorMessage (SelbevioServiceException exception, string fallback)
         {
             if (exception != null && exception.Json != null) {
-                JsonObject userError = ((Dictionary<string, object>)exception.Json)["user_error"] as JsonObject;
+                object userErrorValue;
+                ((Dictionary<string, object>)exception.Json).TryGetValue ("user_error", out userErrorValue);
+                JsonObject userError = userErrorValue as JsonObject;
                 if (userError != null)
                 {
                     List<string> errorMessages = new List<string> ();
@@ -790,6 +796,7 @@ namespace Syroza.Selbevio.UI.Presenters
                                 return;
                             }
 
+                            this.user = user;
                             PopulateView ();
                             DialogManager.ShowToast (ToastType.Success, Vernacular.Catalog.GetString ("Profile updated"), true);
                         }, false);
