@@ -37,9 +37,9 @@ namespace Syroza.Selbevio.UI
 
 			TrackName = data.GetValueOrFallback<String>(String.Empty, "name");
 			ArtistName = data.GetValueOrFallback<String>(String.Empty, "artist");
-			// A missing "iconUri" passes an empty string to the Uri constructor, which throws
-			// rather than producing a null IconUri.
-			IconUri = new Uri(data.GetValueOrFallback<String>(String.Empty, "iconUri"));
+			// A missing or empty "iconUri" produces a null IconUri.
+			string iconUri = data.GetValueOrFallback<String>(String.Empty, "iconUri");
+			IconUri = String.IsNullOrEmpty(iconUri) ? null : new Uri(iconUri);
 			ObjectKey = (string)data.GetKey("key");
 			AlbumName = data.GetValueOrFallback<String>(String.Empty, "album");
 			AlbumArtistName = data.GetValueOrFallback<String>(String.Empty, "albumArtist");
@@ -97,8 +97,8 @@ namespace Syroza.Selbevio.UI
 
 			json.Add("name", trackInfo.TrackName);
 			json.Add("artist", trackInfo.ArtistName);
-			// A non-empty summary with a null IconUri or ObjectKey throws here.
-			json.Add("iconUri", trackInfo.IconUri.ToString());
+			// A non-empty summary with a null ObjectKey throws here.
+			json.Add("iconUri", trackInfo.IconUri == null ? String.Empty : trackInfo.IconUri.ToString());
 			json.Add("key", trackInfo.ObjectKey.ToString());
 			json.Add("album", trackInfo.AlbumName);
 			json.Add("albumArtist", trackInfo.AlbumArtistName);
