@@ -242,11 +242,11 @@ namespace Syroza.Selbevio.Util
             for (int i = 0; i < check_count; i++)
             {
                 Color c = selected_colors[i].Item2;
-                // min_brightness never changes, so best_color ends up as the last of the 20 most
-                // frequent colours taken.
-                if (c.GetBrightness() > min_brightness)
+                // Keeps the darkest of the 20 most frequent colours taken.
+                if (min_brightness < 0f || c.GetBrightness() < min_brightness)
                 {
                     best_color = c;
+                    min_brightness = c.GetBrightness();
                 }
             }
 
