@@ -35,8 +35,8 @@ namespace Selbevio.Android
             // check if we need to migrate
             int version = Get<int>(SETTINGS_VERSION_KEY, 0);
             // Stored version 0 means the key was never written (a fresh install or a store with no
-            // recorded version); it counts as needing migration but matches no case below, so only
-            // the version stamp is written.
+            // recorded version); it counts as needing migration and takes the same path as
+            // versions 1 to 3 below.
             bool migrationNeeded = version < CURRENT_SETTINGS_VERSION;
             Log.Info(TAG, "Migration needed: {0} (user={1}, current={2})", migrationNeeded, version, CURRENT_SETTINGS_VERSION);
 
@@ -46,10 +46,11 @@ namespace Selbevio.Android
                 return;
             }
 
-            // Versions 1 to 3 all take the same path; any other value below the current version
+            // Versions 0 to 3 all take the same path; any other value below the current version
             // falls through to the version stamp without moving data.
             switch(version)
             {
+                case 0:
                 case 1:
                 case 2:
                 case 3:
