@@ -56,7 +56,7 @@ namespace Selbevio.Android
 			string verifer = null;
 			// Takes the first oauth_verifier pair in the callback query; a query without one is
 			// treated as a cancel rather than an error.
-			foreach (string pair in args.Uri.Query.Split ('&')) {
+			foreach (string pair in args.Uri.Query.TrimStart ('?').Split ('&')) {
 				string key = pair.Split ('=') [0];
 				if (key == "oauth_verifier") {
 					verifer = pair.Split('=') [1];
