@@ -40,7 +40,6 @@ namespace Selbevio.Android
 		}
 
 		Uri uri_prefix;
-		byte[] send_buffer;
 		HttpListener http_listener = new HttpListener ();
 		readonly object monitor = new object ();
 
@@ -166,9 +165,8 @@ namespace Selbevio.Android
 							return;
 						}
 							
-						// Handles one request per round: the loop waits for the callback to finish
-						// before accepting the next connection, so requests are served one after
-						// another.
+						// One accept per round: the wait ends once a connection is accepted, so the
+						// next accept may start while the callback still serves the last one.
 						result = http_listener.BeginGetContext (new AsyncCallback (OnGetContext), null);
 
 					}
@@ -230,7 +228,13 @@ namespace Selbevio.Android
 
 		void OnGetContext (IAsyncResult result)
 		{
-			var context = http_listener.EndGetContext (result);
+			HttpListenerContext context;
+			try {
+				context = http_listener.EndGetContext (result);
+			} catch (Exception e) {
+				Log.Error (TAG, e, "Exception thrown acquiring the HttpListenerContext");
+				return;
+			}
 			var uri = context.Request.Url;
 			var ua = context.Request.UserAgent ?? string.Empty;
 
@@ -421,12 +425,8 @@ namespace Selbevio.Android
 		/// </summary>
 		long ProxyStream (ProxyResponse response)
 		{
-			if (send_buffer == null) {
-				// Shared buffer; this works because requests are handled one at a time.
-				send_buffer = new byte[4096];
-			} else {
-				Array.Clear (send_buffer, 0, send_buffer.Length);
-			}
+			// Each call gets its own zeroed buffer, since callbacks may overlap.
+			var send_buffer = new byte[4096];
 
 			int read = 0;
 			long total = 0;
