@@ -181,14 +181,16 @@ namespace Selbevio.Android.Fragments
         }
 
         /// <summary>
-        /// GetHitRect is in the parent's coordinates while GetX/GetY are relative to the touched
-        /// view, so the test is exact only when those frames line up.
+        /// The view's bounds and the touch point are both compared in screen coordinates, so the
+        /// test holds at any depth of the tree.
         /// </summary>
         bool EventIsInView(View view, MotionEvent ev)
         {
             var rect = new Rect();
-            view.GetHitRect(rect);
-            return rect.Contains((int)ev.GetX(), (int)ev.GetY());
+            var location = new int[2];
+            view.GetLocationOnScreen(location);
+            rect.Set(location[0], location[1], location[0] + view.Width, location[1] + view.Height);
+            return rect.Contains((int)ev.RawX, (int)ev.RawY);
         }
 
     }

@@ -23,6 +23,14 @@ namespace Android.Graphics {
 		public int Right { get; set; }
 		public int Bottom { get; set; }
 
+		public void Set (int left, int top, int right, int bottom)
+		{
+			Left = left;
+			Top = top;
+			Right = right;
+			Bottom = bottom;
+		}
+
 		public int Width ()
 		{
 			return Right - Left;
