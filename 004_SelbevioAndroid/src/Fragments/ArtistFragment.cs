@@ -203,9 +203,9 @@ namespace Selbevio.Android.Fragments
                 var html = string.Format("<html><head>{0}</head><body><h1>{1}</h1>{2}</body></html>",
                                          css, Catalog.GetString("Biography"), bioHtml);
                 
-                // A null encoding passes the data unencoded; the bio HTML is put in as is, not
-                // escaped.
-                bio_view.LoadData(html, "text/html", null);
+                // A null encoding passes the data without base64; only '#' is percent-escaped, and
+                // the bio HTML is otherwise put in as is.
+                bio_view.LoadData(html.Replace("#", "%23"), "text/html", null);
                 // Flipper child 1 shows the bio; child 0 is shown for a null or empty bio.
                 bio_flipper.DisplayedChild = 1;
             } else {
