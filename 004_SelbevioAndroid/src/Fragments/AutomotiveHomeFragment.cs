@@ -148,6 +148,10 @@ namespace Selbevio.Android.Fragments
                 if (grid_offset == -1)
                 {
                     var topAlbumsItem = gridView.GetChildAt(FIRST_GRID_ITEM_INDEX);
+                    if (topAlbumsItem == null)
+                    {
+                        return;
+                    }
                     // The offset centers one row vertically. With a 600 pixel grid and 200 pixel
                     // rows it is (600 - 200) / 2 = 200.
                     grid_offset = (gridView.Height - topAlbumsItem.Height) / 2;
