@@ -79,8 +79,8 @@ namespace Selbevio.Android.Fragments
 		{
 			base.OnCreate (savedInstanceState);
 			
-			// The DidNavigate handler is removed again in DestroyView, so a view recreated without
-			// a new OnCreate will not receive navigation events.
+			// The DidNavigate handler is removed again in DestroyView and added back in CreateView,
+			// so a recreated view keeps receiving navigation events.
 			if (NavigationManager.Implementation != null)
 				NavigationManager.Implementation.DidNavigate += HandleDidNavigate;
 		}
@@ -103,13 +103,17 @@ namespace Selbevio.Android.Fragments
 			}
 			
 			if (segmented_control != null) {
-				// Sections and connection state set before the view existed were stored and are
-				// applied here.
+				// The stored sections and connection state are applied here.
 				if (nav_sections != null) {
 					SetNavigationSections (nav_sections);
 				}
 				SetConnectionStatus (is_connected);
 				segmented_control.SegmentActivated += HandleSegmentActivated;
+			}
+			
+			if (NavigationManager.Implementation != null) {
+				NavigationManager.Implementation.DidNavigate -= HandleDidNavigate;
+				NavigationManager.Implementation.DidNavigate += HandleDidNavigate;
 			}
 			
 			return view;
@@ -120,6 +124,7 @@ namespace Selbevio.Android.Fragments
 			// Home has its own button, so the localized "Home" entry is left out of the tabs.
 			var home = Catalog.GetString ("Home");
 			if (segmented_control != null) {
+				nav_sections = sections.ToList ();
 				// Segments are appended, not replaced, so a second call with the view alive adds
 				// the sections again.
 				foreach (var s in sections) {
@@ -140,6 +145,7 @@ namespace Selbevio.Android.Fragments
 			// Offline, only Browse is disabled and the bar is moved to Collection; going online
 			// enables all segments.
 			if (segmented_control != null) {
+				is_connected = isConnected;
 				if (isConnected)
 					segmented_control.SetSegmentsEnabledState (true);
 				else {
