@@ -273,14 +273,15 @@ namespace Selbevio.Android.Fragments
 			artist_name_songinfo_text.Text = info.ArtistName;
 			
 			var uriString = info.BackgroundImageUrlString;
-			// The image is reloaded only when the URL changes; a null URL clears it and leaves the
-			// last URL stored.
+			// The image is reloaded only when the URL changes; a null URL clears it and the
+			// stored URL.
 			if (uriString != null) {
 				if (uriString != last_background_url) {
 					last_background_url = uriString;
 					player_background_image.LoadUriFromImageStore (new Uri (uriString), BACKGROUND_IMAGE_SIZE, BACKGROUND_IMAGE_SIZE);
 				}
 			} else {
+				last_background_url = null;
 				player_background_image.SetImageDrawable (null);
 			}
 		}
