@@ -122,13 +122,16 @@ namespace Selbevio.Android.Fragments
 		}
 		
 		/// <summary>
-		/// Only the source menu is built here; station menus end up with source entries too,
-		/// because context_source holds the station.
+		/// Builds the station menu when station options or presets are set, otherwise the source menu.
 		/// </summary>
 		public override void OnCreateContextMenu(global::Android.Views.IContextMenu menu, global::Android.Views.View v, global::Android.Views.IContextMenuContextMenuInfo menuInfo)
 		{
 			base.OnCreateContextMenu(menu, v, menuInfo);
-			SetupSourceOptionsMenu (menu);
+			if (station_options != null || station_presets != null) {
+				SetupStationOptionsMenu (menu);
+			} else {
+				SetupSourceOptionsMenu (menu);
+			}
 		}
 		
 		public override bool OnContextItemSelected (global::Android.Views.IMenuItem item)
@@ -141,6 +144,14 @@ namespace Selbevio.Android.Fragments
 
 			base.OnContextItemSelected (item);
 			bool handled = false;
+
+			if (station_options != null || station_presets != null) {
+				var station_handler = StationOptionSelected;
+				if (station_handler != null) {
+					station_handler ((StationOptions) item.ItemId);
+				}
+				return true;
+			}
 
 			var action = (ContextMenuItemAction) item.ItemId;
 
@@ -221,6 +232,8 @@ namespace Selbevio.Android.Fragments
 			context_source = track;
 			track_index = index;
 			source_index = -1;
+			station_options = null;
+			station_presets = null;
 			RegisterAndShowMenu (userData);
 		}
 		
@@ -233,6 +246,8 @@ namespace Selbevio.Android.Fragments
 			context_source = source;
 			source_index = index;
 			track_index = -1;
+			station_options = null;
+			station_presets = null;
 			RegisterAndShowMenu (userData);
 			return true;
 		}
