@@ -200,9 +200,8 @@ namespace Selbevio.Android.Fragments
 		public override void OnConfigurationChanged (Configuration config)
 		{
 			base.OnConfigurationChanged (config);
-			// The column count is re-read from resources on rotation, and only while the grid is
-			// not the active adapter view.
-			if (AdapterView != grid) {
+			// The column count is re-read from resources on rotation whenever the layout has a grid.
+			if (grid != null) {
 				grid.SetNumColumnsCompat (Resources.GetInteger (Resource.Integer.downloads_album_grid_columns));
 			}			
 		}
