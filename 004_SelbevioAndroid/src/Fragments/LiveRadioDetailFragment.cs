@@ -95,7 +95,7 @@ namespace Selbevio.Android.Fragments {
       share_button = null;
 
       // Adapter is read before the base teardown; the cleanup depends on this order.
-      Adapter.OnDestroy();
+      if (Adapter != null) Adapter.OnDestroy();
 
       base.DestroyView();
     }
