@@ -35,10 +35,14 @@ namespace Selbevio.Android.Fragments
                 animation_style_res_id = animationResId;
 
             wrapped_fragment = fragment;
+
+            // Then apply the custom modal layout resource if this modal fragment has a specified layout resource for itself
+            if(fragment.ModalLayoutResource != 0)
+                container_res_id = fragment.ModalLayoutResource;
         }
 
         /// <summary>
-        /// Only this constructor sets style, theme and the fragment's own layout. The other
+        /// Only this constructor sets style and theme. The other
         /// constructor leaves style and theme at 0 when OnCreate calls SetStyle.
         /// </summary>
         public ModalFragmentWrapper(BaseFragment fragment, int style, int theme, int animationResId = 0)
