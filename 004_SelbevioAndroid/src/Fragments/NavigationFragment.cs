@@ -257,6 +257,7 @@ namespace Selbevio.Android.Fragments
                 search_adapter.SuggestionClicked -= HandleSuggestionClick;
             }
             
+            search_adapter = null;
             search_close_button.Click -= HandleSearchClose;
             search_close_button = null;
             search_text_field = null;
@@ -405,7 +406,7 @@ namespace Selbevio.Android.Fragments
                 }
             }
 
-            // The suggestion adapter is created once, on the first result, and its click and play
+            // The suggestion adapter is created on the first result for each view, and its click and play
             // handlers are subscribed there. Later results only swap the cursor, so the handlers
             // are not subscribed twice.
             if (search_adapter != null)
