@@ -1692,9 +1692,9 @@ namespace Selbevio.Android.Fragments
 			
 			public void SetRepeatControlsVisible (bool visible)
 			{
-				if (left_control_flipper != null) {
+				if (right_control_flipper != null) {
 					var element = visible ? 0 : 1;
-					left_control_flipper.DisplayedChild = element;
+					right_control_flipper.DisplayedChild = element;
 				}
 			}
 			
