@@ -650,9 +650,10 @@ namespace Selbevio.Android.Fragments
             // The local is declared before the call so the callback can refer to the request's
             // result.
             ListModel<ObjectModel> suggestions = null;
+            string query = Text;
             suggestions = WebService.Search(response => 
             {
-                if (suggestions != response.Result)
+                if (suggestions != response.Result || query != last_suggestion_query)
                     return;
                 suggestions = response.Result;
                 SetSuggestions(response.Result);
