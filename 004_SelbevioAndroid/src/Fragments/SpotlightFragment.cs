@@ -380,6 +380,7 @@ namespace Selbevio.Android.Fragments
 						null));
 			} else if (search_root_view.Parent == null) {
 				onboarding_container.AddView (search_root_view);
+				search_root_view.Alpha = 1.0f;
 			}
 		}
 
