@@ -72,10 +72,10 @@ namespace Selbevio.Android.Player
 
 		public void Peek (byte[] dst, int dstOffset, int byteCount)
 		{
+			int position = buffer.Position ();
 			Get (dst, dstOffset, byteCount);
-			// Flip sets limit to the position after the read, so a later Get sees only the peeked
-			// bytes, not the whole buffer.
-			buffer.Flip ();
+			// Restoring the position keeps the limit, so a later Get sees the whole buffer.
+			buffer.Position (position);
 		}
 		#endregion
 	}

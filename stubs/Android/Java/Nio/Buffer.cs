@@ -40,6 +40,11 @@ namespace Java.Nio {
 			return this;
 		}
 
+		public int Position ()
+		{
+			return position;
+		}
+
 		public virtual Buffer Position (int newPosition)
 		{
 			if (newPosition < 0 || newPosition > limit)
