@@ -177,10 +177,9 @@ namespace Selbevio.Android.Player
             // is dropped.
             if (vastXmlData != null && string.IsNullOrEmpty(cue.VastUrl))
             {
-                // Both parses read the same MemoryStream in turn, so the second starts from
-                // wherever the first stopped.
+                // Each parse reads its own MemoryStream from the start.
                 cue.VastUrl = await ParseVastAdUrl(vastXmlData);
-                cue.VastAdImageUrl = await ParseVastAdImageUrl(vastXmlData);
+                cue.VastAdImageUrl = await ParseVastAdImageUrl(GetVastAdXmlData(cuePoint));
             }
 
             return cue;
