@@ -318,8 +318,8 @@ namespace Selbevio.Android.Player
 			int icon = global::Android.Resource.Drawable.StatSysWarning;
 			var noticationTxt = Vernacular.Catalog.GetString("[product_name] Playback Stopped!");
 
-			// The pending intent wraps a null intent with request code 0 and no flags.
-			var pi = PendingIntent.GetActivity (context, 0, null, 0);
+			// The pending intent wraps an empty intent with request code 0 and no flags.
+			var pi = PendingIntent.GetActivity (context, 0, new Intent (), 0);
 
 			var notification = new Notification (icon, noticationTxt);
 			// AutoCancel removes the notice once the user taps it.
