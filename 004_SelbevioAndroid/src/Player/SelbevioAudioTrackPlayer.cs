@@ -26,7 +26,7 @@ namespace Selbevio.Android.Player
 			wait = new ManualResetEvent (true);
 
 			// http://developer.android.com/reference/android/media/AudioTrack.html#getMinBufferSize(int, int, int)
-			int min_buffer_size = AudioTrack.GetMinBufferSize (samplingRateHz, ChannelOut.Stereo, Encoding.Pcm16bit) * 4;
+			int min_buffer_size = AudioTrack.GetMinBufferSize (samplingRateHz, ChannelOut.Stereo, Encoding.Pcm16bit);
 
 			// http://developer.android.com/reference/android/media/AudioTrack.html#AudioTrack(int, int, int, int, int, int)
 			if (ToStatusCode (min_buffer_size) == AudioStatusCode.ErrorBadValue
@@ -34,6 +34,8 @@ namespace Selbevio.Android.Player
 				// GetMinBufferSize returns a negative status code on failure, so that value cannot
 				// be used as a size.
 				min_buffer_size = DEFAULT_BUFFER_SIZE;
+			} else {
+				min_buffer_size *= 4;
 			}
 
 			// Round down to a multiple of the caller provided buffer size in number of frames (if provided).
