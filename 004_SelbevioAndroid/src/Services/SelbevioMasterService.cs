@@ -118,6 +118,8 @@ namespace Selbevio.Android.Services
 
 			Session.SessionStatusChanged -= OnSessionStatusChanged;
 
+			api_binder.Dispose ();
+
 			foreach (ISelbevioPluginService plugin in plugins) {
 				plugin.OnDestroy ();
 			}
@@ -137,6 +139,12 @@ namespace Selbevio.Android.Services
 			~SelbevioApiBinder()
 			{
 				Session.SessionStatusChanged -= OnSessionStatusChanged;
+			}
+			
+			protected override void Dispose (bool disposing)
+			{
+				Session.SessionStatusChanged -= OnSessionStatusChanged;
+				base.Dispose (disposing);
 			}
 			
 			void OnSessionStatusChanged (object sender, Secret.SessionStatusArgs args)
