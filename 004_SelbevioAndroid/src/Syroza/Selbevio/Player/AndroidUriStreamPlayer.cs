@@ -116,6 +116,7 @@ namespace Syroza.Selbevio.Player
                 return;
             }
 
+            DestroyMediaPlayer();
             media_player = new MediaPlayer();
             media_player.SetOnPreparedListener(media_player_listener);
             media_player.SetOnCompletionListener(media_player_listener);
@@ -127,8 +128,16 @@ namespace Syroza.Selbevio.Player
             
             // The System.Uri is converted through its string form because MediaPlayer needs an
             // Android.Net.Uri.
-            media_player.SetDataSource(global::Selbevio.Android.Application.Instance, global::Android.Net.Uri.Parse(uri.ToString()));
-            media_player.PrepareAsync();
+            try
+            {
+                media_player.SetDataSource(global::Selbevio.Android.Application.Instance, global::Android.Net.Uri.Parse(uri.ToString()));
+                media_player.PrepareAsync();
+            }
+            catch
+            {
+                DestroyMediaPlayer();
+                throw;
+            }
         }
         
         public void Play()
