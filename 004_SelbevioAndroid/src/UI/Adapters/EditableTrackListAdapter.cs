@@ -29,6 +29,7 @@ namespace Selbevio.Android.UI.Adapters {
 		/// </summary>
 		Dictionary<string, int> track_id_map = new Dictionary<string, int> ();
 		List<ObjectKey> track_keys = new List<ObjectKey> ();
+		int next_id;
 
 		public EditableTrackListAdapter (Context context, ListModel<Track> tracks, EditableListView listView, Syroza.Selbevio.Data.Source trackSourceContext, bool displayArtwork, bool displayArtists, ObjectKey selectedTrack, bool syncedOnly = false) : base(context, tracks, trackSourceContext, displayArtwork, displayArtists, selectedTrack, syncedOnly)
 		{
@@ -51,12 +52,12 @@ namespace Selbevio.Android.UI.Adapters {
 		}
 
 		/// <summary>
-		/// Position is shifted by GetIndex before lookup; only shifted indexes from 1 up to the map
+		/// Position is shifted by GetIndex before lookup; only shifted indexes from 0 up to the map
 		/// count yield an id, and everything else returns INVALID_ID.
 		/// </summary>
 		public override long GetItemId (int position){
 			position = GetIndex (position);
-			if (position > 0 && position < track_id_map.Count) {
+			if (position >= 0 && position < track_id_map.Count) {
 				var key = track_keys [position];
 				var dicVal = track_id_map [key];
 				return dicVal;
@@ -108,12 +109,13 @@ namespace Selbevio.Android.UI.Adapters {
 			// The key is dropped right away, but the track stays in List until the collapse
 			// animation ends.
 			var key = track_keys [GetIndex (index)];
+			// The row view is found via its id, so it must be looked up using the adapter
+			// position.
+			var view = editable_list_view.GetViewForID (GetItemId (index));
 			track_id_map.Remove (key);
 			track_keys.Remove (key);
 
-			// The row view is found via its id, so it must be looked up using the adapter
-			// position.
-			AnimateRemoval (editable_list_view.GetViewForID (GetItemId (index)), GetIndex(index));
+			AnimateRemoval (view, GetIndex(index));
 		}
 
 		void AnimateRemoval (View view, int index)
@@ -134,7 +136,7 @@ namespace Selbevio.Android.UI.Adapters {
 			if (track_id_map.ContainsKey(key)) {
 				key = key.Insert (0, "0");
 			}
-			track_id_map.Add (key, track_keys.Count);
+			track_id_map.Add (key, next_id++);
 			track_keys.Add (key);
 			List.Add (t);
 
@@ -155,6 +157,7 @@ namespace Selbevio.Android.UI.Adapters {
 					track_keys.Add (key);
 				}
 			}
+			next_id = track_keys.Count;
 		}
 
 		protected override ListItemView CreateView (int position, View.IOnClickListener activated_listener, View.IOnClickListener action_activated_listener)
