@@ -127,7 +127,8 @@ namespace Selbevio.Android.UI.Adapters
                                     // Results that were cancelled, empty, or belong to a different
                                     // user's picture are dropped, so a stale load never shows the
                                     // wrong face.
-                                    if (cancelled || img == null || uri != Session.CurrentUser.IconUri) {
+                                    var current_user = Session.CurrentUser;
+                                    if (cancelled || img == null || current_user == null || uri != current_user.IconUri) {
                                         return;
                                     }
                                     // The callback may arrive off the UI thread, so the view is
