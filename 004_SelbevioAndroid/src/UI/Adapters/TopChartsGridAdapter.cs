@@ -24,9 +24,10 @@ namespace Selbevio.Android.UI.Adapters
         
         protected override void PopulateView (ObjectModel model, ListItemView view)
         {
-            // Non-album items are left unpopulated, so a recycled cell keeps its previous content.
+            // Non-album items are populated by the charts list adapter.
             var album = model as Album;
             if (album == null) {
+                base.PopulateView (model, view);
                 return;
             }
             
