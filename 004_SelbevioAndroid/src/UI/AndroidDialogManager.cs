@@ -272,10 +272,10 @@ namespace Selbevio.Android.UI
                 return;
             }
 
-            // Only one dialog is kept at a time, so any dialog already showing is dismissed and
-            // its stored info cleared before the new one takes its place.
+            // Only one dialog is kept at a time, so any dialog already showing is dismissed
+            // before the new one takes its place.
             if (this.dialog != null) {
-                Cancel ();
+                Hide ();
             }
 
             this.dialog = dialog;
