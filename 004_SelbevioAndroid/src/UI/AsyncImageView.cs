@@ -127,6 +127,8 @@ namespace Selbevio.Android.UI
             if (image_request != null)
                 image_request.Cancel ();
 
+            image_uri = null;
+
             // Web loads do not record image_uri, so they are not reloaded when the view is
             // reattached.
             image_request = Session.Images.GetFromRawUri (imageUri, (uri, bitmapDrawable, cancelled) => {
@@ -256,9 +258,12 @@ namespace Selbevio.Android.UI
             // We want to cross fade, but the previous image was set directly without cross
             // fading, so the layer drawable would NOT contain the layer, and we'd fade in
             // against black.
-	        if (oldDrawable is TransitionDrawable) {
+            if (overlayResource != 0 && oldDrawable is LayerDrawable && !(oldDrawable is TransitionDrawable))
+                actualOldDrawable = ((LayerDrawable) oldDrawable).GetDrawable (0);
 
-	            var transitionDrawable = (TransitionDrawable) oldDrawable;
+	        if (actualOldDrawable is TransitionDrawable) {
+
+	            var transitionDrawable = (TransitionDrawable) actualOldDrawable;
 
 		        // Cross-fade starts from the image that was fading in (top layer); plain fade
 		        // reuses the base image (bottom layer).
