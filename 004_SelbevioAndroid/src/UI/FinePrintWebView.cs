@@ -53,9 +53,8 @@ namespace Selbevio.Android.UI
                 SelbevioCatalog.PaymentTermsUrl, paymentTerms, 
                 "Sample Company LLC, P.O. Box 0000, Anytown, ZZ 00000");
 
-            // LoadData treats the markup as a plain string, so it must contain no unescaped '#' or
-            // '%'.
-            LoadData(html, "text/html", "utf-8");
+            // LoadDataWithBaseURL takes the markup as-is, so '#' and '%' need no escaping.
+            LoadDataWithBaseURL(null, html, "text/html", "utf-8", null);
             this.SetBackgroundResource(global::Android.Resource.Color.Black);
 
             var client = new FinePrintWebViewClient ();
