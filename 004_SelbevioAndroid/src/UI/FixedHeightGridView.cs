@@ -70,8 +70,8 @@ namespace Selbevio.Android.UI
 		/// </summary>
 		protected void ComputeHeight()
 		{
-			// Nothing to measure without an adapter; the listener stays registered in that case.
-			if(Adapter == null) {
+			// Nothing to measure without an adapter or items; the listener stays registered in that case.
+			if(Adapter == null || Adapter.Count == 0) {
                 return;
             }
 
