@@ -38,7 +38,7 @@ namespace Selbevio.Android.UI
 		/// </summary>
 		void ComputeHeight()
 		{
-			if(Adapter == null) {
+			if(Adapter == null || Adapter.Count == 0) {
                 return;
             }
 
