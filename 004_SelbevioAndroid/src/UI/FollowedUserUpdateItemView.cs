@@ -37,20 +37,20 @@ namespace Selbevio.Android.UI
 			var owner_span = CreateUserLinkSpan (owner.Name, owner.ObjectKey.ToString(), 0, owner.Name.Length);
 			
 			// The placeholders are replaced one at a time, searching again after each replacement
-			// because span lengths shift the positions. A name that itself contains "{0}" would
-			// cause the loop never to end.
+			// because span lengths shift the positions. Each search starts after the inserted span,
+			// so a name that itself contains "{0}" is left as it is.
 			int amp_q = update_string.ToString().IndexOf("{0}");
 			while(amp_q > -1)
 			{
 				update_string.Replace(amp_q, amp_q + 3, owner_span);
-				amp_q = update_string.ToString().IndexOf("{0}");
+				amp_q = update_string.ToString().IndexOf("{0}", amp_q + owner.Name.Length);
 			}
 			
 			amp_q = update_string.ToString().IndexOf("{1}");
 			while(amp_q > -1)
 			{
 				update_string.Replace(amp_q, amp_q + 3, people_span);
-				amp_q = update_string.ToString().IndexOf("{1}");
+				amp_q = update_string.ToString().IndexOf("{1}", amp_q + people_span.ToString().Length);
 			}
 			SetUpdateSpannable (update_string);
 		}
