@@ -325,8 +325,8 @@ namespace Selbevio.Android.UI
                 {
                     int offset = position - FooterViewsStartPosition;
                     // The Min clamp lets filler slots that come before the footer rows reuse
-                    // footer 0 for their fallback height. This still needs at least one footer.
-                    var viewInfo = grid_view.footer_views[Math.Min(offset / num_columns, grid_view.footer_views.Count - 1)];
+                    // footer 0 for their fallback height. Without footers there is no fallback container.
+                    var viewInfo = grid_view.footer_views.Count > 0 ? grid_view.footer_views[Math.Min(offset / num_columns, grid_view.footer_views.Count - 1)] : default(FixedViewInfo);
                     ViewGroup viewContainer = viewInfo.ViewContainer;
                     if (position % num_columns == 0)
                     {
@@ -340,7 +340,7 @@ namespace Selbevio.Android.UI
                         // The height is taken from the view just before this slot on screen, so a
                         // filler matches the height of the item row it completes.
                         var child = grid_view.GetChildAt((position - grid_view.FirstVisiblePosition) - 1);
-                        int height = child != null ? child.MeasuredHeight : viewContainer.MeasuredHeight;
+                        int height = child != null ? child.MeasuredHeight : (viewContainer != null ? viewContainer.MeasuredHeight : 0);
 
                         // Make sure first dummy view has the correct placeholder drawable
                         if (position < FooterViewsStartPosition + NumColumns && ContentPlaceholderBackgroundResId > 0)
