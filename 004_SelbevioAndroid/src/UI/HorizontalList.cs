@@ -99,7 +99,12 @@ namespace Selbevio.Android.UI
                     // A recycled view that the adapter returned is already in the container;
                     // adding it again would throw.
                     if(item_container.Parent == null) {
-                        children_container.AddView (item_container);
+                        if(recycledView != null) {
+                            children_container.RemoveViewAt (c);
+                            children_container.AddView (item_container, c);
+                        } else {
+                            children_container.AddView (item_container);
+                        }
                     }
                 }
 
