@@ -289,6 +289,10 @@ namespace Selbevio.Android.UI
 				UpdateArtworkHolder(ref next_artwork_holder, CreateAndAddArtwork(), NextArtworkClick, next);
 				SetArtworkHolderMargins(next_artwork_holder, 0, player_side_padding);
 			}
+			else
+			{
+				UpdateArtworkHolder(ref next_artwork_holder, null, NextArtworkClick, TrackInfo.Empty);
+			}
 
 			ScheduleScroll(null);
 			LoadCurrentTrackLargeIcon(current.IconUri, completed);
@@ -451,6 +455,10 @@ namespace Selbevio.Android.UI
 			// Uses reference equality, so the same Uri instance is not fetched twice in a row.
 			if (last_loaded_uri == uri)
 			{
+				if (completed != null)
+				{
+					completed(uri != null);
+				}
 				return;
 			}
 			is_loading_current_artwork = true;
@@ -595,9 +603,9 @@ namespace Selbevio.Android.UI
 		{
 			// Settles on whichever neighbour has more than half its artwork inside the viewport.
 			var pivot = artwork_size / 2;
-			// next_artwork_holder must exist here because flings only start when there are two or
-			// more children.
-			if (next_artwork_holder.Root.Left - ScrollX < pivot)
+			// next_artwork_holder may be null here, because two children can be a previous and a
+			// current page on the last track.
+			if (next_artwork_holder != null && next_artwork_holder.Root.Left - ScrollX < pivot)
 			{
 				OnSwipeForward();
 			} else if (prev_artwork_holder != null && prev_artwork_holder.Root.Right - ScrollX > pivot)
@@ -661,6 +669,11 @@ namespace Selbevio.Android.UI
 			is_under_user_control = true;
 			if (ArtworkContainer.ChildCount <= 1)
 			{
+				if (e.ActionMasked == MotionEventActions.Up ||
+					e.ActionMasked == MotionEventActions.Cancel)
+				{
+					is_under_user_control = false;
+				}
 				return base.OnTouchEvent(e);
 			}
 			// The scroll position is captured at the first move, so the gesture delta excludes the
@@ -683,7 +696,7 @@ namespace Selbevio.Android.UI
 
 				if (delta < 0)
 				{
-					if (next_artwork_holder.Root.Left - ScrollX > pivot)
+					if (next_artwork_holder == null || next_artwork_holder.Root.Left - ScrollX > pivot)
 					{
 						PerformFling();
 					}
