@@ -242,8 +242,7 @@ namespace Selbevio.Android.UI
                         OnClosed ();
                     }
                 } else {
-                    // OffsetTopAndBottom moves by a delta, not to a position, so this jump is
-                    // right only if the view starts at top 0.
+                    // Jumps straight to the closed position without animating.
                     UpdatePlayerAsFooterPosition (top);
                     is_opened = false;
                     OnClosed ();
@@ -357,8 +356,8 @@ namespace Selbevio.Android.UI
             // Only a down event while the player is open is kept, for TryCaptureView's header
             // check.
             if (IsOpened && e.ActionMasked == MotionEventActions.Down) {
-                last_down_event = e;
-            } else {
+                last_down_event = MotionEvent.Obtain (e);
+            } else if (e.ActionMasked == MotionEventActions.Down) {
                 last_down_event = null;
             }
 
@@ -412,7 +411,7 @@ namespace Selbevio.Android.UI
 
         void UpdatePlayerAsFooterPosition (int top)
         {
-            player_content_view.OffsetTopAndBottom (top);
+            player_content_view.OffsetTopAndBottom (top - player_content_view.Top);
         }
 
         void OnOpened ()

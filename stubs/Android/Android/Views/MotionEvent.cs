@@ -17,6 +17,12 @@ namespace Android.Views {
 			EventTime = Android.OS.SystemClock.UptimeMillis ();
 		}
 
+		// A copy, which stays as it is while the event given is used again.
+		public static MotionEvent Obtain (MotionEvent other)
+		{
+			return new MotionEvent (other.Action, other.x, other.y) { EventTime = other.EventTime };
+		}
+
 		public MotionEventActions Action { get; set; }
 
 		// In milliseconds of uptime, as SystemClock.UptimeMillis gives.
