@@ -37,11 +37,14 @@ namespace Selbevio.Android.UI
 		public event System.Action<object, int, int, ListItem, object> ItemActionActivated;
 
 		/// <summary>
-		/// Replaces the adapter, but its activation events are not subscribed, so ItemActivated no
-		/// longer fires for the new items.
+		/// Replaces the adapter and subscribes to its activation events, so ItemActivated fires for
+		/// the new items.
 		/// </summary>
 		public void SetListItems(IList<ListItem> listItems) {
-			Adapter = new RelatedStationListItemAdapter(Context, listItems);
+			var adapter = new RelatedStationListItemAdapter(Context, listItems);
+			adapter.ItemActivated += OnItemActivated;
+			adapter.ItemActionActivated += OnItemActionActivated;
+			Adapter = adapter;
 			ComputeHeight ();
 		}
 
