@@ -61,7 +61,7 @@ namespace Selbevio.Android.UI
 		private void InitalizeAttributes(Context context, IAttributeSet attrs, int defStyle) {
 			var array = context.ObtainStyledAttributes(attrs, Resource.Styleable.RoundedCornersAsyncImageView, defStyle, 0);
 
-			image_margin = (int)array.GetColor(Resource.Styleable.RoundedCornersAsyncImageView_image_margin, 0);
+			image_margin = array.GetDimensionPixelSize(Resource.Styleable.RoundedCornersAsyncImageView_image_margin, 0);
 			border_width = array.GetDimensionPixelSize(Resource.Styleable.RoundedCornersAsyncImageView_border_width, 0);
 			corner_radius  = array.GetDimensionPixelSize(Resource.Styleable.RoundedCornersAsyncImageView_corner_radius,
 			                                             this.Resources.GetDimensionPixelSize(Resource.Dimension.rounded_corner_radius_small));
@@ -102,14 +102,15 @@ namespace Selbevio.Android.UI
 		{
 			if(drawable != null) {
 				// Each layer of a cross-fade is rounded separately so both the old and new frames
-				// keep the corners. A layer whose bitmap cannot be made is passed to
-				// RoundedDrawable as null.
+				// keep the corners. A layer whose bitmap cannot be made is kept unrounded.
 				if(drawable is TransitionDrawable) {
 					var transition_drawable = drawable as TransitionDrawable;
 					var layer_count = transition_drawable.NumberOfLayers;
 					var layered_drawables = new Drawable[layer_count];
 					for(int i = 0; i < layer_count; ++i) {
-						layered_drawables[i] = new RoundedDrawable(ConvertDrawableToBitmap(transition_drawable.GetDrawable(i), layoutParams), cornerRadius, borderColor, borderWidth, marginWidth);
+						var layer = transition_drawable.GetDrawable(i);
+						var layer_bitmap = ConvertDrawableToBitmap(layer, layoutParams);
+						layered_drawables[i] = layer_bitmap != null ? new RoundedDrawable(layer_bitmap, cornerRadius, borderColor, borderWidth, marginWidth) : layer;
 					}
 					return new TransitionDrawable(layered_drawables);
 				} else { 
