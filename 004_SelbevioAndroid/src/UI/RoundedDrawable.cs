@@ -79,10 +79,10 @@ namespace Selbevio.Android.UI
 				// Only with a border is the bitmap area inset by the stroke width; without one,
 				// bitmap_rect keeps the bitmap's own size from the constructor.
 				bitmap_rect.Set(
-				                border_paint.StrokeWidth,
-				                border_paint.StrokeWidth,
-				                border_rect.Width() - border_paint.StrokeWidth,
-				                border_rect.Height() - border_paint.StrokeWidth);
+				                border_rect.Left + border_paint.StrokeWidth,
+				                border_rect.Top + border_paint.StrokeWidth,
+				                border_rect.Right - border_paint.StrokeWidth,
+				                border_rect.Bottom - border_paint.StrokeWidth);
 			}
 		}
 
