@@ -145,7 +145,7 @@ namespace Selbevio.Android.UI
     protected override void OnLayout (bool changed, int left, int top, int right, int bottom)
     {
       base.OnLayout (changed, left, top, right, bottom);
-      if (drag_helper.ViewDragState == ViewDragHelper.StateIdle) {
+      if (initialized && drag_helper.ViewDragState == ViewDragHelper.StateIdle) {
         // After a layout pass the shelf is pushed below the bottom edge unless it is open, since
         // layout resets its offset.
         var offset = is_open ? 0 : Height;
