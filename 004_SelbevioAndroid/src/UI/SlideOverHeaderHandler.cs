@@ -166,6 +166,7 @@ namespace Selbevio.Android.UI
                     container.AddView(HeaderView, 0);
 
                 HeaderView.Visibility = ViewStates.Visible;
+                is_header_removed = false;
             }
             else
             {
