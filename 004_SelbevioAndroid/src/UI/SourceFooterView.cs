@@ -62,8 +62,7 @@ namespace Selbevio.Android.UI {
             copyright_textview = FindViewById <TextView> (Resource.Id.copyright_textview);
             release_date = FindViewById <TextView> (Resource.Id.release_date);
             footer_reviews_view = FindViewById<SourceFooterReviewsView> (Resource.Id.footer_reviews_view);
-            // The reviews view is optional in the layout; every later use is guarded, except
-            // ReviewsButton and SetCriticsReview.
+            // The reviews view is optional in the layout; every later use is guarded.
             if (footer_reviews_view != null) {
                 footer_reviews_view.CriticsReviewClicked += HandleCriticsReviewClicked;
             }
@@ -95,7 +94,7 @@ namespace Selbevio.Android.UI {
 
         public LinearLayout ReviewsButton {
             get {
-                return footer_reviews_view.ReviewsButton;
+                return footer_reviews_view != null ? footer_reviews_view.ReviewsButton : null;
             }
         }
 
@@ -128,8 +127,10 @@ namespace Selbevio.Android.UI {
 
         public void SetCriticsReview (string review, string miniReview)
         {
-            footer_reviews_view.CriticsReviewShortText = miniReview;
-            footer_reviews_view.CriticsReviewLongText = review;
+            if (footer_reviews_view != null) {
+                footer_reviews_view.CriticsReviewShortText = miniReview;
+                footer_reviews_view.CriticsReviewLongText = review;
+            }
         }
 
         public void SetReviewsLabel (string title, string subtitle)
