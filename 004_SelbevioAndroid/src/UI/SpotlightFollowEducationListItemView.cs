@@ -24,6 +24,7 @@ namespace Selbevio.Android.UI {
 		protected BadgeImageView badge_view;
 		protected View.IOnClickListener action_activated_listener;
 		protected bool is_header_view;
+		bool footer_shown;
 
 		public SpotlightFollowEducationListItemView (
 			Context context, 
@@ -181,6 +182,7 @@ namespace Selbevio.Android.UI {
 					return;
 				image_view.CornerRadius = 0;
 				this.image_view.SetImageResource (Resource.Drawable.nohearted_icon);
+				footer_shown = true;
 				SetText (
 					Resources.GetString (Resource.String.editorial_artist_final_promo),
 					Resources.GetString (Resource.String.editorial_artist_final_promo_detail),
@@ -190,6 +192,15 @@ namespace Selbevio.Android.UI {
 			} else {
 				// Reloading is skipped when the same image is already shown, which avoids flicker
 				// on rebinds.
+				if (footer_shown) {
+					PrepareAvatarIcon ();
+					SetVisibility (true, social_badge);
+					if (item.ContentUri != null && item.ContentUri == ImageView.Uri) {
+						image_view.SetImageResource (ImagePlaceholderResource);
+						image_view.LoadUriFromImageStore (item.ContentUri, image_view.LayoutParameters.Width, image_view.LayoutParameters.Height);
+					}
+					footer_shown = false;
+				}
 				if (item.ContentUri != null && item.ContentUri != ImageView.Uri) {
 					SetImageUri (item.ContentUri); 
 				}
