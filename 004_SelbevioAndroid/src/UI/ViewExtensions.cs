@@ -176,7 +176,7 @@ namespace Selbevio.Android.UI
 
                 if (blur == null) {
                     // A failed blur falls back to the default player art.
-                    blur = BitmapFactory.DecodeResource (view.Resources, Resource.Drawable.playerart_default);
+                    blur = BitmapFactory.DecodeResource (view.Resources, Resource.Drawable.playerart_default, new BitmapFactory.Options { InMutable = true });
                 }
 
                 SelfDisposingBitmapDrawable finalDrawable = new SelfDisposingBitmapDrawable (view.Resources, blur);
