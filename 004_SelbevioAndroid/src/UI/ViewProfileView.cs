@@ -65,11 +65,13 @@ namespace Selbevio.Android.UI
         /// Set the image url
         /// </summary>
         public virtual void SetImageUri (Uri uri) {
-            // A null Uri, or the same Uri as already loaded, hides the icon instead of reloading
-            // it.
-            if (uri != null && icon.Uri != uri) {
+            // A null Uri hides the icon; the same Uri as already loaded is kept visible without
+            // reloading it.
+            if (uri != null) {
                 icon.Visibility = ViewStates.Visible;
-                icon.LoadUriFromImageStore (uri, this.icon.LayoutParameters.Width, this.icon.LayoutParameters.Height);
+                if (icon.Uri != uri) {
+                    icon.LoadUriFromImageStore (uri, this.icon.LayoutParameters.Width, this.icon.LayoutParameters.Height);
+                }
             } else {
                 icon.Visibility = ViewStates.Gone;
             }
