@@ -239,11 +239,11 @@ namespace Selbevio.Android.Util
 				         	                       (int)(cropSize.Height * speedOptimizeScaleDownRatio)));
 			}
 
-			// Blurring works on ARGB_8888
-			if(scaledCropped.GetConfig() != Bitmap.Config.Argb8888) 
+			// Blurring works on ARGB_8888, in a bitmap that is not the caller's own
+			if(scaledCropped.GetConfig() != Bitmap.Config.Argb8888 || scaledCropped == bitmap) 
 			{
 				Log.Info (TAG, "Bitmap is not in expected config, attempting to convert it.");
-				scaledCropped = ConvertToConfig(scaledCropped, Bitmap.Config.Argb8888, true);
+				scaledCropped = ConvertToConfig(scaledCropped, Bitmap.Config.Argb8888, scaledCropped != bitmap);
 				var attemptedConfig = scaledCropped.GetConfig();
 				if(attemptedConfig == null || attemptedConfig != Bitmap.Config.Argb8888)
 				{
