@@ -77,7 +77,7 @@ namespace Selbevio.Android.Widget
 
 		/// <summary>
 		/// The views are rebuilt from the initial layout, which contains only the voting state and
-		/// pending intents. Other controls are set again on the next full update.
+		/// pending intents. Other controls keep their current state until the next full update.
 		/// </summary>
 		public static void UpdateVotingControlsAppearance(bool isRemote, Context context, VoteState voteState)
 		{
@@ -96,7 +96,7 @@ namespace Selbevio.Android.Widget
 				var view = new RemoteViews(context.PackageName, providerInfo.InitialLayout);
 				UpdateVotingControlsAppearance(view, voteState);
 				UpdateVotingPendingIntents(isRemote, context, view);
-				widgetManager.UpdateAppWidget(widgetId, view);
+				widgetManager.PartiallyUpdateAppWidget(widgetId, view);
 			}
 		}
 		
@@ -270,6 +270,10 @@ namespace Selbevio.Android.Widget
 					// URI is raw. Use the full size asset.
 					} else if (remoteViewsData.UseRawUri) {
 						Session.Images.GetFromRawUri(remoteViewsData.IconUri, (System.Uri uri, SelfDisposingBitmapDrawable bitmapDrawable, bool cancelled) => {
+							
+							if (cancelled || bitmapDrawable == null || bitmapDrawable.Bitmap == null) {
+								return;
+							}
 							
 							// Earlier bitmaps are recycled before the new copy is taken, so at
 							// most one source and one blurred bitmap are held at a time.

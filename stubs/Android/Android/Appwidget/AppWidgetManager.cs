@@ -115,6 +115,22 @@ namespace Android.Appwidget {
 				AppWidgetManager.views [appWidgetId] = views;
 		}
 
+		// The views sent change those last sent in full; before any, they are kept as they are.
+		public virtual void PartiallyUpdateAppWidget (int appWidgetId, RemoteViews views)
+		{
+			if (ProcessChannel.Main != null) {
+				ProcessChannel.Main.UpdateAppWidget (appWidgetId, views, true);
+				return;
+			}
+			lock (AppWidgetManager.views) {
+				RemoteViews sent;
+				if (AppWidgetManager.views.TryGetValue (appWidgetId, out sent))
+					sent.Merge (views);
+				else
+					AppWidgetManager.views [appWidgetId] = views;
+			}
+		}
+
 		static readonly HashSet<int> changed = new HashSet<int> ();
 
 		// Lists of widgets are filled by the launcher from their factories: these widgets' factories

@@ -410,8 +410,12 @@ namespace Android.OS {
 			}
 			case Call.UpdateAppWidget: {
 				int id = r.ReadInt32 ();
+				bool partially = r.ReadBoolean ();
 				var views = (RemoteViews) ReadValue (r);
-				OnMain (() => AppWidgetManager.GetInstance (App).UpdateAppWidget (id, views));
+				if (partially)
+					OnMain (() => AppWidgetManager.GetInstance (App).PartiallyUpdateAppWidget (id, views));
+				else
+					OnMain (() => AppWidgetManager.GetInstance (App).UpdateAppWidget (id, views));
 				break;
 			}
 			case Call.Widgets:
@@ -538,10 +542,11 @@ namespace Android.OS {
 			Send (Call.Cancel, w => w.Write (id));
 		}
 
-		internal void UpdateAppWidget (int id, RemoteViews views)
+		internal void UpdateAppWidget (int id, RemoteViews views, bool partially = false)
 		{
 			Send (Call.UpdateAppWidget, w => {
 				w.Write (id);
+				w.Write (partially);
 				WriteValue (w, views);
 			});
 		}

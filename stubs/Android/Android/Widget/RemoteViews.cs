@@ -44,6 +44,13 @@ namespace Android.Widget {
 			Calls.Add (call);
 		}
 
+		// Adds the changes of views sent as a partial update to these, the views last sent in full.
+		internal void Merge (RemoteViews partial)
+		{
+			actions.AddRange (partial.actions);
+			Calls.AddRange (partial.Calls);
+		}
+
 		// Makes again, in another process, a call made on the views (see Android.OS.ProcessChannel).
 		internal void Replay (string method, object[] args)
 		{
