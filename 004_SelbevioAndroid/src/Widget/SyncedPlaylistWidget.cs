@@ -174,8 +174,9 @@ namespace Selbevio.Android.Widget
 
 			// Removes playlists that are not fully available offline while iterating over the same
 			// list.
-			foreach (Playlist p in this.synced_playlists)
+			for (int i = this.synced_playlists.Count - 1; i >= 0; i--)
 			{
+				Playlist p = this.synced_playlists [i];
 				if (!p.IsFullyOfflinePlayable)
 				{
 					this.synced_playlists.Remove (p);
