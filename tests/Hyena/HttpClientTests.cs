@@ -31,6 +31,7 @@ namespace Selbevio.Tests
 
 				Assert.Equal (HttpStatusCode.OK, state.ResponseStatusCode);
 				Assert.Equal ("hello", state.ResponseData);
+				Assert.Null (state.ResponseException);
 				Assert.Equal (2, hits);
 			}
 		}
@@ -118,6 +119,30 @@ namespace Selbevio.Tests
 				Assert.Equal ("a2", credentials.AccessToken);
 				Assert.Equal ("r2", credentials.RefreshToken);
 				Assert.Equal (new [] { "/token", "/api/me", "/token", "/api/me" }, server.Paths);
+			}
+		}
+
+		[Fact]
+		public void A401AfterARefreshEndsTheRequest ()
+		{
+			using (var server = new TestHttpServer ((request, body) => request.Url.AbsolutePath == "/token"
+				? (200, "application/json", "{\"access_token\":\"a1\",\"refresh_token\":\"r1\",\"expires_in\":3600}")
+				: (401, "text/plain", null))) {
+				var credentials = new OAuth2Credentials { ClientId = "id", ClientSecret = "secret" };
+				var service = new TokenService { Base = server.BaseUri, Credentials = credentials };
+				var authenticated = new ManualResetEventSlim ();
+				service.AuthenticationStatusChanged += (o, e) => {
+					if (e.NewStatus == AuthenticationStatus.Authenticated) {
+						authenticated.Set ();
+					}
+				};
+				service.Authenticate (AuthenticationMethod.OAuth2_Password, "user", "pw");
+				Assert.True (authenticated.Wait (TimeSpan.FromSeconds (20)));
+
+				var state = Get (service, new Uri (server.BaseUri, "/api/denied"));
+
+				Assert.Equal (HttpStatusCode.Unauthorized, state.ResponseStatusCode);
+				Assert.Equal (new [] { "/token", "/api/denied", "/token", "/api/denied" }, server.Paths);
 			}
 		}
 	}
