@@ -85,6 +85,14 @@ namespace Selbevio.Tests
 		}
 
 		[Fact]
+		public void BodyThatIsNotJsonStillAnswersTheCall ()
+		{
+			using (new StandInServer (request => new StandInServer.Reply (200, "<html>Sign in to the Wi-Fi</html>"))) {
+				Assert.False (CheckEmail ().Success);
+			}
+		}
+
+		[Fact]
 		public void UnauthorizedCallRefreshesTheTokenAndIsSentAgain ()
 		{
 			using (var server = new StandInServer (request => {
