@@ -200,6 +200,19 @@ namespace Selbevio.Tests
 			Assert.False (audio.CanStreamTrack (key));
 		}
 
+		[Fact]
+		public void AlbumAddedBeforeAnAlbumAlreadyQueuedIsQueued ()
+		{
+			var list = new SyncList ();
+			var queued = new Album ((ObjectKey)"a7401");
+			var added = new Album ((ObjectKey)"a7402");
+			list.Add (new Source [] { queued });
+			list.Add (new Source [] { added, queued });
+
+			Assert.Equal (new Source [] { added, queued }, list.AlbumsAndPlaylists);
+			Assert.Contains ((ObjectKey)"a7402", list.RemainingKeysToSync);
+		}
+
 		/// <summary>
 		/// The catalog of the set the test downloads: an album, its two tracks and their artwork.
 		/// </summary>
