@@ -118,12 +118,20 @@ namespace Selbevio.Tests
 		[Fact]
 		public void ThumbsReachTheServerAndThumbsDownSkipsTheSong ()
 		{
+			device.Send ("home");
 			OpenStation (device, "The Quiet Hours Radio");
 			device.Send ("tap play_button");
 			var playing = device.WaitFor ("#player_track_name \"");
 			device.Send ("tap player_button_vote_up");
-			device.Send ("tap player_button_vote_down");
 			var until = DateTime.UtcNow.AddSeconds (30);
+			while (!device.ServerLog.Contains ("voteForTrackOnStation -> 200") && DateTime.UtcNow < until) {
+				Thread.Sleep (200);
+			}
+			// The vote, echoed on the user's topic, changes only the player widget's thumbs.
+			Thread.Sleep (2000);
+			Assert.Matches ("#title_textview \"[^\"]+\"", device.Send ("home"));
+			device.Send ("tap player_button_vote_down");
+			until = DateTime.UtcNow.AddSeconds (30);
 			while (device.WaitFor ("#player_track_name \"") == playing) {
 				Assert.True (DateTime.UtcNow < until, "thumbs down did not skip the song");
 				Thread.Sleep (200);
