@@ -73,13 +73,16 @@ namespace Syroza.Selbevio.UI.Presenters
                     View.SetScrollLoadIndicatorEnabled (true);
                     View.ShowScrollLoadingIndicator = true;
 
-                    // The next page starts at index + 1. On failure the scroll indicator is left
-                    // showing.
+                    // The next page starts at index + 1. On failure the scroll indicator is hidden
+                    // too.
                     Load (result => {
-                        if (!Disposed && result != null && result.Result != null && result.Success) {
-                            AddRangeToList (result.Result);
-                            View.ShowScrollLoadingIndicator = false;
+                        if (Disposed) {
+                            return;
                         }
+                        if (result != null && result.Result != null && result.Success) {
+                            AddRangeToList (result.Result);
+                        }
+                        View.ShowScrollLoadingIndicator = false;
                     }, index + 1);
                 }
             } else {
