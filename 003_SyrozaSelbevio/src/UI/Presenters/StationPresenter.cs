@@ -163,17 +163,18 @@ namespace Syroza.Selbevio.UI.Presenters
 
         private void SetStation (TypedObjectKey typedKey)
         {
-            // The callback is skipped on null, so a failed fetch leaves the view in whatever state
-            // it was already in.
+            // A failed fetch (null station) sets the view state to Error.
             Session.ObjectModels.GetWithExtras<Station> (typedKey, RequestExtras, (station) => {
                 
                 // The view may have gone away while the request was pending
-                if (Disposed || station == null) {
+                if (Disposed) {
                     return;
                 }
                 
                 SetStation (station);
-                SendStationViewedEvent ();
+                if (station != null) {
+                    SendStationViewedEvent ();
+                }
             });
         }
 
