@@ -262,6 +262,45 @@ namespace Selbevio.Tests
 		}
 
 		[Fact]
+		public void AacExtractorSkipsATextTrackAndSeeksToTheFirstSampleOfAChunk ()
+		{
+			var full = new byte [] { 0, 0, 0, 0 };
+			var esds = Box ("esds", full, new byte [] { 0x03, 19, 0, 1, 0, 0x04, 15, 0x40, 0x15, 0, 0, 0 },
+				BigEndian (128000), BigEndian (96000), new byte [] { 0x05, 2, 0x12, 0x10 });
+			var mp4a = Box ("mp4a", new byte [6], BigEndian (1, 2), new byte [8], BigEndian (2, 2), BigEndian (16, 2),
+				new byte [4], BigEndian (44100, 2), new byte [2], esds);
+			Func<string, byte [], byte []> trak = (handler, stbl) => Box ("trak", Box ("mdia",
+				Box ("hdlr", full, new byte [4], Encoding.ASCII.GetBytes (handler), new byte [12], Encoding.ASCII.GetBytes ("name\0")),
+				Box ("minf", stbl)));
+			// Four frames in two chunks of two; a chapter text track follows with its own tables.
+			Func<int, byte []> moov = offset => Box ("moov",
+				trak ("soun", Box ("stbl",
+					Box ("stsd", full, BigEndian (1), mp4a),
+					Box ("stsz", full, BigEndian (0), BigEndian (4), BigEndian (10), BigEndian (12), BigEndian (8), BigEndian (6)),
+					Box ("stsc", full, BigEndian (1), BigEndian (1), BigEndian (2), BigEndian (1)),
+					Box ("stco", full, BigEndian (2), BigEndian (offset), BigEndian (offset + 22)))),
+				trak ("text", Box ("stbl",
+					Box ("stsz", full, BigEndian (0), BigEndian (1), BigEndian (3)),
+					Box ("stco", full, BigEndian (1), BigEndian (offset)))));
+			var ftyp = Box ("ftyp", Encoding.ASCII.GetBytes ("M4A "), BigEndian (0), Encoding.ASCII.GetBytes ("isom"));
+			var frames = Enumerable.Range (1, 36).Select (i => (byte)i).ToArray ();
+			var header_length = ftyp.Length + moov (0).Length + 8;
+			var bytes = ftyp.Concat (moov (header_length)).Concat (Box ("mdat", frames)).ToArray ();
+
+			var extractor = new AACExtractor ();
+			var decoder = new Decoder ();
+			extractor.SetDataSource (new ByteSource (bytes));
+			extractor.SelectTrack (0);
+
+			// Half way through the 3000 ms source is the second chunk, which starts with the third frame.
+			extractor.Seek (1500, SeekOrigin.Begin);
+			Assert.Equal (8, extractor.ReadSampleData (decoder, 0, 0));
+			Assert.Equal (frames.Skip (22).Take (8), decoder.Samples [0]);
+			extractor.Advance ();
+			Assert.Equal (6, extractor.ReadSampleData (decoder, 0, 0));
+		}
+
+		[Fact]
 		public void SequencerSkipsUnplayableTracksAndFollowsRepeatAndShuffle ()
 		{
 			SetCurrentUser (new User ((ObjectKey)"s9301") {
