@@ -245,6 +245,24 @@ namespace Selbevio.Tests
 		}
 
 		/// <summary>
+		/// A listener with an offer finds it in Settings too: the subscribe button shows and opens
+		/// the subscribe page.
+		/// </summary>
+		[Fact]
+		public void SettingsOffersTheUpgradeToAListenerWithAnOffer ()
+		{
+			using (var device = new DeviceSession (email: "bob@example.org", password: "bob-secret")) {
+				device.WaitFor ("\"People you follow\"");
+				device.Send ("drawer");
+				device.Send ("tap Settings");
+				device.WaitFor ("#subscribe_button");
+				device.Send ("tap subscribe_button");
+				device.Send ("wait 2");
+				Assert.Contains ("/account/subscribe/", device.Send ("opened"));
+			}
+		}
+
+		/// <summary>
 		/// Redeeming a gift card from Settings sends the code to applyRedemptionCode; a wrong code
 		/// gets the server's refusal, and the account stays as it was.
 		/// </summary>
