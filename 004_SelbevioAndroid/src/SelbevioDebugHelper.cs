@@ -28,13 +28,13 @@ namespace Selbevio.Android {
             switch (itemID) {
                 // These are generated Android resource IDs and must match the current resource
                 // build; after the resources change, cases can stop matching.
-                case 2131559062:
+                case Resource.Id.elite_tools_device_info:
                     AndroidDialogManager.DisplayDeviceInfo();
                     break;
-                case 2131559066:
+                case Resource.Id.elite_tools_add_gorilla:
                     SelbevioPlayerFrontend.AddGorilla();
                     break;
-                case 2131559069:
+                case Resource.Id.elite_tools_play_13_gross_farts:
                     // The load and navigation run inside the callback; result.Result is passed on
                     // without a null check.
                     SelbevioServices.WebService.GetSource(
@@ -45,7 +45,7 @@ namespace Selbevio.Android {
                             Syroza.Selbevio.UI.NavigationManager.NavigateToNowPlaying(true);
                         }));
                     break;
-                case 2131559070:
+                case Resource.Id.elite_tools_play_billy_madison:
                     SelbevioServices.WebService.GetSource(
                         "p54900",
                         new SelbevioResultCallback<Source>(result => {
@@ -54,29 +54,29 @@ namespace Selbevio.Android {
                             Syroza.Selbevio.UI.NavigationManager.NavigateToNowPlaying(true);
                         }));
                     break;
-                case 2131559071:
+                case Resource.Id.elite_tools_deauthenticate_full:
                     Session.SignOutCurrentUser(
                         DeauthenticationReason.TestDeauth);
                     break;
-                case 2131559072:
+                case Resource.Id.elite_tools_deauthenticate_partial:
                     Session.Deauthenticate(
                         DeauthenticationReason.TestDeauth,
                         false,
                         null);
                     break;
-                case 2131559074:
+                case Resource.Id.elite_tools_kill_foreground:
                     AndroidSession.Kill(
                         false,
                         true);
                     break;
                 // Each Kill case passes a different pair of flags; the case order does not match
                 // the numeric order of the IDs.
-                case 2131559073:
+                case Resource.Id.elite_tools_kill_background:
                     AndroidSession.Kill(
                         true,
                         false);
                     break;
-                case 2131559075:
+                case Resource.Id.elite_tools_kill_all:
                     AndroidSession.Kill(
                         true,
                         true);

@@ -38,14 +38,14 @@ namespace Selbevio.Android.Fragments
         {
             var rootView = base.CreateView(inflater, container, savedInstanceState);
             
-            var vs = rootView.FindViewById<ViewStub>(2131558521);
-            vs.LayoutResource = 2130903076;
+            var vs = rootView.FindViewById<ViewStub>(Resource.Id.list_header_stub);
+            vs.LayoutResource = Resource.Layout.automotive_list_header;
             var childView = vs.Inflate();
             
-            header_text_view = childView.FindViewById<TextView>(2131558545);
+            header_text_view = childView.FindViewById<TextView>(Resource.Id.list_header_text);
             UpdateHeaderText();
             
-            SetEmptyImage(2130837615);
+            SetEmptyImage(Resource.Drawable.automotive_empty_downloads);
 
             return rootView;
         }

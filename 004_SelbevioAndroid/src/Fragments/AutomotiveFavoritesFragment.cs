@@ -32,16 +32,16 @@ namespace Selbevio.Android.Fragments
         {
             var rootView = base.CreateView(inflater, container, savedInstanceState);
 
-            var vs = rootView.FindViewById<ViewStub>(2131558521);
+            var vs = rootView.FindViewById<ViewStub>(Resource.Id.list_header_stub);
             // The layout resource must be set before Inflate; a stub can be inflated only once, so
             // this runs once per view.
-            vs.LayoutResource = 2130903076;
+            vs.LayoutResource = Resource.Layout.automotive_list_header;
             var childView = vs.Inflate();
 
-            var headerTextView = childView.FindViewById<TextView>(2131558545);
+            var headerTextView = childView.FindViewById<TextView>(Resource.Id.list_header_text);
             headerTextView.Text = Catalog.GetString("Favorites");
 
-            SetEmptyImage(2130837616);
+            SetEmptyImage(Resource.Drawable.automotive_empty_favorites);
             
             return rootView;
         }

@@ -53,9 +53,9 @@ namespace Selbevio.Android.Fragments
         {
             var v = base.CreateView(inflater, container, savedInstanceState);
 
-            var grid = v.FindViewById<HeaderGridView>(2131558515) as HeaderGridView;
+            var grid = v.FindViewById<HeaderGridView>(Resource.Id.list) as HeaderGridView;
 
-            HeaderListItemView header_view = new HeaderListItemView(Activity, 2130903073);
+            HeaderListItemView header_view = new HeaderListItemView(Activity, Resource.Layout.automotive_keep_listening_header_view);
 
             if (grid != null)
             {
@@ -73,12 +73,12 @@ namespace Selbevio.Android.Fragments
             // fields and assume this ran first.
             if (header_view != null)
             {
-                you_fm_button = header_view.FindViewById<LinearLayout>(2131558536);
+                you_fm_button = header_view.FindViewById<LinearLayout>(Resource.Id.you_fm_button);
 
-                top_albums_button = header_view.FindViewById<LinearLayout>(2131558538);
+                top_albums_button = header_view.FindViewById<LinearLayout>(Resource.Id.top_albums_button);
             }
 
-            SetEmptyImage(2130837617);
+            SetEmptyImage(Resource.Drawable.automotive_empty_home);
 
             return v;
         }
@@ -92,7 +92,7 @@ namespace Selbevio.Android.Fragments
         {
             if(you_fm_button != null)
             {
-                TextView you_fm_name_text = you_fm_button.FindViewById<TextView>(2131558537);
+                TextView you_fm_name_text = you_fm_button.FindViewById<TextView>(Resource.Id.you_fm_button_text);
                 
                 // The second argument is a translator note; {0} is filled with the station name by
                 // Catalog.Format.

@@ -34,13 +34,13 @@ namespace Selbevio.Android.Fragments
         {
             var rootView = base.CreateView(inflater, container, savedInstanceState);
 
-            var vs = rootView.FindViewById<ViewStub>(2131558521);
-            vs.LayoutResource = 2130903076;
+            var vs = rootView.FindViewById<ViewStub>(Resource.Id.list_header_stub);
+            vs.LayoutResource = Resource.Layout.automotive_list_header;
             var childView = vs.Inflate();
-            var headerTextView = childView.FindViewById<TextView>(2131558545);
+            var headerTextView = childView.FindViewById<TextView>(Resource.Id.list_header_text);
             headerTextView.Text = Catalog.GetString("Playlists");
             
-            SetEmptyImage(2130837618);
+            SetEmptyImage(Resource.Drawable.automotive_empty_playlists);
             
             return rootView;
         }

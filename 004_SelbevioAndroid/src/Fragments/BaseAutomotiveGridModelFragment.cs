@@ -22,9 +22,9 @@ namespace Selbevio.Android.Fragments
         where TModel : ObjectModel
         where TView : View
     {
-        protected override int ListLayout { get { return 2130903070; } }
+        protected override int ListLayout { get { return Resource.Layout.automotive_fragments_grid; } }
 
-        virtual protected int NumberOfColumns { get { return 2131492866; } }
+        virtual protected int NumberOfColumns { get { return Resource.Integer.automotive_grid_view_columns; } }
 
         public override void OnResume()
         {
@@ -47,7 +47,7 @@ namespace Selbevio.Android.Fragments
                 // The first position is read before the column change so the same item can be
                 // brought back into view after the relayout.
                 var position = AdapterView.FirstVisiblePosition;
-                var grid_columns = Resources.GetInteger(2131492866);
+                var grid_columns = Resources.GetInteger(Resource.Integer.automotive_grid_view_columns);
                 
                 if (AdapterView is HeaderGridView)
                 {

@@ -181,10 +181,10 @@ namespace Selbevio.Android.Fragments
 						Resource.Id.actionbar_swipe_indicator);
 
 				swipe_refresh_layout
-					.SetColorScheme (2131361903,
-						2131361904,
-						2131361905,
-						2131361906);
+					.SetColorScheme (Resource.Color.swipe_refresh_color1,
+						Resource.Color.swipe_refresh_color2,
+						Resource.Color.swipe_refresh_color3,
+						Resource.Color.swipe_refresh_color4);
 
 				swipe_refresh_layout.SetActionBarSwipeIndicatorText (Resource.String.swipe_refresh_text);
 				swipe_refresh_layout.SetActionBarSwipeIndicatorRefreshingText (Resource.String.swipe_refresh_refreshing_text);

@@ -31,14 +31,14 @@ namespace Selbevio.Android.Fragments
             Down
         };
 
-        protected override int ListLayout { get { return 2130903071; } }
+        protected override int ListLayout { get { return Resource.Layout.automotive_fragments_list; } }
 
         protected override View CreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             var rootView = base.CreateView(inflater, container, savedInstanceState);
             
-            var up = rootView.FindViewById<ImageButton>(2131558783);
-            var down = rootView.FindViewById<ImageButton>(2131558784);
+            var up = rootView.FindViewById<ImageButton>(Resource.Id.page_up_button);
+            var down = rootView.FindViewById<ImageButton>(Resource.Id.page_down_button);
 
             // The buttons are optional, so a layout without them still builds; paging is then
             // simply unreachable.

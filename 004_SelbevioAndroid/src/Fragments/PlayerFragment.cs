@@ -1194,7 +1194,7 @@ namespace Selbevio.Android.Fragments
 			
 			view_holder.ad_artwork_image.SetImageDrawable (null);
 
-			view_holder.player_content_background.SetBackgroundResource (2130837943);
+			view_holder.player_content_background.SetBackgroundResource (Resource.Drawable.p_blurred_loader_dark);
 			view_holder.ad_artwork_image.LoadUriFromWeb (imageUri);
 		}
 
@@ -1211,7 +1211,7 @@ namespace Selbevio.Android.Fragments
 
 			OrientationChange = false;
 			iframe_url = iframeURL;
-			view_holder.player_content_background.SetBackgroundResource (2130837943);
+			view_holder.player_content_background.SetBackgroundResource (Resource.Drawable.p_blurred_loader_dark);
 			
 			view_holder.ad_artwork_image.SetImageDrawable (null);
 			view_holder.ad_artwork_image.Visibility = ViewStates.Gone;

@@ -30,7 +30,7 @@ namespace Selbevio.Android.Fragments
         {
             // Raw resource id used as the modal layout; it is a different value from
             // Resource.Layout.UserMigrationFragment inflated in CreateView.
-            get { return 2130903202; }
+            get { return Resource.Layout.select_downloads; }
         }
 
         public override bool ShouldBeTransparent

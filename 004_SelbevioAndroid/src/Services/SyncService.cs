@@ -190,8 +190,8 @@ namespace Selbevio.Android.Services
 				if (object.Equals(last_icon_path.Key, uri)) {
 					 progress_notification.ContentView.SetImageViewUri (Resource.Id.icon, last_icon_path.Value);
 				} else {
-					int height = context.Resources.GetDimensionPixelSize (2131427450);
-	                int width = context.Resources.GetDimensionPixelSize (2131427451);
+					int height = context.Resources.GetDimensionPixelSize (Resource.Dimension.notification_icon_height);
+	                int width = context.Resources.GetDimensionPixelSize (Resource.Dimension.notification_icon_width);
 	                
 					progress_notification.ContentView.SetImageViewResource (Resource.Id.icon, Resource.Drawable.default_square_album_48dp_color);
 					Session.Images.GetPath (uri, width, height, (imageUri, path, cancelled) => {

@@ -655,7 +655,7 @@ namespace Selbevio.Android.UI
                     current_activity.OverridePendingTransition (Resource.Animation.Up_from_middle, Resource.Animation.hold);
                     break;
                 case TransitionType.InFromRight:
-                    current_activity.OverridePendingTransition(2130968594, Resource.Animation.hold);
+                    current_activity.OverridePendingTransition(Resource.Animation.slide_in_right_no_fade, Resource.Animation.hold);
                     break;
                 case TransitionType.None:
                     // no-op

@@ -24,7 +24,7 @@ namespace Selbevio.Android.UI
                                           View.IOnClickListener activated_listener = null,
                                           View.IOnClickListener action_activated_listener = null) 
             : this(context,
-                   2130903072,
+                   Resource.Layout.automotive_grid_list_item,
                    activated_listener, 
                    action_activated_listener)
         {
@@ -43,6 +43,6 @@ namespace Selbevio.Android.UI
         {
         }       
         
-        override protected int HeaderLayoutId { get { return 2130903072; } }
+        override protected int HeaderLayoutId { get { return Resource.Layout.automotive_grid_list_item; } }
     }
 }

@@ -10,7 +10,7 @@ namespace Selbevio.Android.UI
                                       View.IOnClickListener activated_listener = null,
                                       View.IOnClickListener action_activated_listener = null,
                                       bool singleLine = false)
-            : base(context, 2130903077,
+            : base(context, Resource.Layout.automotive_list_item,
                    activated_listener, action_activated_listener,
                    automotive: true)
         {
@@ -18,8 +18,8 @@ namespace Selbevio.Android.UI
             // already be set; otherwise this throws.
             if (singleLine)
             {
-                this.primary_textview.SetTextAppearance(context, 2131231051);
-                this.station_icon_view.SetImageResource(2130837646);
+                this.primary_textview.SetTextAppearance(context, Resource.Style.AutomotiveSingleLineTextStyle);
+                this.station_icon_view.SetImageResource(Resource.Drawable.automotive_station_icon_large);
             }
         }
 
@@ -54,13 +54,13 @@ namespace Selbevio.Android.UI
         {
             get
             {
-                return 2130903076;
+                return Resource.Layout.automotive_list_header;
             }
         }
 
         protected override void UpdatePadding()
         {
-            int size = this.Resources.GetDimensionPixelSize(2131427480);
+            int size = this.Resources.GetDimensionPixelSize(Resource.Dimension.automotive_list_item_padding);
             // One dimension applies to all four sides, so vertical and horizontal padding always
             // match.
             this.SetPadding(size, size, size, size);

@@ -9,7 +9,7 @@ namespace Selbevio.Android.UI
     {
         //-- constructors
         public StationListItemView(Context context, View.IOnClickListener activated_listener = null, View.IOnClickListener action_activated_listener = null) :
-            base(context, 2130903234, activated_listener, action_activated_listener, true)
+            base(context, Resource.Layout.station_list_item, activated_listener, action_activated_listener, true)
         {
         }
 

@@ -11,7 +11,7 @@ namespace Selbevio.Android.UI
 {
     public class TrackListItemView : ListItemView
     {
-        private const int ListItemTrackLayoutId = 2130903248;
+        private const int ListItemTrackLayoutId = Resource.Layout.track_list_item;
 
         public TrackListItemView(Context context, View.IOnClickListener activated_listener = null, View.IOnClickListener action_activated_listener = null)
             : base(context, ListItemTrackLayoutId, activated_listener, action_activated_listener, true)

@@ -106,7 +106,7 @@ namespace Selbevio.Android.UI.Adapters
         {
             public T CategoryType { get; set; }
             public MoreListItemView (Context context) : 
-                base (context, 2130903212, null, null, true)
+                base (context, Resource.Layout.show_more_list_item, null, null, true)
             {
             }
         }

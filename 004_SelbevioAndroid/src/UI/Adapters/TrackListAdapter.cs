@@ -163,7 +163,7 @@ namespace Selbevio.Android.UI.Adapters
 			view.SetSource (model, track_source_context, false);
 			
 			// force a tappable rect for keyboard selection
-			view.SetBackgroundResource (2131361848);
+			view.SetBackgroundResource (Resource.Color.activity_background);
 		}
 
 		/// <summary>
