@@ -342,7 +342,7 @@ namespace Syroza.Selbevio.Player {
 			// Without service access the stream cannot resume, so a connection error is raised
 			// instead of playing.
 			if (!Session.IsSelbevioServiceAccessible) {
-                        /* LIVE-2388 - can not resume playing if base live stream is non-existant.
+                        /* Can not resume playing if base live stream is non-existant.
                          * if the network is unavailable take this opportunity to throw the live stream error.
                         */
 						LiveStreamConnectionError(TrackPlaybackInfoError.LiveStreamFailed);

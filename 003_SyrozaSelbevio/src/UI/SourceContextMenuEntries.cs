@@ -29,7 +29,7 @@ namespace Syroza.Selbevio.UI
             SourceContextMenuState state = source is Track ? source.GetContextMenuState (context_source, view) : source.GetContextMenuState (view);
 
             // Leaving here produces an empty menu.
-            if (source is AutoPlayStation) { // RD-4739
+            if (source is AutoPlayStation) {
                 // AutoPlayStation takes no context menu options of its own
                 return;
             } else if (source.ShouldShowStationSourceContextMenu ()) { // most probably a station
@@ -96,7 +96,7 @@ namespace Syroza.Selbevio.UI
 
                 // A track shown inside a container plays within it; with no container, or inside
                 // live radio, it plays as its own source.
-                if (source is Track && context_source != null && !(context_source is LiveRadioStream)) // RD-9756
+                if (source is Track && context_source != null && !(context_source is LiveRadioStream))
                     Remove (ContextMenuItemAction.PlaySource);
                 else
                     Remove (ContextMenuItemAction.PlayTrackInSource);
@@ -114,9 +114,8 @@ namespace Syroza.Selbevio.UI
 
                 bool source_is_artist = source is Artist; // Since the artist page where this action is "more from artist", we really wouldn't want to play any tracks that we know are from the artist
 
-                // RD-9758
                 in_current_track_list = (in_current_track_list && context_source != null) || context_source == source;
-                in_a_station = in_a_station && (context_source is Station); // RD-5991
+                in_a_station = in_a_station && (context_source is Station);
 
                 // Remove from queue only stays in player views, for queued items that are not in
                 // the current track list or a station.
@@ -126,7 +125,7 @@ namespace Syroza.Selbevio.UI
                 if (((in_a_queue && (view is IPlayerListView || view is IPlayerView)) || source_is_artist) || source is LimitedDownloads)
                     Remove (ContextMenuItemAction.AddToQueue);
 
-                // RD-5660 don't allow clicking on tracks and albums in the album track list, as this causes a nav to the same page
+                // Don't allow clicking on tracks and albums in the album track list, as this causes a nav to the same page
                 if ((!(source is Track) && !(source is Album)) || (context_source is Album && view is ISourceListView))
                     Remove (ContextMenuItemAction.GoToAlbum);
 
@@ -149,7 +148,6 @@ namespace Syroza.Selbevio.UI
                         Remove (ContextMenuItemAction.SyncToMobile);
                 }
 
-                // RD-5239
                 if (source is Album && ((Album)source).IsCompilation == true)
                     Remove (ContextMenuItemAction.MoreBy);
 

@@ -399,7 +399,7 @@ namespace Selbevio.Android.Activities
 			// NB: Would like to find a way to calculate this, but it varies between tablets and handsets
 			double multiplier = DeviceHelper.IsTablet ? 3.5 : 2.5;
 
-			// BAB-521. Filthy hack :[ Total time spent before paying down tech debt: 3 days
+			// Filthy hack :[ Total time spent before paying down tech debt: 3 days
 			var threshold = (int) Math.Ceiling (SupportActionBar.Height * multiplier);
 
 			// While the slider is collapsing the action bar is left alone. This is a bit test, so
