@@ -53,7 +53,7 @@ namespace Selbevio.Android.Fragments
         {
             var v = base.CreateView(inflater, container, savedInstanceState);
 
-            var grid = v.FindViewById<HeaderGridView>(Resource.Id.list) as HeaderGridView;
+            var grid = v.FindViewById<HeaderGridView>(Resource.Id.list);
 
             HeaderListItemView header_view = new HeaderListItemView(Activity, Resource.Layout.automotive_keep_listening_header_view);
 
