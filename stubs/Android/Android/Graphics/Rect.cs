@@ -12,10 +12,7 @@ namespace Android.Graphics {
 
 		public Rect (int left, int top, int right, int bottom)
 		{
-			Left = left;
-			Top = top;
-			Right = right;
-			Bottom = bottom;
+			Set (left, top, right, bottom);
 		}
 
 		public int Left { get; set; }
