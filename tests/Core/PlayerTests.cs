@@ -222,21 +222,32 @@ namespace Selbevio.Tests
 			Assert.Throws<InvalidSourceException> (() => extractor.SetDataSource (null));
 		}
 
+		// An AAC sample entry, stereo at 44100 Hz, with its decoder config 12-10.
+		static byte [] Mp4a (byte [] full)
+		{
+			var esds = Box ("esds", full, new byte [] { 0x03, 19, 0, 1, 0, 0x04, 15, 0x40, 0x15, 0, 0, 0 },
+				BigEndian (128000), BigEndian (96000), new byte [] { 0x05, 2, 0x12, 0x10 });
+			return Box ("mp4a", new byte [6], BigEndian (1, 2), new byte [8], BigEndian (2, 2), BigEndian (16, 2),
+				new byte [4], BigEndian (44100, 2), new byte [2], esds);
+		}
+
+		static byte [] Ftyp ()
+		{
+			return Box ("ftyp", Encoding.ASCII.GetBytes ("M4A "), BigEndian (0), Encoding.ASCII.GetBytes ("isom"));
+		}
+
 		[Fact]
 		public void AacExtractorReadsTheSampleTablesAndEndsOnATruncatedFrame ()
 		{
 			var full = new byte [] { 0, 0, 0, 0 };
-			var esds = Box ("esds", full, new byte [] { 0x03, 19, 0, 1, 0, 0x04, 15, 0x40, 0x15, 0, 0, 0 },
-				BigEndian (128000), BigEndian (96000), new byte [] { 0x05, 2, 0x12, 0x10 });
-			var mp4a = Box ("mp4a", new byte [6], BigEndian (1, 2), new byte [8], BigEndian (2, 2), BigEndian (16, 2),
-				new byte [4], BigEndian (44100, 2), new byte [2], esds);
+			var mp4a = Mp4a (full);
 			Func<int, byte []> moov = offset => Box ("moov", Box ("trak", Box ("mdia",
 				Box ("hdlr", full, new byte [4], Encoding.ASCII.GetBytes ("soun"), new byte [12], Encoding.ASCII.GetBytes ("sound\0")),
 				Box ("minf", Box ("stbl",
 					Box ("stsd", full, BigEndian (1), mp4a),
 					Box ("stsz", full, BigEndian (0), BigEndian (3), BigEndian (10), BigEndian (12), BigEndian (8)),
 					Box ("stco", full, BigEndian (1), BigEndian (offset)))))));
-			var ftyp = Box ("ftyp", Encoding.ASCII.GetBytes ("M4A "), BigEndian (0), Encoding.ASCII.GetBytes ("isom"));
+			var ftyp = Ftyp ();
 			var frames = Enumerable.Range (1, 27).Select (i => (byte)i).ToArray ();
 			var header_length = ftyp.Length + moov (0).Length + 8;
 			var bytes = ftyp.Concat (moov (header_length)).Concat (Box ("mdat", frames)).ToArray ();
@@ -265,10 +276,7 @@ namespace Selbevio.Tests
 		public void AacExtractorSkipsATextTrackAndSeeksToTheFirstSampleOfAChunk ()
 		{
 			var full = new byte [] { 0, 0, 0, 0 };
-			var esds = Box ("esds", full, new byte [] { 0x03, 19, 0, 1, 0, 0x04, 15, 0x40, 0x15, 0, 0, 0 },
-				BigEndian (128000), BigEndian (96000), new byte [] { 0x05, 2, 0x12, 0x10 });
-			var mp4a = Box ("mp4a", new byte [6], BigEndian (1, 2), new byte [8], BigEndian (2, 2), BigEndian (16, 2),
-				new byte [4], BigEndian (44100, 2), new byte [2], esds);
+			var mp4a = Mp4a (full);
 			Func<string, byte [], byte []> trak = (handler, stbl) => Box ("trak", Box ("mdia",
 				Box ("hdlr", full, new byte [4], Encoding.ASCII.GetBytes (handler), new byte [12], Encoding.ASCII.GetBytes ("name\0")),
 				Box ("minf", stbl)));
@@ -282,7 +290,7 @@ namespace Selbevio.Tests
 				trak ("text", Box ("stbl",
 					Box ("stsz", full, BigEndian (0), BigEndian (1), BigEndian (3)),
 					Box ("stco", full, BigEndian (1), BigEndian (offset)))));
-			var ftyp = Box ("ftyp", Encoding.ASCII.GetBytes ("M4A "), BigEndian (0), Encoding.ASCII.GetBytes ("isom"));
+			var ftyp = Ftyp ();
 			var frames = Enumerable.Range (1, 36).Select (i => (byte)i).ToArray ();
 			var header_length = ftyp.Length + moov (0).Length + 8;
 			var bytes = ftyp.Concat (moov (header_length)).Concat (Box ("mdat", frames)).ToArray ();
