@@ -108,6 +108,33 @@ namespace Selbevio.Tests
 			}
 		}
 
+		[System.Runtime.InteropServices.DllImport ("libc")]
+		static extern MallInfo mallinfo2 ();
+
+		struct MallInfo
+		{
+			public nuint arena, ordblks, smblks, hblks, hblkhd, usmblks, fsmblks, uordblks, fordblks, keepcost;
+		}
+
+		/// <summary>
+		/// Running a statement again and again leaves none of its SQL text behind in native memory.
+		/// </summary>
+		[Fact]
+		public void StatementsLeaveNoNativeMemoryBehind ()
+		{
+			var sql = "SELECT 1 -- " + new string ('x', 512 * 1024);
+			using (var connection = new Sqlite.SqliteConnection (DatabasePath)) {
+				connection.CreateCommand (sql).ExecuteScalar<int> ();
+				var before = mallinfo2 ();
+				for (int i = 0; i < 40; i++) {
+					Assert.Equal (1, connection.CreateCommand (sql).ExecuteScalar<int> ());
+				}
+				var after = mallinfo2 ();
+				Assert.True (after.uordblks + after.hblkhd < before.uordblks + before.hblkhd + 10 * 1024 * 1024,
+					String.Format ("{0} bytes more in use", (long)(after.uordblks + after.hblkhd) - (long)(before.uordblks + before.hblkhd)));
+			}
+		}
+
 		[Fact]
 		public void ModelsAreStoredAndLoadedBack ()
 		{

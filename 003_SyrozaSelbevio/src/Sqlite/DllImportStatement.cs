@@ -11,8 +11,8 @@ namespace Sqlite
 		public IntPtr Prepare(IntPtr sqliteHandle, string sql)
 		{
 			IntPtr sqlBytesHandle;
-			// Passing the byte length means SQLite does not need to scan for a terminator; the SQL
-			// buffer is not freed here.
+			// Passing the byte length means SQLite does not need to scan for a terminator; SQLite
+			// keeps no pointer to the SQL buffer, so it is freed once prepare returns.
 			var sqlBytesLength = Platform.Native.Marshal.StringToHeap(sql, out sqlBytesHandle);
 
 			IntPtr statementHandle;
@@ -20,6 +20,7 @@ namespace Sqlite
 			// The unused tail is ignored, so only the first statement of a multi-statement string
 			// is prepared.
 			var r = sqlite3_prepare_v2(sqliteHandle, sqlBytesHandle, sqlBytesLength, out statementHandle, out sqlUnusedTail);
+			Platform.FreeHeap(sqlBytesHandle);
 			Platform.Native.AssertOk(r);
 
 			return statementHandle;
