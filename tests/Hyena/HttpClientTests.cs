@@ -145,5 +145,25 @@ namespace Selbevio.Tests
 				Assert.Equal (new [] { "/token", "/api/denied", "/token", "/api/denied" }, server.Paths);
 			}
 		}
+
+		/// <summary>
+		/// A file upload (a user's picture) is sent as a plain multipart body that the server reads.
+		/// </summary>
+		[Fact]
+		public void UploadsAFileAsMultipartForm ()
+		{
+			using (var server = new TestHttpServer ((request, body) =>
+				body.Contains ("filename=\"image.jpg\"") && body.Contains ("JPEGDATA") ? (200, "text/plain", "ok") : (400, "text/plain", "bad"))) {
+				var client = new HttpClient { Session = new HttpSession (), DefaultMaxRequestRetryCount = 1 };
+				HttpRequestState state = null;
+				var done = new ManualResetEventSlim ();
+				client.PerformHttp (new Uri (server.BaseUri, "/upload"), new QueryParameters (), s => { state = s; done.Set (); },
+					file: new FileData (System.Text.Encoding.ASCII.GetBytes ("JPEGDATA"), "picture", "image.jpg", "image/jpeg"));
+				Assert.True (done.Wait (TimeSpan.FromSeconds (20)), "request did not complete");
+
+				Assert.Null (state.ResponseException);
+				Assert.Equal ("ok", state.ResponseData);
+			}
+		}
 	}
 }

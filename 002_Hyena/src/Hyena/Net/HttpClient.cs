@@ -136,7 +136,6 @@ namespace Hyena.Net
 				// needs a non-null QueryParameters as well as the file.
 				requestState.RequestContent = requestState.RequestContentUrlEncoded.BuildMultiPartQueryString (boundary, requestState.FileData);
 				requestState.RequestContentType 	= "multipart/form-data; boundary="+boundary;
-				request.Headers.Add(  HttpRequestHeader.TransferEncoding, "base64");
 			} else if (requestState.RequestContentUrlEncoded != null && requestState.RequestContentUrlEncoded.Count > 0) {
 				requestState.RequestContent = Encoding.UTF8.GetBytes (requestState.RequestContentUrlEncoded.BuildQueryString ());
 				requestState.RequestContentType 	= "application/x-www-form-urlencoded";
