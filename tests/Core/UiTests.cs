@@ -15,6 +15,7 @@ using Syroza.Selbevio.Data;
 using Syroza.Selbevio.Local;
 using Syroza.Selbevio.Local.Sqlite;
 using Syroza.Selbevio.UI;
+using Syroza.Selbevio.UI.Presenters;
 using Syroza.Selbevio.UI.Views;
 using Vernacular;
 using Xunit;
@@ -207,6 +208,30 @@ namespace Selbevio.Tests
 			} finally {
 				object_models.SetValue (Session.Implementation, previous_models);
 			}
+		}
+
+		/// <summary>
+		/// A view that takes every call: an interface-typed getter gives another such view, any
+		/// other getter its type's default.
+		/// </summary>
+		public class AnyView : DispatchProxy
+		{
+			protected override object Invoke (MethodInfo method, object [] args)
+			{
+				var type = method.ReturnType;
+				if (type.IsInterface)
+					return DispatchProxy.Create (type, typeof (AnyView));
+				return type.IsValueType && type != typeof (void) ? Activator.CreateInstance (type) : null;
+			}
+		}
+
+		/// <summary>Recent Activity with no key is the signed-in user's; with nobody signed in it
+		/// still opens.</summary>
+		[Fact]
+		public void RecentActivityOpensWithNobodySignedIn ()
+		{
+			var view = DispatchProxy.Create<IActivityStreamView, AnyView> ();
+			OnMain (() => new ActivityStreamPresenter (null, view).Dispose ());
 		}
 
 		[Fact]

@@ -38,7 +38,7 @@ namespace Syroza.Selbevio.UI.Presenters
             // Other users get their first name in the title; the current user's title is built
             // from an empty name.
             string userName = !IsCurrentUser && user != null ? user.FirstName : String.Empty;
-            string activityTitle = SelbevioCatalog.GetRecentActivityString (userName, user.LanguageGender);
+            string activityTitle = SelbevioCatalog.GetRecentActivityString (userName, user != null ? user.LanguageGender : LanguageGender.Neutral);
             view.HeaderView.Title = activityTitle;
             view.SourceActionActivated += view_SourceActionActivated;
             InitNetworkScope ();
@@ -100,7 +100,7 @@ namespace Syroza.Selbevio.UI.Presenters
                 SelbevioCatalog.GetActivityNetworkEmptyText (out empty_title, out empty_text);
             } else {
                 bool is_current_user = user == Session.CurrentUser;
-                SelbevioCatalog.GetActivityEmptyText (user.Name, is_current_user, user.LanguageGender, out empty_title, out empty_text);
+                SelbevioCatalog.GetActivityEmptyText (user != null ? user.Name : null, is_current_user, user != null ? user.LanguageGender : LanguageGender.Neutral, out empty_title, out empty_text);
             }
             View.SetEmptyText (empty_title, empty_text);
         }
