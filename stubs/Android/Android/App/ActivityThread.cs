@@ -27,6 +27,7 @@ namespace Android.App {
 			public Context Context;
 			public BroadcastReceiver Receiver;
 			public IntentFilter Filter;
+			public string Permission;
 		}
 
 		static readonly object sync = new object ();
@@ -115,10 +116,28 @@ namespace Android.App {
 
 		// Broadcasts
 
-		internal static void RegisterReceiver (Context context, BroadcastReceiver receiver, IntentFilter filter)
+		internal static void RegisterReceiver (Context context, BroadcastReceiver receiver, IntentFilter filter, string permission)
 		{
 			lock (receivers)
-				receivers.Add (new Registration { Context = context, Receiver = receiver, Filter = filter });
+				receivers.Add (new Registration { Context = context, Receiver = receiver, Filter = filter, Permission = permission });
+		}
+
+		// The app holds the permissions its manifest's uses-permission entries name; another app (the
+		// device's am) holds none of them.
+		static HashSet<string> held_permissions;
+
+		static bool AppHolds (Context context, string permission)
+		{
+			lock (receivers) {
+				if (held_permissions == null) {
+					held_permissions = new HashSet<string> ();
+					string manifest = System.IO.Path.Combine (System.IO.Path.GetDirectoryName ((App (context) ?? context).GetType ().Assembly.Location), "AndroidManifest.xml");
+					if (System.IO.File.Exists (manifest))
+						foreach (var e in System.Xml.Linq.XDocument.Load (manifest).Root.Elements ("uses-permission"))
+							held_permissions.Add ((string) e.Attribute ((System.Xml.Linq.XNamespace) "http://schemas.android.com/apk/res/android" + "name"));
+				}
+				return held_permissions.Contains (permission);
+			}
 		}
 
 		internal static void UnregisterReceiver (BroadcastReceiver receiver)
@@ -130,8 +149,8 @@ namespace Android.App {
 		}
 
 		// Here, and in each other running process of the app (a process of a declared receiver that
-		// takes it is started for it).
-		internal static void SendBroadcast (Context context, Intent intent)
+		// takes it is started for it); fromOtherApp when another app sends it.
+		internal static void SendBroadcast (Context context, Intent intent, bool fromOtherApp = false)
 		{
 			var targets = new List<ProcessChannel> (ProcessChannel.All);
 			foreach (Type type in Resolve (intent, typeof (BroadcastReceiver))) {
@@ -141,22 +160,23 @@ namespace Android.App {
 			}
 			foreach (var channel in targets) {
 				try {
-					channel.Broadcast (intent);
+					channel.Broadcast (intent, fromOtherApp);
 				} catch (Java.Lang.RuntimeException) {
 					// that process has just died
 				}
 			}
-			DeliverBroadcast (context, intent);
+			DeliverBroadcast (context, intent, fromOtherApp);
 		}
 
-		// Each receiver registered here for the action, then each declared receiver of this process
-		// that takes it (a new instance for every broadcast, as on a device).
-		internal static void DeliverBroadcast (Context context, Intent intent)
+		// Each receiver registered here for the action whose permission the sender holds, then each
+		// declared receiver of this process that takes it (a new instance for every broadcast, as on a device).
+		internal static void DeliverBroadcast (Context context, Intent intent, bool fromOtherApp)
 		{
 			Post (() => {
 				List<Registration> matching;
 				lock (receivers)
-					matching = intent.Component != null ? new List<Registration> () : receivers.FindAll (r => r.Filter.HasAction (intent.Action));
+					matching = intent.Component != null ? new List<Registration> () : receivers.FindAll (r => r.Filter.HasAction (intent.Action)
+						&& (r.Permission == null || (!fromOtherApp && AppHolds (context, r.Permission))));
 				foreach (var r in matching)
 					r.Receiver.OnReceive (r.Context, new Intent (intent));
 				foreach (Type type in Resolve (intent, typeof (BroadcastReceiver))) {

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Content.PM;
 using Android.Content.Res;
+using Android.OS;
 using Android.Runtime;
 using Android.Util;
 
@@ -185,7 +186,15 @@ namespace Android.Content {
 
 		public virtual Intent RegisterReceiver (BroadcastReceiver receiver, IntentFilter filter)
 		{
-			ActivityThread.RegisterReceiver (this, receiver, filter);
+			ActivityThread.RegisterReceiver (this, receiver, filter, null);
+			return null;
+		}
+
+		// Only a sender holding broadcastPermission reaches the receiver; the scheduler is not kept (the
+		// main looper runs it).
+		public virtual Intent RegisterReceiver (BroadcastReceiver receiver, IntentFilter filter, string broadcastPermission, Handler scheduler)
+		{
+			ActivityThread.RegisterReceiver (this, receiver, filter, broadcastPermission);
 			return null;
 		}
 

@@ -351,8 +351,9 @@ namespace Android.OS {
 			}
 			case Call.Broadcast: {
 				var intent = (Intent) ReadValue (r);
+				bool from_other_app = r.ReadBoolean ();
 				Log.WriteLine (LogPriority.Debug, "Binder", "Broadcast " + intent + " from " + FullName (null, name));
-				ActivityThread.DeliverBroadcast (App, intent);
+				ActivityThread.DeliverBroadcast (App, intent, from_other_app);
 				break;
 			}
 			case Call.Message: {
@@ -492,9 +493,12 @@ namespace Android.OS {
 				Send (Call.Unbind, w => w.Write (id));
 		}
 
-		internal void Broadcast (Intent intent)
+		internal void Broadcast (Intent intent, bool fromOtherApp)
 		{
-			Send (Call.Broadcast, w => WriteValue (w, intent));
+			Send (Call.Broadcast, w => {
+				WriteValue (w, intent);
+				w.Write (fromOtherApp);
+			});
 		}
 
 		internal void SendMessage (RemoteBinder target, Message message)
