@@ -44,6 +44,7 @@ namespace Selbevio.Android
         public const string ActionPartialDeauth = "com.selbevio.android.ui.session.PartialDeauth";
         public const string ActionPlayerServiceCmd = "com.selbevio.android.ui.playerservice.command";
         public const string ActionSaveSetting = "com.selbevio.android.ui.settings.save";
+        public const string PermissionSaveSetting = "com.selbevio.android.ui.permission.SAVE_SETTING";
         public const string ActionBackendFullDeauth = "com.selbevio.android.ui.session.backend.FullDeauth";
         public const string ActionBackendPartialDeauth = "com.selbevio.android.ui.session.backend.PartialDeauth";
         public const string DEAUTH_REASON_EXTRA = "deauthReasonExtra";
@@ -84,7 +85,7 @@ namespace Selbevio.Android
             if (!IsInBackgroundProcess) {
                 // Register the broadcast receiver for changing settings
                 var cf = new IntentFilter (AndroidSession.ActionSaveSetting);
-                Application.Instance.RegisterReceiver (new SaveSettingReceiver (settings), cf);
+                Application.Instance.RegisterReceiver (new SaveSettingReceiver (settings), cf, AndroidSession.PermissionSaveSetting, null);
             }
 
             ShouldMigrateSettings = false;
