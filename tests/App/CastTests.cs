@@ -14,7 +14,7 @@ namespace Selbevio.Tests
 		/// Picking the cast device from the player's cast button while a track plays makes its
 		/// receiver the master player: the player shows the cast state and the track, its commands
 		/// and the volume keys reach the receiver, and stopping the cast brings playback back to the
-		/// phone.
+		/// phone. Cast again, the notification is updated once for each status change, as the first time.
 		/// </summary>
 		[Fact]
 		public void PickedCastDeviceBecomesTheMasterUntilCastingStops ()
@@ -44,6 +44,16 @@ namespace Selbevio.Tests
 				Assert.Equal ("Living Room TV: idle\n", device.Send ("cast"));
 				for (var until = DateTime.UtcNow.AddSeconds (30); !device.DeviceLog.Contains ("from Remote to Local"); Thread.Sleep (100))
 					Assert.True (DateTime.UtcNow < until, "Playback did not come back to the phone:\n" + device.DeviceLog);
+
+				device.Send ("tap player_chromecast_button");
+				device.Send ("tap Living Room TV");
+				device.WaitFor ("#footer_playing_elsewhere \"Casting to Living Room TV\"");
+				int mark = device.DeviceLog.Length, end;
+				device.Send ("tap player_button_play");
+				for (var until = DateTime.UtcNow.AddSeconds (30); (end = device.DeviceLog.IndexOf ("Received pubsub event: remote", mark)) < 0; Thread.Sleep (100))
+					Assert.True (DateTime.UtcNow < until, "The command did not come back over pub/sub:\n" + device.DeviceLog);
+				var log = device.DeviceLog.Substring (mark, end - mark);
+				Assert.Equal (Regex.Matches (log, @"\[SelbevioPlayerFrontendRemote\] MainThread: StatusChanged").Count, Regex.Matches (log, @"\[PlayerNotificationHelper\] MainThread: Updating notification").Count);
 			}
 		}
 

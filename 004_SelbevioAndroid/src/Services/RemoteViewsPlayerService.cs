@@ -109,14 +109,17 @@ namespace Selbevio.Android.Services
                 return;
             }
 
-            // Every change to slave adds the handlers again, with no removal first; repeated slave
-            // notifications would make each event run more than once.
+            // Every change to slave removes the handlers before adding them, so ones kept from the
+            // constructor or an earlier cast are not added twice.
             if (SelbevioPlayerFrontend.MasterStatus == MasterStatus.Elsewhere) {
+                PubSubConnection.Instance.MessageReceived -= OnPubSubMessageReceived;
                 PubSubConnection.Instance.MessageReceived += OnPubSubMessageReceived;
+                SelbevioPlayerFrontend.PlayerStateDataChanged -= OnPlayerStateDataChanged;
                 SelbevioPlayerFrontend.PlayerStateDataChanged += OnPlayerStateDataChanged;
                 // The status handler is added only here, never in the constructor, so a service
                 // that starts already slave does not react to play or pause status until the
                 // master player changes.
+                playback_control_proxy.StatusChanged -= OnPlayerStatusChanged;
                 playback_control_proxy.StatusChanged += OnPlayerStatusChanged;
                 UpdateRemoteViews ();
             } else {
