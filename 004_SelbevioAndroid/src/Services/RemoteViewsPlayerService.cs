@@ -178,7 +178,7 @@ namespace Selbevio.Android.Services
                 var key = message.GetValueOrDefault<string> ("key");
                 // Votes for any other key are dropped, since the controls describe only the
                 // current track. Vote strings other than the three listed are ignored.
-                if (key == SelbevioPlayerFrontend.CurrentTrack.ObjectKey) {
+                if (SelbevioPlayerFrontend.CurrentTrack != null && key == SelbevioPlayerFrontend.CurrentTrack.ObjectKey) {
                     var vote = message.GetValueOrDefault<string> ("vote");
                     switch (vote) {
                     case "favorite":
