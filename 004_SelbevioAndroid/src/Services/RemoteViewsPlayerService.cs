@@ -274,13 +274,14 @@ namespace Selbevio.Android.Services
         }
 
         /// <summary>
-        /// The status handler on playback_control_proxy is not removed here.
+        /// The status handler on playback_control_proxy is removed here too.
         /// </summary>
         public void OnDestroy()
         {
             PubSubConnection.Instance.MessageReceived -= OnPubSubMessageReceived;
             SelbevioPlayerFrontend.MasterPlayerChanged -= OnMasterPlayerChanged;
             SelbevioPlayerFrontend.PlayerStateDataChanged -= OnPlayerStateDataChanged;
+            playback_control_proxy.StatusChanged -= OnPlayerStatusChanged;
             ConnectSession.Implementation.ConnectionStateChanged -= OnRemoteConnectionStateChanged;
             master_service.DisableForeground (PlayerService.PLAYER_NOTIFICATION_ID);
         }
