@@ -68,10 +68,7 @@ namespace Selbevio.Android.Fragments
 
             var adapter = Adapter;
             if (adapter != null) {
-                // An empty list leaves the adapter's current items in place instead of clearing
-                // them.
-                if (list.Count > 0)
-                    adapter.UpdateList(list);
+                adapter.UpdateList(list);
                 if (resetScroll)
                     adapter.NotifyDataSetInvalidated();
             }
