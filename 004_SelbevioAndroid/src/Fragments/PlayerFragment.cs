@@ -1702,7 +1702,7 @@ namespace Selbevio.Android.Fragments
 			{
 				if (vote_up_button != null && vote_down_button != null) {			
 					int thumbup = isVotedUp ? Resource.Drawable.player_thumb_up_liked : Resource.Drawable.player_thumb_up;
-					int thumbdown = isVotedDown ? Resource.Drawable.player_thumb_down_liked : Resource.Drawable.player_thumb_up;
+					int thumbdown = isVotedDown ? Resource.Drawable.player_thumb_down_liked : Resource.Drawable.thumb_down_item;
 
 					vote_up_button.SetBackgroundResource (thumbup);
 					vote_down_button.SetBackgroundResource (thumbdown);
