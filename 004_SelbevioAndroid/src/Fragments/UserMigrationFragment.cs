@@ -28,7 +28,7 @@ namespace Selbevio.Android.Fragments
 	    
         public override int ModalLayoutResource
         {
-            // Raw resource id used as the modal layout; it is a different value from
+            // Resource id used as the modal layout; it is a different value from
             // Resource.Layout.UserMigrationFragment inflated in CreateView.
             get { return Resource.Layout.select_downloads; }
         }
