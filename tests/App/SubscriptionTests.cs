@@ -60,8 +60,8 @@ namespace Selbevio.Tests
 
 		/// <summary>
 		/// A free-radio listener's album play becomes a station with its takeover; its upgrade
-		/// offers Unlimited for a playlist, whose button asks the server for the subscribe page.
-		/// Downloads are refused to the free listener first.
+		/// offers Unlimited for a playlist, whose button asks the server for the subscribe page and
+		/// counts as a click. Downloads are refused to the free listener first.
 		/// </summary>
 		[Fact]
 		public void FreeRadioPlayBecomesAStationWhoseUpgradeOffersUnlimited ()
@@ -85,8 +85,11 @@ namespace Selbevio.Tests
 
 				device.Send ("tap upgrade_container");
 				device.WaitFor ("Upgrade to Selbevio Unlimited");
+				int clicked = Count (device.DeviceLog, "D/Segment: track Upsell Clicked");
 				device.Send ("tap trial_button");
 				WaitForSubscribePage (device, "unlimited");
+				device.Send ("wait 1");
+				Assert.Equal (clicked + 1, Count (device.DeviceLog, "D/Segment: track Upsell Clicked"));
 			}
 		}
 

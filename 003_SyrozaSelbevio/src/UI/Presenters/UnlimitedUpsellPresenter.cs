@@ -61,7 +61,8 @@ namespace Syroza.Selbevio.UI.Presenters
         }
 
         /// <summary>
-        /// Extra parameters are merged into the base set with Add, so a key that repeats
+        /// Without extra parameters the event is an impression; with them (the choice) it is a
+        /// click. Extra parameters are merged into the base set with Add, so a key that repeats
         /// "upsellTypeName", "upsellProduct" or "upsellReason" throws ArgumentException.
         /// </summary>
         private void SendSegmentEvent(Dictionary<string, object> eventParams = null)
@@ -80,7 +81,7 @@ namespace Syroza.Selbevio.UI.Presenters
                 }
             }
 
-            Session.Metrics.SendSegmentEvent(SegmentIOEventType.UpsellImpression,
+            Session.Metrics.SendSegmentEvent(eventParams == null ? SegmentIOEventType.UpsellImpression : SegmentIOEventType.UpsellClicked,
                                                segmentParams);
         }
 
