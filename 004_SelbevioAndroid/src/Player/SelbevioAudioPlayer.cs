@@ -213,7 +213,8 @@ namespace Selbevio.Android.Player
 						// just before the end-of-track if needed
 						int i = curr_index + 1;
 						WriteBuffer wb2 = null;
-						int loop = this.num_buffers;
+						// Counts the held buffers: slots 0 up to curr_index while the ring has not filled.
+						int loop = first_index == INVALID_INDEX ? curr_index + 1 : this.num_buffers;
 						do
 						{
 							// move backwards in buffer list
@@ -231,8 +232,8 @@ namespace Selbevio.Android.Player
 
 							loop--;
 						}
-						// buffers trimmed, trim limit reached or we wrapped around with no first_index, so bail out
-						while (trim_padding != 0 && i != first_index);
+						// buffers trimmed, trim limit reached or every held buffer visited, so bail out
+						while (trim_padding != 0 && i != first_index && loop > 0);
 
 		            	// Only the last buffer's trim is added to the total, not the bytes trimmed
 		            	// from every buffer in the loop.
