@@ -583,9 +583,10 @@ namespace Selbevio.Android.Player
 				
 				// Retries once with new decoder instances. If the second Configure throws, the
 				// exception goes to the caller.
-				if (InitializeMediaDecoder ())
+				if (InitializeMediaDecoder ()) {
+					media_decoder = (stream.ResponseType == MediaType.AAC) ? aac_decoder : mp3_decoder;
 					media_decoder.Configure (media_format.GetMediaFormat (), null, null, 0);
-				else
+				} else
 					return false;
 			}
 
