@@ -883,14 +883,16 @@ namespace Selbevio.Android.Player
 			// Releases a thread blocked on an online seek, so the join below can finish.
 			this.EndWaitForSeekingStream (this.CurrStream);
 
-			// The join runs on a pool thread so the caller is never blocked. The post action runs
+			// The join runs on a pool thread so the caller is never blocked, and outside thread_lock,
+			// which the processing thread takes in Pause and PerformStart. The post action runs
 			// under thread_lock after the thread has ended.
 			ThreadAssist.SpawnThreadPool (() => {
+				Thread processing_thread = this.audio_processing_thread;
+				if (processing_thread != null)
+					processing_thread.Join ();
+
 				lock (thread_lock) {
-					if (this.audio_processing_thread != null) {
-						this.audio_processing_thread.Join ();
-						this.audio_processing_thread = null;
-					}
+					this.audio_processing_thread = null;
 
 					if (postAction != null)
 						postAction ();
@@ -1129,9 +1131,9 @@ namespace Selbevio.Android.Player
 		#region Private Methods
 		void OnAudioDecodeCompleted ()
 		{
-			// gapless playback: if AudioTrack is playing and we prebufferered the next track's
-			// bytes, re-initialize MediaExtractor with the next track and resume looping
-			if (this.InGaplessPlaybackMode && this.NextStream != null && !this.NextStream.IsDisposed) {
+			// gapless playback: if AudioTrack is playing, no stop is pending and we prebufferered the
+			// next track's bytes, re-initialize MediaExtractor with the next track and resume looping
+			if (this.continue_processing && this.InGaplessPlaybackMode && this.NextStream != null && !this.NextStream.IsDisposed) {
 				this.ReleaseMediaExtractor ();
 				this.InitializeMediaExtractor (this.NextStream, true);
 				this.media_extractor.SelectTrack (0);
