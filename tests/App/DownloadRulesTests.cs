@@ -14,7 +14,7 @@ namespace Selbevio.Tests
 			device.WaitFor ("activity GeneralFragmentActivity", 60);
 			device.WaitFor ("\"Low Light\"");
 			device.Send ("tap Low Light");
-			device.WaitFor ("#download_button");
+			device.WaitFor ("\"Night Ferry\"");
 			return device;
 		}
 
@@ -53,7 +53,6 @@ namespace Selbevio.Tests
 		public void PlusSubscriberCannotDownloadAPlaylistThatIsNotPromoted ()
 		{
 			using (var device = OnAlbumScreen ("carol@example.org", "carol-secret")) {
-				device.WaitFor ("\"Night Ferry\"");
 				device.Send ("long-tap Night Ferry");
 				device.Send ("menu Add to playlist");
 				device.WaitFor ("\"New Playlist...\"");
