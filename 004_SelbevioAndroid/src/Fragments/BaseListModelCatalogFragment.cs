@@ -53,8 +53,7 @@ namespace Selbevio.Android.Fragments
 		{
 			var adapter = Adapter;
 			if (adapter != null) {
-				if (list.Count > 0)
-					adapter.UpdateList (list);
+				adapter.UpdateList (list);
 				if (resetScroll)
 					adapter.NotifyDataSetInvalidated ();
 			}
