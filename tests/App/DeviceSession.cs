@@ -8,6 +8,10 @@ using System.Text;
 
 using Xunit.Sdk;
 
+// Each device runs the app's two processes and its server; two at once on CI's two cores run
+// past the tests' waits now and then.
+[assembly: Xunit.CollectionBehavior (DisableTestParallelization = true)]
+
 namespace Selbevio.Tests
 {
 	/// <summary>
