@@ -131,9 +131,9 @@ namespace Android.App {
 			lock (receivers) {
 				if (held_permissions == null) {
 					held_permissions = new HashSet<string> ();
-					string manifest = System.IO.Path.Combine (System.IO.Path.GetDirectoryName ((App (context) ?? context).GetType ().Assembly.Location), "AndroidManifest.xml");
-					if (System.IO.File.Exists (manifest))
-						foreach (var e in System.Xml.Linq.XDocument.Load (manifest).Root.Elements ("uses-permission"))
+					var manifest = Context.LoadManifest ((App (context) ?? context).GetType ().Assembly);
+					if (manifest != null)
+						foreach (var e in manifest.Root.Elements ("uses-permission"))
 							held_permissions.Add ((string) e.Attribute ((System.Xml.Linq.XNamespace) "http://schemas.android.com/apk/res/android" + "name"));
 				}
 				return held_permissions.Contains (permission);

@@ -75,13 +75,20 @@ namespace Android.Content {
 				lock (package_names) {
 					string name;
 					if (!package_names.TryGetValue (assembly, out name)) {
-						string manifest = System.IO.Path.Combine (System.IO.Path.GetDirectoryName (assembly.Location), "AndroidManifest.xml");
-						name = System.IO.File.Exists (manifest) ? (string) System.Xml.Linq.XDocument.Load (manifest).Root.Attribute ("package") : null;
+						var manifest = LoadManifest (assembly);
+						name = manifest != null ? (string) manifest.Root.Attribute ("package") : null;
 						package_names [assembly] = name = name ?? assembly.GetName ().Name.ToLowerInvariant ();
 					}
 					return name;
 				}
 			}
+		}
+
+		// The app's AndroidManifest.xml beside its assembly, or null without one.
+		internal static System.Xml.Linq.XDocument LoadManifest (System.Reflection.Assembly assembly)
+		{
+			string manifest = System.IO.Path.Combine (System.IO.Path.GetDirectoryName (assembly.Location), "AndroidManifest.xml");
+			return System.IO.File.Exists (manifest) ? System.Xml.Linq.XDocument.Load (manifest) : null;
 		}
 
 		public virtual PackageManager PackageManager {
