@@ -237,6 +237,25 @@ namespace Selbevio.Tests
 			}
 		}
 
+		/// <summary>A seek made before the sound starts is kept: Morning, made 5 s long, paused while
+		/// it loads, dragged to 0:04.5 and played, soon ends into the next.</summary>
+		[Fact]
+		public void ASeekBeforeTheStartIsKept ()
+		{
+			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
+				SetDuration (device, 5, "t1");
+				PlayFromAlbum (device, "Low Light", "Morning");
+				device.Send ("tap footer_button_play");
+				PlayerSettingsTests.WaitForLog (device, "OnPrepared ignored, since now paused");
+				device.Send ("type footer_player_seekbar 90");
+				PlayerSettingsTests.WaitForLog (device, "Seeking to position 4500");
+				var started = DateTime.UtcNow;
+				device.Send ("tap footer_button_play");
+				device.WaitFor ("#footer_track_name \"Evening\"", 15);
+				Assert.InRange ((DateTime.UtcNow - started).TotalSeconds, 0, 3);
+			}
+		}
+
 		[Fact]
 		public void DraggingTheSeekBarSeeksInThePlayer ()
 		{

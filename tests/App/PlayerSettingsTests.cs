@@ -20,7 +20,7 @@ namespace Selbevio.Tests
 			return device;
 		}
 
-		static void WaitForLog (DeviceSession device, string line)
+		internal static void WaitForLog (DeviceSession device, string line)
 		{
 			var until = DateTime.UtcNow.AddSeconds (30);
 			while (!device.DeviceLog.Contains (line)) {

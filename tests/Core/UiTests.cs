@@ -234,6 +234,19 @@ namespace Selbevio.Tests
 			OnMain (() => new ActivityStreamPresenter (null, view).Dispose ());
 		}
 
+		/// <summary>Favorites with no key are the signed-in user's; with nobody signed in they
+		/// still open and take a tap on their station's button.</summary>
+		[Fact]
+		public void FavoritesOpenWithNobodySignedIn ()
+		{
+			var view = DispatchProxy.Create<IFavoritesView, AnyView> ();
+			OnMain (() => {
+				var presenter = new FavoritesPresenter (view, null);
+				presenter.OnPersonalizedRadioActivated ();
+				presenter.Dispose ();
+			});
+		}
+
 		[Fact]
 		public void CatalogGivesEnglishPluralsAndFormatsWithoutTranslation ()
 		{

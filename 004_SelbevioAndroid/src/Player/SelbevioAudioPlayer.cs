@@ -606,6 +606,7 @@ namespace Selbevio.Android.Player
 			// select the correct extractor based on stream type
 			this.media_extractor = (stream.ResponseType == MediaType.AAC) ? aac_extractor : mp3_extractor;
 			this.media_extractor.SetDataSource (source);
+			this.seek_requested_msec = NO_SEEK_REQUESTED;
 			
 			this.configure_decoder = configureDecoder;
 		}
@@ -659,11 +660,12 @@ namespace Selbevio.Android.Player
         
 		public void PrepareAsync ()
 		{			
-			// Prepare runs on a pool thread. OnPrepared still sets Prepared and notifies the
-			// listener even if Prepare reported an error.
+			// Prepare runs on a pool thread. OnPrepared notifies the listener only when Prepare
+			// succeeded; an error has already been reported through OnError.
 			ThreadAssist.SpawnThreadPool (() => {
 				this.Prepare ();
-				this.OnPrepared ();
+				if (this.State == AudioPlayerState.Prepared)
+					this.OnPrepared ();
 			});
 		}
 
@@ -813,12 +815,11 @@ namespace Selbevio.Android.Player
 					return;
 				}
 
-				// Only one processing thread runs at a time. The seek and presentation-time state
-				// is reset only when a new thread is created.
+				// Only one processing thread runs at a time. The presentation-time state is reset
+				// only when a new thread is created; a seek made before the start is kept for it.
 				if (this.audio_processing_thread == null) {
 					this.audio_processing_thread = new Thread (ProcessAudio);
 					this.continue_processing = true;
-					this.seek_requested_msec = NO_SEEK_REQUESTED;
 					this.last_decoded_presentation_time_ms = 0;
 					this.audio_processing_thread.Start ();
 				}
@@ -921,6 +922,8 @@ namespace Selbevio.Android.Player
 						this.PerformSeek (this.seek_requested_msec);
 						this.last_decoded_presentation_time_ms = 0;
 						this.seek_requested_msec = NO_SEEK_REQUESTED;
+						// The seek takes the extractor back from its end, so input is fed again.
+						input_eos = false;
 					}
 
 					// block while the stream is seeking online, but never longer than the limit

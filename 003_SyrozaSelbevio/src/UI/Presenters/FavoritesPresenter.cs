@@ -149,7 +149,7 @@ namespace Syroza.Selbevio.UI.Presenters
 		public override string GetSecondaryStationText ()
 		{
 			string text;
-			if(user.ObjectKey == Session.CurrentUser.ObjectKey)
+			if(user == null || user.ObjectKey == Session.CurrentUser.ObjectKey)
 			{
 				text = Catalog.GetString("A station featuring your favorites");
 			}
@@ -424,8 +424,8 @@ namespace Syroza.Selbevio.UI.Presenters
 		public override void OnPersonalizedRadioActivated ()
 		{
 			// An empty radio key means the station is not unlocked yet; the user is only shown a
-			// message or the unlock screen.
-			if(user.TasteProfileRadioKey == ObjectKey.Empty) {
+			// message or the unlock screen. A user that could not be loaded has no station either.
+			if(user == null || user.TasteProfileRadioKey == ObjectKey.Empty) {
 				string toastMessage = null;
 				if(user == Session.CurrentUser)
 				{
