@@ -239,6 +239,9 @@ namespace Selbevio.Android.UI
 			}
 			else if (swipe_previous)
 			{
+				// ScrollToPrevious leaves the left slot empty, so no previous uri is recorded: the
+				// owner's next update with that previous is then not ignored, and fills the slot.
+				last_previous_uri = null;
 				ScrollToPrevious(completed, current);
 			}
 			else
