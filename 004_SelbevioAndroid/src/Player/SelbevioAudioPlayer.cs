@@ -815,15 +815,18 @@ namespace Selbevio.Android.Player
 					return;
 				}
 
+				// Set before a new thread starts: a seek made before the start is kept for that
+				// thread, and its PerformSeek reads this to resume playback.
+				this.is_playing = true;
+
 				// Only one processing thread runs at a time. The presentation-time state is reset
-				// only when a new thread is created; a seek made before the start is kept for it.
+				// only when a new thread is created.
 				if (this.audio_processing_thread == null) {
 					this.audio_processing_thread = new Thread (ProcessAudio);
 					this.continue_processing = true;
 					this.last_decoded_presentation_time_ms = 0;
 					this.audio_processing_thread.Start ();
 				}
-				this.is_playing = true;
 
 				// since we've been writing bytes to the decoder's input buffer 
 				// and they've been decoded into PCM output, the audioTrack is playing audio...
