@@ -238,12 +238,13 @@ namespace Selbevio.Tests
 		}
 
 		/// <summary>A seek made before the sound starts is kept: Morning, made 5 s long, paused while
-		/// it loads, dragged to 0:04.5 and played, soon ends into the next.</summary>
+		/// its audio comes slowly, dragged to 0:04.5 and played, soon ends into the next.</summary>
 		[Fact]
 		public void ASeekBeforeTheStartIsKept ()
 		{
 			using (var device = new DeviceSession (email: "ann@example.org", password: "ann-secret")) {
 				SetDuration (device, 5, "t1");
+				SubscriptionTests.SetServerData (device, "audioDelay", "5000");
 				PlayFromAlbum (device, "Low Light", "Morning");
 				device.Send ("tap footer_button_play");
 				PlayerSettingsTests.WaitForLog (device, "OnPrepared ignored, since now paused");
