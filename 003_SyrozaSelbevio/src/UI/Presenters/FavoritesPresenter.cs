@@ -424,7 +424,7 @@ namespace Syroza.Selbevio.UI.Presenters
 		public override void OnPersonalizedRadioActivated ()
 		{
 			// An empty radio key means the station is not unlocked yet; the user is only shown a
-			// message or the unlock screen. A user that could not be loaded has no station either.
+			// message or the unlock screen. With nobody signed in there is no user, and no station.
 			if(user == null || user.TasteProfileRadioKey == ObjectKey.Empty) {
 				string toastMessage = null;
 				if(user == Session.CurrentUser)
